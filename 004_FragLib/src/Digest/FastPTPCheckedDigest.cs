@@ -1,0 +1,17 @@
+using FragLib.Digest.Modifications;
+using FragLib.TransferObjects;
+using ProteomicsTransferObjects;
+
+namespace FragLib.Digest
+{
+    /// <summary>
+    /// Holds no state or behaviour; constructing it has no effect.
+    /// </summary>
+    class FastPTPCheckedDigest
+    {
+        public FastPTPCheckedDigest()
+        {
+
+        }
+    }
+}

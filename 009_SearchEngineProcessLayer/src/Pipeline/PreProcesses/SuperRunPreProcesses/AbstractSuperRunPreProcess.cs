@@ -1,0 +1,20 @@
+using SearchEngine_TransferObjects;
+using ObserverLib;
+using SearchEngineProcessLayer.Pipeline;
+using SearchEngine_TransferObjects.SearchEngineParams;
+using ThermoUtility;
+using Genesis.AMSParamsMgr;
+
+namespace SearchEngineProcessLayer.Pipeline.PreProcesses.SuperRunPreProcesses
+{
+    /// <summary>
+    /// Adds no members, and only groups the pre-processes that act on a whole SuperRun.
+    /// </summary>
+    public abstract class AbstractSuperRunPreProcess : ASuperRunProcess
+    {
+
+       
+    }
+
+
+}

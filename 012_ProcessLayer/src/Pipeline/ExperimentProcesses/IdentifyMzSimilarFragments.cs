@@ -1,0 +1,41 @@
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
+using FragmentationLib;
+using TELVOTROLibrary;
+using EnvironmentVariables;
+using Genesis.TransferObjects;
+using FragLib;
+using ProteomicsTools.SpeclibCaching;
+
+namespace ProcessLayer.Pipeline.ExperimentProcesses
+{
+    public class IdentifyMzSimilarFragments : AbstractExperimentProcess
+    {
+        /// <summary>
+        /// Does nothing; the process runs as an empty step.
+        /// </summary>
+        internal override void execute(ref Experiment e)
+        {
+
+        }
+
+        #region AbstractExperimentProcess member functions
+
+
+        public override void abort()
+        {
+        }
+
+        public override string getName()
+        {
+            return "";
+        }
+
+        public override bool allowBroadcast()
+        {
+            return true;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,38 @@
+namespace ProcessLayer.Pipeline.RunProcesses
+{
+	using FragmentationLibTransferObjects;
+	using Genesis.TransferObjects;
+	using Genesis.Utility;
+	using ProteomicsTransferObjects;
+	using System;
+	using System.Linq;
+
+	/// <summary>
+	/// Appends ".raw" to raw file names that carry no extension, e.g. "Sample01" becomes
+	/// "Sample01.raw"; names with any dot are left unchanged.
+	/// </summary>
+	public class AddRunFileExtension : AbstractRunProcess
+	{
+		internal override bool execute(ref LcRun run, int runNr)
+		{
+			if (run != null && !run.RawFileName.Contains('.'))
+				run.RawFileName = run.RawFileName + ".raw";
+			return (!abortProcess);
+		}
+
+		public override void abort()
+		{
+			abortProcess = true;
+		}
+
+		public override string getName()
+		{
+			return "";
+		}
+
+		public override bool allowBroadcast()
+		{
+			return false;
+		}
+	}
+}

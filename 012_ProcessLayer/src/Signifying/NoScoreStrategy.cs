@@ -1,0 +1,25 @@
+namespace ProcessLayer.Signifying
+{
+    using Genesis.TransferObjects;
+    using Genesis.TransferObjects.Scoring;
+    using Genesis.TransferObjects.Sorting;
+
+    public class NoScoreStrategy : ISignifyingStrategy
+    {
+        /// <summary>
+        /// Marks every match significant, for data without usable scores.
+        /// </summary>
+        public void identify(LcRun run, FragmentGroup pepGroup)
+        {
+            foreach (MS2Spectra psm in pepGroup)
+            {
+                psm.Significant = true;
+            }
+        }
+
+        public override string ToString()
+        {
+            return "No significance testing";
+        }
+    }
+}

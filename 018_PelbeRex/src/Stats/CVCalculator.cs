@@ -1,0 +1,8 @@
+namespace PelbeRex.Stats
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    class CVCalculator {
+    }
+}

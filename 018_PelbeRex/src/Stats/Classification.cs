@@ -1,0 +1,10 @@
+namespace PelbeRex.Stats
+{
+    public enum Classification
+    {
+        /// <summary>
+        /// Marks an entry as a decoy or a non-decoy.
+        /// </summary>
+        Decoy, NoDecoy
+    }
+}
