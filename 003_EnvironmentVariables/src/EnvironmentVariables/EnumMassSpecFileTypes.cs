@@ -21,6 +21,21 @@ namespace EnvironmentVariables
         [EnumPropertyDisplayName("Unknown", "")]
         Unknown,
         [EnumPropertyDisplayName("Bruker", "")]
-        Bruker
+        Bruker,
+        [EnumPropertyDisplayName("Specific", "")]
+        Specific,
+        [EnumPropertyDisplayName("Native DDA", "")]
+        NativeDDA,
+        [EnumPropertyDisplayName("External MaxQuant", "")]
+        ExternalMaxQuant,
+
+        // Other spellings the callers use for the types above.
+        BGS = Fensatix,
+        ThermoOrbitrapRaw = Thermo,
+        RAW_FILE = Thermo,
+        ABS_SCIEX_WIFF = Absciex,
+        WIFF_FILE = Absciex,
+        ABI = Absciex,
+        Other = Unknown
     }
 }

@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
 using System.Globalization;
+using System.IO;
+using System.Runtime;
+using System.Runtime.InteropServices;
 
 namespace EnvironmentVariables
 {
@@ -9,6 +14,11 @@ namespace EnvironmentVariables
     /// </summary>
     public static class Util
     {
+        /// <summary>
+        /// The layout of time stamps: 15 characters, sortable, usable in file names.
+        /// </summary>
+        private const string TIMESTAMP_FORMAT = "yyyyMMdd_HHmmss";
+
         private static readonly Random shuffleRandom = new Random();
 
         /// <summary>
@@ -42,6 +52,176 @@ namespace EnvironmentVariables
             }
             value = parsed;
             return true;
+        }
+
+        /// <summary>
+        /// Parses a date written by this machine, by another culture or as a time stamp of
+        /// getTimeStampString.
+        /// </summary>
+        public static bool TrySafeParseDateTime(string s, out DateTime date)
+        {
+            date = DateTime.MinValue;
+            if (string.IsNullOrWhiteSpace(s))
+            {
+                return false;
+            }
+            s = s.Trim();
+            return DateTime.TryParseExact(s, TIMESTAMP_FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.None, out date)
+                || DateTime.TryParse(s, CultureInfo.CurrentCulture, DateTimeStyles.None, out date)
+                || DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out date);
+        }
+
+        public static string getTimeStampString()
+        {
+            return getTimeStampString(DateTime.Now);
+        }
+
+        public static string getTimeStampString(DateTime date)
+        {
+            return date.ToString(TIMESTAMP_FORMAT, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Reads back a time stamp of getTimeStampString.
+        /// </summary>
+        public static DateTime parseDateTimeStampString(string stamp)
+        {
+            return DateTime.ParseExact(stamp, TIMESTAMP_FORMAT, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The number of running processes of this program, this one counted only when
+        /// countThisInstance is set.
+        /// </summary>
+        public static int getRunningInstances(bool countThisInstance)
+        {
+            Process current = Process.GetCurrentProcess();
+            int count = Process.GetProcessesByName(current.ProcessName).Length;
+            return countThisInstance ? count : count - 1;
+        }
+
+        [DllImport("kernel32.dll")]
+        private static extern bool AttachConsole(int processId);
+
+        [DllImport("kernel32.dll")]
+        private static extern bool AllocConsole();
+
+        /// <summary>
+        /// Gives a windowed program a console to write to: the parent's when started from one,
+        /// else a new one. Where the program already writes to a terminal nothing is needed.
+        /// </summary>
+        public static void AllocateConsole()
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                return;
+            }
+            if (!AttachConsole(-1))
+            {
+                AllocConsole();
+            }
+        }
+
+        /// <summary>
+        /// A full garbage collection, with the large object heap compacted when asked.
+        /// </summary>
+        public static void FlushFullGC(bool compactLargeObjectHeap = true, bool waitForFinalizers = true)
+        {
+            if (compactLargeObjectHeap)
+            {
+                GCSettings.LargeObjectHeapCompactionMode = GCLargeObjectHeapCompactionMode.CompactOnce;
+            }
+            GC.Collect();
+            if (waitForFinalizers)
+            {
+                GC.WaitForPendingFinalizers();
+                GC.Collect();
+            }
+        }
+
+        /// <summary>
+        /// The peak working set of this process in megabytes.
+        /// </summary>
+        public static double getPeakWorkingSetMemory()
+        {
+            return Process.GetCurrentProcess().PeakWorkingSet64 / (1024.0 * 1024.0);
+        }
+
+        public static int getNumberOfProcessors()
+        {
+            return Environment.ProcessorCount;
+        }
+
+        /// <summary>
+        /// Restricts this process to the cores whose bits are set in the mask.
+        /// </summary>
+        public static void setCPUAffinity(ulong coreMask)
+        {
+            Process.GetCurrentProcess().ProcessorAffinity = new IntPtr((long)coreMask);
+        }
+
+        /// <summary>
+        /// Sets or clears bit number position of the mask.
+        /// </summary>
+        public static void setBSP1Flag(bool value, int position, ref ulong bitSet)
+        {
+            if (value)
+            {
+                bitSet |= 1UL << position;
+            }
+            else
+            {
+                bitSet &= ~(1UL << position);
+            }
+        }
+
+        public static string printIntWithLeadingZeros(int value, int digits)
+        {
+            return value.ToString(CultureInfo.InvariantCulture).PadLeft(digits, '0');
+        }
+
+        /// <summary>
+        /// Opens the user manual that ships beside the program, where there is one.
+        /// </summary>
+        public static void CallHelp()
+        {
+            string manual = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Manual.pdf");
+            if (File.Exists(manual))
+            {
+                Process.Start(manual);
+            }
+        }
+
+        public static T getLastEnumEntry<T>()
+        {
+            Array values = Enum.GetValues(typeof(T));
+            return (T)values.GetValue(values.Length - 1);
+        }
+
+        /// <summary>
+        /// Cuts the text into pieces of partLength characters; the last one may be shorter.
+        /// </summary>
+        public static List<string> SplitStringToEqualParts(string s, int partLength)
+        {
+            List<string> parts = new List<string>();
+            for (int i = 0; i < s.Length; i += partLength)
+            {
+                parts.Add(s.Substring(i, Math.Min(partLength, s.Length - i)));
+            }
+            return parts;
+        }
+
+        public static Image Resize(Image image, int width, int height)
+        {
+            return image.Resize(width, height);
+        }
+
+        /// <summary>
+        /// The display name of an enum member (see EnumPropertyDisplayName).
+        /// </summary>
+        public static string GetDisplayName(this Enum value)
+        {
+            return EnumPropertyDisplayName.GetDisplayName(value);
         }
 
         /// <summary>

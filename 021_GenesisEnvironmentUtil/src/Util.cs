@@ -1,0 +1,140 @@
+using System;
+using System.IO;
+using System.Reflection;
+using EnvironmentVariables;
+using MessageLoggerNS;
+
+namespace GenesisEnvironmentUtil
+{
+    /// <summary>
+    /// The library-generation side's folders, version, bit flags and constants. The folders lie
+    /// under the user path that the starting program sets, and are created on first use.
+    /// </summary>
+    public static class Util
+    {
+        /// <summary>
+        /// The edition of the library generation.
+        /// </summary>
+        public const SoftwareVersionType SOFTWAREVERSION = SoftwareVersionType.AGENT_V9;
+
+        /// <summary>
+        /// Separates the modification titles within a molecule id.
+        /// </summary>
+        public const char MID_MOD_SEPARATOR = '|';
+
+        /// <summary>
+        /// The largest accepted gap between a fragment's measured and theoretical m/z, in ppm.
+        /// </summary>
+        public const double FRAGMENT_DELTA_MZ_PPM_TOLERANCE = 50;
+
+        public const string HardDriveSpaceLowMessage = "The hard drive holding the temporary folder is running out of space.";
+
+        private static string genesisUserPath;
+        private static string tempDir;
+        private static string specLibKitBenchmarkFilePath;
+
+        public static void setGenesisUserPath(string path)
+        {
+            genesisUserPath = path;
+        }
+
+        public static string getGenesisUserPath()
+        {
+            return ensure(genesisUserPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Genesis"));
+        }
+
+        public static void setTempDir(string dir)
+        {
+            tempDir = dir;
+        }
+
+        public static string getTempDir()
+        {
+            return ensure(tempDir ?? Path.Combine(getGenesisUserPath(), "temp"));
+        }
+
+        /// <summary>
+        /// The file of one run's regression within the experiment's temp folder.
+        /// </summary>
+        public static string getRunRegressionFilePath(string experimentTempFolder, string regressionId, string runId)
+        {
+            string dir = ensure(Path.Combine(getTempDir(), experimentTempFolder, "regressions"));
+            return Path.Combine(dir, regressionId + "_" + runId + ".reg");
+        }
+
+        public static string getCalibrationManagerPath()
+        {
+            return Path.Combine(ensure(Path.Combine(getGenesisUserPath(), "calibration")), "calibration.xml");
+        }
+
+        public static void setSpecLibKitBenchmarkFilePath(string path)
+        {
+            specLibKitBenchmarkFilePath = path;
+        }
+
+        public static string getSpecLibKitBenchmarkFilePath()
+        {
+            return specLibKitBenchmarkFilePath;
+        }
+
+        /// <summary>
+        /// True when the drive of the temp folder has less than the given number of gigabytes free.
+        /// </summary>
+        public static bool isHDDSpaceCritical(double minimumFreeGigabytes)
+        {
+            DriveInfo drive = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(getTempDir())));
+            return drive.AvailableFreeSpace / (1024.0 * 1024.0 * 1024.0) < minimumFreeGigabytes;
+        }
+
+        /// <summary>
+        /// The level down to which the experiment log shows messages.
+        /// </summary>
+        public static ErrorLevel getErrorLevel()
+        {
+            return ErrorLevel.INFO;
+        }
+
+        public static string getArchitecture()
+        {
+            return Environment.Is64BitProcess ? "x64" : "x86";
+        }
+
+        /// <summary>
+        /// The whole version, with the process architecture when asked.
+        /// </summary>
+        public static string getFullExecuteableVersion(bool withArchitecture)
+        {
+            Version v = (Assembly.GetEntryAssembly() ?? typeof(Util).Assembly).GetName().Version;
+            return "Version " + v + (withArchitecture ? " (" + getArchitecture() + ")" : "");
+        }
+
+        /// <summary>
+        /// Reads bit number position of the flag byte.
+        /// </summary>
+        public static bool getBSP1Flag(int position, byte bitSet)
+        {
+            return (bitSet & (1 << position)) != 0;
+        }
+
+        /// <summary>
+        /// Sets or clears bit number position of the flag byte.
+        /// </summary>
+        public static void setBSP1Flag(bool value, int position, ref byte bitSet)
+        {
+            if (value)
+            {
+                bitSet = (byte)(bitSet | (1 << position));
+            }
+            else
+            {
+                bitSet = (byte)(bitSet & ~(1 << position));
+            }
+        }
+
+        private static string ensure(string dir)
+        {
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+    }
+}
