@@ -225,6 +225,14 @@ namespace EnvironmentVariables
         }
 
         /// <summary>
+        /// Adds each item that is not in the set yet.
+        /// </summary>
+        public static void AddRange<T>(this HashSet<T> set, IEnumerable<T> items)
+        {
+            set.UnionWith(items);
+        }
+
+        /// <summary>
         /// Shuffles the list in place (Fisher-Yates).
         /// </summary>
         public static void Shuffle<T>(this IList<T> list, Random rng = null)
