@@ -1,6 +1,5 @@
 using FragLib.Digest.Modifications;
 using FragLib.TransferObjects;
-using ProteomicsTransferObjects;
 
 namespace FragLib.Digest
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FragLib;
-using ProteomicsTools.TransferObjects.Fasta;
 using System.IO;
 using FragLib.Digest;
 

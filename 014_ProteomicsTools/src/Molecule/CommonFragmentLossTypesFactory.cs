@@ -170,11 +170,15 @@ namespace ProteomicsTools.Molecule
         }
 
         /// <summary>
-        /// Only exact float matches are found. The formula found is resolved through the cache, so
-        /// even built-in masses come back as NEW_LOSS types.
+        /// Only exact float matches are found. A built-in mass gives the factory's own loss type,
+        /// any other the cached new loss type of its formula.
         /// </summary>
         public LossType getLossType(float deltamass)
         {
+            foreach (LossType lt in commonLossTypeDictionary.Values.Concat(legacyLossTypeDictionary.Values))
+            {
+                if (lt.DeltaMass == deltamass) return lt;
+            }
             string formula = null;
             if (!deltamassToChemForm.TryGetValue(deltamass, out formula))
             {

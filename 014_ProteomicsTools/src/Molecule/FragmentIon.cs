@@ -17,12 +17,7 @@ namespace ProteomicsTools.Molecule
         /// </summary>
         public double Mass { get { return Mz * Charge; } }
 
-        /// <summary>
-        /// Only the loss's delta mass is stored. The getter looks the LossType up again from this
-        /// value, so two loss types with the same delta mass read back as the same one.
-        /// </summary>
-        float deltamass;
-        public LossType LossType { get { return CommonFragmentLossTypesFactory.getInstance().getLossType(deltamass); } set { deltamass = value.DeltaMass; } }
+        public LossType LossType { get; set; }
         public IonTypes Type { get; set; }
         public float MeasuredMz { get; set; }
         public float MeasuredIntensity { get; set; }
@@ -45,8 +40,6 @@ namespace ProteomicsTools.Molecule
 
         public FragmentIon copy()
         {
-            // LossType round-trips through its delta mass, so the copy gets the factory's LossType
-            // for that mass.
             return new FragmentIon()
             {
                 Type = Type,
