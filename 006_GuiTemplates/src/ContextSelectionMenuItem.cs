@@ -1,5 +1,4 @@
 using System;
-using CommonInterfaces;
 using Telerik.WinControls.UI;
 
 namespace GuiTemplates

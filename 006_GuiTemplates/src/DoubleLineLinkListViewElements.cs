@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using CommonInterfaces;
 using Telerik.WinControls;
 using Telerik.WinControls.Layouts;
 using Telerik.WinControls.UI;

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using GuiTemplates.Plotting.StaticPlottingItems.ToolWindowPlotItems;
 using Telerik.WinControls.UI;
 using Telerik.WinControls;
 using Telerik.WinControls.UI.Docking;
 using EnvironmentVariables;
-using static EnvironmentVariables.EnvironmentVariables;
 
 namespace GuiTemplates {
     public partial class GuiPlottingDockPanel : UserControl {

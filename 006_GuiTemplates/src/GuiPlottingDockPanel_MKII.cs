@@ -1,6 +1,5 @@
 using Telerik.WinControls.UI;
 using Telerik.WinControls.UI.Docking;
-using static EnvironmentVariables.EnvironmentVariables;
 using System.Windows.Forms;
 
 namespace GuiTemplates {

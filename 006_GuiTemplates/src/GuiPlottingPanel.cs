@@ -269,7 +269,7 @@ namespace GuiTemplates
                 {                 
                     displayPanel = dropi.SelectedValue.getPanel(selectedObject);
                 }
-                catch (TELVOTROPlottingException e)
+                catch (BGSPlottingException e)
                 {
                     errormessage += "\n" + e.Message;
                 }

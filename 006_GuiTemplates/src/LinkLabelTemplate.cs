@@ -11,6 +11,24 @@ using Telerik.WinControls.Layouts;
 
 namespace GuiTemplates {
     /// <summary>
+    /// A link in the program's colours that underlines while the pointer is over it; the callers
+    /// act on Click or LinkClicked.
+    /// </summary>
+    public class LinkLabelTemplate : LinkLabel {
+        public LinkLabelTemplate() {
+            LinkBehavior = LinkBehavior.HoverUnderline;
+            LinkColor = TemplateColors.TELVOTRO_BLUE;
+            ActiveLinkColor = TemplateColors.BORDER_DARK;
+            DisabledLinkColor = SystemColors.GrayText;
+            AutoSize = true;
+        }
+
+        public LinkLabelTemplate(string text) : this() {
+            Text = text;
+        }
+    }
+
+    /// <summary>
     /// Data for ListVisualItemWithLinkLabelLeft, which casts every item's Data to this type and
     /// reads both lines and the link style on each sync.
     /// </summary>

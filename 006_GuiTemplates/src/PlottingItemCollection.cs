@@ -1,4 +1,3 @@
-using CommonInterfaces;
 using System.Collections;
 using System.Collections.Generic;
 

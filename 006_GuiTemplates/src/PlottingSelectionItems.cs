@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using Telerik.WinControls.UI;
 using Telerik.WinControls;
 using Telerik.WinControls.UI.Data;
-using System.Windows.Threading;
-using System.Threading.Tasks.Dataflow;
 using EnvironmentVariables;
 
 namespace GuiTemplates

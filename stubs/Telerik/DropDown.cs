@@ -379,7 +379,7 @@ namespace Telerik.WinControls.UI
             set { owner.ItemHeight = value; }
         }
 
-        internal RadListElement ListElement
+        public RadListElement ListElement
         {
             get { return listElement; }
         }

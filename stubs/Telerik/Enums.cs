@@ -156,6 +156,12 @@ namespace Telerik.WinControls.UI
         DisplayedDataCells
     }
 
+    public enum GridViewAutoSizeColumnsMode
+    {
+        None,
+        Fill
+    }
+
     public enum DropDownButtonArrowPosition
     {
         Right,

@@ -796,6 +796,15 @@ namespace Telerik.WinControls.UI
         }
 
         /// <summary>
+        /// With Fill the columns share the width of the grid.
+        /// </summary>
+        public GridViewAutoSizeColumnsMode AutoSizeColumnsMode
+        {
+            get { return grid.AutoSizeColumnsMode == DataGridViewAutoSizeColumnsMode.Fill ? GridViewAutoSizeColumnsMode.Fill : GridViewAutoSizeColumnsMode.None; }
+            set { grid.AutoSizeColumnsMode = value == GridViewAutoSizeColumnsMode.Fill ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None; }
+        }
+
+        /// <summary>
         /// One text column (check box column for bool) per public property of the items' type.
         /// </summary>
         private void GenerateColumns(object source)

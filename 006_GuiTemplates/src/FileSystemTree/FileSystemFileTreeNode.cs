@@ -23,6 +23,7 @@ namespace GuiTemplates.FileSystemTree {
 				if (System.IO.File.Exists(dest)) {
 					Image = getFileIcon(dest);
 					fileName = new FileInfo(file).Name;
+					Text = fileName;
 				}
 			}
 		}

@@ -11,7 +11,6 @@ using Telerik.WinControls;
 using Telerik.WinControls.UI;
 using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
 using GuiTemplates.GenericTreeFiltering;
-using GuiTemplates.GenericTableFilteringPaginating;
 
 namespace GuiTemplates.FileSystemTree {
     /// <summary>

@@ -1,0 +1,36 @@
+using System.Drawing;
+using Telerik.WinControls.UI;
+
+namespace GuiTemplates
+{
+    /// <summary>
+    /// White grid that selects whole rows and offers no grouping and no new-row line; the callers
+    /// turn editing and sorting on or off themselves.
+    /// </summary>
+    public class GridViewTemplate : RadGridView
+    {
+        public GridViewTemplate()
+        {
+            this.BackColor = Color.White;
+            this.MasterTemplate.EnableGrouping = false;
+            this.MasterTemplate.AllowAddNewRow = false;
+            this.MasterTemplate.SelectionMode = GridViewSelectionMode.FullRowSelect;
+        }
+
+        /// <summary>
+        /// Removes the frame, for grids that sit in an already framed panel.
+        /// </summary>
+        public void noBorders()
+        {
+            this.GridViewElement.BorderWidth = 0;
+        }
+
+        /// <summary>
+        /// Lets the columns share the whole width of the grid.
+        /// </summary>
+        public void autoFillColumns()
+        {
+            this.AutoSizeColumnsMode = GridViewAutoSizeColumnsMode.Fill;
+        }
+    }
+}
