@@ -10,6 +10,11 @@ namespace PropertiesManagerNS
     /// </summary>
     public abstract class AProperty<T> : IProperty
     {
+        /// <summary>
+        /// Separates the fields of the text form, e.g. value¦name¦description¦version.
+        /// </summary>
+        public static readonly char DELIMITER = '¦';
+
         protected T value;
         protected string name;
         protected string description;

@@ -1,6 +1,7 @@
 using EnvironmentVariables;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 namespace PropertiesManagerNS
 {
     /// <summary>
@@ -24,7 +25,7 @@ namespace PropertiesManagerNS
             else
             {
                 // add all enums to list
-                foreach (object o in Enum.GetValues(v.GetType()))
+                foreach (object o in Enum.GetValues(v.GetType()).Cast<object>().Distinct())
                 {
                     choices.Add(o);
                 }

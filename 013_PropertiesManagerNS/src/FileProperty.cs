@@ -7,7 +7,7 @@ namespace PropertiesManagerNS
 
         public FileProperty(string v, string name, string fileFilter = null, string description = null, EnvironmentVariables.SoftwareVersionType version = EnvironmentVariables.SoftwareVersionType.None, string sortingKey = null) : base(v, name, description, version, sortingKey)
         {
-            this.fileFilter = null;
+            this.fileFilter = fileFilter;
         }
 
         public string getFileFilter()

@@ -45,6 +45,14 @@ namespace PropertiesManagerNS
             return base.set(v);
         }
 
+        /// <summary>
+        /// The selected values.
+        /// </summary>
+        public new Object[] get()
+        {
+            return (Object[])base.get();
+        }
+
         public virtual void updateChoices()
         {
             Object[] values = (Object[])value;

@@ -72,6 +72,8 @@ namespace Tests.Foundation
 
             // Gated features show when the edition is at least their minimum.
             Assert.True(SearchEngineEnvironmentUtil.Util.SOFTWAREVERSION >= SoftwareVersionType.Quantify_Light);
+            Assert.True(SearchEngineEnvironmentUtil.Util.SOFTWAREVERSION < SoftwareVersionType.Admin);
+            Assert.True(SearchEngineEnvironmentUtil.Util.SOFTWAREVERSION < SoftwareVersionType.ZEN);
             Assert.True(SoftwareVersionType.None < SoftwareVersionType.All);
             Assert.True(SoftwareVersionType.All < SoftwareVersionType.DEMO);
         }

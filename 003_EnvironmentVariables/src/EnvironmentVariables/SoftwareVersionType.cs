@@ -27,18 +27,20 @@ namespace EnvironmentVariables
         Admin = ADMIN,
 
         /// <summary>
-        /// The editions and feature tiers of the programs built from these parts, above the ladder.
-        /// Every program meets the page, plot and histogram minimums; the search engine is COMET
-        /// and the library generation AGENT_V9; the tiers after them stay above both.
-        /// INVALID_VERSION is never met.
+        /// The editions and feature tiers of the programs built from these parts, placed on the
+        /// ladder as the callers' comparisons imply: every program meets the page, plot and
+        /// histogram minimums; the search engine (COMET) and the library generation (AGENT_V8,
+        /// AGENT_V9) stand below ULTIMATE, so the features gated above them, the debug log and
+        /// the administrator's settings stay closed to them. Single editions that the code only
+        /// compares by equality stand above the ladder. INVALID_VERSION is never met.
         /// </summary>
-        Basic = 7, Quantify_Light = 8, RSBC = 9, INTEGRATION = 10,
-        COMET = 11,
-        AGENT_V8 = 12, AGENT_V9 = 13,
-        ZEN = 14, v1_3 = 15, v5 = 16, Inception = 17, MULTI_GROUP = 18, ESKD = 19, ESKD_7 = 20,
-        Accelerated = 21, SSRCalc = 22, EncyclopiaPublish = 23, SED = 24,
-        Investor = 25, QC = 26, SharePeptide = 27, Proto = 28,
-        DEVELOPER = 29,
+        Basic = HOME, Quantify_Light = HOME, RSBC = HOME, INTEGRATION = HOME,
+        COMET = PROFESSIONAL, AGENT_V8 = PROFESSIONAL, AGENT_V9 = PROFESSIONAL,
+        ZEN = ULTIMATE, v1_3 = ULTIMATE, v5 = ULTIMATE, Inception = ULTIMATE, MULTI_GROUP = ULTIMATE,
+        ESKD = ULTIMATE, ESKD_7 = ULTIMATE, Accelerated = ULTIMATE, EncyclopiaPublish = ULTIMATE,
+        SED = ULTIMATE,
+        Investor = 7, QC = 8, SharePeptide = 9, Proto = 10, SSRCalc = 11,
+        DEVELOPER = 12,
         INVALID_VERSION = int.MaxValue
     }
 }

@@ -13,7 +13,7 @@ namespace PropertiesManagerNS.GUIElements
     /// Shows one tab per settings profile; switching tabs or leaving the panel is refused while the
     /// current tab's pending edits are not accepted.
     /// </summary>
-    public class PropertiesProfilePanel : BGSMenuPanel
+    public class PropertiesProfilePanel : TELVOTROMenuPanel
     {
         private bool readonlyMode;
 

@@ -31,7 +31,7 @@ namespace PropertiesManagerNS.PropertyItems
         public AbstractPropertyItem(String description, SoftwareVersionType softwareVersion, Boolean editable, String sortingKey)
         {
             this.description = description;
-            this.editable = true;
+            this.editable = editable;
             this.sortingKey = sortingKey;
             SOFTWAREVERSION = softwareVersion;
         }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using EnvironmentVariables;
 using PropertiesManagerNS.GUIElements;
+using Telerik.WinControls;
 using Telerik.WinControls.UI;
 
 namespace PropertiesManagerNS.PropertyItems

@@ -1,5 +1,6 @@
 using System;
 using EnvironmentVariables;
+using Telerik.WinControls;
 using Telerik.WinControls.UI;
 using System.Windows.Forms;
 

@@ -11,6 +11,15 @@ namespace PropertiesManagerNS.Serialization
     {
         private static readonly int SEED1 = 872164358;
         private static readonly int SEED2 = 987214391;
+        /// <summary>
+        /// Enclose a serialized object or a list of them, e.g. CHOICES{...}.
+        /// </summary>
+        public static readonly char OPENING = '{';
+        public static readonly char CLOSING = '}';
+        /// <summary>
+        /// Separates the plain strings of a list, e.g. the values of a StringMultiSelectProperty.
+        /// </summary>
+        public static readonly char SPLIT_CHAR = '\u0013';
         public static string serialize(object o, string name = "")
         {
             var result = "{" + name + "\u0012" + o.GetType().AssemblyQualifiedName + "\u0011";

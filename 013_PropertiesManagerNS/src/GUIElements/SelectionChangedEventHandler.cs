@@ -1,0 +1,4 @@
+namespace PropertiesManagerNS.GUIElements
+{
+    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace PropertiesManagerNS
+{
+    public delegate void ValueChangedEventHandler(object sender, ValueChangedEventArgs e);
+}

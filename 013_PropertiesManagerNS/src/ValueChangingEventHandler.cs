@@ -1,0 +1,4 @@
+namespace PropertiesManagerNS
+{
+    public delegate void ValueChangingEventHandler(object sender, ValueChangingEventArgs e);
+}
