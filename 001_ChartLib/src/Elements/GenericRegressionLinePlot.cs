@@ -1,3 +1,4 @@
+using ChartLib.Lib.Enums;
 using PelbeRex.Stats;
 using System;
 using System.Collections.Generic;

@@ -366,7 +366,7 @@ namespace ChartLib.Elements
                 // closes bins until it fits, so bins with no values are written with a count of 0.
                 for (int z = 0; z < ds.dataPoints.Length; z++)
                 {
-                    double currentUpperLimit = min + (innerIndex * stepWidth);
+                    double currentUpperLimit = innerIndex == curData.GetLength(1) ? max + 1 : min + (innerIndex * stepWidth);
                     while (ds.dataPoints[z] > currentUpperLimit)                            //next interval
                     {
                         curData[0, innerIndex - 1] = intervalOffset;
@@ -374,10 +374,10 @@ namespace ChartLib.Elements
                         counter = 0;
                         innerIndex++;
                         currentUpperLimit = min + (innerIndex * stepWidth);
-                        // Once innerIndex reaches stepNumber - 1, the limit is raised above max,
+                        // Once innerIndex reaches the last bin, the limit is raised above max,
                         // so no later value opens another bin and rounding in min + n * stepWidth
                         // cannot push a value past the array.
-                        if (innerIndex == curData.GetLength(1) - 1)
+                        if (innerIndex == curData.GetLength(1))
                             currentUpperLimit = max + 1;    //Every data value should fit inside <['index' bucket]. Limit has to be adjusted because of rouning errors...
                         intervalOffset += stepWidth;
                     }

@@ -8,14 +8,11 @@ using System.Windows.Forms;
 using ZedGraph;
 using Telerik.WinControls;
 using ChartLib.Lib.Enums;
-using ChartLib.Common;
-using GuiTemplates.Templates;
 using EnvironmentVariables;
 using ChartLib.Coloring;
 using GuiTemplates;
 using CustomDataStructures;
 using PelbeRex;
-using EnvironmentVariables.Env;
 
 namespace ChartLib.Elements
 {
@@ -494,8 +491,8 @@ namespace ChartLib.Elements
     {
       // These are pixel corners of the chart area, measured against the Y2 axis range. The - 1
       // pulls the top and bottom edges in by one pixel.
-      PointF p = graphPane.GeneralTransform(graphPane.XAxis.Scale.Min, graphPane.Y2Axis.Scale.Min, CoordType.AllAxes);
-      PointF p2 = graphPane.GeneralTransform(graphPane.XAxis.Scale.Max, graphPane.Y2Axis.Scale.Max, CoordType.AllAxes);
+      PointF p = graphPane.GeneralTransform(graphPane.XAxis.Scale.Min, graphPane.Y2Axis.Scale.Min, CoordType.AxisXY2Scale);
+      PointF p2 = graphPane.GeneralTransform(graphPane.XAxis.Scale.Max, graphPane.Y2Axis.Scale.Max, CoordType.AxisXY2Scale);
       selectionPanel.setBoundries((int)p.X, (int)p2.Y - 1, (int)p2.X, (int)p.Y - 1);
     }
 
@@ -613,7 +610,6 @@ namespace ChartLib.Elements
               if (curve != null)
 
               {
-                curve.ClipAndInterpolateToChartArea = UseAreaAndLineClipping;
                 temp.Add(curve);
                 processDataPointLabels(i, c, d.pointLabels, curve);
               }
@@ -649,7 +645,7 @@ namespace ChartLib.Elements
             box.Border.Style = DashStyle.Dash;
             box.Location.CoordinateFrame = CoordType.XScaleYChartFraction;
             box.IsClippedToChartRect = true;
-            box.ZOrder = ZOrder.G_BehindLegend;
+            box.ZOrder = ZOrder.B_BehindLegend;
             graphPane.GraphObjList.Add(box);
           }
 
@@ -816,7 +812,7 @@ namespace ChartLib.Elements
     /// </summary>
     public int getY(double y)
     {
-      PointF p = graphPane.GeneralTransform(0, y, CoordType.AllAxes);
+      PointF p = graphPane.GeneralTransform(0, y, CoordType.AxisXY2Scale);
       return (int)p.Y;
     }
 
@@ -840,8 +836,8 @@ namespace ChartLib.Elements
       graphPane.YAxis.Scale.MaxAuto = false;
       graphPane.YAxis.Scale.MinAuto = false;
 
-      PointF p = graphPane.GeneralTransform(graphPane.XAxis.Scale.Min, graphPane.Y2Axis.Scale.Min, CoordType.AllAxes);
-      PointF p2 = graphPane.GeneralTransform(graphPane.XAxis.Scale.Max, graphPane.Y2Axis.Scale.Max, CoordType.AllAxes);
+      PointF p = graphPane.GeneralTransform(graphPane.XAxis.Scale.Min, graphPane.Y2Axis.Scale.Min, CoordType.AxisXY2Scale);
+      PointF p2 = graphPane.GeneralTransform(graphPane.XAxis.Scale.Max, graphPane.Y2Axis.Scale.Max, CoordType.AxisXY2Scale);
       selectionPanel.setBoundries((int)p.X, (int)p2.Y - 1, (int)p2.X, (int)p.Y - 1);
     }
 

@@ -6,7 +6,7 @@ using System.Drawing.Text;
 using System.Linq;
 using System.Windows.Forms;
 using ChartLib.Coloring;
-using ChartLib.Util;
+using ChartLib.Lib.Enums;
 using GuiTemplates;
 using ZedGraph;
 

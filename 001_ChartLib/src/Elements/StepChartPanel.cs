@@ -1,5 +1,5 @@
 using ChartLib.Coloring;
-using ChartLib.Util;
+using ChartLib.Lib.Enums;
 using GuiTemplates;
 using System.Drawing;
 using System.Drawing.Drawing2D;

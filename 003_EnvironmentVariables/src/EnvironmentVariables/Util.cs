@@ -211,6 +211,34 @@ namespace EnvironmentVariables
             return parts;
         }
 
+        /// <summary>
+        /// Cuts a label to at most maxLength characters, marking the cut with "..."; keepEnd keeps
+        /// the label's end instead of its start.
+        /// </summary>
+        public static string TrimLabel(string label, bool keepEnd, int maxLength)
+        {
+            if (label == null || label.Length <= maxLength)
+            {
+                return label;
+            }
+            int keep = Math.Max(0, maxLength - 3);
+            return keepEnd ? "..." + label.Substring(label.Length - keep) : label.Substring(0, keep) + "...";
+        }
+
+        /// <summary>
+        /// A number for display: up to three decimals, or in scientific notation when it is very
+        /// large or very small.
+        /// </summary>
+        public static string autoDoubleToString(double value)
+        {
+            double abs = Math.Abs(value);
+            if (abs != 0 && (abs >= 1e5 || abs < 1e-3))
+            {
+                return value.ToString("0.###E+0");
+            }
+            return value.ToString("0.###");
+        }
+
         public static Image Resize(Image image, int width, int height)
         {
             return image.Resize(width, height);
