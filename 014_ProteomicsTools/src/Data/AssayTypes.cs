@@ -8,7 +8,6 @@ namespace ProteomicsTools.Data
         UNSPECIFIED,
         SRM,
         HRM,
-        SPECTRONAUTLIB,
         Targeted,
         Kit,
         AUTO,

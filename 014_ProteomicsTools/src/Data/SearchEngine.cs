@@ -20,7 +20,6 @@ namespace ProteomicsTools.Data
         ProteinProspector,
         GPS,
         Skyline,
-        BGS_FACTORY,
-        Spectronaut
+        BGS_FACTORY
     }
 }
