@@ -178,7 +178,7 @@ namespace SearchEngineEnvironmentUtil
 
         public static string getFileNameFromPath(string path)
         {
-            return Path.GetFileName(path.Replace('\\', '/'));
+            return FileUtil.getFileName(path.Replace('\\', '/'), false);
         }
 
         /// <summary>

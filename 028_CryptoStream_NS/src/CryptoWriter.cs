@@ -36,7 +36,7 @@ namespace CryptoStream_NS
         /// <summary>
         /// The 32-byte key made from a seed: the first 32 values of System.Random(seed).Next(255).
         /// </summary>
-        public static byte[] getKey(int seed)
+        internal static byte[] getKey(int seed)
         {
             return getRandomBytes(seed, 32);
         }
@@ -44,7 +44,7 @@ namespace CryptoStream_NS
         /// <summary>
         /// The 16-byte IV made from a seed: the first 16 values of System.Random(seed).Next(255).
         /// </summary>
-        public static byte[] getVector(int seed)
+        internal static byte[] getVector(int seed)
         {
             return getRandomBytes(seed, 16);
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using EnvironmentVariables;
 using ProteomicsTools.TransferObjects;
 using ProteomicsTools.TransferObjects.Digest;
 using ProteomicsTools.TransferObjects.Interfaces;
@@ -70,14 +71,7 @@ namespace Digestion
         /// </summary>
         public void ShuffleProteins()
         {
-            Random random = new Random(SHUFFLE_SEED);
-            for (int n = proteins.Length - 1; n > 0; n--)
-            {
-                int k = random.Next(n + 1);
-                IProtein swap = proteins[k];
-                proteins[k] = proteins[n];
-                proteins[n] = swap;
-            }
+            proteins.Shuffle(new Random(SHUFFLE_SEED));
         }
 
         /// <summary>

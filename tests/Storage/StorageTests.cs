@@ -59,12 +59,19 @@ namespace Tests.Storage
             Assert.False(File.Exists(file));
         }
 
+        private static byte[] randomBytes(int seed, int length)
+        {
+            byte[] bytes = new byte[length];
+            new Random(seed).NextBytes(bytes);
+            return bytes;
+        }
+
         [Fact]
         public void EncryptedTextReadsBackOnlyWithItsKey()
         {
-            // The .prop key and IV; the lines carry non-ASCII text and the separators the profiles use.
-            byte[] key = CryptoWriter.getKey(872164358);
-            byte[] iv = CryptoWriter.getVector(987214391);
+            // The lines carry non-ASCII text and the separators the profiles use.
+            byte[] key = randomBytes(1, 32);
+            byte[] iv = randomBytes(2, 16);
             string[] lines = { "{Profile\u0012Type\u0011", "Intensität µ=0.5", "", "last line" };
             string path = Path.Combine(Directory.CreateDirectory(this.folder).FullName, "test.prop");
             var writer = new CryptoWriter(key, iv, path);
@@ -84,7 +91,7 @@ namespace Tests.Storage
             string withOtherKey;
             try
             {
-                IReader other = new CryptoReader(CryptoWriter.getKey(87163), CryptoWriter.getVector(98712), path);
+                IReader other = new CryptoReader(randomBytes(3, 32), randomBytes(4, 16), path);
                 withOtherKey = string.Join("\n", readLines(other));
                 other.Close();
             }

@@ -767,7 +767,7 @@ namespace ProteomicsTools.TransferObjects
             return file;
         }
 
-        private static FASTAFileProteinEntry[] readProteinEntries(string txtSource, ManagedFASTAFile parent)
+        internal static FASTAFileProteinEntry[] readProteinEntries(string txtSource, ManagedFASTAFile parent)
         {
             var reader = new StreamReader(txtSource);
             string line = "";

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Text;
 using System.Text.RegularExpressions;
 using ProteomicsTools.Molecule;
+using ProteomicsTools.TransferObjects;
 
 namespace ProteomicsTools.Parser.Fasta
 {
@@ -43,38 +42,15 @@ namespace ProteomicsTools.Parser.Fasta
         }
 
         /// <summary>
-        /// Header (without '>') and upper-case sequence of every entry, in file order. Text before
-        /// the first header is skipped.
+        /// Header (without '>') and upper-case sequence of every entry, in file order, as
+        /// ManagedFASTAFile reads a FASTA text file.
         /// </summary>
         public static List<KeyValuePair<string, string>> readEntries(string path)
         {
             List<KeyValuePair<string, string>> entries = new List<KeyValuePair<string, string>>();
-            string header = null;
-            StringBuilder sequence = new StringBuilder();
-            using (StreamReader reader = new StreamReader(path))
+            foreach (FASTAFileProteinEntry entry in ManagedFASTAFile.readProteinEntries(path, null))
             {
-                string line;
-                while ((line = reader.ReadLine()) != null)
-                {
-                    line = line.Trim();
-                    if (line.StartsWith(">"))
-                    {
-                        if (header != null)
-                        {
-                            entries.Add(new KeyValuePair<string, string>(header, sequence.ToString().ToUpper()));
-                        }
-                        header = line.Substring(1);
-                        sequence.Clear();
-                    }
-                    else if (header != null)
-                    {
-                        sequence.Append(line);
-                    }
-                }
-            }
-            if (header != null)
-            {
-                entries.Add(new KeyValuePair<string, string>(header, sequence.ToString().ToUpper()));
+                entries.Add(new KeyValuePair<string, string>(entry.Header.Substring(1), entry.Sequence));
             }
             return entries;
         }
