@@ -1,5 +1,3 @@
-using ProteomicsTransferObjects.PROXI.HUPOMIV16;
-using ProteomicsTransferObjects.PROXI.HUPOMIV16.Extensions;
 using ProteomicsTools.Data.TransitionMeasurement;
 using System;
 using System.Collections.Generic;

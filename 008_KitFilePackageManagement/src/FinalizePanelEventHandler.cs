@@ -1,5 +1,3 @@
-using DataImportGrid.DataProvider;
-using DataImportGrid.DataProvider.DataTypeProviderObject;
 
 namespace KitFilePackageManagement
 {

@@ -16,7 +16,6 @@ using ProteomicsTools.Parser.Fasta;
 using ReaderInterface;
 using ProteomicsTools.TransferObjects;
 using ProteomicsTools.Data;
-using ProteomicsTools.Parser.Fasta.FASTAFileParser;
 using Digestion;
 using EnumMTFKeys = ProteomicsTools.Data.TransitionMeasurement.EnumMTFKeys;
 
@@ -158,7 +157,7 @@ namespace KitFilePackageManagement
 
         public KitFileManager(string destination)
         {
-            synonymeHandler = DataImportGridNS.TELVOTROKitFileColumnInfo.getInstance();
+            synonymeHandler = TELVOTROKitFileColumnInfo.getInstance();
             loadData(destination);
             filePath = destination;
         }
@@ -282,7 +281,7 @@ namespace KitFilePackageManagement
 
             meta[KitFileManager.FACTORYVERSION] = factoryVersion;
 
-            versionFile.update(null, meta, factoryVersion);
+            versionFile.update(null, meta, factoryVersion, false);
             this.defaultVersion = versionFile.getVersion();
         }
 
@@ -1009,7 +1008,7 @@ namespace KitFilePackageManagement
         {
             KitFileManager manager = new KitFileManager();
             manager.filePath = destination;
-            manager.synonymeHandler = DataImportGridNS.TELVOTROKitFileColumnInfo.getInstance();
+            manager.synonymeHandler = TELVOTROKitFileColumnInfo.getInstance();
 
             List<string> dataList = manager.buildDataFromDictionary(transitions);
             // The constructor with no arguments skips loadData, so the kit exists only in memory
@@ -1150,7 +1149,7 @@ namespace KitFilePackageManagement
         public bool isSpectronautLibrary()
         {
             return versionFile != null && versionFile.getMetaData().ContainsKey(TYPE) &&
-                versionFile.getMetaData()[TYPE].Equals(AssayTypes.SPECTRONAUTLIB + "");
+                versionFile.getMetaData()[TYPE].Equals(AssayTypes.Kit + "");
         }
 
         public bool isRefinementKit() 

@@ -2,13 +2,8 @@ using System;
 using System.Collections.Generic;
 using Digestion;
 using EnvironmentVariables;
-using ProteomicsPreprocessingFramework.NativeAPISpace.ProteinFASTADatabaseHandlingNativeAPI.ReverseDecoyFASTAManipulationNativeAPI.CrossPlatformStreams;
 using ProteomicsTools;
 using ProteomicsTools.Data;
-using ProteomicsTools.Data.ExternalFormats;
-using ProteomicsTools.Data.SpectralData;
-using ProteomicsTools.ExternalFormat;
-using ProteomicsTools.Util.Data;
 
 namespace KitFilePackageManagement
 {

@@ -1,4 +1,3 @@
-using ProteomicsTools.Data.Modifications;
 using ProteomicsTools.Data.TransitionMeasurement;
 using ProteomicsTools.TransferObjects.SearchEngine.Modification;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using FragLib;
-using ProteomicsTools.Data.Modifications;
 using ProteomicsTools.Data.TransitionMeasurement;
 using ProteomicsTools.Parser.CustomModificationParsing;
 using ProteomicsTools.TransferObjects.SearchEngine.Modification;

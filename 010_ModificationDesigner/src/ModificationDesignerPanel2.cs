@@ -1,4 +1,4 @@
-using CompositionEditorPanel;
+using static ModificationDesigner.CompositionEditorPanel;
 using GuiTemplates;
 using GuiTemplates.Utils;
 using ProteomicsTools.Molecule;

@@ -7,7 +7,7 @@ using ProteomicsTools.TransferObjects.SearchEngine.Modification;
 
 namespace ModificationDesigner
 {
-    public class ResolveModConflictForm : BGSSmartSizeForm
+    public class ResolveModConflictForm : TELVOTROSmartSizeForm
     {
         private ResolveModConflictPanel conflictPanel;
         private System.ComponentModel.IContainer components;

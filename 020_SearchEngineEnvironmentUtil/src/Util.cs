@@ -66,14 +66,17 @@ namespace SearchEngineEnvironmentUtil
             return ensure(Path.Combine(getAppDataMainPath(), "report_schemas"));
         }
 
+        /// <summary>
+        /// The file of the modification repository (ModificationManager).
+        /// </summary>
         public static string getModificationsRepositoryPath()
         {
-            return ensure(Path.Combine(getAppDataMainPath(), "modifications"));
+            return Path.Combine(ensure(Path.Combine(getAppDataMainPath(), "modifications")), "modifications.db");
         }
 
         public static string getModificationsXMLPath()
         {
-            return Path.Combine(getModificationsRepositoryPath(), "modifications.xml");
+            return Path.Combine(ensure(Path.Combine(getAppDataMainPath(), "modifications")), "modifications.xml");
         }
 
         public static StreamReader getModificationReader()

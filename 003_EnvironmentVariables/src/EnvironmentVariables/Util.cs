@@ -55,6 +55,15 @@ namespace EnvironmentVariables
         }
 
         /// <summary>
+        /// True for a blank cell and for the NaN text that tables (e.g. kit files) write for a
+        /// cell without value.
+        /// </summary>
+        public static bool IsNotDefinedString(string s)
+        {
+            return string.IsNullOrWhiteSpace(s) || s.Trim().Equals(double.NaN.ToString(), StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
         /// Parses a date written by this machine, by another culture or as a time stamp of
         /// getTimeStampString.
         /// </summary>

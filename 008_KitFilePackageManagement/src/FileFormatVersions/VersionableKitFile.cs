@@ -607,9 +607,9 @@ namespace KitFilePackageManagement.FileFormatVersions
         public string getNewVersionName()
         {
             string result = Util.getTimeStampString();
-            while (versionInfoMeta != null && versionInfoMeta.ContainsKey(result))
+            for (int seconds = 1; versionInfoMeta != null && versionInfoMeta.ContainsKey(result); seconds++)
             {
-                result = Util.getTimeStampString(DateTime.Now.AddSeconds(1));
+                result = Util.getTimeStampString(DateTime.Now.AddSeconds(seconds));
             }
             return result;
         }
@@ -1003,7 +1003,7 @@ namespace KitFilePackageManagement.FileFormatVersions
                 int fileCount = BinaryConverter.readInt(block);
                 if (fileCount > 0)
                 {
-                    if (this.header.Version >= Versions.VKV5)
+                    if (this.header.Version >= Versions.VKV6_DigestOptions)
                     {
                         digestOptions = new DigestOptions[fileCount];
                         for (int i = 0; i < digestOptions.Length; i++)
@@ -1364,14 +1364,14 @@ namespace KitFilePackageManagement.FileFormatVersions
                         this.FASTAFile = new MemoryBlock(offset, length); // Byte positions and size of the Fasta file stored with the data.
                     }
 
-                    if (this.Version >= Versions.VKV6)
+                    if (this.Version >= Versions.VKV7_GeneAnnotation)
                     {
                         offset = BinaryConverter.readLong(BinaryConverter.read(fileStream, ref buffer, 8));
                         length = BinaryConverter.readLong(BinaryConverter.read(fileStream, ref buffer, 8));
                         this.GeneAnnotation = new MemoryBlock(offset, length); // Byte positions and size of the gene ontology stored with the data.
                     }
 
-                    if (this.Version >= Versions.VKV7)
+                    if (this.Version >= Versions.VKV8_ExtensiveMeta)
                     {
                         offset = BinaryConverter.readLong(BinaryConverter.read(fileStream, ref buffer, 8));
                         length = BinaryConverter.readLong(BinaryConverter.read(fileStream, ref buffer, 8));

@@ -1,0 +1,172 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using ModificationDesigner;
+using ProteomeDiscovererResultsParser;
+using ProteomeDiscovererResultsParser.SqlLiteDAO;
+using ProteomicsTools.Parser.MaxQuantModificationFile;
+using ProteomicsTools.TransferObjects.SearchEngine.Modification;
+using Xunit;
+
+namespace Tests.Modifications
+{
+    /// <summary>
+    /// The modification repository of Settings › Modifications (ModificationManager, a singleton
+    /// on a file) and its importers. Each test starts from an empty repository file.
+    /// </summary>
+    public class ModificationTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "ModificationTests_" + Guid.NewGuid().ToString("N"));
+        private readonly string repository;
+
+        public ModificationTests()
+        {
+            Directory.CreateDirectory(folder);
+            repository = Path.Combine(folder, "modifications.db");
+            reopen();
+        }
+
+        public void Dispose()
+        {
+            clearInstance();
+            Directory.Delete(folder, true);
+        }
+
+        /// <summary>
+        /// A cleared manager writes its state once more when it is finalized, so that happens
+        /// before the next one reads the file.
+        /// </summary>
+        private static void clearInstance()
+        {
+            ModificationManager.ClearInstance();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+        }
+
+        private void reopen()
+        {
+            clearInstance();
+            ModificationManager.buildInstance(repository, null);
+        }
+
+        private static ModificationObject newOxidation(string title)
+        {
+            ModificationObject oxidation = new ModificationObject(title, "+O", ModificationPositionType.Anywhere, ModificationType.Enrichment, 15.994915f, true);
+            oxidation.addSite("M", null);
+            return oxidation;
+        }
+
+        [Fact]
+        public void CreatedModificationIsSavedReloadedAndRemoved()
+        {
+            ModificationManager.getInstance().saveModification(newOxidation("My oxidation"));
+
+            reopen();
+            ModificationObject loaded = ModificationManager.getInstance().getModification("My oxidation");
+            Assert.NotNull(loaded);
+            Assert.Equal("+O", loaded.TotalChemicalFormulaString);
+            Assert.Equal(new[] { "M" }, loaded.getSites().Keys.ToArray());
+            Assert.True(loaded.isEditable());
+
+            ModificationManager.getInstance().deleteModification("My oxidation");
+            reopen();
+            Assert.Empty(ModificationManager.getInstance().getAllModifications());
+        }
+
+        [Fact]
+        public void MaxQuantModificationsImportOnceAndMergeWhenImportedAgain()
+        {
+            string xml = Path.Combine(folder, "modifications.xml");
+            File.WriteAllText(xml,
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<modifications>\n" +
+                "  <modification title=\"Oxidation (M)\" description=\"Oxidation\" composition=\"O\">\n" +
+                "    <position>anywhere</position>\n" +
+                "    <modification_site site=\"M\"><neutralloss_collection /><diagnostic_collection /></modification_site>\n" +
+                "    <type>Standard</type>\n  </modification>\n" +
+                "  <modification title=\"Phospho (ST)\" description=\"Phosphorylation\" composition=\"H O(3) P\">\n" +
+                "    <position>anywhere</position>\n" +
+                "    <modification_site site=\"S\"><neutralloss_collection><neutralloss name=\"H3O4P\" shortname=\"p\" composition=\"H(3) O(4) P\" /></neutralloss_collection></modification_site>\n" +
+                "    <modification_site site=\"T\"><neutralloss_collection /></modification_site>\n" +
+                "    <type>Standard</type>\n  </modification>\n" +
+                "  <modification title=\"Label:13C(6) (K)\" description=\"Heavy lysine\" composition=\"C(-6) Cx(6)\">\n" +
+                "    <position>anywhere</position>\n" +
+                "    <modification_site site=\"K\" />\n" +
+                "    <type>Label</type>\n  </modification>\n" +
+                "  <modification title=\"Acetyl (Protein N-term)\" description=\"Acetylation\" composition=\"C(2) H(2) O\">\n" +
+                "    <position>proteinNterm</position>\n" +
+                "    <modification_site site=\"-\" />\n" +
+                "    <type>Standard</type>\n  </modification>\n" +
+                "</modifications>\n");
+
+            int added = 0, merged = 0;
+            ModificationManager.getInstance().importBatchModifications(new MaxQuantModificationsFileHandler(xml).readModificationsXML(), ModificationSource.MaxQuant, null, ref added, ref merged);
+            Assert.Equal(4, added);
+
+            reopen();
+            ModificationManager manager = ModificationManager.getInstance();
+            Assert.Equal(4, manager.getAllModifications().Length);
+            ModificationObject phospho = manager.getModification("Phospho (ST)");
+            Assert.Equal(79.96633, phospho.mass, 4);
+            Assert.Equal(new[] { "S", "T" }, phospho.getSites().Keys.OrderBy(x => x).ToArray());
+            Assert.Equal(97.97690, phospho.getSiteSpecificLossType("S").Single().DeltaMass.Value, 4);
+            Assert.False(phospho.isEditable());
+            Assert.Equal("Phospho (ST)", phospho.getSourceInfo(ModificationSource.MaxQuant).Key);
+            Assert.Equal(6.020129, manager.getModification("Label:13C(6) (K)").mass, 4);
+            ModificationObject acetyl = manager.getModification("Acetyl (Protein N-term)");
+            Assert.Equal(ModificationPositionType.ProteinNTerm, acetyl.PositionType);
+            Assert.Equal(new[] { "_" }, acetyl.getSites().Keys.ToArray());
+
+            // The same definitions again are found by their MaxQuant key and merged.
+            added = 0;
+            manager.importBatchModifications(new MaxQuantModificationsFileHandler(xml).readModificationsXML(), ModificationSource.MaxQuant, null, ref added, ref merged);
+            Assert.Equal(0, added);
+            Assert.Equal(4, merged);
+            Assert.Equal(4, manager.getAllModifications().Length);
+        }
+
+        [Fact]
+        public void ProteomeDiscovererModificationsImportAndJoinMatchingDefinitions()
+        {
+            // The repository already knows oxidation of M under another name.
+            ModificationManager.getInstance().saveModification(newOxidation("Oxidation (M)"));
+
+            string msf = Path.Combine(folder, "search.msf");
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + msf))
+            {
+                connection.Open();
+                string[] statements =
+                {
+                    "CREATE TABLE AminoAcids (AminoAcidID INTEGER, AminoAcidName TEXT, OneLetterCode TEXT)",
+                    "CREATE TABLE AminoAcidModifications (AminoAcidModificationID INTEGER, ModificationName TEXT, DeltaMass REAL, Substitution TEXT, LeavingGroup TEXT, PositionType INTEGER)",
+                    "CREATE TABLE AminoAcidModificationsAminoAcids (AminoAcidModificationID INTEGER, AminoAcidID INTEGER, Classification INTEGER)",
+                    "INSERT INTO AminoAcids VALUES (1, 'Methionine', 'M'), (2, 'Glutamine', 'Q'), (3, 'Asparagine', 'N')",
+                    "INSERT INTO AminoAcidModifications VALUES (7, 'Oxidation', 15.994915, 'O', NULL, 0), "
+                        + "(8, 'Deamidated', 0.984016, 'O', 'H N', 0), (9, 'Acetyl', 42.010565, 'H(2) C(2) O', NULL, 1)",
+                    "INSERT INTO AminoAcidModificationsAminoAcids VALUES (7, 1, 0), (8, 2, 0), (8, 3, 0)"
+                };
+                foreach (string statement in statements)
+                {
+                    new SQLiteCommand(statement, connection).ExecuteNonQuery();
+                }
+            }
+
+            Dictionary<int, ModificationObject> read = new Dictionary<int, ModificationObject>();
+            new MSFFileModificationReader().loadModifications(new SqliteDao(msf), ref read);
+            Assert.Equal(new[] { 7, 8, 9 }, read.Keys.OrderBy(x => x).ToArray());
+            Assert.Equal("+O-H-N", read[8].TotalChemicalFormulaString);
+            Assert.Equal(new[] { "N", "Q" }, read[8].getSites().Keys.OrderBy(x => x).ToArray());
+            Assert.Equal(ModificationPositionType.AnyNTerm, read[9].PositionType);
+            Assert.Equal(new[] { "_" }, read[9].getSites().Keys.ToArray());
+
+            int added = 0, merged = 0;
+            ModificationManager.getInstance().importBatchModifications(read.Values.ToList(), ModificationSource.PD, null, ref added, ref merged);
+
+            reopen();
+            ModificationManager manager = ModificationManager.getInstance();
+            Assert.Equal(new[] { "Acetyl", "Deamidated", "Oxidation (M)" }, manager.getAllModificationNames().OrderBy(x => x).ToArray());
+            Assert.Equal("Oxidation", manager.getModification("Oxidation (M)").getSourceInfo(ModificationSource.PD).Key);
+        }
+    }
+}
