@@ -3,9 +3,9 @@ using System.Collections.Generic;
 namespace ProteomicsTools.TransferObjects.Interfaces
 {
     /// <summary>
-    /// A protein entry of a sequence database.
+    /// A protein entry of a sequence database; protein inference groups it by its inference id.
     /// </summary>
-    public interface IProtein
+    public interface IProtein : IInferenceGroupingObject
     {
         /// <summary>
         /// The place of the entry in its database.
