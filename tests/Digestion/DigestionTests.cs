@@ -14,6 +14,9 @@ using Xunit;
 
 namespace Tests.Digestion
 {
+    // The Digest Rules page test (tests/SettingsPages) builds the same EnzymeManager, so the two
+    // run one after the other.
+    [Collection("WinForms")]
     public class DigestionTests : IDisposable
     {
         // Trypsin/P cuts protein A after K8 and R15, protein B after K6, R13 and K19; B holds an X.

@@ -41,6 +41,7 @@ namespace Digestion.Enzyme
         private static EnzymeManager instance;
 
         private string loadedRules;
+        private string rulesPath;
         private string[] names = new string[0];
         private Dictionary<string, IEnzyme> enzymesByName = new Dictionary<string, IEnzyme>(StringComparer.OrdinalIgnoreCase);
 
@@ -114,6 +115,61 @@ namespace Digestion.Enzyme
         }
 
         /// <summary>
+        /// Writes the rule into the rules file, in the line of the rule named oldName (appended
+        /// when oldName is null or unknown), and reads the file again, telling DBChanged. Throws
+        /// FormatException for a rule that does not follow the syntax or a name another rule has.
+        /// </summary>
+        public void saveEnzyme(string oldName, string name, string rule)
+        {
+            IEnzyme enzyme = EnzymeFactory.Parse(name, rule);
+            IEnzyme other = getEnzyme(enzyme.getName());
+            if (other != null && !string.Equals(other.getName(), oldName == null ? null : oldName.Trim(), StringComparison.OrdinalIgnoreCase))
+            {
+                throw new FormatException("The name " + enzyme.getName() + " is used by another digest rule.");
+            }
+            writeRule(oldName, enzyme.getName() + "\t" + enzyme.getRule());
+        }
+
+        /// <summary>
+        /// Takes the rule out of the rules file and reads the file again, telling DBChanged.
+        /// </summary>
+        public void removeEnzyme(string name)
+        {
+            writeRule(name, null);
+        }
+
+        /// <summary>
+        /// Replaces the line of the named rule by newLine (drops it when newLine is null); appends
+        /// newLine when no line has that name. Comments and the other lines stay as they are.
+        /// </summary>
+        private void writeRule(string name, string newLine)
+        {
+            List<string> lines = new List<string>();
+            bool replaced = false;
+            foreach (string line in File.ReadAllLines(rulesPath))
+            {
+                int tab = line.IndexOf('\t');
+                if (!replaced && name != null && tab > 0 && !line.TrimStart().StartsWith("#")
+                    && string.Equals(line.Substring(0, tab).Trim(), name.Trim(), StringComparison.OrdinalIgnoreCase))
+                {
+                    replaced = true;
+                    if (newLine != null)
+                    {
+                        lines.Add(newLine);
+                    }
+                    continue;
+                }
+                lines.Add(line);
+            }
+            if (!replaced && newLine != null)
+            {
+                lines.Add(newLine);
+            }
+            File.WriteAllLines(rulesPath, lines);
+            buildInstance(Path.GetDirectoryName(rulesPath));
+        }
+
+        /// <summary>
         /// Reads the file (writing the defaults first when it is missing) and tells whether the
         /// rules differ from those held before. A line that cannot be read is logged and left out.
         /// </summary>
@@ -129,6 +185,7 @@ namespace Digestion.Enzyme
                 writeDefaultRules(path);
             }
 
+            rulesPath = path;
             List<string> newNames = new List<string>();
             Dictionary<string, IEnzyme> newEnzymes = new Dictionary<string, IEnzyme>(StringComparer.OrdinalIgnoreCase);
             StringBuilder readRules = new StringBuilder();
