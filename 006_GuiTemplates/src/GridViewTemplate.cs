@@ -32,5 +32,21 @@ namespace GuiTemplates
         {
             this.AutoSizeColumnsMode = GridViewAutoSizeColumnsMode.Fill;
         }
+
+        /// <summary>
+        /// Lets the user sort the rows by a column.
+        /// </summary>
+        public void enableSorting()
+        {
+            this.EnableSorting = true;
+        }
+
+        /// <summary>
+        /// Lets the user filter the rows by column values.
+        /// </summary>
+        public void enableFiltering()
+        {
+            this.EnableFiltering = true;
+        }
     }
 }

@@ -77,6 +77,11 @@ namespace Telerik.WinControls
             get { return root; }
         }
 
+        /// <summary>
+        /// True once the element tree is loaded: the handle exists or LoadElementTree ran.
+        /// </summary>
+        public bool IsLoaded { get; private set; }
+
         public virtual string ThemeClassName
         {
             get { return themeClassName ?? GetType().FullName; }
@@ -94,6 +99,7 @@ namespace Telerik.WinControls
         public void LoadElementTree(Size desiredSize)
         {
             root.NotifyLoaded();
+            IsLoaded = true;
             PerformLayout();
         }
 
@@ -117,6 +123,7 @@ namespace Telerik.WinControls
         {
             base.OnHandleCreated(e);
             root.NotifyLoaded();
+            IsLoaded = true;
             UpdateToolTip();
         }
 

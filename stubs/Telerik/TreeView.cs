@@ -749,6 +749,13 @@ namespace Telerik.WinControls.UI
     }
 
     /// <summary>
+    /// The node element a tree uses when no other is asked for.
+    /// </summary>
+    public class DefaultTreeNodeElement : TreeNodeElement
+    {
+    }
+
+    /// <summary>
     /// The text part of a node element.
     /// </summary>
     public class TreeNodeContentElement : LightVisualElement

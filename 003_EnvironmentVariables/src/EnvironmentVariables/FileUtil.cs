@@ -25,7 +25,8 @@ namespace EnvironmentVariables
         }
 
         /// <summary>
-        /// True when the file (or, with isDirectory, the folder) exists and can be read.
+        /// True when the file can be used: it exists and can be opened, or it does not exist yet
+        /// and its folder does, so that it can be written. With isDirectory: the folder exists.
         /// </summary>
         public static bool checkResource(string path, bool isDirectory)
         {
@@ -39,7 +40,7 @@ namespace EnvironmentVariables
             }
             if (!File.Exists(path))
             {
-                return false;
+                return Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(path)));
             }
             try
             {

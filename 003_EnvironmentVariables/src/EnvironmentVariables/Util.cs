@@ -71,6 +71,31 @@ namespace EnvironmentVariables
                 || DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out date);
         }
 
+        /// <summary>
+        /// The text as a value of the given type (numbers read as SafeParse does, enums by name),
+        /// or null when it is no such value.
+        /// </summary>
+        public static object validateType(Type type, string text)
+        {
+            try
+            {
+                Type t = Nullable.GetUnderlyingType(type) ?? type;
+                if (t.IsEnum)
+                {
+                    return Enum.Parse(t, text.Trim(), true);
+                }
+                if (t == typeof(double) || t == typeof(float) || t == typeof(decimal))
+                {
+                    return Convert.ChangeType(SafeParse(text), t, CultureInfo.InvariantCulture);
+                }
+                return Convert.ChangeType(text, t, CultureInfo.InvariantCulture);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         public static string getTimeStampString()
         {
             return getTimeStampString(DateTime.Now);

@@ -124,5 +124,15 @@ namespace ReportManager.ReportAttributes
         /// </summary>
         /// <returns></returns>
         internal string[] getParameterLabels() { return this.parameterLabels; }
+
+        /// <summary>
+        /// An initializer is never a collection.
+        /// </summary>
+        public bool isACollection() { return false; }
+
+        /// <summary>
+        /// An initializer is never cached.
+        /// </summary>
+        public bool isCached() { return false; }
     }
 }

@@ -158,5 +158,15 @@ namespace ReportManager.ReportAttributes
         /// </summary>
         /// <returns></returns>
         public bool isCached() { return this.cached; }
+
+        /// <summary>
+        /// Values take part in no workflow group.
+        /// </summary>
+        public int getWorkflow() { return 0; }
+
+        /// <summary>
+        /// The category name as given, "" when none.
+        /// </summary>
+        public string Category { get { return this.category; } }
     }
 }

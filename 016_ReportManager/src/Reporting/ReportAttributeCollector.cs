@@ -29,7 +29,7 @@ namespace ReportManager.Reporting {
     /// <param name="rootObject">The root object.</param>
     /// <param name="attributeType">Type of the attribute.</param>
     /// <returns></returns>
-    private static CustomDataStructures.DynamicBuildingTree<Type, ReportableAttributes.ReportableClass> getTreeStructure(object rootObject, Type attributeType) {
+    private static ReportableTree<Type, ReportableAttributes.ReportableClass> getTreeStructure(object rootObject, Type attributeType) {
       // The assembly is loaded by the full name of the root object's own assembly, so only
       // reportable classes compiled alongside the root type are found.
       var objType = rootObject.GetType();
@@ -58,7 +58,7 @@ namespace ReportManager.Reporting {
         }
       }
 
-      var tree = new CustomDataStructures.DynamicBuildingTree<Type, ReportableAttributes.ReportableClass>("test");
+      var tree = new ReportableTree<Type, ReportableAttributes.ReportableClass>("test");
       // Each attribute links its source type to a child type, and the tree is built from these
       // parent and child pairs. One class can carry several attributes, so one source type can
       // have more than one child.

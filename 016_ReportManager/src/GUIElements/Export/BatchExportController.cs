@@ -70,6 +70,7 @@ namespace ReportManager.GUIElements.Export
 
             // The same filter and initializer dictionaries go to both the writer and the exporter,
             // so the kit metadata describes exactly the filters that were run.
+#if KIT_EXPORT
             IExport exporter = new SequentialReportExporter((int)softwareVersion, rootObject, reportableProcessList, schema.Columns, new KitWriteStrategy(exportParams, kitInfo, ReportableInterfaceHandler.getMetaInfo(rootObject), schema.Filters, schema.Initializers, reportableProcessList), schema.Filters, schema.Initializers);
 
             exporter.EntryProcessed += new EntryProcessHandler(export_EntryProcessed);
@@ -78,6 +79,7 @@ namespace ReportManager.GUIElements.Export
             exporter.EndInitializeEntry += Export_EndInitializeEntry;
 
             exporter.doExport(null);
+#endif
         }
 
         private void Export_EndInitializeEntry(object sender, EntryProcessEventArgs e)
@@ -112,6 +114,7 @@ namespace ReportManager.GUIElements.Export
             // sets the properties above
             loadSchema(schema, ref column_headers, ref selectedFilters, ref selectedInitializers, ref reportableProcessList);
 
+#if KIT_EXPORT
             IExport exporter = new SequentialReportExporter((int)softwareVersion, rootObject, reportableProcessList, column_headers, new KitWriteStrategy(exportParams, kitInfo, ReportableInterfaceHandler.getMetaInfo(rootObject), selectedFilters, selectedInitializers, reportableProcessList), selectedFilters, selectedInitializers);
 
             exporter.EntryProcessed += new EntryProcessHandler(export_EntryProcessed);
@@ -125,6 +128,7 @@ namespace ReportManager.GUIElements.Export
             // Must follow initExport; the entries have to be initialized before the export can
             // inspect them.
             exporter.doExport(null);
+#endif
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace ReportManager.GUIElements.Export
                     string cellValue = Double.NaN.ToString();
                     // Checks the row layers from last to first, so a later layer wins over an
                     // earlier one with the same key.
-                    foreach (Dictionary<object, object> dict in currentRowStack.Reverse<Dictionary<object, object>>())
+                    foreach (Dictionary<object, object> dict in Enumerable.Reverse(currentRowStack))
                     {
                         if (dict.ContainsKey(selCol.Key) && enumDictionary.ContainsKey(selCol.Key))
                         {

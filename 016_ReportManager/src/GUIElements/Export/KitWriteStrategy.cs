@@ -32,8 +32,8 @@ namespace ReportManager.GUIElements.Export
             Valid = true;
             // The data goes to the temporary kit destination, and the writer is given the kit
             // column names in this order.
-            kitWriter = KitFileManager.getKitFileWriter(exportParams.TemporaryKitFileDestination, 
-                EnumMTFKeys.PEPTIDES.ToString(), EnumMTFKeys.PRECURSORMZ.ToString(), EnumMTFKeys.PRODUCTMZ.ToString(), EnumMTFKeys.LIBRARYINTENSITY.ToString(), EnumMTFKeys.RETENTIONTIMENORMALIZED.ToString(), EnumMTFKeys.PROTEIN.ToString());
+            kitWriter = KitFileManager.getKitFileWriter(exportParams.TemporaryKitFileDestination, new string[] {
+                EnumMTFKeys.PEPTIDES.ToString(), EnumMTFKeys.PRECURSORMZ.ToString(), EnumMTFKeys.PRODUCTMZ.ToString(), EnumMTFKeys.LIBRARYINTENSITY.ToString(), EnumMTFKeys.RETENTIONTIMENORMALIZED.ToString(), EnumMTFKeys.PROTEIN.ToString() });
 
             Dictionary<String, String> tmpDictionary = new Dictionary<string, string>();
 

@@ -1,9 +1,6 @@
 namespace ReportManager.GUIElements.Export {
     using MessageLoggerNS;
     using ReportManager.GUIElements.ReportView;
-    using ReportManager.ReportManagerExceptions;
-    using ReportManager.ReportManagerExceptions.MessageLogging;
-    using ReportManager.ReportManagerExceptions.ReportViewExceptions.Filter;
     using System;
     using System.Collections.Generic;
     using System.ComponentModel;
@@ -98,7 +95,7 @@ namespace ReportManager.GUIElements.Export {
 
             // Handles default behavior
             if (userSelectedColumns.Count == 0 && columnStateInfo == null && !selectAllColumns) {
-                initDefaultColumnSelection();
+                initDefaultColumnSelection(ReportFormat.Normal);
             }
 
             if (selectAllColumns) {
@@ -159,7 +156,7 @@ namespace ReportManager.GUIElements.Export {
                             if (versionViz && showInReport) {
                                 if (filterRet) {
                                     try {
-                                        OnEntryProcessing(this, new EntryProcessEventArgs(obj, isGuiBased: isGuiBased, processedFilters: filterValidator));
+                                        OnEntryProcessing(this, new EntryProcessEventArgs(obj, isGuiBased: isGuiBased, filterValidator: filterValidator));
 
                                         totalCount += countReportableRows(depth, obj);
 
@@ -299,7 +296,7 @@ namespace ReportManager.GUIElements.Export {
                                 currFilterDepthRowStackArry[depth] = childRow;
                             }
 
-                            OnEntryProcessing(this, new EntryProcessEventArgs(currObject, isGuiBased, processedFilters: filterValidator));
+                            OnEntryProcessing(this, new EntryProcessEventArgs(currObject, isGuiBased, filterValidator: filterValidator));
                             recursivelyExportReport(depth, currObject, allowGrouping, worker);
                             OnEntryProcessed(this, new EntryProcessEventArgs(currObject, isGuiBased: isGuiBased));
 

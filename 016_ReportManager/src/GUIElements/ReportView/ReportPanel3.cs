@@ -22,6 +22,8 @@ using ReportManager.GUIElements.Export;
 using ReportManager.Serialization;
 using System.Threading;
 using GuiTemplates.GenericTreeFiltering;
+using ChartLib.Elements.Histograms;
+using VersionedContextMenuControls = GuiTemplates.VersionedContextMenuControls;
 
 namespace ReportManager.GUIElements.ReportView
 {
@@ -260,6 +262,7 @@ namespace ReportManager.GUIElements.ReportView
             FileSystemWatcher schemaDirWatcher = new FileSystemWatcher(info.SchemaDirPath);
             schemaDirWatcher.IncludeSubdirectories = true;
             schemaDirWatcher.EnableRaisingEvents = true;
+            schemaDirWatcher.Created += new FileSystemEventHandler(schemaWatcher_Created);
             schemaDirWatcher.Changed += new FileSystemEventHandler(schemaWatcher_Changed);
             schemaDirWatcher.Deleted += new FileSystemEventHandler(schemaWatcher_Deleted);
             schemaDirWatcher.Renamed += new RenamedEventHandler(schemaWatcher_Renamed);
@@ -734,7 +737,7 @@ namespace ReportManager.GUIElements.ReportView
                 {
                     System.IO.File.Delete(fileName);
                 }
-                string oldName = string.Concat(info.SchemaDirPath, @"\" , schema.Key , ReportSchemaHandler.getSchemaFileNameAddition(schema.Format) , ReportSchemaHandler.getSchemaFileExtension());
+                string oldName = Path.Combine(info.SchemaDirPath, schema.Key + ReportSchemaHandler.getSchemaFileNameAddition(schema.Format) + ReportSchemaHandler.getSchemaFileExtension());
                 FileUtil.Copy(oldName, fileName);
             }
             else
@@ -1730,8 +1733,8 @@ namespace ReportManager.GUIElements.ReportView
                         if (!schemaNameAlreadyExists || allowRenamingOfExistingSchema())
                         {
                             string[] content = ReportSchemaHandler.readSchema(openFileDialog1.FileName).ToArray();
-                            string[] nameAndExt = new string[] { info.SchemaDirPath, @"\", schema.Key, ReportSchemaHandler.getSchemaFileNameAddition(schema.Format), ReportSchemaHandler.getSchemaFileExtension() };
-                            SchemaSerializer.serializeSchema(content, string.Concat(nameAndExt));
+                            string[] nameAndExt = new string[] { schema.Key, ReportSchemaHandler.getSchemaFileNameAddition(schema.Format), ReportSchemaHandler.getSchemaFileExtension() };
+                            SchemaSerializer.serializeSchema(content, Path.Combine(info.SchemaDirPath, string.Concat(nameAndExt)));
                             this.loadSchemaTree(schema.Key, schema.Format);
                         }
                     }
@@ -1910,7 +1913,7 @@ namespace ReportManager.GUIElements.ReportView
 
             if (columnStateInfo != null && columnStateInfo.Count > 0)
             {
-                string filePath = info.SchemaDirPath + @"\" + currSchema.Key;
+                string filePath = Path.Combine(info.SchemaDirPath, currSchema.Key);
                 currSchema.saveSchema(currSchema.Key, columnStateInfo, filters, initializers, processes, filePath, currSchema.Format, locked);
             }
         }
@@ -3516,7 +3519,9 @@ namespace ReportManager.GUIElements.ReportView
                     KitAttribute att = getKitDetails.getKitAttribute();
                     if (att != null)
                     {
+#if KIT_EXPORT
                         this.writer = new KitWriteStrategy(exportParams, att, ReportableInterfaceHandler.getMetaInfo(rootObject), this.getActiveFilters(this.rowFilterTree.Nodes.ToList()), this.getActiveInitializers(this.rowFilterTree.Nodes.ToList()), this.getAllProcesses());
+#endif
                     }
                     getKitDetails.Dispose();
                 }
@@ -3585,7 +3590,7 @@ namespace ReportManager.GUIElements.ReportView
                 Console.WriteLine("Starting report thread...");
                 if (databaseExport)
                 {
-                    string tempSchemaPath = info.SchemaDirPath + @"\" + ReportSchemaType.DatabaseSchema.ToString();
+                    string tempSchemaPath = Path.Combine(info.SchemaDirPath, ReportSchemaType.DatabaseSchema.ToString());
                     List<ReportColumn> columns = new List<ReportColumn>();
                     Dictionary<string, UserSelectedFilter> filters = new Dictionary<string, UserSelectedFilter>();
                     Dictionary<string, UserSelectedFilter> processes = new Dictionary<string, UserSelectedFilter>();
