@@ -714,6 +714,11 @@ namespace Telerik.WinControls.UI
                 {
                     bindable = ((IEnumerable)value).Cast<object>().ToList();
                 }
+                IList list = bindable as IList;
+                if (list != null && !(list is ITypedList) && list.Count > 0 && list[0] is ICustomTypeDescriptor)
+                {
+                    bindable = new DescribedItemList(list);
+                }
                 grid.DataSource = bindable;
             }
         }
@@ -807,6 +812,27 @@ namespace Telerik.WinControls.UI
         /// <summary>
         /// One text column (check box column for bool) per public property of the items' type.
         /// </summary>
+        /// <summary>
+        /// Rows that describe their own columns (ICustomTypeDescriptor), bound with the first
+        /// row's properties as the grid does on Windows; Mono's binding would take the row type's.
+        /// </summary>
+        private class DescribedItemList : List<object>, ITypedList
+        {
+            public DescribedItemList(IList rows) : base(rows.Cast<object>())
+            {
+            }
+
+            public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
+            {
+                return TypeDescriptor.GetProperties(this[0]);
+            }
+
+            public string GetListName(PropertyDescriptor[] listAccessors)
+            {
+                return "";
+            }
+        }
+
         private void GenerateColumns(object source)
         {
             IEnumerable items = source as IEnumerable;

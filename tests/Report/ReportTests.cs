@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using EnvironmentVariables;
 using ReportableInterface;
 using ReportableInterface.Export;
@@ -11,6 +13,7 @@ using ReportManager.GUIElements.ReportView;
 using ReportManager.ReportAttributes;
 using ReportManager.Reporting;
 using ReportManager.Schema;
+using Telerik.WinControls.UI;
 using Xunit;
 
 namespace Tests.Report
@@ -156,7 +159,7 @@ namespace Tests.Report
             Directory.Delete(dir, true);
         }
 
-        private static TestExperiment sampleExperiment()
+        internal static TestExperiment sampleExperiment()
         {
             return new TestExperiment("Exp \"1\", HeLa",
                 new TestRun("R1", new TestPeptide("AAK", 7), new TestPeptide("CCK", 3)),
@@ -167,7 +170,7 @@ namespace Tests.Report
         /// Saves "My Schema" as the report panel does: the columns, and the filter nodes built
         /// from the tree with the minimum score set to 5 and only run R1 chosen.
         /// </summary>
-        private ReportSchema saveSchema(ReportFormat format)
+        internal static ReportSchema saveSchema(string dir, ReportFormat format)
         {
             List<FilterNode> filters = ReportAttributeCollector.getReportableFilters(sampleExperiment(), VERSION, ReportFormat.Normal, null)
                 .SelectMany(group => group).ToList();
@@ -193,15 +196,15 @@ namespace Tests.Report
         [Fact]
         public void SavedSchemaIsListedLoadsBackAndIsRemoved()
         {
-            saveSchema(ReportFormat.Normal);
-            saveSchema(ReportFormat.PivotReport);
+            saveSchema(dir, ReportFormat.Normal);
+            saveSchema(dir, ReportFormat.PivotReport);
             Assert.True(File.Exists(Path.Combine(dir, "My Schema.rs")));
             Assert.True(File.Exists(Path.Combine(dir, "My Schema_Pivot.rs")));
 
-            List<ReportSchema> listed = ReportSchemaHandler.getSchemas(dir, "Factory", ReportFormat.Normal, false);
-            Assert.Equal(new[] { "Factory Normal", "Factory Pivot", "My Schema Normal", "My Schema Pivot" },
+            List<ReportSchema> listed = ReportSchemaHandler.getSchemas(dir, "My Schema", ReportFormat.Normal, false);
+            Assert.Equal(new[] { "BGS Factory Report Normal", "BGS Factory Report Pivot", "My Schema Normal", "My Schema Pivot" },
                 listed.Select(s => s.Key + " " + s.Format).OrderBy(s => s));
-            Assert.True(listed.Where(s => s.Key == "Factory").All(s => s.Locked && s.Destination == null));
+            Assert.True(listed.Where(s => s.Destination == null).All(s => s.Locked && s.Key == "BGS Factory Report"));
 
             ReportSchema loaded = listed.Single(s => s.Key == "My Schema" && s.Format == ReportFormat.Normal);
             Assert.False(loaded.Locked);
@@ -223,7 +226,7 @@ namespace Tests.Report
         [Fact]
         public void BatchExportWritesTheSchemasColumnsForTheRowsItsFiltersPass()
         {
-            ReportSchema schema = saveSchema(ReportFormat.Normal);
+            ReportSchema schema = saveSchema(dir, ReportFormat.Normal);
             string output = Path.Combine(dir, "report.csv");
 
             BatchExportController controller = new BatchExportController(sampleExperiment(), dir, new ExportFormatStrategy(output), SoftwareVersionType.COMET, null);
@@ -253,6 +256,94 @@ namespace Tests.Report
                 "\"Exp \"\"1\"\", HeLa\"\tR1\tCCK\t3",
                 "\"Exp \"\"1\"\", HeLa\"\tR2\tDDK\t9"
             }, File.ReadAllLines(output));
+        }
+    }
+
+    /// <summary>
+    /// The report page (ReportPanel3) in a form under an X display; its controls are made on the
+    /// test thread, which also pumps their messages.
+    /// </summary>
+    [Collection("WinForms")]
+    public class ReportPanelTests : IDisposable
+    {
+        private readonly Form form = new Form();
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "ReportPanelTests_" + Guid.NewGuid().ToString("N"));
+
+        public ReportPanelTests()
+        {
+            Directory.CreateDirectory(dir);
+            form.Size = new System.Drawing.Size(1200, 700);
+        }
+
+        public void Dispose()
+        {
+            form.Dispose();
+            Directory.Delete(dir, true);
+        }
+
+        private static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in All(child))
+                {
+                    yield return grandChild;
+                }
+            }
+        }
+
+        [Fact]
+        public void ReportPageListsTheSchemasAndPreviewsTheRowsOfTheChosenOne()
+        {
+            ReportSchemaTests.saveSchema(dir, ReportFormat.Normal);
+            ReportConsumerInfo info = new ReportConsumerInfo(SoftwareVersionType.COMET, null, dir, ReportFormat.Normal, 100);
+            info.DefaultSchema = "My Schema";
+            ReportPanel3 panel = new ReportPanel3(ReportSchemaTests.sampleExperiment(), info, null, ReportDisplayMode.Normal, "Test");
+            panel.Dock = DockStyle.Fill;
+            form.Controls.Add(panel);
+            form.Show();
+
+            DataGridView grid = null;
+            waitFor(() => (grid = All(panel).OfType<DataGridView>().FirstOrDefault(g => g.Visible)) != null && grid.RowCount > 0);
+
+            RadTreeView schemaTree = All(panel).OfType<RadTreeView>().First(t => t.Nodes.Count > 0 && t.Nodes[0].Text == "Normal Report");
+            Assert.Equal(new[] { "BGS Factory Report", "My Schema" }, schemaTree.Nodes[0].Nodes.Select(n => n.Text));
+            Assert.Equal("My Schema", schemaTree.SelectedNode.Text);
+
+            // The preview applies the schema's columns and filters: one row passes.
+            Assert.Equal(new[] { "Experiment", "Run", "Peptide" }, grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => c.HeaderText));
+            Assert.Equal(1, grid.RowCount);
+            Assert.Equal(new object[] { "Exp \"1\", HeLa", "R1", "AAK" },
+                grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => grid.Rows[0].Cells[c.Index].FormattedValue));
+
+            // "Save As..." with a new name writes the schema into the schema folder, and the
+            // folder's watcher lists and selects it.
+            click(All(panel).OfType<LinkLabel>().Single(l => l.Text == "Save As..."));
+            All(panel).OfType<RadTextBox>().Single(t => t.Text == "New Schema").Text = "Copy";
+            click(All(panel).OfType<LinkLabel>().Single(l => l.Text == "OK"));
+            Assert.True(File.Exists(Path.Combine(dir, "Copy.rs")));
+            waitFor(() => schemaTree.Nodes[0].Nodes.Count == 3 && schemaTree.SelectedNode.Text == "Copy");
+            Assert.Equal(new[] { "ExperimentName", "RunName", "Sequence" }, ReportSchemaHandler.getSchema(Path.Combine(dir, "Copy.rs"), false).Columns
+                .Where(c => c.IsVisible).Select(c => c.FieldName));
+        }
+
+        private static void click(Control control)
+        {
+            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(control, new object[] { EventArgs.Empty });
+            Application.DoEvents();
+        }
+
+        private static void waitFor(Func<bool> condition)
+        {
+            DateTime end = DateTime.Now.AddSeconds(20);
+            while (!condition() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            Assert.True(condition());
         }
     }
 }

@@ -150,18 +150,19 @@ namespace ReportManager.Schema
         }
 
         /// <summary>
-        /// The built-in default schema (when a default name is given) for the normal and the
-        /// pivot report, then every readable schema file in the folder, by file name. The
-        /// report panel sorts them into its groups by their format.
+        /// The built-in default schema for the normal and the pivot report (when the caller has a
+        /// default schema, the built-in one or a saved one), then every readable schema file in
+        /// the folder, by file name. The report panel sorts them into its groups by format.
         /// </summary>
         public static List<ReportSchema> getSchemas(string schemaDirPath, string defaultSchema, ReportFormat format, bool isSharePeptide)
         {
             List<ReportSchema> schemas = new List<ReportSchema>();
             if (!string.IsNullOrEmpty(defaultSchema))
             {
+                string name = EnumPropertyDisplayName.GetDisplayName(ReportSchemaType.Default);
                 foreach (ReportFormat f in new ReportFormat[] { ReportFormat.Normal, ReportFormat.PivotReport })
                 {
-                    ReportSchema schema = new ReportSchema(defaultSchema, defaultSchema, true, f);
+                    ReportSchema schema = new ReportSchema(name, name, true, f);
                     schema.Filters = new Dictionary<string, UserSelectedFilter>();
                     schema.Initializers = new Dictionary<string, UserSelectedInitializer>();
                     schema.Processes = new Dictionary<string, UserSelectedFilter>();

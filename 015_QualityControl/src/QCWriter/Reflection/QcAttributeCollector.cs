@@ -6,6 +6,7 @@ namespace QualityControl.QCWriter.Reflection
     using System.Reflection;
     using CustomDataStructures;
     using ReportableInterface;
+    using ReportManager.Reporting;
 
     /// <summary>
     /// Finds QcClass attributes on types in the root object's assembly and arranges them by their
@@ -21,7 +22,7 @@ namespace QualityControl.QCWriter.Reflection
             return metaStructure.getTreeData();
         }
 
-        private static DynamicBuildingTree<Type, QcClass> getTreeStructure(object rootObject, Type attributeType)
+        private static ReportableTree<Type, QcClass> getTreeStructure(object rootObject, Type attributeType)
         {
             Console.WriteLine("Entering getTreeStructure");
 
@@ -61,7 +62,7 @@ namespace QualityControl.QCWriter.Reflection
                     attributes.AddRange(t.GetCustomAttributes(attributeType, true).ToList());
                 }
             }
-            var tree = new DynamicBuildingTree<Type, QcClass>("test");
+            var tree = new ReportableTree<Type, QcClass>("test");
 
             foreach (object obj in attributes)
             {
