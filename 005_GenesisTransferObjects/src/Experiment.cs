@@ -21,8 +21,9 @@ using ProteomicsTools.TransferObjects.SearchEngine.Modification;
 using QualityControl;
 using ReportableInterface;
 using static Genesis.TransferObjects.LcRun;
-using static ReportManager.ReportAttributes;
-using static EnvironmentVariables.ENV_Settings;
+using ReportManager.ReportAttributes;
+using ProteomicsTransferObjects.Observer;
+using QCWriter = QualityControl.QCWriter;
 using ProteomicsTools.Parser.CustomModificationParsing;
 
 namespace Genesis.TransferObjects

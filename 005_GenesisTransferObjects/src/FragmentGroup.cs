@@ -5,7 +5,6 @@ using System.ComponentModel;
 using MessageLoggerNS;
 using ProteomicsTransferObjects;
 using OwnedListLib;
-using Utils.Properties;
 using QualityControl.QCWriter;
 using ProteomicsTools.Data;
 using ReportableInterface;
@@ -19,7 +18,6 @@ using ModificationDesigner;
 using ProteomicsTools.TransferObjects.SearchEngine.Modification;
 using ProteomicsTools.TransferObjects;
 using EnvironmentVariables;
-using ReportableInterface.ReportInterfaces;
 
 namespace Genesis.TransferObjects
 {

@@ -12,12 +12,13 @@ using OwnedListLib;
 using KitFilePackageManagement;
 using SmartAssembly.ReportUsage;
 using GenesisEnvironmentUtil;
+using Util = GenesisEnvironmentUtil.Util;
 using MessageLoggerNS;
 using Genesis.TransferObjects.Enums;
 using ProteomicsTools.SpeclibCaching;
 using ProteomicsTools.Data;
-using ProteomicsTools.QuantData;
 using Genesis.TransferObjects.Storage;
+using PrecursorGroupStore = Genesis.TransferObjects.Storage.PrecursorGroupStore;
 
 namespace Genesis.TransferObjects
 {
@@ -504,8 +505,8 @@ namespace Genesis.TransferObjects
         /// <returns>true if Run has qValue.</returns>
         public bool HasQValue()
         {
-            // Only Spectronaut results count as having q-values.
-            return (SearchEngine == SearchEngine.Spectronaut);
+            // Only results of this program's own search engine count as having q-values.
+            return (SearchEngine == ProteomicsTools.Data.SearchEngine.SearchEngine);
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ using System.IO;
 
 namespace Genesis.TransferObjects
 {
-    [ReportableClass("PSM Report", "PSM", typeof(MS2Spectra), typeof(FragmentIon), 0,"test", allowGrouping: false, isDataReport: true), ]
+    [ReportableClass("PSM Report", "PSM", typeof(MS2Spectra), typeof(FragmentIon), 0,"test"), ]
     public class MS2Spectra : Peptide, IComparable<MS2Spectra>, IReportable
     {
         #region Constructors

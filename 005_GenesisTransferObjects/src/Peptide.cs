@@ -11,6 +11,7 @@ using CachingFramework;
 using ProteomicsTools.TransferObjects;
 using System.Linq;
 using Genesis.TransferObjects.Storage;
+using PrecursorGroupStore = Genesis.TransferObjects.Storage.PrecursorGroupStore;
 
 namespace Genesis.TransferObjects
 {

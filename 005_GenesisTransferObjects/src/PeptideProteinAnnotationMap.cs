@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using ProteomicsTools.TransferObjects.Tiling;
 using OwnedListLib;
 using ProteomicsTools.TransferObjects.BasicObjects;
-using PropertiesMan;
 
 namespace Genesis.TransferObjects
 {

@@ -25,11 +25,10 @@ using ChartLib.Elements.Histograms;
 
 using EnvironmentVariables;
 
-using ProteomicsTools.TransferObjects.Pipeline.TargetedProteomics.Dia;
 
 using GenesisEnvironmentUtil;
+using Util = GenesisEnvironmentUtil.Util;
 
-using ProteomicsTools.Data.Reference;
 
 using ProteomicsTools.Parser;
 
@@ -2796,6 +2795,12 @@ namespace Genesis.TransferObjects {
             return entityObservedQuantity;
 
 
+
+        }
+
+        public double getEntityPredictedQuantity(string valueType = null) {
+
+            throw new NotSupportedException();
 
         }
 

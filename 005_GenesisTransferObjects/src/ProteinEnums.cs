@@ -7,11 +7,23 @@ namespace Genesis.TransferObjects
 	/// </summary>
 	public enum ProteinType
 	{
-		Contaminant,Endogenous,Decoy,Unknown
+		Contaminant,Endogenous,Decoy,Unknown,
+		/// <summary>
+		/// A group of the proteins a peptide maps to (protein inference).
+		/// </summary>
+		PEPTIDE
 	}
 
 	public enum ProteinGroupType
 	{
-		SearchEngine,IDPicker,None
+		SearchEngine,IDPicker,None,
+		/// <summary>
+		/// The groups the inference graph (IDPicker) defines; read back as IDPicker.
+		/// </summary>
+		GROUP_DEFINING = IDPicker,
+		/// <summary>
+		/// The grouping reported by the search engine (ProteinPilot ranks proteins by normalised rank sum).
+		/// </summary>
+		PROTEIN_PILOT_NORM_RANK_SUM = SearchEngine
 	}
 }

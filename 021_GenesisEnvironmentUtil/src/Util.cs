@@ -27,6 +27,14 @@ namespace GenesisEnvironmentUtil
         /// </summary>
         public const double FRAGMENT_DELTA_MZ_PPM_TOLERANCE = 50;
 
+        /// <summary>
+        /// Defaults of the iRT calibration settings: the fewest reference peptides for a linear
+        /// regression, the fewest and the most peptides for a segmented one.
+        /// </summary>
+        public const int DEFAULT_LINEAR_REFERENCE_MIN_PEPTIDE_COUNT = 5;
+        public const int DEFAULT_LOCAL_REFERENCE_MIN_PEPTIDE_COUNT = 100;
+        public const int DEFAULT_LOCAL_REFRERENCE_MAX_PEPTIDE_COUNT = 1000;
+
         public const string HardDriveSpaceLowMessage = "The hard drive holding the temporary folder is running out of space.";
 
         private static string genesisUserPath;
@@ -41,6 +49,22 @@ namespace GenesisEnvironmentUtil
         public static string getGenesisUserPath()
         {
             return ensure(genesisUserPath ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Genesis"));
+        }
+
+        /// <summary>
+        /// The program's data folder (digest rules), shared with the search.
+        /// </summary>
+        public static string getDataDirPath()
+        {
+            return SearchEngineEnvironmentUtil.Util.getDataDirPath();
+        }
+
+        /// <summary>
+        /// The program's report schema folder, where the report perspective saves its schemas.
+        /// </summary>
+        public static string getReportSchemaDirPath()
+        {
+            return SearchEngineEnvironmentUtil.Util.getReportSchemaDirPath();
         }
 
         public static void setTempDir(string dir)

@@ -2,6 +2,7 @@ using Digestion.Enzyme;
 using EnvironmentVariables;
 using Genesis.TransferObjects;
 using GenesisEnvironmentUtil;
+using Util = GenesisEnvironmentUtil.Util;
 using PropertiesManagerNS;
 using ProcessLayer.Signifying;
 using ProcessLayer.ProteinInference;
@@ -30,7 +31,7 @@ namespace ProcessLayer.AnalysisProperties
         /// Assigned in init, not at declaration, so it stays null until init runs.
         /// </summary>
         [CollectionProperty("Batch Reporting", "10_Reporting", true)]
-        ObjectMultiSelectProperty reportExportSchemaNew;
+        protected ObjectMultiSelectProperty reportExportSchemaNew;
 
         protected override SoftwareVersionType getSoftwareVersion()
         {
@@ -42,7 +43,7 @@ namespace ProcessLayer.AnalysisProperties
         [CollectionProperty("Identification", "01_Id", true)]
         protected readonly ChoiceProperty maxQuantIdentificationStrategy = new ChoiceProperty(new QvalueStrategy(), "MaxQuant Score Type",
             "If the spectral library is generated from MaxQuant filter peptide spectrum matches by PSM FDR threshold",
-            new ProbabilisticScoreStrategy());
+            new object[] { new ProbabilisticScoreStrategy() });
 
         [CollectionProperty("Identification", "01_Id", true)]
         protected readonly ChoiceProperty pdIdentificationStrategy = new ChoiceProperty(new ConfidenceFilterStrategy(), "Proteome Discoverer Score Type",
@@ -58,24 +59,20 @@ namespace ProcessLayer.AnalysisProperties
             "Selecting this will make Genesis use caching to HD to save on memory", SoftwareVersionType.AGENT_V8);
 
         [CollectionProperty("Performance", "03_Performance", true)]
-        BoolProperty useOnlyApexPSM = new BoolProperty(true, "Use only Apex PSM", "Selecting this will make Genesis create fragment ions only for Apex PSM in a given precursor. " +
+        protected BoolProperty useOnlyApexPSM = new BoolProperty(true, "Use only Apex PSM", "Selecting this will make Genesis create fragment ions only for Apex PSM in a given precursor. " +
             "This is perfectly fine if you are making a Spectral Library and should only uncheck if you really need a PSM level report " +
             "without filtering for Apex PSM", SoftwareVersionType.AGENT_V8);
 
-        /// <summary>
-        /// The category text is spelled differently from the other performance properties while the
-        /// key matches them.
-        /// </summary>
-        [CollectionProperty("Peformance", "03_Performance", true)]
-        BoolProperty allowPerformanceOptimization = new BoolProperty(true, "Optimize Fragment Ions", 
+        [CollectionProperty("Performance", "03_Performance", true)]
+        protected BoolProperty allowPerformanceOptimization = new BoolProperty(true, "Optimize Fragment Ions", 
             "If selected, Genesis will only assign consensus fragment spectra to precursors that are most abundant across all runs", SoftwareVersionType.AGENT_V9);
 
-        [CollectionProperty("Peformance", "03_Performance", true)]
-        BoolProperty loadTICOnlyForQC = new BoolProperty(false, "Optimize TIC",
+        [CollectionProperty("Performance", "03_Performance", true)]
+        protected BoolProperty loadTICOnlyForQC = new BoolProperty(false, "Optimize TIC",
                     "If selected, Genesis will only load TICs in a QC run", SoftwareVersionType.AGENT_V8);
 
         [CollectionProperty("Consensus Spectrum", "04_Consensus Spectrum", true)]
-        BoolProperty doGenerateConsensusSpectra = new BoolProperty(true, "Generate Consensus Spectra", "If selected, Genesis will generate a consensus MS2 spectra for a given precursor across all runs",
+        protected BoolProperty doGenerateConsensusSpectra = new BoolProperty(true, "Generate Consensus Spectra", "If selected, Genesis will generate a consensus MS2 spectra for a given precursor across all runs",
             SoftwareVersionType.AGENT_V8);
 
 
@@ -121,7 +118,7 @@ By using this option, you can be sure that your library is always created with t
             "Perform protein inference upon library generation (highly recommended).\n" +
             "These settings will be stored in the spectral library together with the FASTA file in order to automatically perform protein inference for every analysis with this spectral library.\n" +
             "If protein inference is performed in Spectronaut protein group counts will be always consistent.", 
-            new ForceInfererenceStrategy());
+            trueObject: new ForceInfererenceStrategy());
 
         [CollectionProperty("Protein Inference", "02_ProteinInference", true)]
         protected EnumProperty genesisDefaultSearchEngine = new EnumProperty(ProteinGroupType.PROTEIN_PILOT_NORM_RANK_SUM, "Default Protein Group Type", 

@@ -2,6 +2,7 @@ using Digestion.Enzyme;
 using EnvironmentVariables;
 using Genesis.TransferObjects;
 using GenesisEnvironmentUtil;
+using Util = GenesisEnvironmentUtil.Util;
 using PropertiesManagerNS;
 using ProcessLayer.Signifying;
 using ProcessLayer.ProteinInference;

@@ -3,10 +3,7 @@ namespace ProcessLayer.ProteinInference
     using Digestion;
     using Digestion.Enzyme;
     using Genesis.TransferObjects;
-    using Genesis.TransferObjects.Scoring;
-    using Genesis.TransferObjects.Sorting;
     using MessageLoggerNS;
-    using ProteomicsTools.HelperClasses;
     using ProteomicsTools.TransferObjects;
     using System.Collections.Generic;
     using System.Linq;

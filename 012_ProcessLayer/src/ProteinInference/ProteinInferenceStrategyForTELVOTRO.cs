@@ -3,9 +3,6 @@ namespace ProcessLayer.ProteinInference
     using System;
     using System.Collections.Generic;
     using Genesis.TransferObjects;
-    using Genesis.TransferObjects.Scoring;
-    using Genesis.TransferObjects.Sorting;
-    using ProteomicsTools.HelperClasses;
     using ProteomicsTools.TransferObjects;
     using MessageLoggerNS;
     using EnvironmentVariables;

@@ -121,7 +121,7 @@ namespace ProcessLayer.Reporting
         public static ReportSchemaProperty getDefaultSchemaProperty()
         {
             return new ReportSchemaProperty(new SimpleReportSchema(
-                EnumPropertyDisplayName.GetDisplayName(ReportView.ReportSchemaType.NO_REPORT_SCHEMA),
+                EnumPropertyDisplayName.GetDisplayName(ReportManager.GUIElements.ReportView.ReportSchemaType.NO_REPORT_SCHEMA),
                 null, ReportFormat.NORMAL
                 ));
         }

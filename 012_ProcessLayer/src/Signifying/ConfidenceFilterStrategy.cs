@@ -1,8 +1,6 @@
 namespace ProcessLayer.Signifying
 {
     using Genesis.TransferObjects;
-    using Genesis.TransferObjects.Scoring;
-    using Genesis.TransferObjects.Sorting;
     using ProteomicsTools.Data;
     using PropertiesManagerNS;
 

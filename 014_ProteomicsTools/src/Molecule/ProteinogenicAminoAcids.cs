@@ -53,6 +53,16 @@ namespace ProteomicsTools.Molecule
             return null;
         }
 
+        public static List<string> getProteinogenicAminoAcidOneLetterSymbols()
+        {
+            List<string> symbols = new List<string>();
+            foreach (AminoAcid aa in proteinogenicAminoAcids)
+            {
+                symbols.Add(aa.OneLetterCode.ToString());
+            }
+            return symbols;
+        }
+
         /// <summary>
         /// A new map from one-letter code to monoisotopic residue mass on every call, so the caller
         /// may add to it.

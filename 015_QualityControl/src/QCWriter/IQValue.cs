@@ -9,7 +9,12 @@ namespace QualityControl.QCWriter
     {
         Meta,
         Simple,
-        Serializable
+        Serializable,
+        // The spellings of the library data model (005) for a simple value.
+        Single = Simple,
+        Decimal = Simple,
+        Local = Simple,
+        DOUBLE = Simple
     }
 
     /// <summary>

@@ -48,6 +48,12 @@ namespace ReportManager.GUIElements.ReportView
         /// <summary>
         ///     The format connected to the requestor database and raw file it is designed for.
         /// </summary>
-        DatabaseSchema = 1
+        DatabaseSchema = 1,
+
+        /// <summary>
+        ///     No report is written (the library generation's default pipeline report schema).
+        /// </summary>
+        [EnumPropertyDisplayName(@"No Report", "")]
+        NO_REPORT_SCHEMA = 2
     }
 }

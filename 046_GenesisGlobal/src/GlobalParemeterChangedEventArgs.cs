@@ -1,0 +1,11 @@
+using System;
+
+namespace GenesisGlobal
+{
+    /// <summary>
+    /// Tells that a global parameter changed.
+    /// </summary>
+    public class GlobalParemeterChangedEventArgs : EventArgs
+    {
+    }
+}
