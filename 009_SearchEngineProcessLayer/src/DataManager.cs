@@ -10,7 +10,6 @@ using SearchEngineProcessLayer;
 using MessageLoggerNS;
 using BrukerUtility;
 using SearchEngineProcessLayer.RawFileAccess.FileProcessors;
-using SearchEngineProcessLayer.RawFileAccess.FileAccesser;
 using SearchEngineProcessLayer.RawFileAccess.FileReaders;
 
 namespace SearchEngineProcessLayer
@@ -90,10 +89,10 @@ namespace SearchEngineProcessLayer
                     
                 if(loadingType == DataManagerLoadingType.FULL)
                 {
-                    // Fills sepRunData through the out parameter. The bucket calculation below
+                    // Fills sepRunData through the ref parameter. The bucket calculation below
                     // reads sepRunData[0].ms2files[0], so at least one run with an MS2 file must
                     // exist.
-                    rawFileResults = fileProcessor.processAllScans(fileReader, out sepRunData, nrOfSearches);
+                    rawFileResults = fileProcessor.processAllScans(fileReader, ref sepRunData, nrOfSearches);
 
                     Console.WriteLine("Calculating bucket boundaries");
                     setBucketStrategy(new MatchBasedScanBuckets(memoryRestriction,

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using FragLib;
 using ProteomicsTools.TransferObjects.Digest;
 using ProteomicsTools.TransferObjects.SearchEngine.Modification;
-using ProteomicsTools.TransferObjects.SearchEngine_TransferObjects;
 using SearchEngine_TransferObjects;
 using SearchEngineProcessLayer;
 

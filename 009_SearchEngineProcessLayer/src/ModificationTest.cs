@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using ProteomicsTools.Enums;
 using ProteomicsTools.Parser.MaxQuantModificationFile;
 using ProteomicsTools.TransferObjects.Digest;
 using System.Diagnostics;
@@ -13,14 +12,9 @@ using SearchEngineProcessLayer.RawFileAccess.FileProcessors;
 using SearchEngineProcessLayer.RawFileAccess.FileReaders;
 using ProteomicsTools.MSAlgorithms;
 using ProteomicsTools.TransferObjects;
-using SearchEngineProcessLayer.RawFileAccess.GeneratedFromDataAdapters.Generation;
-using SearchEngineProcessLayer.RawFileAccess.GeneratedFromDataAdapters.Generation.ContaminantPool;
-using SearchEngineProcessLayer.DataConverter;
 using SearchEngineProcessLayer.Pipeline;
 using SearchEngineProcessLayer.Pipeline.PostProcesses.ExperimentPostProcesses;
 using SearchEngine_TransferObjects;
-using Database.connection;
-using PropertiesManagement;
 using CustomDataStructures;
 using System.Collections.Concurrent;
 namespace SearchEngineProcessLayer { 

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using Digestion;
 using ProteomicsTools.TransferObjects.Digest;
-using ProteomicsTools.TransferObjects.Fasta;
 using System.Threading.Tasks;
 using System.Diagnostics;
 

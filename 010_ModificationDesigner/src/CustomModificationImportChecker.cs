@@ -111,6 +111,34 @@ namespace ModificationDesigner
             return pmid;
         }
 
+        /// <summary>
+        /// The mapping without dialogs, for the search: parses the sequences and maps each
+        /// modification synonym in them to the first modification the ModificationManager knows
+        /// under it. Sequences that do not parse and synonyms that name no modification are left
+        /// out.
+        /// </summary>
+        public static void GetUniqueModificationDictionary(HashSet<string> modSequences,
+                                                           out Dictionary<string, ModificationObject> synonymsToModificationMap)
+        {
+            synonymsToModificationMap = new Dictionary<string, ModificationObject>();
+            List<ParsingError> parsingErrors = null;
+            CustomModifiedSequenceParser modificationParser = new CustomModifiedSequenceParser();
+            Dictionary<string, ParsingResult> parsingResults = modificationParser.ParseAll(modSequences);
+            HashSet<string> uniqueMods = modificationParser.GetAllUniqueModificationIDs(parsingResults, ref parsingErrors);
+
+            Dictionary<string, List<ModificationObject>> synonymsToModificationIds = new Dictionary<string, List<ModificationObject>>();
+            ModificationManager.getInstance().unambiguouslyMapSynonyms(uniqueMods,
+                                                                       ModificationManager.getInstance().getAllModifications(),
+                                                                       ref synonymsToModificationIds);
+            foreach (var kvp in synonymsToModificationIds)
+            {
+                if (kvp.Value.Count > 0)
+                {
+                    synonymsToModificationMap[kvp.Key] = kvp.Value[0];
+                }
+            }
+        }
+
         public bool getModificationMapping(HashSet<string> modSequences,
                                            out Dictionary<string, ModificationObject> synonymsToModificationMap,
                                            out HashSet<string> sequencesToExclude)

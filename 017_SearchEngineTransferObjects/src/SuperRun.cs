@@ -13,7 +13,7 @@ using SearchEngine_TransferObjects.CachingObjects;
 namespace SearchEngine_TransferObjects
 {
     [QcClass("Run", typeof(SuperRun))]
-    [ReportableClass("Run Report", "Run", typeof(SuperRun), typeof(Precursor))]
+    [ReportableClass("Run Report", "Run", typeof(SuperRun), typeof(Precursor), 0)]
     public class SuperRun : ARunStoreOwner, IEnumerable<Run>, OwnedListLib.IOwner, ReportableInterface.IReportable
     {
         public string rawFilePath;

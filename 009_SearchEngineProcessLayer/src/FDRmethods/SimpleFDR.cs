@@ -1,6 +1,5 @@
 using ModificationDesigner;
 using SearchEngineProcessLayer.SearchSpaceSpanning;
-using SearchEngineProcessLayer.TDA;
 using SearchEngine_TransferObjects;
 using SearchEngine_TransferObjects.CachingObjects;
 using System.Collections.Generic;

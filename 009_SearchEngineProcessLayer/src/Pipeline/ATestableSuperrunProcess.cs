@@ -1,8 +1,6 @@
 using System;
 using ObserverLib;
 using SearchEngine_TransferObjects;
-using Genesis.EnvironmentVariables.Search;
-using Genesis.AMSParamsMgr;
 using ProteomicsTools.Parser.CustomModificationParsing;
 
 namespace SearchEngineProcessLayer.Pipeline

@@ -67,7 +67,7 @@ namespace SearchEngineProcessLayer.Pipeline
             // pipeline is built.
             if (SearchEngineGlobalSettings.getInstance().performProteinFDR())
             {
-                if (SearchEngineGlobalSettings.getInstance().getProteinFDRVersion() == ProteinFDRVersion.LEGACY)
+                if (SearchEngineGlobalSettings.getInstance().getProteinFDRVersion() == PostProcesses.ExperimentPostProcesses.ProteinFDRType.V1)
                 {
                     addExperimentPostProcess(new ProteinFDR());
                 }

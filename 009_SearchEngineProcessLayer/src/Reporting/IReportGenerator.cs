@@ -14,7 +14,8 @@ namespace SearchEngineProcessLayer.Reporting {
     }
 
     /// <summary>
-    /// Whether a report was requested from the GUI or produced automatically.
+    /// Whether a report was requested from the GUI or produced automatically. Experiment and
+    /// EXPERIMENT_FINISHED are the spellings of the automatic report at the end of an experiment.
     /// </summary>
-    public enum ReportingTriggerType { FROM_GUI, AUTO };
+    public enum ReportingTriggerType { FROM_GUI, AUTO, Experiment = AUTO, EXPERIMENT_FINISHED = AUTO };
 }

@@ -1,13 +1,10 @@
 using ProteomicsTools.MSAlgorithms;
 using ProteomicsTools.Molecule;
-using ProteomicsTools.Molecule.Modification;
-using ProteomicsTools.ProteomicsUtility;
 using ProteomicsTools.TransferObjects;
 using ProteomicsTools.TransferObjects.BasicObjects;
 using MathNet.Numerics;
 using MassRecalibrationLibrary;
 using SearchEngine_TransferObjects;
-using SearchEngine_TransferObjects.ScoreObj;
 using SearchEngineProcessLayer.RawFileAccess;
 using SearchEngineProcessLayer.Searching;
 using System;

@@ -7,15 +7,11 @@ using ProteomicsTools.Data.TransitionMeasurement;
 using KitFilePackageManagement;
 using ReaderInterface;
 using SearchEngine_TransferObjects;
-using FragmentationLibTransferObjects;
 using ProteomicsTransferObjects;
 using ProteomicsTools.Parser.CustomModificationParsing;
-using ProteomicsTools.Modifications.ModificationLibrary;
-using ProteomicsTools.Modifications;
 using ProteomicsTools.Molecule;
 using ProteomicsTools.TransferObjects.SearchEngine.Modification;
 
-using FragmentationLib;
 
 using ModificationDesigner;
 

@@ -1,5 +1,3 @@
-using Digestion.DBSearch;
-using PeptideDigestNameSpace;
 using ProteomicsTools.TransferObjects.SearchEngine.Modification;
 using System.Collections.Generic;
 

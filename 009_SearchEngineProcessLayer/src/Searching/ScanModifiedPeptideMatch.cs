@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using ProteomicsTools.MSIonList;
 using ProteomicsTools.MSAlgorithms;
 using SearchEngineProcessLayer.RawFileAccess;
 using SearchEngine_TransferObjects;

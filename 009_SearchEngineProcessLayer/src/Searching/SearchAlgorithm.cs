@@ -8,7 +8,6 @@ using BGSRawAPI;
 using ProteomicsTools.MSAlgorithms;
 using SearchEngine_TransferObjects;
 using SearchEngineProcessLayer.SearchSpaceSpanning;
-using FragmentationLib;
 using SearchEngineProcessLayer.RawFileAccess;
 using MassRecalibrationLibrary;
 using ProteomicsTools.Molecule;

@@ -3,29 +3,18 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using ProteomicsTools.Molecule;
-using ProteomicsTools.FragmentationSimulation;
-using ProteomicsTools.Suppliers;
 using ProteomicsTools.MSAlgorithms;
 
 using SearchEngine_TransferObjects;
-using Statistics;
 using Digestion;
-using ProteomicsTools.Suppliers.Bruker;
 using MassRecalibrationLibrary;
 
 using BGSRawAPI;
-using BioDataServices;
-using ABSciexReader;
-using BrukerReader;
-using ThermoRawReader;
 using ModificationDesigner;
 
 
 using ReportManager;
-using ManagerAPI.Utility;
 
-using QControl;
-using SearchEngine;
 using ProcessLayer;
 using SearchEngineProcessLayer.RawFileAccess;
 using System.Threading.Tasks;

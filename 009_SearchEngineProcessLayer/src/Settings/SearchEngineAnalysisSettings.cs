@@ -1,4 +1,5 @@
 using Digestion;
+using Enzyme = Digestion.Enzyme;
 using ModificationDesigner;
 using PropertiesManagerNS;
 using ProteomicsTools.TransferObjects.SearchEngine.Modification;

@@ -85,9 +85,9 @@ namespace SearchEngineProcessLayer.Settings
       {
 
          // If the processor count is zero, the list is empty, and the property below is then
-         // limited to SoftwareVersionType.SPECTRONAUT.
+         // limited to the program's own edition.
          string[] defCores = getCoresSelectionDefault();
-         cpuCoresSelected = new StringMultiSelectProperty(defCores, "CPU Affinity", "Select the cores you want Spectronaut to run on.", defCores, defCores.Length > 0 ? SoftwareVersionType.ALL : SoftwareVersionType.SPECTRONAUT);
+         cpuCoresSelected = new StringMultiSelectProperty(defCores, "CPU Affinity", "Select the cores you want the program to run on.", defCores, defCores.Length > 0 ? SoftwareVersionType.ALL : SearchEngineEnvironmentUtil.Util.SOFTWAREVERSION);
          // Handlers are removed before being added, so running init more than once never attaches
          // duplicate handlers.
          cpuCoresSelected.ValueChanging -= cpuCoresSelected_ValueChanging;

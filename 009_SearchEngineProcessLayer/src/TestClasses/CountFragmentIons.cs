@@ -1,6 +1,4 @@
 using EnvironmentVariables;
-using FragmentationLib;
-using FragmentationLibTransferObjects;
 using System;
 using System.Linq;
 

@@ -121,7 +121,7 @@ namespace SearchEngineProcessLayer.TestClasses
 
             // The run's FASTA must come from the digest manager before the search space is created
             // from this run.
-            run.mainSearchFasta = digestManager.getFasta();
+            run.mainSearchFasta = (Fasta)digestManager.getFasta();
 
             // B) create searchspace
             SearchSpaceManager searchSpaceManager = CreateSearchSpace(run,
@@ -172,7 +172,7 @@ namespace SearchEngineProcessLayer.TestClasses
             DigestManager digestManager = CreateDigestManager(analysisSchema,
                                                               run.mainSearchManagedFastas);
 
-            run.mainSearchFasta = digestManager.getFasta();
+            run.mainSearchFasta = (Fasta)digestManager.getFasta();
 
             // B) create searchspace
             SearchSpaceManager searchSpaceManager = CreateSearchSpace(run,

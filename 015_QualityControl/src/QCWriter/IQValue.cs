@@ -14,7 +14,8 @@ namespace QualityControl.QCWriter
         Single = Simple,
         Decimal = Simple,
         Local = Simple,
-        DOUBLE = Simple
+        DOUBLE = Simple,
+        ProgenesisIdentification = Simple // TEMPORARY until issue 14 lands
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace SearchEngine_TransferObjects.CachingObjects
     //stores all the PSMs per posttranslationally modified Peptide and Channel
     //has access to the corresponding Precursor through the Precursor objects hierarchy parent
     //internally uses a list for memory efficience.
-    [ReportableClass("Fragment Group Report", "Fragment Group", typeof(FragmentGroup), typeof(PSM), 0, "REPORT_TRANSITIONGROUP_ICO",isExpanadable:true)]
+    [ReportableClass("Fragment Group Report", "Fragment Group", typeof(FragmentGroup), typeof(PSM), 0, "REPORT_TRANSITIONGROUP_ICO", true)]
     public class FragmentGroup : AOwnedItem, IOwner, IEnumerable<PSM>, IReportable
     {
         private FragmentGroupMeta meta;

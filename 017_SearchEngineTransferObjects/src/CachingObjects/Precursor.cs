@@ -6,16 +6,15 @@ using System.Text;
 using OwnedListLib;
 using ReportableInterface;
 using ReportManager.ReportAttributes;
-using SearchEngine_TransferObjects.ReportObject;
 using ProteomicsTools.TransferObjects.BasicObjects;
 using ProteomicsTools.SpeclibCaching;
-using MessageLogger;
+using MessageLoggerNS;
 using ProteomicsTools.TransferObjects.Interfaces;
 
 namespace SearchEngine_TransferObjects.CachingObjects
 {
     //internally uses a List for memory efficiency
-    [ReportableClass("Precursor Report", "Precursor", typeof(Precursor), typeof(FragmentGroup), 0, "REPORT_ELUTIONGROUP_ICO", isExpanadable:true)]
+    [ReportableClass("Precursor Report", "Precursor", typeof(Precursor), typeof(FragmentGroup), 0, "REPORT_ELUTIONGROUP_ICO", true)]
     public class Precursor : APeptideFragmentStorageItem, IOwner, IEnumerable<FragmentGroup>, IReportable
     {
         private PrecursorMeta precursorMeta;

@@ -5,6 +5,10 @@ namespace PelbeRex.Stats
         /// <summary>
         /// Marks an entry as a decoy or a non-decoy.
         /// </summary>
-        Decoy, NoDecoy
+        Decoy, NoDecoy,
+        // The spellings of the search (009).
+        DECOY = Decoy,
+        TARGET = NoDecoy,
+        Target = NoDecoy
     }
 }

@@ -1,10 +1,6 @@
 using MessageLoggerNS;
-using SearchEngineProcessLayer.LibrarySearch.SearchEngine;
 using SearchEngineProcessLayer.Pipeline.CustomObserverMessages;
-using SearchEngineProcessLayer.ProteinFDR;
-using SearchEngineProcessLayer.RawFileAccess.Filtering;
 using SearchEngineProcessLayer.Searching;
-using SearchEngineProcessLayer.Searching.Modifications;
 using SearchEngineProcessLayer.Settings;
 using SearchEngine_TransferObjects;
 using System.Collections.Generic;

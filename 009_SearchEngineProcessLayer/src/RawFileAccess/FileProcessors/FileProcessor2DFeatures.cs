@@ -8,7 +8,6 @@ namespace SearchEngineProcessLayer.RawFileAccess.FileProcessors
     using SearchEngine_TransferObjects;
     using BGSRawAPI;
     using ProteomicsTools.MSAlgorithms;
-    using ProteomicsTools.LinearAlgebra;
     using SearchEngineProcessLayer.RawFileAccess.FileReaders;
 
     /// <summary>

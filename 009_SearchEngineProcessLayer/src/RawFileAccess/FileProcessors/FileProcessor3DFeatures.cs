@@ -6,20 +6,12 @@ using System.Linq;
 using BGSRawAPI;
 using CustomDataStructures;
 using ProteomicsTools.MSAlgorithms;
-using ProteomicsTools.MSUtils;
 using BrukerUtility;
 using PelbeRex.Stats;
 using SearchEngine_TransferObjects;
 
 
-using ModificationDesigner.Algorithm;
-using ModificationDesigner.Algorithm.Encodings;
 using MathNet.Numerics.LinearAlgebra.Double;
-using PropertiesManager;
-using FragmentationLib.Fragmentation;
-using FragmentationLib.Fragmentation.MoleculeObserverHandling;
-using MoleculeObserverHandling.Handler;
-using ProteomicsTools.ProteomicsFeatures;
 
 using System.IO;
 

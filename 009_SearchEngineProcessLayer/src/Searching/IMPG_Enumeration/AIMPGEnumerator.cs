@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProteomicsTools.Molecule;
-using ProteomicsTools.TransferObjects.Mass;
-using ProteomicsTools.TransferObjects.Molecule;
 using ProteomicsTools.TransferObjects.Digest;
 using SearchEngine_TransferObjects;
 using ProteomicsTools.TransferObjects.SearchEngine;
 using SearchEngineProcessLayer.SearchSpaceSpanning;
-using ProteomicsTools.SLibTransferObject;
 using ProteomicsTools.TransferObjects.SearchEngine.Modification;
 
 namespace SearchEngineProcessLayer.Searching.IMPG_Enumeration

@@ -1,5 +1,4 @@
 using ProteomicsTools.Molecule;
-using ProteomicsTools.TransferObjects.Molecule;
 using SearchEngine_TransferObjects;
 using SearchEngineProcessLayer.SearchSpaceSpanning;
 using System.Collections.Generic;

@@ -10,8 +10,6 @@ using SearchEngineProcessLayer.Settings;
 using ProteomicsTools.TransferObjects;
 using SearchEngine_TransferObjects;
 using SearchEngineProcessLayer.Pipeline.CustomObserverMessages;
-using SearchEngineProcessLayer.Reporting.ExperimentReports;
-using SearchEngine_TransferObjects.DataTables;
 
 namespace SearchEngineProcessLayer.Pipeline.PostProcesses.ExperimentPostProcesses
 {

@@ -3,20 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using SearchEngine_TransferObjects;
 using SearchEngine_TransferObjects.CachingObjects;
-using ProteomicsTools.Fragmentation.DataManagingRawData.RawFileManagerNS;
 using SearchEngineProcessLayer.Caching;
-using SearchEngine_TransferObjects.Statics;
 using ProteomicsTools.Data;
 using SearchEngineProcessLayer.Settings;
 using SearchEngineProcessLayer.FDRmethods;
 using static SearchEngineProcessLayer.Caching.StoreManager;
 using ObserverLib;
 using SearchEngineProcessLayer.Pipeline.CustomObserverMessages;
-using Statistics;
-using QualityControl.QCWriter.Serializables;
 using QualityControl.Enums;
 using MessageLoggerNS;
-using QualityControl.Tables;
 using QualityControl;
 using QualityControl.Utils;
 
@@ -114,7 +109,7 @@ namespace SearchEngineProcessLayer.Pipeline.PostProcesses.ExperimentPostProcesse
             List<PSMBucket> previouslyFDRCalculatedPSMBuckets = new List<PSMBucket>();
 
             //Load PSM objects for the first available bucket
-            int nrOfPSMs = LoadPSMObjects(superruns, search, orderedBuckets[0].Select(x => x.GetBucketID()).ToList());
+            int nrOfPSMs = LoadPSMObjects(superruns, search, orderedBuckets[0].Select(x => x.GetBucketID()).ToList(), false);
 
             //Do we have enough PSMs?
             if (nrOfPSMs < minNrOfPSMsInBucket)
@@ -125,7 +120,7 @@ namespace SearchEngineProcessLayer.Pipeline.PostProcesses.ExperimentPostProcesse
                 // over all loaded buckets together.
                 for (int i = 0; i < orderedBuckets.Count; i++)
                 {
-                    LoadPSMObjects(superruns, search, orderedBuckets[i].Select(x => x.GetBucketID()).ToList());
+                    LoadPSMObjects(superruns, search, orderedBuckets[i].Select(x => x.GetBucketID()).ToList(), false);
                     foreach (AStratificationStrategyObject AStratificationSrategyObject in orderedBuckets[i])
                     {
                         PSMsToFillIn.AddRange(GetPSMObjects(superruns, search, AStratificationSrategyObject.GetBucketID()));
@@ -158,7 +153,7 @@ namespace SearchEngineProcessLayer.Pipeline.PostProcesses.ExperimentPostProcesse
                     int previousBucketIndex = 0;
 
                     //Load PSM objects for the current bucket
-                    LoadPSMObjects(superruns, search, orderedBuckets[i].Select(x => x.GetBucketID()).ToList());
+                    LoadPSMObjects(superruns, search, orderedBuckets[i].Select(x => x.GetBucketID()).ToList(), false);
 
                     //Collect a sufficient amount of PSMs from different ranks and/or bucketings
                     int k = 0;

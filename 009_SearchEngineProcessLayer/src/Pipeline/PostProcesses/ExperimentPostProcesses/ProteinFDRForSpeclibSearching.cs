@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SearchEngine_TransferObjects.CachingObjects;
-using SearchEngine_TransferObjects.Settings;
 using System.IO.Compression;
 using Digestion;
 using SearchEngineProcessLayer.ProteinGrouping;

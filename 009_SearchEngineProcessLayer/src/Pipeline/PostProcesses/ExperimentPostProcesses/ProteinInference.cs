@@ -1,14 +1,8 @@
 using System.Collections.Generic;
-using SearchEngineProcessLayer.Pipeline.Pipelines;
 using SearchEngine_TransferObjects;
 using ObserverLib;
-using SearchEngine_TransferObjects.Settings;
-using Injection = SearchEngineProcessLayer.Caching.Injection;
-using ProteomicsTools.Fragmentation;
 using CustomDataStructures;
 using SearchEngine_TransferObjects.CachingObjects;
-using ProteomicsTools.Fragmentation.FragmentationFeature;
-using ProteomicsTools.Combinatorische;
 using Digestion;
 using MessageLoggerNS;
 using SearchEngineProcessLayer;
@@ -51,7 +45,7 @@ namespace SearchEngineProcessLayer.Pipeline.PostProcesses.ExperimentPostProcesse
             if (SearchEngineGlobalSettings.getInstance().getProteinFDRVersion() == ProteinFDRType.V2)
                 PerformProteinInference.DoProteinInferenceAndFillInPrecursor(exp.groupPrecursorsByStrippedSequence(false, true), fastas, DOs, true);
             else
-                PerformProteinInference.DoProteinInferenceAndFillInPrecursor(exp.groupPrecursorsByStrippedSequence(), fastas, DOs);
+                PerformProteinInference.DoProteinInferenceAndFillInPrecursor(exp.groupPrecursorsByStrippedSequence(false), fastas, DOs);
 
             //Measure execution time
             stopwatch.Stop();

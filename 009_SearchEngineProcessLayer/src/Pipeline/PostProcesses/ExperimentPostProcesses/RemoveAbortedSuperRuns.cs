@@ -1,17 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using SearchEngine_TransferObjects;
-using QualityControl.Tables;
 using QualityControl.QCWriter;
 using QualityControl.Enums;
 using ObserverLib;
 using QualityControl.Utils;
-using SearchEngine_TransferObjects.Settings;
 using SearchEngine_TransferObjects.CachingObjects;
 using ProteomicsTools.Data;
 using SearchEngineProcessLayer.Caching;
 using static SearchEngineProcessLayer.Caching.StoreManager;
-using ProteomicsTools.Fragmentation.DataManagingRawData.RawFileManagerNS;
 using MessageLoggerNS;
 
 namespace SearchEngineProcessLayer.Pipeline.PostProcesses.ExperimentPostProcesses

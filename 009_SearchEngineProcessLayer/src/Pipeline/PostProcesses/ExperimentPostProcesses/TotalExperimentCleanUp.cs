@@ -1,17 +1,13 @@
 using System.Collections.Generic;
 using SearchEngine_TransferObjects;
-using QualityControl.Tables;
 using QualityControl.QCWriter;
 using QualityControl.Enums;
 using ObserverLib;
 using QualityControl.Utils;
-using SearchEngine_TransferObjects.Settings;
 using SearchEngine_TransferObjects.CachingObjects;
 using ProteomicsTools.Data;
 using SearchEngineProcessLayer.Caching;
 using static SearchEngineProcessLayer.Caching.StoreManager;
-using ProteomicsTools.Fragmentation.DataManagingRawData.RawFileManagerNS;
-using ProteomicsTools.Fragmentation.FragmentationFeature;
 using EnvironmentVariables;
 
 namespace SearchEngineProcessLayer.Pipeline.PostProcesses.ExperimentPostProcesses

@@ -1,9 +1,7 @@
 using SearchEngine_TransferObjects;
 using ObserverLib;
 using SearchEngineProcessLayer.Pipeline;
-using SearchEngine_TransferObjects.SearchEngineParams;
 using ThermoUtility;
-using Genesis.AMSParamsMgr;
 
 namespace SearchEngineProcessLayer.Pipeline.PreProcesses.SuperRunPreProcesses
 {

@@ -10,7 +10,6 @@ using ProteomicsTools.TransferObjects.Digest;
 using EnvironmentVariables;
 using SearchEngineProcessLayer.SearchSpaceSpanning;
 using SearchEngine_TransferObjects;
-using Digestion.Modifications;
 
 namespace SearchEngineProcessLayer.Pipeline.PreProcesses.SuperRunPreProcesses
 {
