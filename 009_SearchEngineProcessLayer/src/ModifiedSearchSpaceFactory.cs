@@ -84,10 +84,11 @@ namespace SearchEngineProcessLayer {
                 List<string> siteStringList = new List<string>(mod.getSites().Keys);
                 for (int j = 0; j < siteStringList.Count; j++) {
                     // Only the first character of a site key is used, and it must be an upper-case
-                    // letter; anything outside 'A' to 'Z' gives an index out of range.
+                    // letter or the terminus "_"; anything else gives an index out of range.
                     int aaNatureOfLetter = (int)siteStringList[j][0] - 65;
-                    // Site "X" means any residue, so the index is added to all 26 letter slots.
-                    if (aaNatureOfLetter == 'X' - 65) // als siteStringList[j] == "X"
+                    // Site "X" means any residue, and so does the terminus site "_" of a terminal
+                    // modification, so the index is added to all 26 letter slots.
+                    if (aaNatureOfLetter == 'X' - 65 || siteStringList[j] == "_") // als siteStringList[j] == "X"
                     {
                         for (int k = 0; k < 26; k++) {
                             if (lookUpTable[k][positionType][typeNr] == null) {
@@ -119,7 +120,7 @@ namespace SearchEngineProcessLayer {
                     List<string> siteStringList = new List<string>(mod.getSites().Keys);
                     for (int j = 0; j < siteStringList.Count; j++) {
                         int aaNatureOfLetter = (int)siteStringList[j][0] - 65;
-                        if (aaNatureOfLetter == 'X' - 65) {
+                        if (aaNatureOfLetter == 'X' - 65 || siteStringList[j] == "_") {
                             for (int m = 0; m < 26; m++) {
                                 if (lookUpTable[m][positionType][1] == null) {
                                     lookUpTable[m][positionType][1] = new List<byte>();

@@ -208,7 +208,7 @@ namespace SearchEngine_GUI
             // For a directory "C:\data\batch1" the name is "batch1".
             if (directoryPath != null && directoryPath != "" && Directory.Exists(directoryPath))
             {
-                experimentName = directoryPath.Split('\\').LastOrDefault();
+                experimentName = Path.GetFileName(directoryPath);
             }
             else if (benchmark)
             {

@@ -101,9 +101,8 @@ namespace SearchEngineProcessLayer.Reporting
 
 
 
-                        // Keeps only the part after the last backslash; if there is no backslash
-                        // the full path stays.
-                        string rawFileName = superRun.rawFilePath.Substring(superRun.rawFilePath.LastIndexOf(@"\") + 1);
+                        // Keeps only the file name of the raw path.
+                        string rawFileName = System.IO.Path.GetFileName(superRun.rawFilePath);
                         psmString = rawFileName + "\t";
                         for (int i = 0; i< scanEventCollection.Count; i++)
                         {

@@ -42,10 +42,8 @@ namespace SearchEngineProcessLayer.RawFileAccess.FileReaders
 
         public string getPathWithFileName()
         {
-            // Takes the part of the raw path from its last backslash onward, so the result is the
-            // temp directory plus "\name". A path with no backslash makes Substring throw, because
-            // LastIndexOf returns -1.
-            return SearchEngineEnvironmentUtil.Util.getTempDir(expName) + this.rawPath.Substring(this.rawPath.LastIndexOf('\\'));
+            // The name of the raw folder, inside the experiment's temp folder.
+            return System.IO.Path.Combine(SearchEngineEnvironmentUtil.Util.getTempDir(expName), System.IO.Path.GetFileName(this.rawPath));
         }
 
         public void Close()

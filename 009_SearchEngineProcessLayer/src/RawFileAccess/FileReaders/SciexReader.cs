@@ -40,10 +40,8 @@ namespace SearchEngineProcessLayer.RawFileAccess.FileReaders {
 
 
         public string getPathWithFileName() {
-            // The substring starts at the last backslash found in the original path, so the result
-            // keeps that backslash and drops the ".wiff" extension; a path without a backslash
-            // makes LastIndexOf return -1 and Substring throw.
-            return Util.getTempDir(expName) + rawPath.Replace(".wiff", "").Substring(rawPath.LastIndexOf('\\'));
+            // The raw file's name without ".wiff", inside the experiment's temp folder.
+            return System.IO.Path.Combine(Util.getTempDir(expName), System.IO.Path.GetFileName(rawPath).Replace(".wiff", ""));
         }
 
         public void Close() {

@@ -34,9 +34,8 @@ namespace SearchEngineProcessLayer.RawFileAccess.FileReaders {
         }
 
         public string getPathWithFileName() {
-            // The substring keeps the last backslash of the original path and drops ".raw"; a path
-            // without a backslash makes Substring throw.
-            return Util.getTempDir(expName) + rawPath.Replace(".raw", "").Substring(rawPath.LastIndexOf('\\'));
+            // The raw file's name without ".raw", inside the experiment's temp folder.
+            return System.IO.Path.Combine(Util.getTempDir(expName), System.IO.Path.GetFileName(rawPath).Replace(".raw", ""));
         }
 
         public void Close() {

@@ -43,11 +43,11 @@ namespace SearchEngineProcessLayer.Pipeline.PreProcesses.SuperRunPreProcesses
             if (calibrationSearchSpace)
             {
                 // Calibration space is narrowed to at most one variable modification, and
-                // optionally to no digestion, which keeps it smaller than the main space.
+                // optionally to specific digestion, which keeps it smaller than the main space.
                 searchSettings.setMaxVarMods(1);
                 if (searchSettings.getSpecificityCalSearc())
                 {
-                    searchSettings.setDigestionMode(DigestionMode.NO);
+                    searchSettings.setDigestionMode(DigestionMode.FULLY_SPECIFIC);
                 }
             }
             // The ID is a hash of the effective settings and FASTA names, so runs with identical

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace Tests.Search
+{
+    /// <summary>
+    /// Writes a raw file in the text format of the raw-file reader stand-ins (README, "Raw-file
+    /// text format") for a list of peptides: data-dependent cycles of a profile survey scan with
+    /// the isotope envelopes of the cycle's precursors, then one centroided fragment scan per
+    /// precursor with the singly charged c and z ions that the search scores (009
+    /// InSilicoSpectrumBuilder), each with its first isotope.
+    /// </summary>
+    internal static class RawFileGenerator
+    {
+        public const double PROTON = 1.007276466812, ISOTOPE = 1.0033548378, WATER = 18.0105646837, AMMONIA = 17.026549101;
+
+        /// <summary>
+        /// Monoisotopic residue masses; C carries the fixed carbamidomethyl of the default settings.
+        /// </summary>
+        private static readonly Dictionary<char, double> RESIDUES = new Dictionary<char, double>
+        {
+            { 'G', 57.02146372 }, { 'A', 71.03711381 }, { 'S', 87.03202840 }, { 'P', 97.05276388 },
+            { 'V', 99.06841395 }, { 'T', 101.04767846 }, { 'C', 103.00918451 + 57.02146372 },
+            { 'L', 113.08406402 }, { 'I', 113.08406402 }, { 'N', 114.04292744 }, { 'D', 115.02694303 },
+            { 'Q', 128.05857751 }, { 'K', 128.09496302 }, { 'E', 129.04259309 }, { 'M', 131.04048463 },
+            { 'H', 137.05891186 }, { 'F', 147.06841395 }, { 'R', 156.10111103 }, { 'Y', 163.06332853 },
+            { 'W', 186.07931296 }
+        };
+
+        public static double peptideMass(string sequence)
+        {
+            return sequence.Sum(aa => RESIDUES[aa]) + WATER;
+        }
+
+        /// <summary>
+        /// c ions (prefix + NH3) and z ions (suffix + H2O - NH3) at charge 1, from 200 m/z up.
+        /// </summary>
+        public static List<double> fragmentMZs(string sequence)
+        {
+            List<double> mzs = new List<double>();
+            for (int i = 1; i < sequence.Length; i++)
+            {
+                double prefix = sequence.Substring(0, i).Sum(aa => RESIDUES[aa]);
+                double suffix = sequence.Substring(sequence.Length - i).Sum(aa => RESIDUES[aa]);
+                mzs.Add(prefix + AMMONIA + PROTON);
+                mzs.Add(suffix + WATER - AMMONIA + PROTON);
+            }
+            return mzs.Where(mz => mz >= 200).OrderBy(mz => mz).ToList();
+        }
+
+        private class Precursor
+        {
+            public double Mass;
+            public int Charge;
+            public string Sequence;
+            public bool Noise;
+            public double MZ { get { return Mass / Charge + PROTON; } }
+        }
+
+        /// <summary>
+        /// Every peptide is fragmented at charge 2 and 3 into all its ions. Each noise peptide is
+        /// fragmented once, at charge 2, into a third of its ions among as many random peaks, so
+        /// that a target or decoy sequence matches it weakly. The scans are mixed over the
+        /// gradient in cycles of up to five fragment scans.
+        /// </summary>
+        public static void write(string path, IEnumerable<string> peptides, IEnumerable<string> noisePeptides, int seed)
+        {
+            Random random = new Random(seed);
+            List<Precursor> precursors = new List<Precursor>();
+            foreach (string peptide in peptides)
+            {
+                foreach (int charge in new[] { 2, 3 })
+                {
+                    precursors.Add(new Precursor { Mass = peptideMass(peptide), Charge = charge, Sequence = peptide });
+                }
+            }
+            precursors.AddRange(noisePeptides.Select(peptide => new Precursor { Mass = peptideMass(peptide), Charge = 2, Sequence = peptide, Noise = true }));
+            precursors = precursors.Where(p => p.MZ > 360 && p.MZ < 1590).OrderBy(p => random.Next()).ToList();
+
+            StringBuilder text = new StringBuilder();
+            text.Append("instrument\tOrbitrap Exploris 480\nserial\tSN1001\ndate\t2024-03-01 09:30:00\nanalyzer\tOrbitrap\nmode\tDDA\n");
+            double rt = 0.5;
+            while (precursors.Count > 0)
+            {
+                // No other envelope of the cycle reaches into an isolation window.
+                List<Precursor> selected = new List<Precursor>();
+                foreach (Precursor precursor in precursors.ToList())
+                {
+                    if (selected.Count < 5 && selected.All(other => Math.Abs(other.MZ - precursor.MZ) > 3.5))
+                    {
+                        selected.Add(precursor);
+                        precursors.Remove(precursor);
+                    }
+                }
+                text.Append(line("scan", 1, rt, 0, 350, 1600));
+                foreach (double[] point in surveyProfile(selected))
+                {
+                    text.Append(line(point[0], point[1]));
+                }
+                foreach (Precursor precursor in selected)
+                {
+                    rt += 0.01;
+                    text.Append(line("scan", 2, rt, 1, precursor.MZ - 1, precursor.MZ + 1));
+                    List<double> fragments = fragmentMZs(precursor.Sequence);
+                    if (precursor.Noise)
+                    {
+                        fragments = fragments.Where(mz => random.Next(3) == 0).ToList();
+                        fragments.AddRange(Enumerable.Range(0, fragments.Count + 10).Select(i => 200 + random.NextDouble() * (precursor.Mass - 200)));
+                    }
+                    SortedDictionary<double, double> peaks = new SortedDictionary<double, double>();
+                    foreach (double mz in fragments)
+                    {
+                        double height = 2e4 + random.NextDouble() * 8e4;
+                        peaks[Math.Round(mz, 5)] = height;
+                        peaks[Math.Round(mz + ISOTOPE, 5)] = height * 0.4;
+                    }
+                    foreach (KeyValuePair<double, double> peak in peaks)
+                    {
+                        text.Append(line(peak.Key, peak.Value));
+                    }
+                }
+                rt += 0.05;
+            }
+            File.WriteAllText(path, text.ToString());
+        }
+
+        /// <summary>
+        /// Gaussian profile points every 0.002 m/z, resolution 60 000, of the first four isotopes
+        /// of each precursor.
+        /// </summary>
+        private static IEnumerable<double[]> surveyProfile(List<Precursor> precursors)
+        {
+            SortedDictionary<double, double> points = new SortedDictionary<double, double>();
+            foreach (Precursor precursor in precursors)
+            {
+                double lambda = precursor.Mass / 1800;
+                for (int k = 0; k < 4; k++)
+                {
+                    double mz = precursor.MZ + k * ISOTOPE / precursor.Charge;
+                    double height = 1e6 * Math.Exp(-lambda) * Math.Pow(lambda, k) / factorial(k);
+                    double sigma = mz / 60000 / 2.3548;
+                    for (double x = Math.Round(mz - 4 * sigma, 3); x <= mz + 4 * sigma; x = Math.Round(x + 0.002, 3))
+                    {
+                        double intensity;
+                        points.TryGetValue(x, out intensity);
+                        points[x] = intensity + height * Math.Exp(-(x - mz) * (x - mz) / (2 * sigma * sigma));
+                    }
+                }
+            }
+            return points.Where(p => p.Value > 10).Select(p => new[] { p.Key, p.Value });
+        }
+
+        private static double factorial(int k)
+        {
+            return k <= 1 ? 1 : k * factorial(k - 1);
+        }
+
+        private static string line(params object[] values)
+        {
+            return string.Join("\t", values.Select(v => Convert.ToString(v is double ? Math.Round((double)v, 5) : v, CultureInfo.InvariantCulture))) + "\n";
+        }
+    }
+}

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using Digestion.Enzyme;
+using EnvironmentVariables;
+using MessageLoggerNS;
+using ProteomicsTools.Parser.Fasta;
+using ProteomicsTools.TransferObjects;
+using ProteomicsTools.TransferObjects.Parsing;
+using ProteomicsTools.TransferObjects.SearchEngine;
+using SearchEngine_GUI;
+using SearchEngineProcessLayer.Settings;
+using Xunit;
+using Util = SearchEngineEnvironmentUtil.Util;
+
+namespace Tests.Search
+{
+    /// <summary>
+    /// The batch search (011 SearchEngineBatchStarter, 009 MainPipeline) from a FASTA, an analysis
+    /// profile and a raw file to its reports. The program's folders lie under the user's
+    /// application data; temp and output are pointed at a test folder, and the files the test
+    /// adds elsewhere are removed again.
+    /// </summary>
+    public class SearchPipelineTests : IDisposable
+    {
+        private readonly string folder = Path.Combine(Path.GetTempPath(), "SearchPipelineTests_" + Guid.NewGuid().ToString("N"));
+        private readonly List<string> createdFiles = new List<string>();
+
+        public SearchPipelineTests()
+        {
+            Directory.CreateDirectory(folder);
+        }
+
+        public void Dispose()
+        {
+            Util.setTempDir(null);
+            Util.setOutputDir(null);
+            Util.setKitOutputDir(null);
+            foreach (string file in createdFiles.Where(File.Exists))
+            {
+                File.Delete(file);
+            }
+            Directory.Delete(folder, true);
+        }
+
+        /// <summary>
+        /// Random tryptic peptides (no C, M, K, R, P inside), 8 per protein; each protein starts
+        /// with M.
+        /// </summary>
+        private static List<List<string>> makeProteins(int count, Random random)
+        {
+            const string residues = "ADEFGHILNQSTVWY";
+            List<List<string>> proteins = new List<List<string>>();
+            for (int p = 0; p < count; p++)
+            {
+                List<string> peptides = new List<string>();
+                for (int i = 0; i < 8; i++)
+                {
+                    int length = 7 + random.Next(7);
+                    string peptide = new string(Enumerable.Range(0, length).Select(x => residues[random.Next(residues.Length)]).ToArray());
+                    peptides.Add(peptide + (random.Next(2) == 0 ? "K" : "R"));
+                }
+                proteins.Add(peptides);
+            }
+            return proteins;
+        }
+
+        private static IEnumerable<string> tryptic(string protein)
+        {
+            return System.Text.RegularExpressions.Regex.Split(protein, "(?<=[KR])").Where(peptide => peptide.Length >= 7);
+        }
+
+        /// <summary>
+        /// What Program.Main does before handing the arguments on: the managed FASTA databases and
+        /// the default modifications file from the embedded resource.
+        /// </summary>
+        private void startLikeProgram()
+        {
+            Util.setTempDir(Path.Combine(folder, "temp"));
+            Util.setOutputDir(Path.Combine(folder, "output"));
+            Util.setKitOutputDir(Path.Combine(folder, "kits"));
+            FASTADBManager.buildInstance(Util.getManagedFastaPath(), Util.getFastaRuleDBPath());
+            MessageLogger.getInstance().addObserver(new ConsoleLogger(ErrorLevel.Debug, 1));
+            string modificationsPath = Util.getModificationsXMLPath();
+            if (!File.Exists(modificationsPath))
+            {
+                byte[] modifications = (byte[])new ResourceManager("SearchEngine_GUI.Properties.Resources", typeof(SearchEngineBatchStarter).Assembly).GetObject("modifications");
+                FileUtil.ToFile(modifications, modificationsPath);
+                createdFiles.Add(modificationsPath);
+                if (!File.Exists(Util.getModificationsRepositoryPath()))
+                {
+                    createdFiles.Add(Util.getModificationsRepositoryPath());
+                }
+            }
+        }
+
+        [Fact]
+        public void BatchSearchReportsThePeptidesOfTheRawFile()
+        {
+            startLikeProgram();
+            Random random = new Random(7);
+            List<List<string>> proteins = makeProteins(4, random);
+
+            // The FASTA is imported into a managed database, as the Protein Databases page does.
+            string fastaText = Path.Combine(folder, "test.fasta");
+            File.WriteAllText(fastaText, string.Concat(proteins.Select((peptides, i) =>
+                ">sp|P0000" + (i + 1) + "|PROT" + (i + 1) + "_TEST Test protein " + (i + 1) + "\nM" + string.Concat(peptides) + "\n")));
+            ManagedFASTAFile fasta = ManagedFASTAFile.fromTextFile(fastaText);
+            fasta.ParsingRule = new FASTAParsingRule(KeywordMightyEnumMap.PROTEINID, new Dictionary<string, string>
+            {
+                { KeywordMightyEnumMap.PROTEINID, @"^>?[^|\s]+\|([^|\s]+)\|" }
+            });
+            fasta.Name = "test";
+            fasta.saveAs(Path.Combine(folder, "test"));
+            string managedFasta = Path.Combine(folder, "test" + ManagedFASTAFile.FASTAFILEEXTENSION);
+
+            // The default analysis settings, saved as a profile by the settings code.
+            EnzymeManager.buildInstance(Util.getDataDirPath());
+            string profile = Path.Combine(folder, "analysis.prop");
+            SearchEngineAnalysisSettings.getNewInstance().saveAs(profile);
+
+            // Peptides 2 to 6 of three proteins are in the raw file. The other peptides of the
+            // database and the peptides of its decoys (made as the search makes them) are the
+            // noise.
+            List<string> present = proteins.Take(3).SelectMany(peptides => peptides.Skip(1).Take(5)).ToList();
+            DecoyGenerator decoyGenerator = new DecoyGenerator("KR".ToCharArray());
+            List<string> noise = proteins.SelectMany(peptides => peptides).Except(present)
+                .Concat(proteins.SelectMany(peptides => tryptic(decoyGenerator.GenerateDecoyProtein("M" + string.Concat(peptides))))).ToList();
+            string raw = Path.Combine(folder, "run1.raw");
+            RawFileGenerator.write(raw, present, noise, 11);
+
+            Assert.True(SearchEngineBatchStarter.runPipeline(new[] { "-f", managedFasta, "-s", profile, "-r", raw }));
+
+            string report = Directory.GetFiles(Util.getOutputDir(), "Basic experiment report.txt", SearchOption.AllDirectories).Single();
+            string[] rows = File.ReadAllLines(report);
+            int sequenceColumn = Array.IndexOf(rows[0].Split('\t'), "Sequence");
+            HashSet<string> reported = new HashSet<string>(rows.Skip(1).Select(row => row.Split('\t')[sequenceColumn]));
+            // The true peptides score far above the noise; the noise, as many decoy as target
+            // matches, stays outside the PSM FDR.
+            Assert.Equal(present.OrderBy(x => x), reported.OrderBy(x => x));
+        }
+    }
+}
