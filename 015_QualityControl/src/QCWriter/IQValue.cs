@@ -10,12 +10,17 @@ namespace QualityControl.QCWriter
         Meta,
         Simple,
         Serializable,
+
+        /// <summary>
+        /// The kind the search engine's run (017 SuperRun) names for its identification counts;
+        /// written like Simple.
+        /// </summary>
+        ProgenesisIdentification,
         // The spellings of the library data model (005) for a simple value.
         Single = Simple,
         Decimal = Simple,
         Local = Simple,
-        DOUBLE = Simple,
-        ProgenesisIdentification = Simple // TEMPORARY until issue 14 lands
+        DOUBLE = Simple
     }
 
     /// <summary>
