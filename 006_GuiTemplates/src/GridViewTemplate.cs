@@ -48,5 +48,13 @@ namespace GuiTemplates
         {
             this.EnableFiltering = true;
         }
+
+        /// <summary>
+        /// Lets the user edit the cells of the rows.
+        /// </summary>
+        public void enableRowEditing()
+        {
+            this.MasterTemplate.AllowEditRow = true;
+        }
     }
 }

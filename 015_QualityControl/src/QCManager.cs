@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace QualityControl
@@ -52,15 +53,9 @@ namespace QualityControl
             repository = qcRepository;
             this.qcEnumType = qcEnumType;
 
-            // Enum values are kept in declaration order so parseEnumInt can index them by
-            // position.
-            enumValues = new Enum[Enum.GetValues(qcEnumType).Length];
-            int i = 0;
-            foreach (var e in Enum.GetValues(qcEnumType))
-            {
-                var q = (Enum)e;
-                enumValues[i++] = q;
-            }
+            // Enum values are kept in value order so parseEnumInt can index them by position;
+            // aliases share a value and are kept once.
+            enumValues = Enum.GetValues(qcEnumType).Cast<Enum>().Distinct().ToArray();
 
             this.qcPanelStore = qcPanelStore;
 

@@ -34,5 +34,13 @@ namespace DataImportGridNS
             }
             return null;
         }
+
+        /// <summary>
+        /// The known names, each standing for its synonyms.
+        /// </summary>
+        public string[] getDefaultKeywords()
+        {
+            return keywords;
+        }
     }
 }

@@ -308,5 +308,18 @@ namespace EnvironmentVariables
                 list[j] = tmp;
             }
         }
+
+        /// <summary>
+        /// The values as doubles, e.g. for charts that plot double arrays.
+        /// </summary>
+        public static double[] convertFloatsToDoubles(float[] values)
+        {
+            double[] doubles = new double[values.Length];
+            for (int i = 0; i < values.Length; i++)
+            {
+                doubles[i] = values[i];
+            }
+            return doubles;
+        }
     }
 }

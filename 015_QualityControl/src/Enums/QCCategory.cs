@@ -35,7 +35,12 @@ namespace QualityControl.Enums
         DDAAdvanced,
 
         [EnumPropertyDisplayName("Sample", "")]
-        Sample
+        Sample,
+
+        [EnumPropertyDisplayName("Search", "")]
+        search,
+
+        generic = General
 
     }
 }

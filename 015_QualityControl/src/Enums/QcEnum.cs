@@ -5,7 +5,8 @@ namespace QualityControl.Enums
 
     /// <summary>
     /// All quality metrics. The members have no explicit values, so inserting or reordering members
-    /// shifts the integer value of every member after them.
+    /// shifts the integer value of every member after them. QC files store these values, so new
+    /// members are added after the last one and other spellings are aliases (at the end).
     /// </summary>
     public enum QcEnum
     {
@@ -322,7 +323,67 @@ namespace QualityControl.Enums
         /// the other members do not change.
         /// </summary>
         [DepricatedQCKey("EG_isIdentifiedReference", typeof(QcEnum))]
-        EG_IsIdentifiedEndogenous
+        EG_IsIdentifiedEndogenous,
+
+        /// <summary>
+        /// Keys of the search engine's dashboard that no value is written for yet: the PSM charge
+        /// profile's key and the charges 6 to 8. New members go here, after all stored values.
+        /// </summary>
+        [EnumPropertyDisplayName("PSM Charge", "")]
+        PSM_Charge,
+
+        [EnumPropertyDisplayName("PSM Charge 6", "")]
+        PSM_Charge_6,
+
+        [EnumPropertyDisplayName("PSM Charge 7", "")]
+        PSM_Charge_7,
+
+        [EnumPropertyDisplayName("PSM Charge 8", "")]
+        PSM_Charge_8,
+
+        /// <summary>
+        /// The search engine's dashboard names for the values its runs write (the ids of their
+        /// QcValue attributes): aliases of those members, so they add no value of their own.
+        /// </summary>
+        MS1 = MsCount,
+        MS2 = MsMsCount,
+        Gradient_Length = R_GradientLength,
+        MS1_Events_5_Minutes = R_RTQ1MS1,
+        MS1_Events_10_Minutes = R_RTQ2MS1,
+        MS1_Events_20_Minutes = R_RTQ3MS1,
+        MS1_Events_30_Minutes = R_RTQ4MS1,
+        MS2_Events_5_Minutes = R_RTQ1MS2,
+        MS2_Events_10_Minutes = R_RTQ2MS2,
+        MS2_Events_20_Minutes = R_RTQ3MS2,
+        MS2_Events_30_Minutes = R_RTQ4MS2,
+        MS1_Max_Scan_Freq = R_MaxFreqMS1,
+        MS2_Max_Scan_Freq = R_MaxFreqMS2,
+        RT = R_TIC_RTs,
+        Intensity = R_TIC_Intensities,
+        TIC_Minute005 = R_AucTICQ1,
+        TIC_Minute010 = R_AucTICQ2,
+        TIC_Minute020 = R_AucTICQ3,
+        TIC_Minute030 = R_AucTICQ4,
+        TIC_Ratio_Minute005 = R_TICRatioQ2,
+        TIC_Ratio_Minute010 = R_TICRatioQ3,
+        TIC_Ratio_Minute020 = R_TICRatioQ4,
+        TIC_Change_Ratio_Minute005 = R_TICChangeRatioQ2,
+        TIC_Change_Ratio_Minute010 = R_TICChangeRatioQ3,
+        TIC_Change_Ratio_Minute020 = R_TICChangeRatioQ4,
+        MS1_Density_Median_5min = R_MS1DensityQ1,
+        MS1_Density_Median_10min = R_MS1DensityQ2,
+        MS1_Density_Median_20min = R_MS1DensityQ3,
+        MS2_Density_Median_5min = R_MS2DensityQ1,
+        MS2_Density_Median_10min = R_MS2DensityQ2,
+        MS2_Density_Median_20min = R_MS2DensityQ3,
+        PSM_Charge_2 = R_MS2_PRECZ_2,
+        PSM_Charge_3 = R_MS2_PRECZ_3,
+        PSM_Charge_4 = R_MS2_PRECZ_4,
+        PSM_Charge_5 = R_MS2_PRECZ_5,
+        PSM_Charge_higher = R_MS2_PRECZ_MORE,
+        MS2_Total_Fragment_Intensity = TotalFragmentIntensity,
+        Identification_ID = R_AssayIds,
+        Peptide_ID = R_PeptideIds
     }
 
 

@@ -5,6 +5,7 @@ using ProteomicsTools.Data;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using TransitionMeasurement = ProteomicsTools.Data.TransitionMeasurement;
 
 namespace QualityControl.GUI
 {

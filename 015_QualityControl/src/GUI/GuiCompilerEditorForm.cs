@@ -1,4 +1,3 @@
-using QualityControl.QCKitPeptidesUtil;
 using System;
 using System.Collections.Generic;
 using Telerik.WinControls.UI;

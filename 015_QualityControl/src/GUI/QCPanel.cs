@@ -19,7 +19,6 @@ using ReportableInterface.Export;
 using System.Collections;
 using MessageLoggerNS;
 using Telerik.WinControls;
-using DataImportGrid;
 using QualityControl.QCWriter.Text;
 using QualityControl.GUI.PlotElements;
 using GuiTemplates.GenericTreeFiltering.Filtering;
@@ -190,7 +189,7 @@ namespace QualityControl.GUI
             addQCPanelLink.Click += addQCPanelLink_Click;
 
             // Category images are indexed by category, so their order has to match the categories;
-            // the software icon fills two of the positions.
+            // the software icon fills three of the positions.
             QCGroupNode.categoryImages = new Image[] {
                 Properties.Resources.SP_ICO.ToBitmap(),
                 Properties.Resources.LC_ICO.ToBitmap(),
@@ -199,6 +198,8 @@ namespace QualityControl.GUI
                 softwareIco,
                 Properties.Resources.IRT_ICO.ToBitmap(),
                 Properties.Resources.EI_ICO.ToBitmap(),
+                Properties.Resources.SP_ICO.ToBitmap(),
+                softwareIco,
                 Properties.Resources.SP_ICO.ToBitmap(),
                 softwareIco,
             };
@@ -242,6 +243,7 @@ namespace QualityControl.GUI
             // In panel-free mode the history filter accepts every panel and the panel list is
             // hidden.
             if (allowPanelFreeQc) {
+                PanelIndependentQC = true;
                 setQCPanelHistoryFilter(null);
                 panelListSplitPanel.Collapsed = true;
             }
@@ -814,9 +816,7 @@ namespace QualityControl.GUI
         /// </summary>
         private void reportBuilder_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             if (base.InvokeRequired) {
-                // This marshals to qcBuilder_RunWorkerCompleted, not to
-                // reportBuilder_RunWorkerCompleted.
-                Invoke(new Action<object, RunWorkerCompletedEventArgs>(qcBuilder_RunWorkerCompleted), sender, e);
+                Invoke(new Action<object, RunWorkerCompletedEventArgs>(reportBuilder_RunWorkerCompleted), sender, e);
                 return;
             }
             QCBackgroundWorker worker = sender as QCBackgroundWorker;
@@ -887,6 +887,9 @@ namespace QualityControl.GUI
                 if (peptideSelection != null)
                     assays = qcReader.getQcAssayEntriesWithMissingValues(file.File, new HashSet<string>(peptideSelection.Keys));
                 else assays = qcReader.getQcAssayEntriesWithMissingValues(file.File, null);
+                // A run without assay entries gets one row of its run values.
+                if (assays.Count == 0)
+                    assays.Add(new QCAssay(""));
 
                 Dictionary<string, string> customValues = new Dictionary<string, string>();
 
@@ -1063,8 +1066,8 @@ namespace QualityControl.GUI
             QCGroupNode.Reset();
 
             // Old plots are disposed here, but lastPlots keeps referring to them until the caller
-            // clears the list.
-            foreach (AQCPlot plot in lastPlots)
+            // clears the list. Plots of the compiler being built are shown again and stay.
+            foreach (AQCPlot plot in lastPlots.Except(compiler.GuiDescription.Values.SelectMany(keys => keys.Values).SelectMany(plots => plots)))
                 plot.Dispose();
 
             // The selection path is saved before the tree is cleared, so the same metric can be

@@ -9,7 +9,17 @@ namespace QualityControl.QCWriter
     {
         Meta,
         Simple,
-        Serializable
+        Serializable,
+
+        /// <summary>
+        /// The kinds the data objects of the search engine and the library generation name for
+        /// their simple values; written like Simple.
+        /// </summary>
+        ProgenesisIdentification,
+        Single,
+        Decimal,
+        Local,
+        DOUBLE
     }
 
     /// <summary>

@@ -12,7 +12,7 @@ namespace QualityControl.QCWriter
         private List<ReportableAttribute> metaAttributes = new List<ReportableAttribute>();
         private List<ReportableAttribute> valueAttributes = new List<ReportableAttribute>();
 
-        public QcClass(string qcName, Type sType, Type cType)
+        public QcClass(string qcName, Type sType, Type cType = null)
         {
             QcName = qcName;
             Source = sType;

@@ -7,8 +7,10 @@ namespace QualityControl.QCWriter
     using QualityControl.QCWriter.Xml;
     using ReportableInterface;
     using System;
+    using System.Collections;
     using System.Collections.Generic;
     using System.IO;
+    using System.Linq;
 
     public class QcWriter
     {
@@ -34,8 +36,8 @@ namespace QualityControl.QCWriter
 
         /// <summary>
         /// Writes to a temp file first and renames it only on success, so a partly written file
-        /// never carries the final extension. It always returns false and rethrows on error after
-        /// deleting the temp file.
+        /// never carries the final extension. It returns true once the file is saved and rethrows
+        /// on error after deleting the temp file.
         /// </summary>
         public bool saveQcData(object root, string fileName, string runName, MethodType telvotroMethodType, string userTag, DateTime acquisitionDate, Type qcEnum, string experimentName)
         {
@@ -118,7 +120,7 @@ namespace QualityControl.QCWriter
                 throw e;
             }
 
-            return false;
+            return true;
         }
 
         private string finalize(string file, bool encrypt)
@@ -232,8 +234,8 @@ namespace QualityControl.QCWriter
         {
             string values = null;
             // Enum names are joined with '|'. For example, A, B and C become "A|B|C". An empty
-            // enum writes a null value.
-            string[] strs = Enum.GetNames(qcEnum);
+            // enum writes a null value. Position i names value i, so aliases are left out.
+            string[] strs = Enum.GetValues(qcEnum).Cast<Enum>().Distinct().Select(e => e.ToString()).ToArray();
             for (int i = 0; i < strs.Length; i++)
             {
                 if (values == null)
@@ -270,7 +272,9 @@ namespace QualityControl.QCWriter
             {
                 writer.openNewElement(QCXMLTags.VALUE_TAG_ELEMENT_NAME);
                 writer.writeAttribute(QCXMLTags.VALUE_TAG_ID_ATTRIBUTE, pair.Key.ToString());
-                writer.writeValue(pair.Value.ToString());
+                // A collection value is written as its items joined with '|', the way QCReader
+                // reads nested values.
+                writer.writeValue(pair.Value is IEnumerable && !(pair.Value is string) ? String.Join("|", ((IEnumerable)pair.Value).Cast<object>()) : pair.Value.ToString());
                 writer.closeCurrentElement();
             }
         }

@@ -11,6 +11,7 @@ using Telerik.WinControls.Data;
 using System.Runtime.CompilerServices;
 using QualityControl.QcPanels;
 using QualityControl.QCReaderNS;
+using Label = System.Windows.Forms.Label;
 
 
 namespace QualityControl.GUI.PlotElements
@@ -277,9 +278,9 @@ namespace QualityControl.GUI.PlotElements
                     // becomes visible.
                     foreach (Control c in chartMainPanel.Controls)
                     {
-                        if (c is ChartLib.Elements.GenericBGSChartPanel)
+                        if (c is ChartLib.Elements.GenericTELVOTROChartPanel)
                         {
-                            (c as ChartLib.Elements.GenericBGSChartPanel).resetAxis();
+                            (c as ChartLib.Elements.GenericTELVOTROChartPanel).resetAxis();
                             break;
                         }
                     }

@@ -103,18 +103,19 @@ namespace QualityControl.GUI.PlotElements
                 string usertag = runData.Tag;
                 usertag = usertag == null ? "" : usertag;
                 SimpleTextInputForm f = QCPanel.getUserTagInputForm(usertag, this.FindForm().Icon);
-                f.ShowDialog();
-                // The dialog result is not checked; whatever text the form returns is stored.
-                usertag = f.getUserInputText();
-                f.Dispose();
-                runData.Tag = usertag;
-                // The tag is written to the run file as well as the cached entry, then the plot is
-                // rebuilt to show it.
-                var updater = new QualityControl.QcUpdater.QcUpdater(fileName);
-                updater.updateUserTag(usertag);
-                updater.close();
+                if (f.ShowDialog() == DialogResult.OK)
+                {
+                    usertag = f.getUserInputText();
+                    runData.Tag = usertag;
+                    // The tag is written to the run file as well as the cached entry, then the
+                    // plot is rebuilt to show it.
+                    var updater = new QualityControl.QcUpdater.QcUpdater(fileName);
+                    updater.updateUserTag(usertag);
+                    updater.close();
 
-                RefreshPlot();
+                    RefreshPlot();
+                }
+                f.Dispose();
             }
         }
 

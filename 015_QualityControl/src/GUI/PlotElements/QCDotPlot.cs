@@ -1,5 +1,6 @@
 using ChartLib;
 using ChartLib.Elements;
+using ChartLib.Lib.Enums;
 using QualityControl.QCReaderNS;
 using QualityControl.QcPanels;
 using System;

@@ -22,7 +22,7 @@ namespace QualityControl.GUI.PlotElements
         public QCIRTPeptidesLinePlot(Enum yValue, 
             string yLabel, 
             bool normalize = false, 
-            bool logScale = false, DataModes.DataMode[] supportedDataModes = null,
+            bool logScale = false, DataMode[] supportedDataModes = null,
             PlotFilter.PlotQcAssayValueFilter[] variableFilters = null,
             Dictionary<string, string> kitMetaFilter = null) : base(yValue, yLabel, normalize, logScale, supportedDataModes, variableFilters, kitMetaFilter) { }
         #endregion

@@ -136,7 +136,7 @@ namespace QualityControl.GUI.PlotElements
             }
         }
 
-        public DataModes.DataMode[] DataModes
+        public DataMode[] DataModes
         {
             get
             {
@@ -145,20 +145,20 @@ namespace QualityControl.GUI.PlotElements
                     string dataModes = dic[SerializationKeys.DataMode];
                     string[] modes = dataModes.Split(SEPERATOR);
 
-                    DataModes.DataMode[] definedModes = new DataModes.DataMode[modes.Length];
+                    DataMode[] definedModes = new DataMode[modes.Length];
 
                     for (int i = 0; i < modes.Length; i++)
                     {
                         // Modes are stored as integer values, so renumbering the DataMode enum
                         // changes what saved codes mean.
-                        definedModes[i] = (DataModes.DataMode)int.Parse(modes[i]);
+                        definedModes[i] = (DataMode)int.Parse(modes[i]);
                     }
                     return definedModes;
                 }
                 else
                 {
                     // A code without data modes defaults to MEDIAN alone.
-                    return new DataModes.DataMode[] { (DataModes.DataMode)Enum.Parse(typeof(DataModes.DataMode), "MEDIAN") };
+                    return new DataMode[] { (DataMode)Enum.Parse(typeof(DataMode), "MEDIAN") };
                 }
             }
             set
@@ -167,7 +167,7 @@ namespace QualityControl.GUI.PlotElements
                 {
                     string code = "";
                     string sep = "";
-                    foreach (DataModes.DataMode mode in value)
+                    foreach (DataMode mode in value)
                     {
                         code += sep + ((int)mode).ToString();
                         sep = SEPERATOR.ToString();

@@ -1,6 +1,8 @@
 using PelbeRex;
 using ChartLib;
 using ChartLib.Elements;
+using ChartLib.XYScatter;
+using ChartLib.Lib.Enums;
 using QualityControl.Enums;
 using QualityControl.GUI.PlotElements.PlotFilter;
 using QualityControl.QCReaderNS;
@@ -75,7 +77,7 @@ namespace QualityControl.GUI.PlotElements
         }
 
 
-        public QCRunBasedLinePlot(Enum[] yValues, string yLabel,
+        public QCRunBasedLinePlot(Enum[] yValues, string yLabel = "",
             string plotTitle = "",
             bool normalize = false,
             bool logScale = false,
@@ -227,8 +229,8 @@ namespace QualityControl.GUI.PlotElements
                 }
                 else
                 {
-                    chart.setZoom(Math.Max(1 - regularOffset, 0), qcRuns.Length + regularOffset);
-                    chart.DefaultZoomLevel = new GenericTELVOTROChartPanel.ZoomSetting(Math.Max(1 - regularOffset, 0), qcRuns.Length + regularOffset);
+                    chart.setZoom(Math.Max(1 - regularOffset, 0), qcRuns.Length + regularOffset, null, null);
+                    chart.DefaultZoomLevel = new GenericTELVOTROChartPanel.ZoomSetting(Math.Max(1 - regularOffset, 0), qcRuns.Length + regularOffset, null, null);
                 }
             }
             else

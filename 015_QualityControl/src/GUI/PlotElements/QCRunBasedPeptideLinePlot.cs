@@ -22,7 +22,7 @@ namespace QualityControl.GUI.PlotElements
         public QCRunBasedPeptideLinePlot(Enum yValue, string yLabel, 
             bool normalize = false, 
             bool logScale = false, 
-            DataModes.DataMode[] supportedDataModes = null,
+            DataMode[] supportedDataModes = null,
             PlotFilter.PlotQcAssayValueFilter[] variableFilters = null,
             Dictionary<string, string> kitMetaFilter = null) : base(new Enum[] { yValue }, yLabel, "", normalize, logScale, true, supportedDataModes, variableFilters, kitMetaFilter) { }
         #endregion
@@ -229,8 +229,8 @@ namespace QualityControl.GUI.PlotElements
             {
                 chart.GraphPane.XAxis.Type = ZedGraph.AxisType.Linear;
                 double offset = (double)qcRuns.Length * 0.01;
-                chart.setZoom(Math.Max(1 - offset, 0), qcRuns.Length + offset);
-                chart.DefaultZoomLevel = new GenericTELVOTROChartPanel.ZoomSetting(Math.Max(1 - offset, 0), qcRuns.Length + offset);
+                chart.setZoom(Math.Max(1 - offset, 0), qcRuns.Length + offset, null, null);
+                chart.DefaultZoomLevel = new GenericTELVOTROChartPanel.ZoomSetting(Math.Max(1 - offset, 0), qcRuns.Length + offset, null, null);
             }
             else
             {

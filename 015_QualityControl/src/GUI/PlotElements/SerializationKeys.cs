@@ -1,5 +1,4 @@
 using QualityControl.GUI.PlotElements.PlotFilter;
-using QualityControl.Dtos;
 using QualityControl.QCWriter;
 
 

@@ -198,7 +198,7 @@ namespace QualityControl.GUI.QCFileSystemNodes {
                         Method = rMeta.Method;
 
                         //extract the couple of qcAssays
-                        List<QCAssay> qcAssays = reader.getQCAssayEntries(Path);
+                        List<QCAssay> qcAssays = reader.getQCAssayEntries(Path, null);
                         List<QCManager.QCPanelFile> qcPanels = QCManager.getInstance().getAllQCPanels();
 
                         HashSet<string> peptideIdsMeasured = new HashSet<string>();

@@ -105,9 +105,8 @@ namespace QualityControl.GUI.QCFileSystemNodes
                 }
 
                 entryNode = monitoredNodes[path];
-                // The node returned below is the one from the base class, not the cached entry
-                // that gets the panel filter here.
                 entryNode.setSelectedQCPanel(this.lastSelectedPanel);
+                node = entryNode;
             }
             return node;
         }

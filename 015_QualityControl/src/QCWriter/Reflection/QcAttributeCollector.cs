@@ -7,6 +7,7 @@ namespace QualityControl.QCWriter.Reflection
     using CustomDataStructures;
     using ReportableInterface;
     using ReportManager.Reporting;
+    using EnvironmentVariables;
 
     /// <summary>
     /// Finds QcClass attributes on types in the root object's assembly and arranges them by their

@@ -40,7 +40,7 @@ namespace QualityControl.GUI.PlotElements.PlotFilter
 
         public override bool filter(float value)
         {
-            if (filterOption == FilterOption.EQ)
+            if (filterOption == FilterOption.EQU)
             {
                 // Exact float equality, so values that differ by rounding do not match.
                 return value.Equals(threshold);
