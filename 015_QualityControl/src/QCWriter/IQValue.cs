@@ -10,6 +10,12 @@ namespace QualityControl.QCWriter
         Meta,
         Simple,
         Serializable,
+
+        /// <summary>
+        /// The kind the search engine's run (017 SuperRun) names for its identification counts;
+        /// written like Simple.
+        /// </summary>
+        ProgenesisIdentification,
         // The spellings of the library data model (005) for a simple value.
         Single = Simple,
         Decimal = Simple,
