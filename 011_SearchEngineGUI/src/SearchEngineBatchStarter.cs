@@ -3,6 +3,7 @@ using ModificationDesigner;
 using ProcessLayer.AnalysisProperties;
 using PropertiesManagerNS;
 using ProteomicsTools.TransferObjects;
+using QualityControl;
 using SearchEngine_TransferObjects;
 using SearchEngineEnvironmentUtil;
 using SearchEngineProcessLayer.Pipeline;
@@ -168,6 +169,9 @@ namespace SearchEngine_GUI
             StreamReader modificationReader = Util.getModificationReader();
             String modificationsRepository = Util.getModificationsRepositoryPath();
             ModificationManager.buildInstance(modificationsRepository, modificationReader);
+            // The QC manager that the GUI's QC page builds; SaveQCData writes the runs' QC files
+            // through it.
+            QCManager.buildInstance(Util.getDefaultQCRepositoryPath(), typeof(QualityControl.Enums.QcEnum), Util.getPanelsDirPath());
             SearchEngineAnalysisSettings settings = (SearchEngineAnalysisSettings)AbstractPropertiesProfile.load(settingsPath);
 
             List<SuperRun> runs = new List<SuperRun>();

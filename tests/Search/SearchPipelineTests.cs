@@ -6,6 +6,7 @@ using System.Resources;
 using Digestion.Enzyme;
 using EnvironmentVariables;
 using MessageLoggerNS;
+using ModificationDesigner;
 using ProteomicsTools.Parser.Fasta;
 using ProteomicsTools.TransferObjects;
 using ProteomicsTools.TransferObjects.Parsing;
@@ -21,12 +22,17 @@ namespace Tests.Search
     /// The batch search (011 SearchEngineBatchStarter, 009 MainPipeline) from a FASTA, an analysis
     /// profile and a raw file to its reports. The program's folders lie under the user's
     /// application data; temp and output are pointed at a test folder, and the files the test
-    /// adds elsewhere are removed again.
+    /// adds elsewhere are removed again. The search works on the program's singletons and all
+    /// cores, so it runs alone.
     /// </summary>
+    [Collection("Search pipeline")]
     public class SearchPipelineTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "SearchPipelineTests_" + Guid.NewGuid().ToString("N"));
         private readonly List<string> createdFiles = new List<string>();
+        private readonly string instrumentsPath = Util.getDefaultQCRepositoryPath() + "instruments";
+        private string registryBefore;
+        private readonly ConsoleLogger consoleLogger = new ConsoleLogger(ErrorLevel.Debug, 1);
 
         public SearchPipelineTests()
         {
@@ -35,12 +41,32 @@ namespace Tests.Search
 
         public void Dispose()
         {
+            MessageLogger.getInstance().removeObserver(consoleLogger);
             Util.setTempDir(null);
             Util.setOutputDir(null);
             Util.setKitOutputDir(null);
+            // The modification repository writes its file once more when it is finalized.
+            ModificationManager.ClearInstance();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             foreach (string file in createdFiles.Where(File.Exists))
             {
                 File.Delete(file);
+            }
+            // The run's instrument folder and registry line go again.
+            string instrument = Path.Combine(instrumentsPath, "SN1001_Orbitrap_Exploris_480");
+            if (Directory.Exists(instrument))
+            {
+                Directory.Delete(instrument, true);
+            }
+            string registry = Path.Combine(instrumentsPath, InstrumentRegistry.REGISTRY_FILE_NAME);
+            if (registryBefore != null)
+            {
+                File.WriteAllText(registry, registryBefore);
+            }
+            else if (File.Exists(registry))
+            {
+                File.Delete(registry);
             }
             Directory.Delete(folder, true);
         }
@@ -73,8 +99,9 @@ namespace Tests.Search
         }
 
         /// <summary>
-        /// What Program.Main does before handing the arguments on: the managed FASTA databases and
-        /// the default modifications file from the embedded resource.
+        /// What Program.Main does before handing the arguments on: the managed FASTA databases, the
+        /// console log, the instrument registry of the QC repository and the default
+        /// modifications file from the embedded resource.
         /// </summary>
         private void startLikeProgram()
         {
@@ -82,7 +109,10 @@ namespace Tests.Search
             Util.setOutputDir(Path.Combine(folder, "output"));
             Util.setKitOutputDir(Path.Combine(folder, "kits"));
             FASTADBManager.buildInstance(Util.getManagedFastaPath(), Util.getFastaRuleDBPath());
-            MessageLogger.getInstance().addObserver(new ConsoleLogger(ErrorLevel.Debug, 1));
+            MessageLogger.getInstance().addObserver(consoleLogger);
+            string registry = Path.Combine(instrumentsPath, InstrumentRegistry.REGISTRY_FILE_NAME);
+            registryBefore = File.Exists(registry) ? File.ReadAllText(registry) : null;
+            InstrumentRegistry.initializeRegistry(instrumentsPath);
             string modificationsPath = Util.getModificationsXMLPath();
             if (!File.Exists(modificationsPath))
             {
@@ -140,6 +170,14 @@ namespace Tests.Search
             // The true peptides score far above the noise; the noise, as many decoy as target
             // matches, stays outside the PSM FDR.
             Assert.Equal(present.OrderBy(x => x), reported.OrderBy(x => x));
+
+            // The run's QC file lies in the QC repository, under its instrument.
+            Assert.Single(Directory.GetFiles(Path.Combine(instrumentsPath, "SN1001_Orbitrap_Exploris_480"), "*.qcc", SearchOption.AllDirectories));
         }
+    }
+
+    [CollectionDefinition("Search pipeline", DisableParallelization = true)]
+    public class SearchPipelineCollection
+    {
     }
 }

@@ -2,25 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SearchEngine_TransferObjects;
-using QualityControl.Tables;
 using QualityControl.QCWriter;
 using QualityControl.Enums;
 using ObserverLib;
 using QualityControl.Utils;
-using SearchEngine_TransferObjects.Settings;
 using SearchEngine_TransferObjects.CachingObjects;
 using ProteomicsTools.Data;
 using SearchEngineProcessLayer.Caching;
 using static SearchEngineProcessLayer.Caching.StoreManager;
-using ProteomicsTools.Fragmentation.DataManagingRawData.RawFileManagerNS;
 using SearchEngineProcessLayer.Pipeline.CustomObserverMessages;
 using MessageLoggerNS;
 using ProteomicsTools.SpeclibCaching;
 using QualityControl;
 using EnvironmentVariables;
-using QualityControl.Tables.TableEntries;
-using QualityControl.QCManagers;
-using QualityControl.Serializables;
 
 namespace SearchEngineProcessLayer.Pipeline.PostProcesses.ExperimentPostProcesses
 {
