@@ -55,8 +55,7 @@ namespace SearchEngineProcessLayer.Searching.IMPG_Enumeration
             int maxVarModLocal = maxVarMod> maxModifiablePos? maxModifiablePos : maxVarMod;
             combinations = new List<byte[]>[maxVarModLocal + 1][];
             initCombinations(maxVarModLocal, maxModifiablePos);
-            // setNeutralLossBools reads ssm, and this constructor never assigns it.
-            setNeutralLossBools();
+            // Without a search space there are no modifications, so no neutral losses are set.
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace SearchEngineProcessLayer.Searching.IMPG_Enumeration
         public PeptideEnumerationFaster(SearchSpaceManager ssm) : base(ssm)
         { }
 
-        public PeptideEnumerationFaster(int maxVarMod, int maxModifiablePos) : base(maxVarMod, maxModifiablePos)
+        public PeptideEnumerationFaster(int maxVarMod, int maxModifiablePos) : base(maxModifiablePos, maxVarMod)
         { }
 
         protected override void initCombinations(int maxMod, int maxPossiblePositions)

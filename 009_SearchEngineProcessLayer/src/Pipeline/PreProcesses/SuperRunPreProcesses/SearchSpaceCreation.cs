@@ -183,8 +183,9 @@ namespace SearchEngineProcessLayer.Pipeline.PreProcesses.SuperRunPreProcesses
                 initialN = analysisSettings.getInitialN();
             }
             // The memory restriction is cast to uint, so a negative setting wraps to a very large
-            // value. Initial N stays adaptive unless fixInitialN is set.
-            return SearchSpaceManager.addSearchSpaceManager(searchSpaceID, modifiedSearchSpaceFactory, (uint)analysisSettings.getMemoryRestrictionSS(), !analysisSettings.getFixInitialN(), initialN, analysisSettings.getAddDecoy(), analysisSettings.getSpecialAAsForDecoy());
+            // value. Initial N stays adaptive unless fixInitialN is set. The statistics of the
+            // search space (testing mode) are collected, since the run's summary shows them.
+            return SearchSpaceManager.addSearchSpaceManager(searchSpaceID, modifiedSearchSpaceFactory, (uint)analysisSettings.getMemoryRestrictionSS(), !analysisSettings.getFixInitialN(), initialN, analysisSettings.getAddDecoy(), analysisSettings.getSpecialAAsForDecoy(), true);
 
         }
         
