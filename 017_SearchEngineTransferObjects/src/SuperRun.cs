@@ -744,6 +744,7 @@ namespace SearchEngine_TransferObjects
 
         public string RawFileName
         {
+            [ReportableValue("Run", "RunName", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.Normal, false, ReportableInterface.ReportFormat.Normal)]
             get
             {
                 return this.rawFileName;

@@ -11,7 +11,12 @@ using ProteomicsTools.Parser.Fasta;
 using ProteomicsTools.TransferObjects;
 using ProteomicsTools.TransferObjects.Parsing;
 using ProteomicsTools.TransferObjects.SearchEngine;
+using ReportableInterface;
+using ReportManager.GUIElements;
+using ReportManager.GUIElements.ReportView;
+using ReportManager.Schema;
 using SearchEngine_GUI;
+using SearchEngineProcessLayer.Reporting;
 using SearchEngineProcessLayer.Settings;
 using Xunit;
 using Util = SearchEngineEnvironmentUtil.Util;
@@ -19,24 +24,60 @@ using Util = SearchEngineEnvironmentUtil.Util;
 namespace Tests.Search
 {
     /// <summary>
-    /// The batch search (011 SearchEngineBatchStarter, 009 MainPipeline) from a FASTA, an analysis
-    /// profile and a raw file to its reports. The program's folders lie under the user's
-    /// application data; temp and output are pointed at a test folder, and the files the test
-    /// adds elsewhere are removed again. The search works on the program's singletons and all
-    /// cores, so it runs alone.
+    /// Runs the batch search (011 SearchEngineBatchStarter, 009 MainPipeline) once, as Program
+    /// starts it, on a FASTA, an analysis profile and a raw file made for it. The program's folders
+    /// lie under the user's application data; temp and output are pointed at a test folder, and
+    /// the files the search adds elsewhere are removed again.
     /// </summary>
-    [Collection("Search pipeline")]
-    public class SearchPipelineTests : IDisposable
+    public class SearchPipelineFixture : IDisposable
     {
-        private readonly string folder = Path.Combine(Path.GetTempPath(), "SearchPipelineTests_" + Guid.NewGuid().ToString("N"));
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "SearchPipelineTests_" + Guid.NewGuid().ToString("N"));
+        public readonly string InstrumentsPath = Util.getDefaultQCRepositoryPath() + "instruments";
+        public readonly List<string> Present;
+        public readonly bool Ran;
         private readonly List<string> createdFiles = new List<string>();
-        private readonly string instrumentsPath = Util.getDefaultQCRepositoryPath() + "instruments";
-        private string registryBefore;
+        private readonly string registryBefore;
         private readonly ConsoleLogger consoleLogger = new ConsoleLogger(ErrorLevel.Debug, 1);
 
-        public SearchPipelineTests()
+        public SearchPipelineFixture()
         {
-            Directory.CreateDirectory(folder);
+            Directory.CreateDirectory(Folder);
+            string registry = Path.Combine(InstrumentsPath, InstrumentRegistry.REGISTRY_FILE_NAME);
+            registryBefore = File.Exists(registry) ? File.ReadAllText(registry) : null;
+            startLikeProgram();
+
+            Random random = new Random(7);
+            List<List<string>> proteins = makeProteins(4, random);
+
+            // The FASTA is imported into a managed database, as the Protein Databases page does.
+            string fastaText = Path.Combine(Folder, "test.fasta");
+            File.WriteAllText(fastaText, string.Concat(proteins.Select((peptides, i) =>
+                ">sp|P0000" + (i + 1) + "|PROT" + (i + 1) + "_TEST Test protein " + (i + 1) + "\nM" + string.Concat(peptides) + "\n")));
+            ManagedFASTAFile fasta = ManagedFASTAFile.fromTextFile(fastaText);
+            fasta.ParsingRule = new FASTAParsingRule(KeywordMightyEnumMap.PROTEINID, new Dictionary<string, string>
+            {
+                { KeywordMightyEnumMap.PROTEINID, @"^>?[^|\s]+\|([^|\s]+)\|" }
+            });
+            fasta.Name = "test";
+            fasta.saveAs(Path.Combine(Folder, "test"));
+            string managedFasta = Path.Combine(Folder, "test" + ManagedFASTAFile.FASTAFILEEXTENSION);
+
+            // The default analysis settings, saved as a profile by the settings code.
+            EnzymeManager.buildInstance(Util.getDataDirPath());
+            string profile = Path.Combine(Folder, "analysis.prop");
+            SearchEngineAnalysisSettings.getNewInstance().saveAs(profile);
+
+            // Peptides 2 to 6 of three proteins are in the raw file. The other peptides of the
+            // database and the peptides of its decoys (made as the search makes them) are the
+            // noise.
+            Present = proteins.Take(3).SelectMany(peptides => peptides.Skip(1).Take(5)).ToList();
+            DecoyGenerator decoyGenerator = new DecoyGenerator("KR".ToCharArray());
+            List<string> noise = proteins.SelectMany(peptides => peptides).Except(Present)
+                .Concat(proteins.SelectMany(peptides => tryptic(decoyGenerator.GenerateDecoyProtein("M" + string.Concat(peptides))))).ToList();
+            string raw = Path.Combine(Folder, "run1.raw");
+            RawFileGenerator.write(raw, Present, noise, 11);
+
+            Ran = SearchEngineBatchStarter.runPipeline(new[] { "-f", managedFasta, "-s", profile, "-r", raw });
         }
 
         public void Dispose()
@@ -54,12 +95,12 @@ namespace Tests.Search
                 File.Delete(file);
             }
             // The run's instrument folder and registry line go again.
-            string instrument = Path.Combine(instrumentsPath, "SN1001_Orbitrap_Exploris_480");
+            string instrument = Path.Combine(InstrumentsPath, "SN1001_Orbitrap_Exploris_480");
             if (Directory.Exists(instrument))
             {
                 Directory.Delete(instrument, true);
             }
-            string registry = Path.Combine(instrumentsPath, InstrumentRegistry.REGISTRY_FILE_NAME);
+            string registry = Path.Combine(InstrumentsPath, InstrumentRegistry.REGISTRY_FILE_NAME);
             if (registryBefore != null)
             {
                 File.WriteAllText(registry, registryBefore);
@@ -68,12 +109,37 @@ namespace Tests.Search
             {
                 File.Delete(registry);
             }
-            Directory.Delete(folder, true);
+            Directory.Delete(Folder, true);
         }
 
         /// <summary>
-        /// Random tryptic peptides (no C, M, K, R, P inside), 8 per protein; each protein starts
-        /// with M.
+        /// What Program.Main does before handing the arguments on: the managed FASTA databases, the
+        /// console log, the instrument registry of the QC repository and the default
+        /// modifications file from the embedded resource.
+        /// </summary>
+        private void startLikeProgram()
+        {
+            Util.setTempDir(Path.Combine(Folder, "temp"));
+            Util.setOutputDir(Path.Combine(Folder, "output"));
+            Util.setKitOutputDir(Path.Combine(Folder, "kits"));
+            FASTADBManager.buildInstance(Util.getManagedFastaPath(), Util.getFastaRuleDBPath());
+            MessageLogger.getInstance().addObserver(consoleLogger);
+            InstrumentRegistry.initializeRegistry(InstrumentsPath);
+            string modificationsPath = Util.getModificationsXMLPath();
+            if (!File.Exists(modificationsPath))
+            {
+                byte[] modifications = (byte[])new ResourceManager("SearchEngine_GUI.Properties.Resources", typeof(SearchEngineBatchStarter).Assembly).GetObject("modifications");
+                FileUtil.ToFile(modifications, modificationsPath);
+                createdFiles.Add(modificationsPath);
+                if (!File.Exists(Util.getModificationsRepositoryPath()))
+                {
+                    createdFiles.Add(Util.getModificationsRepositoryPath());
+                }
+            }
+        }
+
+        /// <summary>
+        /// Random tryptic peptides (no C, M, K, R, P inside), 8 per protein.
         /// </summary>
         private static List<List<string>> makeProteins(int count, Random random)
         {
@@ -97,87 +163,65 @@ namespace Tests.Search
         {
             return System.Text.RegularExpressions.Regex.Split(protein, "(?<=[KR])").Where(peptide => peptide.Length >= 7);
         }
-
-        /// <summary>
-        /// What Program.Main does before handing the arguments on: the managed FASTA databases, the
-        /// console log, the instrument registry of the QC repository and the default
-        /// modifications file from the embedded resource.
-        /// </summary>
-        private void startLikeProgram()
-        {
-            Util.setTempDir(Path.Combine(folder, "temp"));
-            Util.setOutputDir(Path.Combine(folder, "output"));
-            Util.setKitOutputDir(Path.Combine(folder, "kits"));
-            FASTADBManager.buildInstance(Util.getManagedFastaPath(), Util.getFastaRuleDBPath());
-            MessageLogger.getInstance().addObserver(consoleLogger);
-            string registry = Path.Combine(instrumentsPath, InstrumentRegistry.REGISTRY_FILE_NAME);
-            registryBefore = File.Exists(registry) ? File.ReadAllText(registry) : null;
-            InstrumentRegistry.initializeRegistry(instrumentsPath);
-            string modificationsPath = Util.getModificationsXMLPath();
-            if (!File.Exists(modificationsPath))
-            {
-                byte[] modifications = (byte[])new ResourceManager("SearchEngine_GUI.Properties.Resources", typeof(SearchEngineBatchStarter).Assembly).GetObject("modifications");
-                FileUtil.ToFile(modifications, modificationsPath);
-                createdFiles.Add(modificationsPath);
-                if (!File.Exists(Util.getModificationsRepositoryPath()))
-                {
-                    createdFiles.Add(Util.getModificationsRepositoryPath());
-                }
-            }
-        }
-
-        [Fact]
-        public void BatchSearchReportsThePeptidesOfTheRawFile()
-        {
-            startLikeProgram();
-            Random random = new Random(7);
-            List<List<string>> proteins = makeProteins(4, random);
-
-            // The FASTA is imported into a managed database, as the Protein Databases page does.
-            string fastaText = Path.Combine(folder, "test.fasta");
-            File.WriteAllText(fastaText, string.Concat(proteins.Select((peptides, i) =>
-                ">sp|P0000" + (i + 1) + "|PROT" + (i + 1) + "_TEST Test protein " + (i + 1) + "\nM" + string.Concat(peptides) + "\n")));
-            ManagedFASTAFile fasta = ManagedFASTAFile.fromTextFile(fastaText);
-            fasta.ParsingRule = new FASTAParsingRule(KeywordMightyEnumMap.PROTEINID, new Dictionary<string, string>
-            {
-                { KeywordMightyEnumMap.PROTEINID, @"^>?[^|\s]+\|([^|\s]+)\|" }
-            });
-            fasta.Name = "test";
-            fasta.saveAs(Path.Combine(folder, "test"));
-            string managedFasta = Path.Combine(folder, "test" + ManagedFASTAFile.FASTAFILEEXTENSION);
-
-            // The default analysis settings, saved as a profile by the settings code.
-            EnzymeManager.buildInstance(Util.getDataDirPath());
-            string profile = Path.Combine(folder, "analysis.prop");
-            SearchEngineAnalysisSettings.getNewInstance().saveAs(profile);
-
-            // Peptides 2 to 6 of three proteins are in the raw file. The other peptides of the
-            // database and the peptides of its decoys (made as the search makes them) are the
-            // noise.
-            List<string> present = proteins.Take(3).SelectMany(peptides => peptides.Skip(1).Take(5)).ToList();
-            DecoyGenerator decoyGenerator = new DecoyGenerator("KR".ToCharArray());
-            List<string> noise = proteins.SelectMany(peptides => peptides).Except(present)
-                .Concat(proteins.SelectMany(peptides => tryptic(decoyGenerator.GenerateDecoyProtein("M" + string.Concat(peptides))))).ToList();
-            string raw = Path.Combine(folder, "run1.raw");
-            RawFileGenerator.write(raw, present, noise, 11);
-
-            Assert.True(SearchEngineBatchStarter.runPipeline(new[] { "-f", managedFasta, "-s", profile, "-r", raw }));
-
-            string report = Directory.GetFiles(Util.getOutputDir(), "Basic experiment report.txt", SearchOption.AllDirectories).Single();
-            string[] rows = File.ReadAllLines(report);
-            int sequenceColumn = Array.IndexOf(rows[0].Split('\t'), "Sequence");
-            HashSet<string> reported = new HashSet<string>(rows.Skip(1).Select(row => row.Split('\t')[sequenceColumn]));
-            // The true peptides score far above the noise; the noise, as many decoy as target
-            // matches, stays outside the PSM FDR.
-            Assert.Equal(present.OrderBy(x => x), reported.OrderBy(x => x));
-
-            // The run's QC file lies in the QC repository, under its instrument.
-            Assert.Single(Directory.GetFiles(Path.Combine(instrumentsPath, "SN1001_Orbitrap_Exploris_480"), "*.qcc", SearchOption.AllDirectories));
-        }
     }
 
+    /// <summary>
+    /// The search works on the program's singletons and all cores, so it runs alone.
+    /// </summary>
     [CollectionDefinition("Search pipeline", DisableParallelization = true)]
     public class SearchPipelineCollection
     {
+    }
+
+    [Collection("Search pipeline")]
+    public class SearchPipelineTests : IClassFixture<SearchPipelineFixture>
+    {
+        private readonly SearchPipelineFixture search;
+
+        public SearchPipelineTests(SearchPipelineFixture search)
+        {
+            this.search = search;
+        }
+
+        [Fact]
+        public void BatchSearchReportsThePeptidesOfTheRawFileAndWritesItsQCFile()
+        {
+            Assert.True(search.Ran);
+            string report = Directory.GetFiles(Util.getOutputDir(), "Basic experiment report.txt", SearchOption.AllDirectories).Single();
+            string[] rows = File.ReadAllLines(report);
+            int sequenceColumn = Array.IndexOf(rows[0].Split('\t'), "Sequence");
+            // The true peptides score far above the noise; the noise, as many decoy as target
+            // matches, stays outside the PSM FDR.
+            Assert.Equal(search.Present.OrderBy(x => x), rows.Skip(1).Select(row => row.Split('\t')[sequenceColumn]).Distinct().OrderBy(x => x));
+
+            // The run's QC file lies in the QC repository, under its instrument.
+            Assert.Single(Directory.GetFiles(Path.Combine(search.InstrumentsPath, "SN1001_Orbitrap_Exploris_480"), "*.qcc", SearchOption.AllDirectories));
+        }
+
+        [Fact]
+        public void ReportOfTheSearchIsExportedThroughASavedSchema()
+        {
+            // A schema saved as the report page saves one: the run, sequence and score columns.
+            List<ReportColumn> columns = new List<ReportColumn>
+            {
+                new ReportColumn("RunName", "RunName", "Run", true),
+                new ReportColumn("StrippedSequence", "StrippedSequence", "Peptide", true),
+                new ReportColumn("Score", "Score", "Score", true)
+            };
+            new ReportSchema("Search", "Search", false, ReportFormat.Normal).saveSchema("Search", columns, new List<FilterNode>(),
+                new List<InitializerNode>(), new List<ProcessNode>(), Path.Combine(search.Folder, "Search"), ReportFormat.Normal);
+
+            // The search's report generator loads each run's results while the exporter walks it.
+            string output = Path.Combine(search.Folder, "search report.tsv");
+            new ReportManagerReportGenerator(new List<string> { Path.Combine(search.Folder, "Search.rs") }, output)
+                .generate(search.Folder, SearchEngineBatchStarter.CurrentExperiment);
+
+            string[] rows = File.ReadAllLines(output);
+            Assert.Equal("Run\tPeptide\tScore", rows[0]);
+            List<string[]> cells = rows.Skip(1).Select(row => row.Split('\t')).ToList();
+            Assert.All(cells, row => Assert.Equal("run1.raw", row[0]));
+            Assert.Equal(search.Present.OrderBy(x => x), cells.Select(row => row[1]).Distinct().OrderBy(x => x));
+            Assert.All(cells, row => Assert.True(double.Parse(row[2], System.Globalization.CultureInfo.InvariantCulture) > 100));
+        }
     }
 }
