@@ -12,7 +12,8 @@ namespace Tests.Search
     /// text format") for a list of peptides: data-dependent cycles of a profile survey scan with
     /// the isotope envelopes of the cycle's precursors, then one centroided fragment scan per
     /// precursor with the singly charged c and z ions that the search scores (009
-    /// InSilicoSpectrumBuilder), each with its first isotope.
+    /// InSilicoSpectrumBuilder), each with its first isotope. A peptide written "ac-PEPTIDE" carries
+    /// an N-terminal acetyl.
     /// </summary>
     internal static class RawFileGenerator
     {
@@ -31,9 +32,26 @@ namespace Tests.Search
             { 'W', 186.07931296 }
         };
 
+        /// <summary>
+        /// The N-terminal acetyl of a peptide written "ac-PEPTIDE".
+        /// </summary>
+        private const string ACETYL = "ac-";
+        private const double ACETYL_MASS = 42.0105646863;
+
+        private static double nTerminus(ref string sequence)
+        {
+            if (!sequence.StartsWith(ACETYL))
+            {
+                return 0;
+            }
+            sequence = sequence.Substring(ACETYL.Length);
+            return ACETYL_MASS;
+        }
+
         public static double peptideMass(string sequence)
         {
-            return sequence.Sum(aa => RESIDUES[aa]) + WATER;
+            double nTerm = nTerminus(ref sequence);
+            return nTerm + sequence.Sum(aa => RESIDUES[aa]) + WATER;
         }
 
         /// <summary>
@@ -41,10 +59,11 @@ namespace Tests.Search
         /// </summary>
         public static List<double> fragmentMZs(string sequence)
         {
+            double nTerm = nTerminus(ref sequence);
             List<double> mzs = new List<double>();
             for (int i = 1; i < sequence.Length; i++)
             {
-                double prefix = sequence.Substring(0, i).Sum(aa => RESIDUES[aa]);
+                double prefix = nTerm + sequence.Substring(0, i).Sum(aa => RESIDUES[aa]);
                 double suffix = sequence.Substring(sequence.Length - i).Sum(aa => RESIDUES[aa]);
                 mzs.Add(prefix + AMMONIA + PROTON);
                 mzs.Add(suffix + WATER - AMMONIA + PROTON);

@@ -67,15 +67,18 @@ namespace Tests.Search
             string profile = Path.Combine(Folder, "analysis.prop");
             SearchEngineAnalysisSettings.getNewInstance().saveAs(profile);
 
-            // Peptides 2 to 6 of three proteins are in the raw file. The other peptides of the
-            // database and the peptides of its decoys (made as the search makes them) are the
-            // noise.
+            // Peptides 2 to 6 of three proteins are in the raw file, and the first peptide of the
+            // first protein with the protein N-terminal acetyl of the default settings. The other
+            // peptides of the database and the peptides of its decoys (made as the search makes
+            // them) are the noise.
             Present = proteins.Take(3).SelectMany(peptides => peptides.Skip(1).Take(5)).ToList();
+            List<string> inRaw = Present.Concat(new[] { "ac-M" + proteins[0][0] }).ToList();
+            Present.Add("M" + proteins[0][0]);
             DecoyGenerator decoyGenerator = new DecoyGenerator("KR".ToCharArray());
-            List<string> noise = proteins.SelectMany(peptides => peptides).Except(Present)
+            List<string> noise = proteins.SelectMany(peptides => peptides.Skip(1)).Except(Present)
                 .Concat(proteins.SelectMany(peptides => tryptic(decoyGenerator.GenerateDecoyProtein("M" + string.Concat(peptides))))).ToList();
             string raw = Path.Combine(Folder, "run1.raw");
-            RawFileGenerator.write(raw, Present, noise, 11);
+            RawFileGenerator.write(raw, inRaw, noise, 11);
 
             Ran = SearchEngineBatchStarter.runPipeline(new[] { "-f", managedFasta, "-s", profile, "-r", raw });
         }
@@ -139,11 +142,11 @@ namespace Tests.Search
         }
 
         /// <summary>
-        /// Random tryptic peptides (no C, M, K, R, P inside), 8 per protein.
+        /// Random tryptic peptides (no M, K, R, P inside), 8 per protein.
         /// </summary>
         private static List<List<string>> makeProteins(int count, Random random)
         {
-            const string residues = "ADEFGHILNQSTVWY";
+            const string residues = "ACDEFGHILNQSTVWY";
             List<List<string>> proteins = new List<List<string>>();
             for (int p = 0; p < count; p++)
             {
