@@ -71,34 +71,27 @@ namespace Tests.Search
             return mzs.Where(mz => mz >= 200).OrderBy(mz => mz).ToList();
         }
 
-        private class Precursor
+        /// <summary>
+        /// A fragment scan to write: the peptide fragmented at a charge into a share of its ions,
+        /// the rest of them replaced by random peaks.
+        /// </summary>
+        public class Scan
         {
-            public double Mass;
-            public int Charge;
             public string Sequence;
-            public bool Noise;
+            public int Charge;
+            public double Share = 1;
+            public double Mass { get { return peptideMass(Sequence); } }
             public double MZ { get { return Mass / Charge + PROTON; } }
         }
 
         /// <summary>
-        /// Every peptide is fragmented at charge 2 and 3 into all its ions. Each noise peptide is
-        /// fragmented once, at charge 2, into a third of its ions among as many random peaks, so
-        /// that a target or decoy sequence matches it weakly. The scans are mixed over the
-        /// gradient in cycles of up to five fragment scans.
+        /// The scans whose precursor lies in the survey range, mixed over the gradient in cycles of
+        /// up to five fragment scans.
         /// </summary>
-        public static void write(string path, IEnumerable<string> peptides, IEnumerable<string> noisePeptides, int seed)
+        public static void write(string path, IEnumerable<Scan> scans, int seed)
         {
             Random random = new Random(seed);
-            List<Precursor> precursors = new List<Precursor>();
-            foreach (string peptide in peptides)
-            {
-                foreach (int charge in new[] { 2, 3 })
-                {
-                    precursors.Add(new Precursor { Mass = peptideMass(peptide), Charge = charge, Sequence = peptide });
-                }
-            }
-            precursors.AddRange(noisePeptides.Select(peptide => new Precursor { Mass = peptideMass(peptide), Charge = 2, Sequence = peptide, Noise = true }));
-            precursors = precursors.Where(p => p.MZ > 360 && p.MZ < 1590).OrderBy(p => random.Next()).ToList();
+            List<Scan> precursors = scans.Where(p => p.MZ > 360 && p.MZ < 1590).OrderBy(p => random.Next()).ToList();
 
             StringBuilder text = new StringBuilder();
             text.Append("instrument\tOrbitrap Exploris 480\nserial\tSN1001\ndate\t2024-03-01 09:30:00\nanalyzer\tOrbitrap\nmode\tDDA\n");
@@ -106,8 +99,8 @@ namespace Tests.Search
             while (precursors.Count > 0)
             {
                 // No other envelope of the cycle reaches into an isolation window.
-                List<Precursor> selected = new List<Precursor>();
-                foreach (Precursor precursor in precursors.ToList())
+                List<Scan> selected = new List<Scan>();
+                foreach (Scan precursor in precursors.ToList())
                 {
                     if (selected.Count < 5 && selected.All(other => Math.Abs(other.MZ - precursor.MZ) > 3.5))
                     {
@@ -120,14 +113,15 @@ namespace Tests.Search
                 {
                     text.Append(line(point[0], point[1]));
                 }
-                foreach (Precursor precursor in selected)
+                foreach (Scan precursor in selected)
                 {
                     rt += 0.01;
                     text.Append(line("scan", 2, rt, 1, precursor.MZ - 1, precursor.MZ + 1));
                     List<double> fragments = fragmentMZs(precursor.Sequence);
-                    if (precursor.Noise)
+                    if (precursor.Share < 1)
                     {
-                        fragments = fragments.Where(mz => random.Next(3) == 0).ToList();
+                        int kept = (int)Math.Round(fragments.Count * precursor.Share);
+                        fragments = fragments.OrderBy(mz => random.Next()).Take(kept).ToList();
                         fragments.AddRange(Enumerable.Range(0, fragments.Count + 10).Select(i => 200 + random.NextDouble() * (precursor.Mass - 200)));
                     }
                     SortedDictionary<double, double> peaks = new SortedDictionary<double, double>();
@@ -151,10 +145,10 @@ namespace Tests.Search
         /// Gaussian profile points every 0.002 m/z, resolution 60 000, of the first four isotopes
         /// of each precursor.
         /// </summary>
-        private static IEnumerable<double[]> surveyProfile(List<Precursor> precursors)
+        private static IEnumerable<double[]> surveyProfile(List<Scan> precursors)
         {
             SortedDictionary<double, double> points = new SortedDictionary<double, double>();
-            foreach (Precursor precursor in precursors)
+            foreach (Scan precursor in precursors)
             {
                 double lambda = precursor.Mass / 1800;
                 for (int k = 0; k < 4; k++)

@@ -34,6 +34,7 @@ namespace Tests.Search
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "SearchPipelineTests_" + Guid.NewGuid().ToString("N"));
         public readonly string InstrumentsPath = Util.getDefaultQCRepositoryPath() + "instruments";
         public readonly List<string> Present;
+        public readonly string DecoyHit;
         public readonly bool Ran;
         private readonly List<string> createdFiles = new List<string>();
         private readonly string registryBefore;
@@ -47,12 +48,12 @@ namespace Tests.Search
             startLikeProgram();
 
             Random random = new Random(7);
-            List<List<string>> proteins = makeProteins(4, random);
+            List<List<string>> proteins = makeProteins(12, random);
 
             // The FASTA is imported into a managed database, as the Protein Databases page does.
             string fastaText = Path.Combine(Folder, "test.fasta");
             File.WriteAllText(fastaText, string.Concat(proteins.Select((peptides, i) =>
-                ">sp|P0000" + (i + 1) + "|PROT" + (i + 1) + "_TEST Test protein " + (i + 1) + "\nM" + string.Concat(peptides) + "\n")));
+                ">sp|P" + (i + 1).ToString("00000") + "|PROT" + (i + 1) + "_TEST Test protein " + (i + 1) + "\nM" + string.Concat(peptides) + "\n")));
             ManagedFASTAFile fasta = ManagedFASTAFile.fromTextFile(fastaText);
             fasta.ParsingRule = new FASTAParsingRule(KeywordMightyEnumMap.PROTEINID, new Dictionary<string, string>
             {
@@ -67,18 +68,25 @@ namespace Tests.Search
             string profile = Path.Combine(Folder, "analysis.prop");
             SearchEngineAnalysisSettings.getNewInstance().saveAs(profile);
 
-            // Peptides 2 to 6 of three proteins are in the raw file, and the first peptide of the
-            // first protein with the protein N-terminal acetyl of the default settings. The other
-            // peptides of the database and the peptides of its decoys (made as the search makes
-            // them) are the noise.
-            Present = proteins.Take(3).SelectMany(peptides => peptides.Skip(1).Take(5)).ToList();
-            List<string> inRaw = Present.Concat(new[] { "ac-M" + proteins[0][0] }).ToList();
+            // Peptides 2 to 7 of eleven proteins are in the raw file at charge 2 and 3, and the
+            // first peptide of the first protein with the protein N-terminal acetyl of the default
+            // settings.
+            Present = proteins.Take(11).SelectMany(peptides => peptides.Skip(1).Take(6)).ToList();
+            List<RawFileGenerator.Scan> scans = Present.Concat(new[] { "ac-M" + proteins[0][0] })
+                .SelectMany(peptide => new[] { 2, 3 }.Select(charge => new RawFileGenerator.Scan { Sequence = peptide, Charge = charge })).ToList();
             Present.Add("M" + proteins[0][0]);
+
+            // A peptide of the decoy database (made as the search makes it) is matched well, but
+            // less so than the true ones, so that it lies within the PSM FDR. The other peptides
+            // of the database and of its decoys are noise, weak matches of a third of their ions.
             DecoyGenerator decoyGenerator = new DecoyGenerator("KR".ToCharArray());
-            List<string> noise = proteins.SelectMany(peptides => peptides.Skip(1)).Except(Present)
-                .Concat(proteins.SelectMany(peptides => tryptic(decoyGenerator.GenerateDecoyProtein("M" + string.Concat(peptides))))).ToList();
+            List<string> decoys = proteins.SelectMany(peptides => tryptic(decoyGenerator.GenerateDecoyProtein("M" + string.Concat(peptides)))).ToList();
+            DecoyHit = decoys.First(peptide => peptide.Length >= 11);
+            scans.Add(new RawFileGenerator.Scan { Sequence = DecoyHit, Charge = 2, Share = 0.6 });
+            scans.AddRange(proteins.SelectMany(peptides => peptides.Skip(1)).Except(Present).Concat(decoys.Where(peptide => peptide != DecoyHit))
+                .Select(peptide => new RawFileGenerator.Scan { Sequence = peptide, Charge = 2, Share = 1 / 3.0 }));
             string raw = Path.Combine(Folder, "run1.raw");
-            RawFileGenerator.write(raw, inRaw, noise, 11);
+            RawFileGenerator.write(raw, scans, 11);
 
             Ran = SearchEngineBatchStarter.runPipeline(new[] { "-f", managedFasta, "-s", profile, "-r", raw });
         }
@@ -194,7 +202,8 @@ namespace Tests.Search
             string[] rows = File.ReadAllLines(report);
             int sequenceColumn = Array.IndexOf(rows[0].Split('\t'), "Sequence");
             // The true peptides score far above the noise; the noise, as many decoy as target
-            // matches, stays outside the PSM FDR.
+            // matches, stays outside the PSM FDR. The report lists targets only, so the decoy
+            // within the PSM FDR is left out.
             Assert.Equal(search.Present.OrderBy(x => x), rows.Skip(1).Select(row => row.Split('\t')[sequenceColumn]).Distinct().OrderBy(x => x));
 
             // The run's QC file lies in the QC repository, under its instrument.
@@ -223,7 +232,8 @@ namespace Tests.Search
             Assert.Equal("Run\tPeptide\tScore", rows[0]);
             List<string[]> cells = rows.Skip(1).Select(row => row.Split('\t')).ToList();
             Assert.All(cells, row => Assert.Equal("run1.raw", row[0]));
-            Assert.Equal(search.Present.OrderBy(x => x), cells.Select(row => row[1]).Distinct().OrderBy(x => x));
+            // Every precursor within the PSM FDR is a row, the decoy among them.
+            Assert.Equal(search.Present.Concat(new[] { search.DecoyHit }).OrderBy(x => x), cells.Select(row => row[1]).Distinct().OrderBy(x => x));
             Assert.All(cells, row => Assert.True(double.Parse(row[2], System.Globalization.CultureInfo.InvariantCulture) > 100));
         }
     }
