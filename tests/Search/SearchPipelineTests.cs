@@ -16,6 +16,7 @@ using ReportManager.GUIElements;
 using ReportManager.GUIElements.ReportView;
 using ReportManager.Schema;
 using SearchEngine_GUI;
+using SearchEngine_TransferObjects;
 using SearchEngineProcessLayer.Reporting;
 using SearchEngineProcessLayer.Settings;
 using Xunit;
@@ -34,6 +35,7 @@ namespace Tests.Search
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "SearchPipelineTests_" + Guid.NewGuid().ToString("N"));
         public readonly string InstrumentsPath = Util.getDefaultQCRepositoryPath() + "instruments";
         public readonly List<string> Present;
+        public readonly Dictionary<string, string> ProteinOf = new Dictionary<string, string>();
         public readonly string DecoyHit;
         public readonly bool Ran;
         private readonly List<string> createdFiles = new List<string>();
@@ -75,6 +77,13 @@ namespace Tests.Search
             List<RawFileGenerator.Scan> scans = Present.Concat(new[] { "ac-M" + proteins[0][0] })
                 .SelectMany(peptide => new[] { 2, 3 }.Select(charge => new RawFileGenerator.Scan { Sequence = peptide, Charge = charge })).ToList();
             Present.Add("M" + proteins[0][0]);
+            for (int i = 0; i < proteins.Count; i++)
+            {
+                foreach (string peptide in proteins[i].Skip(1).Concat(new[] { "M" + proteins[i][0] }))
+                {
+                    ProteinOf[peptide] = "P" + (i + 1).ToString("00000");
+                }
+            }
 
             // A peptide of the decoy database (made as the search makes it) is matched well, but
             // less so than the true ones, so that it lies within the PSM FDR. The other peptides
@@ -200,11 +209,19 @@ namespace Tests.Search
             Assert.True(search.Ran);
             string report = Directory.GetFiles(Util.getOutputDir(), "Basic experiment report.txt", SearchOption.AllDirectories).Single();
             string[] rows = File.ReadAllLines(report);
-            int sequenceColumn = Array.IndexOf(rows[0].Split('\t'), "Sequence");
+            string[] header = rows[0].Split('\t');
+            List<string[]> cells = rows.Skip(1).Select(row => row.Split('\t')).ToList();
+            int sequence = Array.IndexOf(header, "Sequence"), proteins = Array.IndexOf(header, "Protein grouping");
             // The true peptides score far above the noise; the noise, as many decoy as target
             // matches, stays outside the PSM FDR. The report lists targets only, so the decoy
-            // within the PSM FDR is left out.
-            Assert.Equal(search.Present.OrderBy(x => x), rows.Skip(1).Select(row => row.Split('\t')[sequenceColumn]).Distinct().OrderBy(x => x));
+            // within the PSM FDR is left out. Each peptide is inferred to its protein.
+            Assert.Equal(search.Present.OrderBy(x => x), cells.Select(row => row[sequence]).Distinct().OrderBy(x => x));
+            Assert.All(cells, row => Assert.Equal(search.ProteinOf[row[sequence]], row[proteins]));
+
+            // The run's summary of its search space: the proteins of the database and their decoys.
+            SuperRun run = SearchEngineBatchStarter.CurrentExperiment.runs.Single();
+            Assert.Equal(12, run.searchSpaceResults.numberOfTargetProteins);
+            Assert.Equal(12, run.searchSpaceResults.numberOfDecoyProteins);
 
             // The run's QC file lies in the QC repository, under its instrument.
             Assert.Single(Directory.GetFiles(Path.Combine(search.InstrumentsPath, "SN1001_Orbitrap_Exploris_480"), "*.qcc", SearchOption.AllDirectories));
