@@ -1956,7 +1956,7 @@ namespace Genesis.TransferObjects
         /// <param name="force">Force storing (overwrite if existing).</param>
         /// <param name="defragment">Boolean value whether to defragment the cache file after storing</param>
         /// <param name="selection">List of peptide formats to store. Default all.</param>
-        public void toCache(bool force, bool defragment, List<Precursor> selection = null)
+        public void toCache(bool force = true, bool defragment = false, List<Precursor> selection = null)
         {
             if (this.doCache)
             {

@@ -24,6 +24,10 @@ namespace Genesis.TransferObjects
 		/// <summary>
 		/// The grouping reported by the search engine (ProteinPilot ranks proteins by normalised rank sum).
 		/// </summary>
-		PROTEIN_PILOT_NORM_RANK_SUM = SearchEngine
+		PROTEIN_PILOT_NORM_RANK_SUM = SearchEngine,
+		/// <summary>
+		/// The library generation's own inference groups.
+		/// </summary>
+		BGS = IDPicker
 	}
 }

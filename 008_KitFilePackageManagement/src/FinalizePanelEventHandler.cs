@@ -10,7 +10,10 @@ namespace KitFilePackageManagement
     public enum LibraryGenerationType
     {
         Spectronaut,
-        Imported
+        Imported,
+        Peptide,
+        Precursor,
+        Transition
     };
 
 }

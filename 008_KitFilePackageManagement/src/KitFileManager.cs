@@ -258,7 +258,7 @@ namespace KitFilePackageManagement
         /// Creates a new version/revision of this kit. If the current state is still satisfactory just call save() to update this kit.
         /// </summary>
         /// <param name="metaData">If null the already present meta data will be used otherwise the version file will be created with the new data!</param>
-        public void update(List<Dictionary<EnumMTFKeys, object>> transitions, Dictionary<string, string> metaData, bool updateWithoutRemove = false, string[] newIDColumns = null, string versionName = null)
+        public void update(List<Dictionary<EnumMTFKeys, object>> transitions = null, Dictionary<string, string> metaData = null, bool updateWithoutRemove = false, string[] newIDColumns = null, string versionName = null)
         {
             List<string> dataList = transitions != null ? buildDataFromDictionary(transitions): null;
             // A null metaData reuses the current metadata. Null transitions pass null data, which

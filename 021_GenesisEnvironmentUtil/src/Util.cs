@@ -35,6 +35,27 @@ namespace GenesisEnvironmentUtil
         public const int DEFAULT_LOCAL_REFERENCE_MIN_PEPTIDE_COUNT = 100;
         public const int DEFAULT_LOCAL_REFRERENCE_MAX_PEPTIDE_COUNT = 1000;
 
+        /// <summary>
+        /// The name and release the library generation stamps on the libraries it writes.
+        /// </summary>
+        public const string APPLICATIONNAME = "Genesis";
+        public const string RELEASENAME = "Library Generation";
+
+        /// <summary>
+        /// A run with no more reference peptides than this has no iRT calibration.
+        /// </summary>
+        public const int MINIMUM_REFERENCE_PEPTIDE_COUNT = 2;
+
+        /// <summary>
+        /// Joins the lines of an experiment's log in the library's metadata, where a value must
+        /// stay on one line.
+        /// </summary>
+        public const string LOG_LINE_SEPARATOR = "\u001E";
+
+        public const string RUN_IRT_NOTFOUND_MESSAGE = "Too few iRT reference peptides were found in run {0}; the run is left out.";
+        public const string EXPERIMENT_IRT_NOTFOUND_MESSAGE = "Too few iRT reference peptides were found in every run; the experiment is aborted.";
+        public const string MERGED_PROTEINGROUPCOUNT_MESSAGE = "The protein groups of a merged library are counted over the merged entries.";
+
         public const string HardDriveSpaceLowMessage = "The hard drive holding the temporary folder is running out of space.";
 
         private static string genesisUserPath;
@@ -89,6 +110,51 @@ namespace GenesisEnvironmentUtil
         public static string getCalibrationManagerPath()
         {
             return Path.Combine(ensure(Path.Combine(getGenesisUserPath(), "calibration")), "calibration.xml");
+        }
+
+        /// <summary>
+        /// Where a library is written while it is made; it is finalized and moved from here.
+        /// </summary>
+        public static string getTempSpectralLibraryPath()
+        {
+            return Path.Combine(getTempDir(), "speclib_in_progress.kit");
+        }
+
+        /// <summary>
+        /// The folder of the finished libraries.
+        /// </summary>
+        public static string getSpectralLibraryPath()
+        {
+            return ensure(Path.Combine(getGenesisUserPath(), "libraries"));
+        }
+
+        /// <summary>
+        /// The folder of the reference kits (peptides with their iRT) that calibrate retention
+        /// times.
+        /// </summary>
+        public static string getReferenceDir()
+        {
+            return ensure(Path.Combine(getGenesisUserPath(), "reference"));
+        }
+
+        /// <summary>
+        /// The folder of the kits searched in a run's raw file when its results hold too few
+        /// reference peptides.
+        /// </summary>
+        public static string getSearchKitsDir()
+        {
+            return ensure(Path.Combine(getGenesisUserPath(), "searchkits"));
+        }
+
+        /// <summary>
+        /// The major, minor and build numbers of the program's version.
+        /// </summary>
+        public static void getVersionTokens(ref string majorVersion, ref string minorVersion, ref string build)
+        {
+            Version v = (Assembly.GetEntryAssembly() ?? typeof(Util).Assembly).GetName().Version;
+            majorVersion = v.Major.ToString();
+            minorVersion = v.Minor.ToString();
+            build = v.Build.ToString();
         }
 
         public static void setSpecLibKitBenchmarkFilePath(string path)

@@ -16,6 +16,14 @@ namespace ReportableInterface
             this.Parameters = new List<object>();
         }
 
+        /// <summary>
+        /// A filter set by its key alone; the export binds the attribute of that key.
+        /// </summary>
+        public UserSelectedFilter(bool active)
+            : this(null, active, FilterType.WHERE_MISC)
+        {
+        }
+
         public IReportableValue Attribute { get; set; }
 
         public bool Active { get; set; }

@@ -181,6 +181,15 @@ namespace EnvironmentVariables
             return Process.GetCurrentProcess().PeakWorkingSet64 / (1024.0 * 1024.0);
         }
 
+        /// <summary>
+        /// The form of a file path under which a file is known: full and with the system's
+        /// separators, so two spellings of one file give one key.
+        /// </summary>
+        public static string toFilePathKey(string path)
+        {
+            return Path.GetFullPath(path);
+        }
+
         public static int getNumberOfProcessors()
         {
             return Environment.ProcessorCount;

@@ -5,7 +5,6 @@ using ProcessLayer.Pipeline.ExperimentProcesses;
 using ProcessLayer.Pipeline.RunProcesses;
 using ReportableInterface.Export;
 using ReportManager.Schema;
-using ReportManager.Schema.Excel;
 using KitFilePackageManagement;
 
 namespace ProcessLayer.Pipeline

@@ -36,7 +36,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
     public override bool allowBroadcast()
     {
       // Broadcast only from the 1.2 software version onwards.
-      return SOFTWAREVERSION >= SOFTWAREVERSIONS.BGS_SPECTRONAUT_1P2;
+      return SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8;
     }
   }
 }

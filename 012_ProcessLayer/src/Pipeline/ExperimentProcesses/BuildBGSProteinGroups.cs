@@ -19,7 +19,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
             }
             else if (e.SearchEngineUsed == SearchEngine.BGS_FACTORY)
             {
-                proteinInferenceStrategy = new ProteinInferenceStrategyForBGS();
+                proteinInferenceStrategy = new ProteinInferenceStrategyForTELVOTRO();
             }
             else
             {

@@ -113,7 +113,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
 
         public override string getName()
         {
-            if (GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= control.Version.verDanVal)
+            if (GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8)
             {
                 return "Building Search Engine Protein Groups...";
             }
@@ -123,7 +123,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
         public override bool allowBroadcast()
         {
-            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= control.Version.verDanVal  ;
+            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8  ;
         }
     }
 }

@@ -1,3 +1,5 @@
+using EnvironmentVariables;
+using Util = GenesisEnvironmentUtil.Util;
 using Genesis.TransferObjects;
 using System;
 using System.Collections.Generic;
@@ -82,7 +84,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
 
         public override bool allowBroadcast()
         {
-            return (int)Util.SOFTWAREVERSION >= (int)Util.SOFTWARE_VERSION.PROD;
+            return (int)Util.SOFTWAREVERSION >= (int)SoftwareVersionType.AGENT_V8;
         }        
     }
 }

@@ -54,7 +54,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
     public override bool allowBroadcast()
     {
       // Broadcast only from the 1.5 software version onwards.
-      return SOFTWAREVERSION >= SOFTWAREVERSIONS.BGS_SPECTRONAUT_1P5;
+      return SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8;
     }
 
   }

@@ -5,15 +5,10 @@ using PelbeRex.Stats;
 using MessageLoggerNS;
 using ProcessLayer.Pipeline;
 using FragLib.Digest;
-using BGSRaw.Spectrum;
-using ProcessLayer.Ms1Quantitation;
-using FragmentationLib.Util;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Mine.MS1Export;
-using BGSRaw.MathBase;
-using EnvironmentVariables = EnvironmentVariables.Util;
+using EnvironmentVariables;
 using System.Diagnostics;
 using static GenesisEnvironmentUtil.Util;
 
@@ -151,7 +146,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
     
     public override bool allowBroadcast()
     {
-      return SOFTWAREVERSION >= SOFTWAREVERSIONS.BGS_SPECTRONAUT_1P5;
+      return SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8;
     }
   }
 }

@@ -1,3 +1,4 @@
+using EnvironmentVariables;
 using System;
 using Genesis.TransferObjects;
 using System.Collections.Generic;
@@ -5,7 +6,6 @@ using MessageLoggerNS;
 using ProcessLayer.Pipeline;
 using System.Xml.Serialization;
 using PelbeRex;
-using EnvironmentVariables = EnvironmentVariables.Util;
 using ProcessLayer.SummaryStatistics;
 using static GenesisEnvironmentUtil.Util;
 
@@ -37,7 +37,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
         }
       }
       // Writes the peak working-set memory to the console.
-      global::System.Console.WriteLine(EnvironmentVariables.getPeakWorkingSetMemory());
+      global::System.Console.WriteLine(EnvironmentVariables.Util.getPeakWorkingSetMemory());
     }
 
     public override void abort()
@@ -51,7 +51,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
     
     public override bool allowBroadcast()
     {
-      return SOFTWAREVERSION >= SOFTWAREVERSIONS.BGS_SPECTRONAUT_1P5;
+      return SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8;
     }
   }
 }

@@ -4,13 +4,10 @@ using Genesis.TransferObjects;
 using MessageLoggerNS;
 using ProcessLayer.Pipeline;
 using System.Xml.Serialization;
-using ProteomicsTools.TransferObjects.Processes;
 using ReportableInterface;
 using System.Linq;
 using PelbeRex.Stats;
-using EnvironmentVariables = EnvironmentVariables.Util;
-using BGSRaw.MathBase;
-using RawPartialLib;
+using EnvironmentVariables;
 using static GenesisEnvironmentUtil.Util;
 
 namespace ProcessLayer.Pipeline.ExperimentProcesses
@@ -286,7 +283,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
     }
     public override bool allowBroadcast()
     {
-      return SOFTWAREVERSION >= SOFTWAREVERSIONS.BGS_SPECTRONAUT_1P2;
+      return SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8;
     }
 
   }

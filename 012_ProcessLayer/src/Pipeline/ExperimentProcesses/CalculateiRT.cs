@@ -2,15 +2,9 @@ using Genesis.TransferObjects;
 using MessageLoggerNS;
 using ProcessLayer.Pipeline;
 using System.Xml.Serialization;
-using BGSRaw.Spectrum;
-using Genesis.TransferObjects.NetTrainingSet;
 using DataLayer;
-using BGSRaw.MathBase;
 using ProteomicsTools;
-using ProteomicsTools.QualityControl;
-using EnvironmentVariables = EnvironmentVariables.Util;
-using Genesis.FileAccess;
-using Genesis.FileAccess.BGS_Serialization;
+using EnvironmentVariables;
 using PelbeRex.Stats;
 using PelbeRex;
 using BGSRawAPI;
@@ -53,7 +47,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
     }
     public override bool allowBroadcast()
     {
-      return SOFTWAREVERSION >= SOFTWAREVERSIONS.BGS_SPECTRONAUT_1P2;
+      return SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8;
     }
 
   }

@@ -8,6 +8,7 @@ using MessageLoggerNS;
 using PelbeRex.Stats; 
 using ProcessLayer.AnalysisProperties;
 using SmartAssembly.ReportUsage;
+using Util = GenesisEnvironmentUtil.Util;
 
 namespace ProcessLayer.Pipeline.ExperimentProcesses
 {

@@ -2,7 +2,7 @@ using System;
 using Genesis.TransferObjects;
 using MessageLoggerNS;
 using ProcessLayer.Pipeline;
-using EnvironmentVariables = EnvironmentVariables.Util;
+using EnvironmentVariables;
 using static GenesisEnvironmentUtil.Util;
 
 namespace ProcessLayer.Pipeline.ExperimentProcesses
@@ -40,7 +40,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
           run.clearAll();
         }
       }
-      EnvironmentVariables.FlushFullGC();
+      EnvironmentVariables.Util.FlushFullGC();
     }
     
     public override void abort()
@@ -54,7 +54,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
     
     public override bool allowBroadcast()
     {
-      return SOFTWAREVERSION >= SOFTWAREVERSIONS.BGS_SPECTRONAUT_1P5;
+      return SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8;
     }
 
   }

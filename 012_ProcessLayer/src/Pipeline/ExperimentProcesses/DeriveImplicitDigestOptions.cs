@@ -1,5 +1,4 @@
 using Genesis.TransferObjects;
-using ProteomicsTools.WorkFlow;
 using System;
 using System.Linq;
 using ProcessLayer.AnalysisProperties;

@@ -5,11 +5,9 @@ using PelbeRex.Stats;
 using MessageLoggerNS;
 using ProcessLayer.Pipeline;
 using FragLib.Digest;
-using BGSRaw.Spectrum;
-using ProcessLayer.Calibration;
 using BGSRawAPI;
 using PelbeRex;
-using EnvironmentVariables = EnvironmentVariables.Util;
+using EnvironmentVariables;
 using static GenesisEnvironmentUtil.Util;
 
 
@@ -56,7 +54,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
     public override string getName()
     {
       // Versions older than 1.5 return an empty name.
-      if(SOFTWAREVERSION>=SOFTWAREVERSIONS.BGS_SPECTRONAUT_1P5)
+      if(SOFTWAREVERSION>=SoftwareVersionType.AGENT_V8)
         return "Counting precursor evidence...";
       else
         return "";
@@ -64,7 +62,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
       
     public override bool allowBroadcast()
     {
-      return SOFTWAREVERSION >= SOFTWAREVERSIONS.BGS_SPECTRONAUT_1P5;
+      return SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8;
     }
 
   }

@@ -1,30 +1,21 @@
 using Digestion;
 using Digestion.Enzyme;
 using EnvironmentVariables;
-using FragmentationLibTransferObjects;
-using Genesis.EntityFramework;
 using Genesis.TransferObjects;
-using GenesisCustomTypes;
 using PelbeRex.Stats;
 using GenesisEnvironmentUtil;
-using GenLibrary.CompoundMediator;
-using M2SKitFileManagement;
 using MessageLoggerNS;
 using ProcessLayer.AnalysisProperties;
 using ProteomicsTools.Data.TransitionMeasurement;
 using ProteomicsTools.Parser;
 using ProteomicsTransferObjects;
 using KitFilePackageManagement;
-using KitReadWriter;
 using ReaderInterface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ProteomicsTransferObjects.TreeObjects;
 using System.IO;
 using static KitFilePackageManagement.KitFileManager;
-using ProcessLayer.Pipeline.ReportProcesses;
-using ProcessLayer.Interfaces;
 using static KitFilePackageManagement.SpectralLibraryExtension;
 
 namespace ProcessLayer.Pipeline.ExperimentProcesses
@@ -335,8 +326,8 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
 
             // Without protein inference the inferred counts are written as NaN, and the uncounted
             // totals from PROT are kept as the second value.
-            String proteinGroupInformation = !e.BGSProteinInferenceDone ? double.NaN.ToString() : uniqueProteinGroups.Count.ToString();
-            String proteinInformation = !e.BGSProteinInferenceDone ? double.NaN.ToString() : uniqueProteinSingularGroups.Count.ToString();
+            String proteinGroupInformation = !e.TELVOTROProteinInferenceDone ? double.NaN.ToString() : uniqueProteinGroups.Count.ToString();
+            String proteinInformation = !e.TELVOTROProteinInferenceDone ? double.NaN.ToString() : uniqueProteinSingularGroups.Count.ToString();
             Tuple<string, string> proteinGroups = new Tuple<string, string>(proteinGroupInformation, uniqueProteins.Count.ToString());
             Tuple<string, string> proteins = new Tuple<string, string>(proteinInformation, uniqueProteinSingular.Count.ToString());
             // Transition libraries carry no experiment-level comparison counts, so the second
@@ -344,8 +335,8 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
             Tuple<string, string> mappedToGenomes = new Tuple<string, string>(uniqueStrippedSequences.Count.ToString(), libraryType != LibraryGenerationType.Transition ? e.StrippedSequenceCount.ToString() : double.NaN.ToString());
             Tuple<string, string> mapped = new Tuple<string, string>(uniquePeptides.Count.ToString(), libraryType != LibraryGenerationType.Transition ? e.UniquePICMIDCount.ToString() : double.NaN.ToString());
             Tuple<string, string> mappedMIDs = new Tuple<string, string>(uniquePrecursors.Count.ToString(), libraryType != LibraryGenerationType.Transition ? e.UniquePICMIDWithChargeCount.ToString() : double.NaN.ToString());
-            Tuple<string, string> mapSingularity = new Tuple<string, string>(!e.BGSProteinInferenceDone ? double.NaN.ToString() : singleHitsProteinsMapped.ToString(), singleHitsSpectraMapped.ToString());
-            Tuple<string, string> mapPeptideDegeneracy = new Tuple<string, string>(!e.BGSProteinInferenceDone ? double.NaN.ToString() : proteotypicSequences.Count.ToString(), e.ProteotypicStrippedSequenceCount.ToString());
+            Tuple<string, string> mapSingularity = new Tuple<string, string>(!e.TELVOTROProteinInferenceDone ? double.NaN.ToString() : singleHitsProteinsMapped.ToString(), singleHitsSpectraMapped.ToString());
+            Tuple<string, string> mapPeptideDegeneracy = new Tuple<string, string>(!e.TELVOTROProteinInferenceDone ? double.NaN.ToString() : proteotypicSequences.Count.ToString(), e.ProteotypicStrippedSequenceCount.ToString());
             // The first value is non-heavy fragments and the second is all fragments.
             Tuple<string, string> heavyActive = new Tuple<string, string>(fragmentCount.ToString(), (heavyFragmentCount + fragmentCount).ToString());
 

@@ -1,8 +1,8 @@
-using Genesis.LibTools.Utils;
+using EnvironmentVariables;
+using Util = GenesisEnvironmentUtil.Util;
 using GenesisEnvironmentUtil;
 using Genesis.TransferObjects;
 using MessageLoggerNS;
-using ProcessLayer.Export;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 
@@ -39,7 +39,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
             if (FragmentIon.invalidFragmentIonTypeCount > 0)
                 MessageLogger.getInstance().logLine(FragmentIon.invalidFragmentIonTypeCount + " fragments skipped due to unsupported fragment type", ErrorLevel.IRRECOVERABLE, MessageType.WARNING, null, e.getMessageChannel());
 
-            if (FragmentIon.invalidFragmentDeltaMzCount > 0 && Util.SOFTWAREVERSION >= VERSION.MSHUNTER)
+            if (FragmentIon.invalidFragmentDeltaMzCount > 0 && Util.SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8)
                 MessageLogger.getInstance().logLine(FragmentIon.invalidFragmentDeltaMzCount + " fragments skipped due to Abs(Theoretical-Measured) mz being greater than " + GenesisEnvironmentUtil.Util.FRAGMENT_DELTA_MZ_PPM_TOLERANCE + " ppm tolerance", ErrorLevel.IRRECOVERABLE, MessageType.WARNING, null, e.getMessageChannel());
         }
 

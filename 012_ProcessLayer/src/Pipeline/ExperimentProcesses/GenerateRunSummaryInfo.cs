@@ -1,7 +1,6 @@
 using KitFilePackageManagement;
 using Genesis.TransferObjects;
 using ObserverLib;
-using SearchEngineUtils;
 using System;
 using System.Data.SqlClient;
 using System.Data.SQLite;
@@ -17,8 +16,8 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
                 if (e.Abort)
                     break;
                 // Each pair holds the TELVOTRO count first and the search-engine count second.
-                Tuple<string, string> runProteinGroupCount = new Tuple<string, string>(run.telvotroUniqueProteinGroupCount.ToString(), run.SEUniqueProteinGroupCount.ToString());
-                Tuple<string, string> runAccessionIdCount = new Tuple<string, string>(run.telvotroUniqueAccessionIdCount.ToString(), run.SEUniqueAccessionIdCount.ToString());
+                Tuple<string, string> runProteinGroupCount = new Tuple<string, string>(run.bgsUniqueProteinGroupCount.ToString(), run.SEUniqueProteinGroupCount.ToString());
+                Tuple<string, string> runAccessionIdCount = new Tuple<string, string>(run.bgsUniqueAccessionIdCount.ToString(), run.SEUniqueAccessionIdCount.ToString());
                 string summary = SpectralLibraryExtension.getGenesisRunSummaryInfo(runProteinGroupCount, runAccessionIdCount, run.UniqueStrippedSequenceCount,
                     run.UniquePICMIDCount, run.UniquePICMIDWithChargeCount, run.FragmentCount, run.MainSearchProtease, run.SearchEngine.ToString(), run.HasQValue());
                 run.Summary = summary;

@@ -1,11 +1,7 @@
 using Digestion;
 using EnvironmentVariables;
-using FragmentationLibTransferObjects;
-using Genesis.EntityFramework;
 using Genesis.TransferObjects;
 using GenesisEnvironmentUtil;
-using GenLibrary.CompoundMediator;
-using M2SKitFileManagement;
 using MessageLoggerNS;
 using ProcessLayer.AnalysisProperties;
 using ProteomicsTransferObjects;

@@ -1,3 +1,5 @@
+using EnvironmentVariables;
+using Util = GenesisEnvironmentUtil.Util;
 using System;
 using System.Collections.Generic;
 using FragLib.Fragments;
@@ -6,7 +8,6 @@ using Genesis.TransferObjects;
 using MessageLoggerNS;
 using ProcessLayer.Pipeline.ExperimentProcesses;
 using ProteomicsTools.Molecule;
-using ProteomicsTransferObjects.Analyte;
 using FragLib.TransferObjects;
 
 
@@ -75,7 +76,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
             fragment.getFragments( ms2.getParent().CanonicalMoleculeID,
                 ref theoreticalFragmentList);
 
-            foreach (var frag in ms2)
+            foreach (Genesis.TransferObjects.FragmentIon frag in ms2)
             {
                 if (frag.Invalid == false)
                 {
@@ -114,7 +115,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
 
         public override bool allowBroadcast()
         {
-            return Util.SOFTWAREVERSION >= VERSION.MSHUNTER;
+            return Util.SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8;
         }
     }
 }

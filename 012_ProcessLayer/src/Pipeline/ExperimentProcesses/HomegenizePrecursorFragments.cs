@@ -1,3 +1,5 @@
+using EnvironmentVariables;
+using Util = GenesisEnvironmentUtil.Util;
 using GenesisEnvironmentUtil;
 using Genesis.TransferObjects;
 using System;
@@ -17,12 +19,12 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
     {
         internal override void execute(ref Experiment e)
         {
-            bool consensusImplied = e.AnalysisProfile.generateConsensusFragmentSpectra();
+            bool consensusImplied = ((ProcessLayer.AnalysisProperties.AnalysisPropertiesProfile)e.AnalysisProfile).generateConsensusFragmentSpectra();
             // Runs only when the analysis profile asks for consensus fragment spectra.
             if (!consensusImplied) return;
 
             GetTheoreticalFragmentMz theoreticalFragment = new GetTheoreticalFragmentMz(false);
-            bool optimiePerformance = e.AnalysisProfile.optimizePerformance();
+            bool optimiePerformance = ((ProcessLayer.AnalysisProperties.AnalysisPropertiesProfile)e.AnalysisProfile).optimizePerformance();
 
             Fragmentation fm = new Fragmentation(null);
 
@@ -172,7 +174,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
 
         public override bool allowBroadcast()
         {
-            return (int)Util.SOFTWAREVERSION >= (int)Util.SOFTWARE_VERSION.PROD;
+            return (int)Util.SOFTWAREVERSION >= (int)SoftwareVersionType.AGENT_V8;
         }
     }
 }

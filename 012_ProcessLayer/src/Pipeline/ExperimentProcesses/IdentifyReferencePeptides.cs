@@ -1,3 +1,5 @@
+using EnvironmentVariables;
+using Util = GenesisEnvironmentUtil.Util;
 using Genesis.TransferObjects;
 
 using System;
@@ -9,6 +11,7 @@ using MessageLoggerNS;
 using iRT_Search;
 using KitFilePackageManagement;
 using ProteomicsTools.Data;
+using TransitionMeasurement = ProteomicsTools.Data.TransitionMeasurement;
 using ReaderInterface;
 using SmartAssembly.ReportUsage;
 
@@ -151,7 +154,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
 
         internal override void execute(ref Experiment experiment)
         {
-            useStrippedSequences = experiment.AnalysisProfile.getUseStrippedSequenceToIdentifyReferencePeptides();
+            useStrippedSequences = ((AnalysisProperties.AnalysisPropertiesProfile)experiment.AnalysisProfile).getUseStrippedSequenceToIdentifyReferencePeptides();
 
             Dictionary<string, RetentionTimePeptide> rtDict = new Dictionary<string, RetentionTimePeptide>();
 
@@ -180,7 +183,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
             {
                 // A count equal to the minimum regression points still triggers the iRT search
                 // fallback.
-                if (run.ExternalSearchEngineReferencePeptideCount <= run.getParent().AnalysisProfile.getMinimumLinearRegressionPoints())
+                if (run.ExternalSearchEngineReferencePeptideCount <= ((AnalysisProperties.AnalysisPropertiesProfile)run.getParent().AnalysisProfile).getMinimumLinearRegressionPoints())
                 {
                     List<Precursor> localTrainingSet = getExtendedLocalTrainingSet(run);
 
@@ -206,7 +209,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
                 // below PROD, so PROD builds never abort runs here.
                 if (run.ExternalSearchEngineReferencePeptideCount <= Util.MINIMUM_REFERENCE_PEPTIDE_COUNT &&
                     run.InternalSearchEngineHRMKitPeptideCount <= Util.MINIMUM_REFERENCE_PEPTIDE_COUNT &&
-                    Util.SOFTWAREVERSION < Util.SOFTWARE_VERSION.PROD)
+                    Util.SOFTWAREVERSION < SoftwareVersionType.AGENT_V8)
                 {
                     run.Abort = true;
                     ++exclusionSum;
@@ -248,7 +251,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
                 {
                     string[] kits = System.IO.Directory.GetFiles(Util.getSearchKitsDir(), "*.kit");
                     SearchProcess search = new SearchProcess(true);
-                    string rawFile = run.RawFileDirectoryPath + "\\" + run.RawFileName + run.RawFileExtension;
+                    string rawFile = System.IO.Path.Combine(run.RawFileDirectoryPath, run.RawFileName + run.RawFileExtension);
                     List<Match> psms = search.search(rawFile, kits, null, null);
                     // Sorted by ML score first so the first match per key is the best one; the
                     // null check comes after the sort.
@@ -308,7 +311,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
 
         public override bool allowBroadcast()
         {
-            return (int)Util.SOFTWAREVERSION >= (int)Util.SOFTWARE_VERSION.ALPHA;
+            return (int)Util.SOFTWAREVERSION >= (int)SoftwareVersionType.AGENT_V8;
         }
     }
 }

@@ -56,7 +56,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
 
         public override bool allowBroadcast()
         {
-            return (int)Util.SOFTWAREVERSION >= (int)Util.SOFTWARE_VERSION.ALPHA;
+            return (int)Util.SOFTWAREVERSION >= (int)SoftwareVersionType.AGENT_V8;
         }
     }
 }

@@ -2,6 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace ProcessLayer.Pipeline.ExperimentProcesses
 {
+    using EnvironmentVariables;
     using Genesis.TransferObjects;
 
     /// <remarks>
@@ -41,7 +42,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
         public override bool allowBroadcast()
         {            
-            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= control.Version.verDanVal  ;
+            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8  ;
         }
     }
 }

@@ -27,7 +27,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
         public override bool allowBroadcast()
         {
 
-            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= control.Version.verIDL  ;
+            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8  ;
         }
     }
 }

@@ -8,6 +8,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
     using System.Collections.Generic;
     using System.Threading.Tasks;
     using GenesisEnvironmentUtil;
+    using FragmentIon = Genesis.TransferObjects.FragmentIon;
 
     /// <summary>
     /// Sets each fragment group's summed apex intensity and each spectrum's base peak, one run at a

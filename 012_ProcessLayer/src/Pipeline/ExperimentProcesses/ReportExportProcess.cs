@@ -2,18 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using ReportableInterface.Export;
 using ReportManager.Schema;
-using Genesis.Transform;
 using ProteomicsTools.Data;
 using ProcessLayer.AnalysisProperties;
 using ReportableInterface;
 using EnvironmentVariables;
 using GenesisEnvironmentUtil;
-using ReflectionQ;
-using ReportableInterface.ReportAttributes;
-using ReportableInterface.ProcessPipeline;
 using ReportManager.ReportAttributes;
 using ProcessLayer.AdvancedFilters;
-using ReportManager.Export;
 
 using ReportManager.GUIElements.Export;
 using ReportManager.GUIElements.ReportView;

@@ -8,9 +8,6 @@ using QualityControl.QCWriter;
 using Genesis.TransferObjects;
 using QualityControl.Enums;
 using QualityControl;
-using QcInstruments = QualityControl.Instruments;
-using Genesis.Transform;
-using ProteomicsComputationalFramework.PeptideProfile;
 
 namespace ProcessLayer.Pipeline.ExperimentProcesses
 {

@@ -1,5 +1,6 @@
 namespace ProcessLayer.Pipeline.RunProcesses
 {
+    using EnvironmentVariables;
     using Genesis.TransferObjects;
     using Genesis.TransferObjects.Enums;
     using MessageLoggerNS;
@@ -51,7 +52,7 @@ namespace ProcessLayer.Pipeline.RunProcesses
 
         public override bool allowBroadcast()
         {
-            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= EnvironmentVariables.Util.SoftwareType.ANALYSE;
+            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8;
         }
     }
 }
