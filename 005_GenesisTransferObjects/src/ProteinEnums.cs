@@ -8,6 +8,7 @@ namespace Genesis.TransferObjects
 	public enum ProteinType
 	{
 		Contaminant,Endogenous,Decoy,Unknown,
+		CONTAMINANT = Contaminant, TARGET = Endogenous, DECOY = Decoy,
 		/// <summary>
 		/// A group of the proteins a peptide maps to (protein inference).
 		/// </summary>
@@ -28,6 +29,10 @@ namespace Genesis.TransferObjects
 		/// <summary>
 		/// The library generation's own inference groups.
 		/// </summary>
-		BGS = IDPicker
+		BGS = IDPicker, Inference = IDPicker, TELVOTRO_PROTEIN = IDPicker,
+		/// <summary>
+		/// The groups the search engine reported.
+		/// </summary>
+		SEACH_ENGINE_PROTEIN_IDS = SearchEngine, Default = SearchEngine
 	}
 }

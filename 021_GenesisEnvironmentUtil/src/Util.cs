@@ -56,6 +56,8 @@ namespace GenesisEnvironmentUtil
         public const string EXPERIMENT_IRT_NOTFOUND_MESSAGE = "Too few iRT reference peptides were found in every run; the experiment is aborted.";
         public const string MERGED_PROTEINGROUPCOUNT_MESSAGE = "The protein groups of a merged library are counted over the merged entries.";
 
+        public const string MOD_NOTFOUND_MESSAGE = "The modification {0} is not known; its precursors are left out.";
+
         public const string HardDriveSpaceLowMessage = "The hard drive holding the temporary folder is running out of space.";
 
         private static string genesisUserPath;
@@ -86,6 +88,19 @@ namespace GenesisEnvironmentUtil
         public static string getReportSchemaDirPath()
         {
             return SearchEngineEnvironmentUtil.Util.getReportSchemaDirPath();
+        }
+
+        /// <summary>
+        /// The managed protein databases and their header parsing rules, shared with the search.
+        /// </summary>
+        public static string getFastaDBDirPath()
+        {
+            return SearchEngineEnvironmentUtil.Util.getManagedFastaPath();
+        }
+
+        public static string getFastaRuleDBPath()
+        {
+            return SearchEngineEnvironmentUtil.Util.getFastaRuleDBPath();
         }
 
         public static void setTempDir(string dir)

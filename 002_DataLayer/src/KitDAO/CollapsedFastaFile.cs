@@ -1,11 +1,7 @@
 using System.Collections.Generic;
 using Digestion;
-using ProteomicsTools.SearchEngine.MaxQuant;
-using ProteomicsTools.SearchEngine.ProteinPilot;
-using ProteomicsTools.SearchEngine.ProteomeDiscoverer;
 using ProteomicsTools.TransferObjects;
 using Genesis.TransferObjects;
-using FragmentationLib.TransferObjects.MsMsSearch;
 
 
 

@@ -4,6 +4,7 @@ using Genesis.TransferObjects;
 using FragLib.TransferObjects;
 using ProteomicsTools.Molecule;
 using ProteomicsTools.TransferObjects.BasicObjects;
+using FragmentIon = Genesis.TransferObjects.FragmentIon;
 
 namespace DataLayer.MaxQuantDAO
 {

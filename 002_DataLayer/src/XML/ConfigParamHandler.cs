@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using ProteomicsTools.Data;
-using ProteomicsTools.Configuration;
 using System.Xml;
 using EnvironmentVariables.XML;
 namespace DataLayer.XML

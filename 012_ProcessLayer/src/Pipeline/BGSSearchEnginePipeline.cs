@@ -32,7 +32,7 @@ namespace ProcessLayer.Pipeline
             addPostProcess(new DeriveImplicitDigestOptions());
             addPostProcess(new BuildBGSProteinGroups());
             addPostProcess(new EvidenceCounter());
-            addPostProcess(new RelativeFragmentIonCalculator());
+            addPostProcess(new ExperimentProcesses.RelativeFragmentIonCalculator());
             addPostProcess(new CalculateRunSummaryStatistics());
             addPostProcess(new HomegenizePrecursorFragments());
             addPostProcess(new NormalizedRelativeFragmentAbundanceCalculator());

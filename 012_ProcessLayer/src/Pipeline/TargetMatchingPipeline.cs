@@ -31,7 +31,7 @@ namespace ProcessLayer.Pipeline
 
         public override bool allowBroadcast()
         {
-            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8;
+            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= Util.SoftwareType.ANALYSE;
         }
     }
 }

@@ -4,7 +4,6 @@ namespace ProcessLayer.Reporting
     using ProcessLayer.AnalysisProperties;
     using EnvironmentVariables;
     using System;
-    using Genesis.TransferObjects.Scoring;
     using ProcessLayer.ProteinInference;
     using ReportableInterface;
 

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using ProteomicsTools.Utility;
-using BinaryDataParser.Common;
 using ProteomicsTools.MSAlgorithms;
 
 namespace ProcessLayer.SpectraSearch

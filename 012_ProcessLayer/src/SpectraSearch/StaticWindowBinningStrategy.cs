@@ -1,5 +1,4 @@
 using System;
-using ProteomicsTools.Utility;
 
 namespace ProcessLayer.SpectraSearch
 {

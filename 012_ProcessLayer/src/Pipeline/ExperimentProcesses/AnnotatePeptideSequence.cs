@@ -1,10 +1,10 @@
+using EnvironmentVariables;
 using Genesis.TransferObjects;
 using MessageLoggerNS;
 using ProcessLayer.Pipeline;
 using System.Xml.Serialization;
 using FragLib.Digest;
 using EnvironmentVariables = EnvironmentVariables.Util;
-using Genesis.FileAccess;
 using static GenesisEnvironmentUtil.Util;
 
 namespace ProcessLayer.Pipeline.ExperimentProcesses

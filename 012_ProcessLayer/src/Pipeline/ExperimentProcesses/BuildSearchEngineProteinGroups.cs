@@ -1,5 +1,6 @@
 namespace ProcessLayer.Pipeline.ExperimentProcesses
 {
+    using EnvironmentVariables;
     using Genesis.TransferObjects;
 
     using ProcessLayer.AnalysisProperties;
@@ -101,7 +102,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
                         }
                     }
                     // Called even when the list is empty.
-                    d.addProteinGroups(proteinGroups);
+                    d.addProteinGroups(proteinGroups, ProteinGroupType.SEACH_ENGINE_PROTEIN_IDS);
                 }
             }
             

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProcessLayer.SpectraSearch;
-using ProteomicsTools.WorkFlow;
 using Genesis.TransferObjects;
 using ProteomicsTools.MSAlgorithms;
 using ProteomicsTools.TransferObjects.BasicObjects;
 using ProteomicsTools.TransferObjects;
-using ProteomicsTools.Digestion;
 using ProteomicsTools.Molecule;
 using PelbeRex.Stats;
 
@@ -283,12 +281,12 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
             uniqueSEproteinGroup.Clear();
             e.SEUniqueAccessionIdCount = uniqueSEaccessionIds.Count;
             uniqueSEaccessionIds.Clear();
-            e.bgsUniqueProteinGroupCount = uniqueBGSproteinGroup.Count;
+            e.telvotroUniqueProteinGroupCount = uniqueBGSproteinGroup.Count;
             uniqueBGSproteinGroup.Clear();
-            e.bgsUniqueAccessionIdCount = uniqueBGSaccessionIds.Count;
+            e.telvotroUniqueAccessionIdCount = uniqueBGSaccessionIds.Count;
             uniqueBGSaccessionIds.Clear();
             e.SeSingleHitProteinCount = seSingleHitProteinGroupCount;
-            e.BgsSingleHitProteinCount = bgsSingleHitProteinGroupCount;
+            e.TelvotroSingleHitProteinCount = bgsSingleHitProteinGroupCount;
 
             uniqueBGSaccessionIds.Clear();
             uniqueSEproteinGroup.Clear();
@@ -308,7 +306,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
 
         public override bool allowBroadcast()
         {
-            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= GenesisEnvironmentUtil.GenesisVersion.Genesis1_5_5_0 ? true : false;
+            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= EnvironmentVariables.SoftwareVersionType.AGENT_V8 ? true : false;
         }
     }
 }

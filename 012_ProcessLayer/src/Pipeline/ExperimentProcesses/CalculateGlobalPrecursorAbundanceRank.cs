@@ -1,3 +1,4 @@
+using EnvironmentVariables;
 using System;
 using System.Collections.Generic;
 using Genesis.TransferObjects;
@@ -6,7 +7,6 @@ using ProcessLayer.Pipeline;
 using System.Xml.Serialization;
 using PelbeRex;
 using System.Linq;
-using RawPartialLib;
 using EnvironmentVariables = EnvironmentVariables.Util;
 using static GenesisEnvironmentUtil.Util;
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using PelbeRex.Stats;
-using ProcessLayer.Chromatography.PSM;
-using ProteomicsTools.WorkFlow;
 using Genesis.TransferObjects;
 using ProcessLayer.AnalysisProperties;
 

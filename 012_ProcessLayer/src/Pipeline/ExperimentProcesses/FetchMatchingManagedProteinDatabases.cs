@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using Genesis.TransferObjects;
 using GenesisEnvironmentUtil;
-using ProcessLayer.DAOProcesses;
 using ProteomicsTools.Parser.Fasta;
 using ReaderInterface;
 

@@ -1,5 +1,4 @@
 using Genesis.TransferObjects;
-using ProcessLayer.Library.MessageHandling;
 
 
 namespace ProcessLayer.Pipeline.ExperimentProcesses

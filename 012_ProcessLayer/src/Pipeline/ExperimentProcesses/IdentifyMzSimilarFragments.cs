@@ -1,8 +1,5 @@
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Tcp;
-using FragmentationLib;
-using TELVOTROLibrary;
 using EnvironmentVariables;
 using Genesis.TransferObjects;
 using FragLib;

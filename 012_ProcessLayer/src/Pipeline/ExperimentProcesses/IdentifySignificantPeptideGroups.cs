@@ -1,3 +1,5 @@
+using EnvironmentVariables;
+using Util = GenesisEnvironmentUtil.Util;
 using ProcessLayer.AnalysisProperties;
 using Genesis.TransferObjects;
 using GenesisEnvironmentUtil;
@@ -24,11 +26,11 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
 
                     if (run.SearchEngine == SearchEngine.MaxQuant)
                     {
-                        strategy = run.getParent().AnalysisProfile.getMaxQuantIdentificationStrategy();
+                        strategy = ((AnalysisProperties.AnalysisPropertiesProfile)run.getParent().AnalysisProfile).getMaxQuantIdentificationStrategy();
                     }
                     else if (run.SearchEngine == SearchEngine.ProteomeDiscoverer)
                     {
-                        strategy = run.getParent().AnalysisProfile.getProteomeDiscovererIdentificationStrategy();
+                        strategy = ((AnalysisProperties.AnalysisPropertiesProfile)run.getParent().AnalysisProfile).getProteomeDiscovererIdentificationStrategy();
                     }
                     
                     foreach (Precursor precursor in run)//The fragmentGroups for a precursor should be all of the same charge, mass, and sequence

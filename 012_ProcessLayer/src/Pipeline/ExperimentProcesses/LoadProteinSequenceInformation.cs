@@ -1,3 +1,5 @@
+using EnvironmentVariables;
+using Util = GenesisEnvironmentUtil.Util;
 using System.IO;
 using GenesisEnvironmentUtil;
 using Genesis.TransferObjects;

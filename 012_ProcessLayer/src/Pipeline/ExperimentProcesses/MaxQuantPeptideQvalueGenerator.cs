@@ -66,7 +66,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
         public override bool allowBroadcast()
         {
-            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8  ;
+            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= control.Version.verIDL  ;
         }
     }
 }

@@ -1,3 +1,4 @@
+using EnvironmentVariables;
 using System.Diagnostics.CodeAnalysis;
 
 namespace ProcessLayer.Pipeline.ExperimentProcesses

@@ -195,7 +195,7 @@ namespace ProcessLayer.Pipeline.PreProcesses
                     precursor.PrecursorMeta.PrimaryMoleculeId = peptideMID;
                     group.Meta.IntMID = IntMID;
                     group.Meta.MoleculeId = MID;
-                    FragmentIon fragment = new FragmentIon(lossType, ionType, fragmentMz, ionNumber) {
+                    Genesis.TransferObjects.FragmentIon fragment = new Genesis.TransferObjects.FragmentIon(lossType, ionType, fragmentMz, ionNumber) {
                         Intensity = intensity,
                         MeasuredMZ = measuredMZ
                     };

@@ -1,8 +1,6 @@
 namespace ProcessLayer.Pipeline.RunProcesses
 {
-	using FragmentationLibTransferObjects;
 	using Genesis.TransferObjects;
-	using Genesis.Utility;
 	using ProteomicsTransferObjects;
 	using System;
 	using System.Linq;

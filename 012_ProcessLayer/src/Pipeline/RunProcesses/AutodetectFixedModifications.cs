@@ -24,7 +24,7 @@ namespace ProcessLayer.Pipeline.RunProcesses
 
         public override bool allowBroadcast()
         {
-            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= Genesis.TransferObjects.VERSION.DEVELOPMENT;
+            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= EnvironmentVariables.SoftwareVersionType.DEVELOPER;
         }
     }
 }

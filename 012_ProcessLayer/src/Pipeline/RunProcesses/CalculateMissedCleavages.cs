@@ -1,7 +1,6 @@
 namespace ProcessLayer.Pipeline.RunProcesses
 {
 	using Genesis.TransferObjects;
-	using Genesis.Utility;
 	using FragLib.Digest;
     using GenesisEnvironmentUtil;
 

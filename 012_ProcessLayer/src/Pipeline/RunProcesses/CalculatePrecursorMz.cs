@@ -4,7 +4,6 @@ using Genesis.TransferObjects;
 using System;
 using ProteomicsTools.Molecule;
 using GenesisEnvironmentUtil;
-using FragLib.IonWorkers;
 
 namespace ProcessLayer.Pipeline.RunProcesses
 {

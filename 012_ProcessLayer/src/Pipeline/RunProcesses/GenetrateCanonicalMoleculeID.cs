@@ -393,7 +393,7 @@ namespace ProcessLayer.Pipeline.RunProcesses
 
         public override string getName()
         {
-            if (GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= Genesis.TransferObjects.VERSION.RAW)
+            if (GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= EnvironmentVariables.SoftwareVersionType.AGENT_V8)
             {
                 return "Generating Canonical Molecule Id...";
             }
@@ -439,7 +439,7 @@ namespace ProcessLayer.Pipeline.RunProcesses
 
         public override bool allowBroadcast()
         {
-            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= VERSION.DEVELOPMENT;
+            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= EnvironmentVariables.SoftwareVersionType.DEVELOPER;
         }
     }
 }

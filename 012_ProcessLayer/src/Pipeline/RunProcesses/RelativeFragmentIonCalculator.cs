@@ -57,7 +57,7 @@ namespace ProcessLayer.Pipeline.RunProcesses
 
         public override bool allowBroadcast()
         {
-            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= Genesis.TransferObjects.VERSION.RAW;
+            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= EnvironmentVariables.SoftwareVersionType.AGENT_V8;
         }
     }
 }

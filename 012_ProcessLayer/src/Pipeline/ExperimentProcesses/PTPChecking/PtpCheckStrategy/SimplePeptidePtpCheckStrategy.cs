@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Tcp;
-using TELVOTROLibrary;
 using EnvironmentVariables;
 using Genesis.TransferObjects;
 using FragLib.Digest;
@@ -13,7 +11,6 @@ using ObserverLib;
 using System.Collections;
 using GenesisEnvironmentUtil;
 using System.Data.SQLite;
-using PropertiesManager;
 
 
 namespace ProcessLayer.Pipeline.ExperimentProcesses.PTPChecking.PtpCheckStrategy
