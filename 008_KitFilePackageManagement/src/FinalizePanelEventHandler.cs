@@ -13,7 +13,8 @@ namespace KitFilePackageManagement
         Imported,
         Peptide,
         Precursor,
-        Transition
+        Transition,
+        SpectraLibrary
     };
 
 }

@@ -6,7 +6,6 @@ namespace ProcessLayer.Pipeline
 	using System.Linq;
 	using System;
     using GenesisEnvironmentUtil;
-    using FragLib.Inference;
 
 	/// <summary>
 	/// Pipeline that annotates peptide sequences of an experiment against the loaded protein
