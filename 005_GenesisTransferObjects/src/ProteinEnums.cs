@@ -8,6 +8,7 @@ namespace Genesis.TransferObjects
 	public enum ProteinType
 	{
 		Contaminant,Endogenous,Decoy,Unknown,
+		CONTAMINANT = Contaminant, TARGET = Endogenous, DECOY = Decoy,
 		/// <summary>
 		/// A group of the proteins a peptide maps to (protein inference).
 		/// </summary>
@@ -24,6 +25,14 @@ namespace Genesis.TransferObjects
 		/// <summary>
 		/// The grouping reported by the search engine (ProteinPilot ranks proteins by normalised rank sum).
 		/// </summary>
-		PROTEIN_PILOT_NORM_RANK_SUM = SearchEngine
+		PROTEIN_PILOT_NORM_RANK_SUM = SearchEngine,
+		/// <summary>
+		/// The library generation's own inference groups.
+		/// </summary>
+		BGS = IDPicker, Inference = IDPicker, TELVOTRO_PROTEIN = IDPicker,
+		/// <summary>
+		/// The groups the search engine reported.
+		/// </summary>
+		SEACH_ENGINE_PROTEIN_IDS = SearchEngine, Default = SearchEngine
 	}
 }

@@ -5,7 +5,6 @@ using ProcessLayer.Pipeline.ExperimentProcesses;
 using ProcessLayer.Pipeline.RunProcesses;
 using ReportableInterface.Export;
 using ReportManager.Schema;
-using ReportManager.Schema.Excel;
 using KitFilePackageManagement;
 
 namespace ProcessLayer.Pipeline
@@ -33,7 +32,7 @@ namespace ProcessLayer.Pipeline
             addPostProcess(new DeriveImplicitDigestOptions());
             addPostProcess(new BuildBGSProteinGroups());
             addPostProcess(new EvidenceCounter());
-            addPostProcess(new RelativeFragmentIonCalculator());
+            addPostProcess(new ExperimentProcesses.RelativeFragmentIonCalculator());
             addPostProcess(new CalculateRunSummaryStatistics());
             addPostProcess(new HomegenizePrecursorFragments());
             addPostProcess(new NormalizedRelativeFragmentAbundanceCalculator());

@@ -1,10 +1,10 @@
+using EnvironmentVariables;
 using Genesis.TransferObjects;
 using MessageLoggerNS;
 using ProcessLayer.Pipeline;
 using System.Xml.Serialization;
 using FragLib.Digest;
 using EnvironmentVariables = EnvironmentVariables.Util;
-using Genesis.FileAccess;
 using static GenesisEnvironmentUtil.Util;
 
 namespace ProcessLayer.Pipeline.ExperimentProcesses
@@ -36,7 +36,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
     public override bool allowBroadcast()
     {
       // Broadcast only from the 1.2 software version onwards.
-      return SOFTWAREVERSION >= SOFTWAREVERSIONS.BGS_SPECTRONAUT_1P2;
+      return SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8;
     }
   }
 }

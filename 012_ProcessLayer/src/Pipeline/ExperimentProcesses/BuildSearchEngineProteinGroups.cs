@@ -1,5 +1,6 @@
 namespace ProcessLayer.Pipeline.ExperimentProcesses
 {
+    using EnvironmentVariables;
     using Genesis.TransferObjects;
 
     using ProcessLayer.AnalysisProperties;
@@ -101,7 +102,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
                         }
                     }
                     // Called even when the list is empty.
-                    d.addProteinGroups(proteinGroups);
+                    d.addProteinGroups(proteinGroups, ProteinGroupType.SEACH_ENGINE_PROTEIN_IDS);
                 }
             }
             
@@ -113,7 +114,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
 
         public override string getName()
         {
-            if (GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= control.Version.verDanVal)
+            if (GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8)
             {
                 return "Building Search Engine Protein Groups...";
             }
@@ -123,7 +124,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
         [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
         public override bool allowBroadcast()
         {
-            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= control.Version.verDanVal  ;
+            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8  ;
         }
     }
 }
