@@ -10,7 +10,11 @@ namespace KitFilePackageManagement
     public enum LibraryGenerationType
     {
         Spectronaut,
-        Imported
+        Imported,
+        Peptide,
+        Precursor,
+        Transition,
+        SpectraLibrary
     };
 
 }

@@ -1,3 +1,4 @@
+using EnvironmentVariables;
 using System;
 using System.Collections.Generic;
 using Genesis.TransferObjects;
@@ -6,7 +7,6 @@ using ProcessLayer.Pipeline;
 using System.Xml.Serialization;
 using PelbeRex;
 using System.Linq;
-using RawPartialLib;
 using EnvironmentVariables = EnvironmentVariables.Util;
 using static GenesisEnvironmentUtil.Util;
 
@@ -54,7 +54,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
     public override bool allowBroadcast()
     {
       // Broadcast only from the 1.5 software version onwards.
-      return SOFTWAREVERSION >= SOFTWAREVERSIONS.BGS_SPECTRONAUT_1P5;
+      return SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8;
     }
 
   }

@@ -1,3 +1,5 @@
+using EnvironmentVariables;
+using Util = GenesisEnvironmentUtil.Util;
 using System.IO;
 using GenesisEnvironmentUtil;
 using Genesis.TransferObjects;
@@ -25,7 +27,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
 
         public override bool allowBroadcast()
         {
-            return (int)Util.SOFTWAREVERSION >= (int)Util.SOFTWARE_VERSION.ALPHA;
+            return (int)Util.SOFTWAREVERSION >= (int)SoftwareVersionType.AGENT_V8;
         }    
     }
 }

@@ -1,3 +1,4 @@
+using EnvironmentVariables;
 using System.Diagnostics.CodeAnalysis;
 
 namespace ProcessLayer.Pipeline.ExperimentProcesses
@@ -27,7 +28,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
         public override bool allowBroadcast()
         {
 
-            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= control.Version.verIDL  ;
+            return GenesisEnvironmentUtil.Util.SOFTWAREVERSION >= SoftwareVersionType.AGENT_V8  ;
         }
     }
 }
