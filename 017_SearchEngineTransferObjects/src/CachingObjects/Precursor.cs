@@ -6,16 +6,15 @@ using System.Text;
 using OwnedListLib;
 using ReportableInterface;
 using ReportManager.ReportAttributes;
-using SearchEngine_TransferObjects.ReportObject;
 using ProteomicsTools.TransferObjects.BasicObjects;
 using ProteomicsTools.SpeclibCaching;
-using MessageLogger;
+using MessageLoggerNS;
 using ProteomicsTools.TransferObjects.Interfaces;
 
 namespace SearchEngine_TransferObjects.CachingObjects
 {
     //internally uses a List for memory efficiency
-    [ReportableClass("Precursor Report", "Precursor", typeof(Precursor), typeof(FragmentGroup), 0, "REPORT_ELUTIONGROUP_ICO", isExpanadable:true)]
+    [ReportableClass("Precursor Report", "Precursor", typeof(Precursor), typeof(FragmentGroup), 0, "REPORT_ELUTIONGROUP_ICO", true)]
     public class Precursor : APeptideFragmentStorageItem, IOwner, IEnumerable<FragmentGroup>, IReportable
     {
         private PrecursorMeta precursorMeta;
@@ -61,9 +60,9 @@ namespace SearchEngine_TransferObjects.CachingObjects
                 SearchEngineProcessLayer.Caching.StoreManager.LoadPSMsFromPrecursor(this);
             }
         }
-        public string StrippedSequence { get => precursorMeta.StrippedSequence;  }
+        public string StrippedSequence { [ReportableValue("Sequence", "StrippedSequence", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.Normal, false, ReportableInterface.ReportFormat.Normal)] get => precursorMeta.StrippedSequence;  }
         public string PICMID { get => precursorMeta.PICMID; }
-        public ushort Charge { get => precursorMeta.Charge;  }
+        public ushort Charge { [ReportableValue("Precursor charge", "PrecursorCharge", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.Normal, false, ReportableInterface.ReportFormat.Normal)] get => precursorMeta.Charge;  }
         public bool IsDecoy {get => this.isDecoy; }
         public List<List<IProtein>> ProteinGrouping {
             get => Meta.ProteinsPerGroup;

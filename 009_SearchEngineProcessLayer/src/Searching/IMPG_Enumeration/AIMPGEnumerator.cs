@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ProteomicsTools.Molecule;
-using ProteomicsTools.TransferObjects.Mass;
-using ProteomicsTools.TransferObjects.Molecule;
 using ProteomicsTools.TransferObjects.Digest;
 using SearchEngine_TransferObjects;
 using ProteomicsTools.TransferObjects.SearchEngine;
 using SearchEngineProcessLayer.SearchSpaceSpanning;
-using ProteomicsTools.SLibTransferObject;
 using ProteomicsTools.TransferObjects.SearchEngine.Modification;
 
 namespace SearchEngineProcessLayer.Searching.IMPG_Enumeration
@@ -58,8 +55,7 @@ namespace SearchEngineProcessLayer.Searching.IMPG_Enumeration
             int maxVarModLocal = maxVarMod> maxModifiablePos? maxModifiablePos : maxVarMod;
             combinations = new List<byte[]>[maxVarModLocal + 1][];
             initCombinations(maxVarModLocal, maxModifiablePos);
-            // setNeutralLossBools reads ssm, and this constructor never assigns it.
-            setNeutralLossBools();
+            // Without a search space there are no modifications, so no neutral losses are set.
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ using ProteomicsTools.TransferObjects.Digest;
 using EnvironmentVariables;
 using SearchEngineProcessLayer.SearchSpaceSpanning;
 using SearchEngine_TransferObjects;
-using Digestion.Modifications;
 
 namespace SearchEngineProcessLayer.Pipeline.PreProcesses.SuperRunPreProcesses
 {
@@ -44,11 +43,11 @@ namespace SearchEngineProcessLayer.Pipeline.PreProcesses.SuperRunPreProcesses
             if (calibrationSearchSpace)
             {
                 // Calibration space is narrowed to at most one variable modification, and
-                // optionally to no digestion, which keeps it smaller than the main space.
+                // optionally to specific digestion, which keeps it smaller than the main space.
                 searchSettings.setMaxVarMods(1);
                 if (searchSettings.getSpecificityCalSearc())
                 {
-                    searchSettings.setDigestionMode(DigestionMode.NO);
+                    searchSettings.setDigestionMode(DigestionMode.FULLY_SPECIFIC);
                 }
             }
             // The ID is a hash of the effective settings and FASTA names, so runs with identical
@@ -184,8 +183,9 @@ namespace SearchEngineProcessLayer.Pipeline.PreProcesses.SuperRunPreProcesses
                 initialN = analysisSettings.getInitialN();
             }
             // The memory restriction is cast to uint, so a negative setting wraps to a very large
-            // value. Initial N stays adaptive unless fixInitialN is set.
-            return SearchSpaceManager.addSearchSpaceManager(searchSpaceID, modifiedSearchSpaceFactory, (uint)analysisSettings.getMemoryRestrictionSS(), !analysisSettings.getFixInitialN(), initialN, analysisSettings.getAddDecoy(), analysisSettings.getSpecialAAsForDecoy());
+            // value. Initial N stays adaptive unless fixInitialN is set. The statistics of the
+            // search space (testing mode) are collected, since the run's summary shows them.
+            return SearchSpaceManager.addSearchSpaceManager(searchSpaceID, modifiedSearchSpaceFactory, (uint)analysisSettings.getMemoryRestrictionSS(), !analysisSettings.getFixInitialN(), initialN, analysisSettings.getAddDecoy(), analysisSettings.getSpecialAAsForDecoy(), true);
 
         }
         

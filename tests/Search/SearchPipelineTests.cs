@@ -1,0 +1,257 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using Digestion.Enzyme;
+using EnvironmentVariables;
+using MessageLoggerNS;
+using ModificationDesigner;
+using ProteomicsTools.Parser.Fasta;
+using ProteomicsTools.TransferObjects;
+using ProteomicsTools.TransferObjects.Parsing;
+using ProteomicsTools.TransferObjects.SearchEngine;
+using ReportableInterface;
+using ReportManager.GUIElements;
+using ReportManager.GUIElements.ReportView;
+using ReportManager.Schema;
+using SearchEngine_GUI;
+using SearchEngine_TransferObjects;
+using SearchEngineProcessLayer.Reporting;
+using SearchEngineProcessLayer.Settings;
+using Xunit;
+using Util = SearchEngineEnvironmentUtil.Util;
+
+namespace Tests.Search
+{
+    /// <summary>
+    /// Runs the batch search (011 SearchEngineBatchStarter, 009 MainPipeline) once, as Program
+    /// starts it, on a FASTA, an analysis profile and a raw file made for it. The program's folders
+    /// lie under the user's application data; temp and output are pointed at a test folder, and
+    /// the files the search adds elsewhere are removed again.
+    /// </summary>
+    public class SearchPipelineFixture : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "SearchPipelineTests_" + Guid.NewGuid().ToString("N"));
+        public readonly string InstrumentsPath = Util.getDefaultQCRepositoryPath() + "instruments";
+        public readonly List<string> Present;
+        public readonly Dictionary<string, string> ProteinOf = new Dictionary<string, string>();
+        public readonly string DecoyHit;
+        public readonly bool Ran;
+        private readonly List<string> createdFiles = new List<string>();
+        private readonly string registryBefore;
+        private readonly ConsoleLogger consoleLogger = new ConsoleLogger(ErrorLevel.Debug, 1);
+
+        public SearchPipelineFixture()
+        {
+            Directory.CreateDirectory(Folder);
+            string registry = Path.Combine(InstrumentsPath, InstrumentRegistry.REGISTRY_FILE_NAME);
+            registryBefore = File.Exists(registry) ? File.ReadAllText(registry) : null;
+            startLikeProgram();
+
+            Random random = new Random(7);
+            List<List<string>> proteins = makeProteins(12, random);
+
+            // The FASTA is imported into a managed database, as the Protein Databases page does.
+            string fastaText = Path.Combine(Folder, "test.fasta");
+            File.WriteAllText(fastaText, string.Concat(proteins.Select((peptides, i) =>
+                ">sp|P" + (i + 1).ToString("00000") + "|PROT" + (i + 1) + "_TEST Test protein " + (i + 1) + "\nM" + string.Concat(peptides) + "\n")));
+            ManagedFASTAFile fasta = ManagedFASTAFile.fromTextFile(fastaText);
+            fasta.ParsingRule = new FASTAParsingRule(KeywordMightyEnumMap.PROTEINID, new Dictionary<string, string>
+            {
+                { KeywordMightyEnumMap.PROTEINID, @"^>?[^|\s]+\|([^|\s]+)\|" }
+            });
+            fasta.Name = "test";
+            fasta.saveAs(Path.Combine(Folder, "test"));
+            string managedFasta = Path.Combine(Folder, "test" + ManagedFASTAFile.FASTAFILEEXTENSION);
+
+            // The default analysis settings, saved as a profile by the settings code.
+            EnzymeManager.buildInstance(Util.getDataDirPath());
+            string profile = Path.Combine(Folder, "analysis.prop");
+            SearchEngineAnalysisSettings.getNewInstance().saveAs(profile);
+
+            // Peptides 2 to 7 of eleven proteins are in the raw file at charge 2 and 3, and the
+            // first peptide of the first protein with the protein N-terminal acetyl of the default
+            // settings.
+            Present = proteins.Take(11).SelectMany(peptides => peptides.Skip(1).Take(6)).ToList();
+            List<RawFileGenerator.Scan> scans = Present.Concat(new[] { "ac-M" + proteins[0][0] })
+                .SelectMany(peptide => new[] { 2, 3 }.Select(charge => new RawFileGenerator.Scan { Sequence = peptide, Charge = charge })).ToList();
+            Present.Add("M" + proteins[0][0]);
+            for (int i = 0; i < proteins.Count; i++)
+            {
+                foreach (string peptide in proteins[i].Skip(1).Concat(new[] { "M" + proteins[i][0] }))
+                {
+                    ProteinOf[peptide] = "P" + (i + 1).ToString("00000");
+                }
+            }
+
+            // A peptide of the decoy database (made as the search makes it) is matched well, but
+            // less so than the true ones, so that it lies within the PSM FDR. The other peptides
+            // of the database and of its decoys are noise, weak matches of a third of their ions.
+            DecoyGenerator decoyGenerator = new DecoyGenerator("KR".ToCharArray());
+            List<string> decoys = proteins.SelectMany(peptides => tryptic(decoyGenerator.GenerateDecoyProtein("M" + string.Concat(peptides)))).ToList();
+            DecoyHit = decoys.First(peptide => peptide.Length >= 11);
+            scans.Add(new RawFileGenerator.Scan { Sequence = DecoyHit, Charge = 2, Share = 0.6 });
+            scans.AddRange(proteins.SelectMany(peptides => peptides.Skip(1)).Except(Present).Concat(decoys.Where(peptide => peptide != DecoyHit))
+                .Select(peptide => new RawFileGenerator.Scan { Sequence = peptide, Charge = 2, Share = 1 / 3.0 }));
+            string raw = Path.Combine(Folder, "run1.raw");
+            RawFileGenerator.write(raw, scans, 11);
+
+            Ran = SearchEngineBatchStarter.runPipeline(new[] { "-f", managedFasta, "-s", profile, "-r", raw });
+        }
+
+        public void Dispose()
+        {
+            MessageLogger.getInstance().removeObserver(consoleLogger);
+            Util.setTempDir(null);
+            Util.setOutputDir(null);
+            Util.setKitOutputDir(null);
+            // The modification repository writes its file once more when it is finalized.
+            ModificationManager.ClearInstance();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            foreach (string file in createdFiles.Where(File.Exists))
+            {
+                File.Delete(file);
+            }
+            // The run's instrument folder and registry line go again.
+            string instrument = Path.Combine(InstrumentsPath, "SN1001_Orbitrap_Exploris_480");
+            if (Directory.Exists(instrument))
+            {
+                Directory.Delete(instrument, true);
+            }
+            string registry = Path.Combine(InstrumentsPath, InstrumentRegistry.REGISTRY_FILE_NAME);
+            if (registryBefore != null)
+            {
+                File.WriteAllText(registry, registryBefore);
+            }
+            else if (File.Exists(registry))
+            {
+                File.Delete(registry);
+            }
+            Directory.Delete(Folder, true);
+        }
+
+        /// <summary>
+        /// What Program.Main does before handing the arguments on: the managed FASTA databases, the
+        /// console log, the instrument registry of the QC repository and the default
+        /// modifications file from the embedded resource.
+        /// </summary>
+        private void startLikeProgram()
+        {
+            Util.setTempDir(Path.Combine(Folder, "temp"));
+            Util.setOutputDir(Path.Combine(Folder, "output"));
+            Util.setKitOutputDir(Path.Combine(Folder, "kits"));
+            FASTADBManager.buildInstance(Util.getManagedFastaPath(), Util.getFastaRuleDBPath());
+            MessageLogger.getInstance().addObserver(consoleLogger);
+            InstrumentRegistry.initializeRegistry(InstrumentsPath);
+            string modificationsPath = Util.getModificationsXMLPath();
+            if (!File.Exists(modificationsPath))
+            {
+                byte[] modifications = (byte[])new ResourceManager("SearchEngine_GUI.Properties.Resources", typeof(SearchEngineBatchStarter).Assembly).GetObject("modifications");
+                FileUtil.ToFile(modifications, modificationsPath);
+                createdFiles.Add(modificationsPath);
+                if (!File.Exists(Util.getModificationsRepositoryPath()))
+                {
+                    createdFiles.Add(Util.getModificationsRepositoryPath());
+                }
+            }
+        }
+
+        /// <summary>
+        /// Random tryptic peptides (no M, K, R, P inside), 8 per protein.
+        /// </summary>
+        private static List<List<string>> makeProteins(int count, Random random)
+        {
+            const string residues = "ACDEFGHILNQSTVWY";
+            List<List<string>> proteins = new List<List<string>>();
+            for (int p = 0; p < count; p++)
+            {
+                List<string> peptides = new List<string>();
+                for (int i = 0; i < 8; i++)
+                {
+                    int length = 7 + random.Next(7);
+                    string peptide = new string(Enumerable.Range(0, length).Select(x => residues[random.Next(residues.Length)]).ToArray());
+                    peptides.Add(peptide + (random.Next(2) == 0 ? "K" : "R"));
+                }
+                proteins.Add(peptides);
+            }
+            return proteins;
+        }
+
+        private static IEnumerable<string> tryptic(string protein)
+        {
+            return System.Text.RegularExpressions.Regex.Split(protein, "(?<=[KR])").Where(peptide => peptide.Length >= 7);
+        }
+    }
+
+    /// <summary>
+    /// The search works on the program's singletons and all cores, so it runs alone.
+    /// </summary>
+    [CollectionDefinition("Search pipeline", DisableParallelization = true)]
+    public class SearchPipelineCollection
+    {
+    }
+
+    [Collection("Search pipeline")]
+    public class SearchPipelineTests : IClassFixture<SearchPipelineFixture>
+    {
+        private readonly SearchPipelineFixture search;
+
+        public SearchPipelineTests(SearchPipelineFixture search)
+        {
+            this.search = search;
+        }
+
+        [Fact]
+        public void BatchSearchReportsThePeptidesOfTheRawFileAndWritesItsQCFile()
+        {
+            Assert.True(search.Ran);
+            string report = Directory.GetFiles(Util.getOutputDir(), "Basic experiment report.txt", SearchOption.AllDirectories).Single();
+            string[] rows = File.ReadAllLines(report);
+            string[] header = rows[0].Split('\t');
+            List<string[]> cells = rows.Skip(1).Select(row => row.Split('\t')).ToList();
+            int sequence = Array.IndexOf(header, "Sequence"), proteins = Array.IndexOf(header, "Protein grouping");
+            // The true peptides score far above the noise; the noise, as many decoy as target
+            // matches, stays outside the PSM FDR. The report lists targets only, so the decoy
+            // within the PSM FDR is left out. Each peptide is inferred to its protein.
+            Assert.Equal(search.Present.OrderBy(x => x), cells.Select(row => row[sequence]).Distinct().OrderBy(x => x));
+            Assert.All(cells, row => Assert.Equal(search.ProteinOf[row[sequence]], row[proteins]));
+
+            // The run's summary of its search space: the proteins of the database and their decoys.
+            SuperRun run = SearchEngineBatchStarter.CurrentExperiment.runs.Single();
+            Assert.Equal(12, run.searchSpaceResults.numberOfTargetProteins);
+            Assert.Equal(12, run.searchSpaceResults.numberOfDecoyProteins);
+
+            // The run's QC file lies in the QC repository, under its instrument.
+            Assert.Single(Directory.GetFiles(Path.Combine(search.InstrumentsPath, "SN1001_Orbitrap_Exploris_480"), "*.qcc", SearchOption.AllDirectories));
+        }
+
+        [Fact]
+        public void ReportOfTheSearchIsExportedThroughASavedSchema()
+        {
+            // A schema saved as the report page saves one: the run, sequence and score columns.
+            List<ReportColumn> columns = new List<ReportColumn>
+            {
+                new ReportColumn("RunName", "RunName", "Run", true),
+                new ReportColumn("StrippedSequence", "StrippedSequence", "Peptide", true),
+                new ReportColumn("Score", "Score", "Score", true)
+            };
+            new ReportSchema("Search", "Search", false, ReportFormat.Normal).saveSchema("Search", columns, new List<FilterNode>(),
+                new List<InitializerNode>(), new List<ProcessNode>(), Path.Combine(search.Folder, "Search"), ReportFormat.Normal);
+
+            // The search's report generator loads each run's results while the exporter walks it.
+            string output = Path.Combine(search.Folder, "search report.tsv");
+            new ReportManagerReportGenerator(new List<string> { Path.Combine(search.Folder, "Search.rs") }, output)
+                .generate(search.Folder, SearchEngineBatchStarter.CurrentExperiment);
+
+            string[] rows = File.ReadAllLines(output);
+            Assert.Equal("Run\tPeptide\tScore", rows[0]);
+            List<string[]> cells = rows.Skip(1).Select(row => row.Split('\t')).ToList();
+            Assert.All(cells, row => Assert.Equal("run1.raw", row[0]));
+            // Every precursor within the PSM FDR is a row, the decoy among them.
+            Assert.Equal(search.Present.Concat(new[] { search.DecoyHit }).OrderBy(x => x), cells.Select(row => row[1]).Distinct().OrderBy(x => x));
+            Assert.All(cells, row => Assert.True(double.Parse(row[2], System.Globalization.CultureInfo.InvariantCulture) > 100));
+        }
+    }
+}
