@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using SearchEngineProcessLayer.Settings;
 using QualityControl.GUI;
 using AutoUpdater;
+using Util = SearchEngineEnvironmentUtil.Util;
 
 namespace SearchEngine_GUI
 {

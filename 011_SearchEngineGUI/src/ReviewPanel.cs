@@ -170,7 +170,7 @@ namespace SearchEngine_GUI {
         private void analysisTabPanel_SelectedPageChanged(object sender, EventArgs e) {
             // With no tabs the load panel returns to floating over the panel; with tabs it is
             // moved into the load page and fills it.
-            if(analysisTabPanel.Pages.Count == 0  && !loadPanel.Controls.Contains(loadPanel)) {
+            if(analysisTabPanel.Pages.Count == 0  && !Controls.Contains(loadPanel)) {
                 loadPanel.Dock = DockStyle.None;
                 Controls.Add(loadPanel);
                 loadPanel.BringToFront();
@@ -214,9 +214,12 @@ namespace SearchEngine_GUI {
             return null;
         }
 
+        /// <summary>
+        /// The selected experiment's index in getAllExperiments, which counts analysis tabs only.
+        /// </summary>
         public int getActiveExperimentIndex() {
             if(analysisTabPanel.SelectedPage != null) {
-                return analysisTabPanel.Pages.IndexOf(analysisTabPanel.SelectedPage);
+                return analysisTabPanel.Pages.Take(analysisTabPanel.Pages.IndexOf(analysisTabPanel.SelectedPage)).OfType<AnalysisPage>().Count();
             }
             // With no selected page this returns 0, the same as when the first tab is selected.
             return 0;

@@ -561,9 +561,8 @@ namespace SearchEngine_GUI
                 catch (Exception f)
                 {
                     // A file that fails to load is reported and skipped, so the remaining files
-                    // are still added. The Substring keeps the text from the last backslash
-                    // onward.
-                    MessageBox.Show("Cannot load the file: " + file.Substring(file.LastIndexOf('\\')) + f.Message);
+                    // are still added.
+                    MessageBox.Show("Cannot load the file: " + Path.GetFileName(file) + f.Message);
                 }
             }
 
@@ -633,7 +632,7 @@ namespace SearchEngine_GUI
             {
                 // The root label follows the name box. The guard skips updates that come before
                 // the tree exists.
-                rootNode.Text = experimentNameTextBox.Text;
+                rootNode.Text = e.NewValue;
 
             }
         }

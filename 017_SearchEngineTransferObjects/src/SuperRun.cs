@@ -744,7 +744,7 @@ namespace SearchEngine_TransferObjects
 
         public string RawFileName
         {
-            [ReportableValue("Run", "RunName", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.Normal, false, ReportableInterface.ReportFormat.Normal)]
+            [ReportableValue("Run", "RunName", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.All, false, ReportableInterface.ReportFormat.Normal)]
             get
             {
                 return this.rawFileName;

@@ -61,7 +61,7 @@ namespace MassRecalibrationLibrary
         /// </summary>
         public abstract double getRecalibratedMass(double mz, double rt = double.NaN);
 
-        public virtual double getTolerance(double mz, double rt)
+        public virtual double getTolerance(double mz, double rt = double.NaN)
         {
             return mz * tolerancePPM / 1e6;
         }

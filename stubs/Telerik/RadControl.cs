@@ -293,6 +293,9 @@ namespace Telerik.WinControls.UI
         {
             RootElement.Children.Add(panelElement);
             AutoScroll = true;
+            // Mono's scrolling fails for good once the panel is lower or narrower than a scroll
+            // bar (the scroll bar's value falls out of its range), so it keeps at least that size.
+            MinimumSize = new Size(SystemInformation.VerticalScrollBarWidth + 1, SystemInformation.HorizontalScrollBarHeight + 1);
         }
 
         public RadScrollablePanelElement PanelElement

@@ -37,12 +37,21 @@ namespace Tests.Search
         public readonly List<string> Present;
         public readonly Dictionary<string, string> ProteinOf = new Dictionary<string, string>();
         public readonly string DecoyHit;
+        public readonly string FastaText, Raw;
         public readonly bool Ran;
         private readonly List<string> createdFiles = new List<string>();
         private readonly string registryBefore;
         private readonly ConsoleLogger consoleLogger = new ConsoleLogger(ErrorLevel.Debug, 1);
 
-        public SearchPipelineFixture()
+        public SearchPipelineFixture() : this(true)
+        {
+        }
+
+        /// <summary>
+        /// Makes the FASTA text file and the raw file, and runs the batch search on them when
+        /// asked.
+        /// </summary>
+        protected SearchPipelineFixture(bool runBatch)
         {
             Directory.CreateDirectory(Folder);
             string registry = Path.Combine(InstrumentsPath, InstrumentRegistry.REGISTRY_FILE_NAME);
@@ -53,7 +62,7 @@ namespace Tests.Search
             List<List<string>> proteins = makeProteins(12, random);
 
             // The FASTA is imported into a managed database, as the Protein Databases page does.
-            string fastaText = Path.Combine(Folder, "test.fasta");
+            string fastaText = FastaText = Path.Combine(Folder, "test.fasta");
             File.WriteAllText(fastaText, string.Concat(proteins.Select((peptides, i) =>
                 ">sp|P" + (i + 1).ToString("00000") + "|PROT" + (i + 1) + "_TEST Test protein " + (i + 1) + "\nM" + string.Concat(peptides) + "\n")));
             ManagedFASTAFile fasta = ManagedFASTAFile.fromTextFile(fastaText);
@@ -94,13 +103,16 @@ namespace Tests.Search
             scans.Add(new RawFileGenerator.Scan { Sequence = DecoyHit, Charge = 2, Share = 0.6 });
             scans.AddRange(proteins.SelectMany(peptides => peptides.Skip(1)).Except(Present).Concat(decoys.Where(peptide => peptide != DecoyHit))
                 .Select(peptide => new RawFileGenerator.Scan { Sequence = peptide, Charge = 2, Share = 1 / 3.0 }));
-            string raw = Path.Combine(Folder, "run1.raw");
+            string raw = Raw = Path.Combine(Folder, "run1.raw");
             RawFileGenerator.write(raw, scans, 11);
 
-            Ran = SearchEngineBatchStarter.runPipeline(new[] { "-f", managedFasta, "-s", profile, "-r", raw });
+            if (runBatch)
+            {
+                Ran = SearchEngineBatchStarter.runPipeline(new[] { "-f", managedFasta, "-s", profile, "-r", raw });
+            }
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             MessageLogger.getInstance().removeObserver(consoleLogger);
             Util.setTempDir(null);

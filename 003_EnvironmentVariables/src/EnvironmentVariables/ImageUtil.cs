@@ -9,15 +9,18 @@ namespace EnvironmentVariables
     public static class ImageUtil
     {
         /// <summary>
-        /// A copy of the image drawn at the given size.
+        /// A copy of the image drawn at the given size; a size not given follows the other by the
+        /// image's aspect ratio, or stays when neither is given.
         /// </summary>
-        public static Image Resize(this Image image, int width, int height)
+        public static Image Resize(this Image image, int? width, int? height)
         {
-            Bitmap result = new Bitmap(width, height);
+            int w = width ?? (height.HasValue ? image.Width * height.Value / image.Height : image.Width);
+            int h = height ?? (width.HasValue ? image.Height * width.Value / image.Width : image.Height);
+            Bitmap result = new Bitmap(w, h);
             using (Graphics g = Graphics.FromImage(result))
             {
                 g.InterpolationMode = InterpolationMode.HighQualityBicubic;
-                g.DrawImage(image, 0, 0, width, height);
+                g.DrawImage(image, 0, 0, w, h);
             }
             return result;
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using ChartLib;
 using ChartLib.Elements;
-using ChartLib.Renderer;
 using GuiTemplates;
 using Telerik.WinControls.UI;
 using ZedGraph;

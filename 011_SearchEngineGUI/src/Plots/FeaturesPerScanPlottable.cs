@@ -64,7 +64,7 @@ namespace SearchEngine_GUI.Plots
 						values[i] = superRun.rawFileResults.featuresAndNumberOfScans[keys[i]];
 					}
 
-					DataSet data = new DataSet(values, labels, "");
+					DataSet data = new DataSet(values, labels, "", false);
 					barChart.addData(data);
 					barChart.refreshMe();
 
@@ -73,7 +73,7 @@ namespace SearchEngine_GUI.Plots
 			}
 			// Reached for non-super-run nodes and for runs with no counts; callers show this
 			// message instead of a chart.
-			throw new TELVOTROPlottingException("Raw file is not yet processed.");
+			throw new BGSPlottingException("Raw file is not yet processed.");
 		}
 
 		protected override void doRefresh()

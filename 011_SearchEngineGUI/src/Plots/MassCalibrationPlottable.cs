@@ -50,7 +50,7 @@ namespace SearchEngine_GUI.Plots
 				int runCount = superRun.runPerMZRange.Count;
 				if (runCount == 0)
 				{
-					throw new TELVOTROPlottingException("Mass calibration is not yet performed.");
+					throw new BGSPlottingException("Mass calibration is not yet performed.");
 				}
 
 				for (int i = 0; i < runCount; i++)
@@ -64,7 +64,7 @@ namespace SearchEngine_GUI.Plots
 					{
 						panel = MassShiftPlot.getPanel(superRun[i], useMS1);
 					}
-					catch (TELVOTROPlottingException e)
+					catch (BGSPlottingException e)
 					{
 						panel = new BorderlessPanel();
 						panel.Text = e.Message;

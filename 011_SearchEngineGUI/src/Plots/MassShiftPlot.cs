@@ -24,7 +24,7 @@ namespace SearchEngine_GUI.Plots
 		{
 			if (run.calibrationResults == null)
 			{
-				throw new TELVOTROPlottingException("Mass calibration is not yet performed.");
+				throw new BGSPlottingException("Mass calibration is not yet performed.");
 			}
 
 			LineChartPanel lineChartPanel = new LineChartPanel();

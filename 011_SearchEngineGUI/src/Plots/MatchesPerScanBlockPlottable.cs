@@ -3,7 +3,6 @@ namespace SearchEngine_GUI.Plots
     using System.Drawing;
     using System.Windows.Forms;
     using ChartLib.Elements;
-    using gTemplate = GuiTemplates.GuiTemplates;
     using pL = ProcessLayer;
     using sNO = SearchEngine_GUI.NodeObjects;
     using sTO = SearchEngine_TransferObjects;
@@ -60,7 +59,7 @@ namespace SearchEngine_GUI.Plots
                 {
                     // A super run with no runs has nothing to plot; the caller gets the message
                     // instead of an empty container.
-                    throw new GuiTemplates.TELVOTROPlottingException("Data is only available after the first search.");
+                    throw new GuiTemplates.BGSPlottingException("Data is only available after the first search.");
                 }
                 for (int i = 0; i < numberOfRuns; i++)
                 {
@@ -73,7 +72,7 @@ namespace SearchEngine_GUI.Plots
                         // caught per run so the other runs still plot.
                         plotPanel = MatchesPerScanBlockPlot.getPanel(superRun[i]);
                     }
-                    catch (GuiTemplates.TELVOTROPlottingException ex)
+                    catch (GuiTemplates.BGSPlottingException ex)
                     {
                         // The failing run shows the exception message centred in its place, which
                         // keeps one panel per run.
@@ -110,7 +109,7 @@ namespace SearchEngine_GUI.Plots
             // been run yet.
             if (run.searchResultsPerSearch[0] == null)
             {
-                throw new GuiTemplates.TELVOTROPlottingException("Data is only available after the first search.");
+                throw new GuiTemplates.BGSPlottingException("Data is only available after the first search.");
             }
             LineChartPanel lineChartPanel = new LineChartPanel();
             lineChartPanel.clear();

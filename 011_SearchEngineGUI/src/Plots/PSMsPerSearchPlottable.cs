@@ -1,7 +1,6 @@
 namespace SearchEngine_GUI.Plots
 {
     using ChartLib.Elements;
-    using gTemplate = GuiTemplates.GuiTemplates;
     using pL = ProcessLayer;
     using sNO = SearchEngine_GUI.NodeObjects;
     using sTO = SearchEngine_TransferObjects;
@@ -78,7 +77,7 @@ namespace SearchEngine_GUI.Plots
                 }
                 catch (System.Exception)
                 {
-                    throw new GuiTemplates.TELVOTROPlottingException("Identified PSMs only available at the end of the experiment.");
+                    throw new GuiTemplates.BGSPlottingException("Identified PSMs only available at the end of the experiment.");
                 }
             }
             // Nodes that are not super runs get no panel.

@@ -98,7 +98,7 @@ namespace SearchEngine_GUI.Plots
                 // Decoy precursors have no real protein to cover, so the plot refuses them.
                 if(prec.IsDecoy)
                 {
-                    throw new GuiTemplates.TELVOTROPlottingException("Plot can not be displayed for decoy.");
+                    throw new GuiTemplates.BGSPlottingException("Plot can not be displayed for decoy.");
                 }
                 SearchEngine_TransferObjects.SuperRun sr = prec.SuperRun;
                 SearchEngine_TransferObjects.Experiment experiment = sr.getParent();
@@ -137,7 +137,7 @@ namespace SearchEngine_GUI.Plots
                 
                 foreach (var pg in proteinGroups)
                 {
-                    foreach (var protein in pg)
+                    foreach (var protein in pg.OfType<SearchEngine_TransferObjects.CachingObjects.Protein>())
                     {
                         string seq = protein.Sequence;
                         // Proteins without a sequence get no panel and do not advance the counter.
@@ -273,11 +273,6 @@ namespace SearchEngine_GUI.Plots
 
         public override void resetAll()
         {
-        }
-
-        public override RadPanel getPanel(object selectedObject)
-        {
-            return this.doGetPanel((Telerik.WinControls.UI.RadTreeNode)selectedObject);
         }
 
         public override string getName()

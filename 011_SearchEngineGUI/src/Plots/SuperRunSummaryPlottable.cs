@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Telerik.WinControls.UI;
 using GuiTemplates;
-using SearchEngineUtils;
 using SearchEngineProcessLayer.RawFileAccess;
 using System.Windows.Forms;
 using SearchEngine_GUI.NodeObjects;

@@ -1,9 +1,6 @@
 using System.Windows.Forms;
 using SearchEngine_TransferObjects;
 using GuiTemplates;
-using SearchEngine_GUI.Preferences_Forms;
-using SearchEngineEnvironmentUtil.VariableReader;
-using ProcessLayer.Protein;
 using SearchEngineProcessLayer.Settings;
 using Telerik.WinControls.UI;
 using System.Drawing;

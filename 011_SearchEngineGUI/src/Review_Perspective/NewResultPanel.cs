@@ -102,8 +102,8 @@ namespace SearchEngine_GUI.Review_Perspective
             list2.Add(new Plots.ProteinCoveragePlottable());
             precursorUpper.AddRange(list2);
             precursorLower.AddRange(list2);
-            // The precursor list holds one entry, so index 1 is past its end.
-            precursorLower.SelectedIndex = 1;
+            // The precursor list holds one entry: both panels start on it, and it is shown once.
+            precursorLower.SelectedIndex = 0;
         }
 
         public void refresh()

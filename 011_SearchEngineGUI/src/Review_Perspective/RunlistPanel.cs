@@ -27,9 +27,8 @@ namespace SearchEngine_GUI.Review_Perspective
             // The panel is registered as an observer before the pipeline is started, so summary
             // messages sent as soon as the run begins still reach notify.
             pipeline.addObserver(this);
-            // disableGui is passed as true to the pipeline's run call; what that does is decided
-            // inside the pipeline.
-            pipeline.run(disableGui:true);
+            // The pipeline runs on a worker thread, so the window stays responsive.
+            pipeline.run(newThread:true);
             this.resultPanel = resultPanel;
 
             Padding = new System.Windows.Forms.Padding(0, 0, 1, 0);

@@ -97,7 +97,7 @@ namespace SearchEngine_TransferObjects.CachingObjects
         }
 
         public double Score {
-            [ReportableValue("Score", "Score", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.Normal, false, ReportableInterface.ReportFormat.Normal)]
+            [ReportableValue("Score", "Score", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.All, false, ReportableInterface.ReportFormat.Normal)]
             get {
                 return score;
             }

@@ -60,9 +60,9 @@ namespace SearchEngine_TransferObjects.CachingObjects
                 SearchEngineProcessLayer.Caching.StoreManager.LoadPSMsFromPrecursor(this);
             }
         }
-        public string StrippedSequence { [ReportableValue("Sequence", "StrippedSequence", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.Normal, false, ReportableInterface.ReportFormat.Normal)] get => precursorMeta.StrippedSequence;  }
+        public string StrippedSequence { [ReportableValue("Sequence", "StrippedSequence", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.All, false, ReportableInterface.ReportFormat.Normal)] get => precursorMeta.StrippedSequence;  }
         public string PICMID { get => precursorMeta.PICMID; }
-        public ushort Charge { [ReportableValue("Precursor charge", "PrecursorCharge", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.Normal, false, ReportableInterface.ReportFormat.Normal)] get => precursorMeta.Charge;  }
+        public ushort Charge { [ReportableValue("Precursor charge", "PrecursorCharge", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.All, false, ReportableInterface.ReportFormat.Normal)] get => precursorMeta.Charge;  }
         public bool IsDecoy {get => this.isDecoy; }
         public List<List<IProtein>> ProteinGrouping {
             get => Meta.ProteinsPerGroup;

@@ -14,6 +14,7 @@ using System;
 using SearchEngineProcessLayer.Caching;
 using ProteomicsTools.SpeclibCaching;
 using System.Collections.Concurrent;
+using Util = SearchEngineEnvironmentUtil.Util;
 
 namespace SearchEngine_GUI.Report_Perspective.ReportTypes
 {

@@ -64,7 +64,7 @@ namespace SearchEngine_GUI.Review_Perspective.Graphs
                     numberOfScans[i] = sRun.rawFileResults.featuresAndNumberOfScans[numberOfFeatures[i]];
                 }
 
-                DataSet d = new DataSet(numberOfScans, ticks, "");
+                DataSet d = new DataSet(numberOfScans, ticks, "", false);
 
                 barChart.addData(d);
                 barChart.refreshMe();

@@ -84,7 +84,7 @@ namespace SearchEngine_GUI.Review_Perspective.Graphs
             }
             else
             {
-                throw new TELVOTROPlottingException("");
+                throw new BGSPlottingException("");
             }
 
         }

@@ -55,7 +55,7 @@ namespace SearchEngine_GUI.Review_Perspective.Graphs
                 }
                 barChart.setMaxY(largestNrOfIdentifications);
 
-                DataSet d = new DataSet(nrOfIdentifications, tickMarks, "");
+                DataSet d = new DataSet(nrOfIdentifications, tickMarks, "", false);
 
                 barChart.addData(d);
 

@@ -30,7 +30,17 @@ namespace ReportManager.GUIElements.ReportView
         /// <summary>
         ///     The report is displayed with the report elements but not the data columns.
         /// </summary>
-        NormalWithoutDataGrid = 4
+        NormalWithoutDataGrid = 4,
+
+        /// <summary>
+        ///     The search engine's names: an experiment's report (ReadWrite), that of a locked
+        ///     experiment whose analysis still runs, blank until the lock is lifted (ReadOnly), the
+        ///     sample report without data (Export) and that of a locked sample (TransferToQC).
+        /// </summary>
+        ReadWrite = Normal,
+        ReadOnly = BlankPage,
+        Export = FullMockPage,
+        TransferToQC = BlankPage
     }
 
 
