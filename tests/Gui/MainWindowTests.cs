@@ -63,7 +63,12 @@ namespace Tests.Gui
             ManualResetEvent shown = new ManualResetEvent(false);
             uiThread = new Thread(() =>
             {
+                // Mono's WinForms context posts to the first thread that used WinForms in the
+                // process (here another test's): the window's background workers report to the
+                // window's thread instead.
+                WindowsFormsSynchronizationContext.AutoInstall = false;
                 Window = new MasterForm();
+                SynchronizationContext.SetSynchronizationContext(new WindowContext(Window));
                 Window.Shown += (s, e) => shown.Set();
                 Application.Run(Window);
             });
@@ -119,6 +124,7 @@ namespace Tests.Gui
                 ui(() => Application.OpenForms.Cast<Form>().Where(f => f.Modal).Reverse().ToList().ForEach(f => f.Close()));
                 ui(() => Application.Exit());
                 uiThread.Join(30000);
+                WindowsFormsSynchronizationContext.AutoInstall = true;
             }
             if (ManagedFasta != null)
             {
@@ -134,6 +140,26 @@ namespace Tests.Gui
                 File.Delete(globalSettings);
             }
             base.Dispose();
+        }
+
+        private class WindowContext : SynchronizationContext
+        {
+            private readonly Control window;
+
+            public WindowContext(Control window)
+            {
+                this.window = window;
+            }
+
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                window.BeginInvoke(callback, state);
+            }
+
+            public override void Send(SendOrPostCallback callback, object state)
+            {
+                window.Invoke(callback, state);
+            }
         }
 
         public void ui(Action action)
@@ -301,10 +327,12 @@ namespace Tests.Gui
                     Assert.True(e.Visible);
                     boxes[e.Protein.Sequence.Substring(e.Peptide.Offset, e.Peptide.Length)] = e.FillColor;
                 };
-                coverage.DrawToBitmap(new Bitmap(coverage.Width, coverage.Height), new Rectangle(0, 0, coverage.Width, coverage.Height));
+                Bitmap image = new Bitmap(coverage.Width, coverage.Height);
+                coverage.DrawToBitmap(image, new Rectangle(0, 0, coverage.Width, coverage.Height));
                 string protein = main.ProteinOf[sequence(precursor)];
                 Assert.Equal(main.Present.Where(p => main.ProteinOf[p] == protein).OrderBy(x => x), boxes.Keys.OrderBy(x => x));
                 Assert.All(boxes.Values, c => Assert.Equal(TemplateColors.TELVOTRO_GREEN.ToArgb(), c.ToArgb()));
+                Assert.Contains(Enumerable.Range(0, image.Width * image.Height), i => image.GetPixel(i % image.Width, i / image.Width).ToArgb() == TemplateColors.TELVOTRO_GREEN.ToArgb());
             });
         }
 

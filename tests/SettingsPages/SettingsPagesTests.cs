@@ -8,7 +8,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Digestion;
 using Digestion.Enzyme;
-using Digestion.GUI;
 using EnzymeDesigner;
 using ProteomicsTools.GUIElements;
 using ProteomicsTools.Parser.Fasta;
@@ -21,9 +20,11 @@ using Xunit;
 namespace Tests.SettingsPages
 {
     /// <summary>
-    /// The Protein Databases and Digest Rules settings pages' controls, built with the arguments
-    /// their 011 pages pass, and the protein coverage panel of the Review plots, shown in a window
-    /// under an X display. The Digest Rules test shares the EnzymeManager with the digestion tests.
+    /// The Protein Databases and Digest Rules pages of the settings (011), shown in a window under
+    /// an X display. They work on the program's folders (managed FASTA databases, data folder):
+    /// what the tests add there is removed again. The Digest Rules test shares the EnzymeManager
+    /// with the digestion tests. (The protein coverage panel is tested through the Review plots,
+    /// tests/Gui/MainWindowTests.)
     /// </summary>
     [Collection("WinForms")]
     public class SettingsPagesTests : IDisposable
@@ -43,143 +44,133 @@ namespace Tests.SettingsPages
         [Fact]
         public void ImportedFastaIsListedReadsBackWithItsHeaderRuleAndCanBeRemoved()
         {
-            string fastaDir = Path.Combine(folder, "fasta");
+            string fastaDir = SearchEngineEnvironmentUtil.Util.getManagedFastaPath();
+            List<string> before = Directory.GetFiles(fastaDir).ToList();
             string human = Path.Combine(folder, "human.fasta");
             string other = Path.Combine(folder, "other.fasta");
             File.WriteAllText(human, ">sp|P02768|ALBU_HUMAN Serum albumin OS=Homo sapiens GN=ALB PE=1\nMKWVTFISLL\nFLFSSAYSR\n"
                 + ">tr|Q9XYZ1|Q9XYZ1_HUMAN Uncharacterized protein OS=Homo sapiens\npeptidekr\n");
             File.WriteAllText(other, ">PROT1 first protein\nPEPTIDEK\n");
 
-            RunInWindow(() => new FASTADBManagementPanel(fastaDir, Path.Combine(folder, "temp"), Path.Combine(fastaDir, "fasta_rules.xml"), SearchEngineEnvironmentUtil.Util.SOFTWAREVERSION), (form, panel) =>
+            try
             {
-                RadDropDownList rules = Find<RadDropDownList>(panel).Single();
-                RadListControl databases = Find<RadListControl>(panel).Single();
-                Assert.Equal(new[] { "UniProt", "First word" }, rules.Items.Select(x => x.Text));
-                Assert.True(File.Exists(Path.Combine(fastaDir, "fasta_rules.xml")));
-                Assert.Empty(databases.Items);
-
-                panel.importFASTA(human);
-                rules.SelectedIndex = 1;
-                panel.importFASTA(other);
-
-                Assert.Equal(2, databases.Items.Count);
-                Assert.StartsWith("human (human.fasta, 2 entries", databases.Items[0].Text);
-                Assert.StartsWith("other (other.fasta, 1 entries", databases.Items[1].Text);
-
-                ManagedFASTAFile db = new ManagedFASTAFile((string)databases.Items[0].Value, false);
-                Assert.Equal("human", db.Name);
-                Assert.Equal(new[] { "MKWVTFISLLFLFSSAYSR", "PEPTIDEKR" }, db.Entries.Select(x => x.Sequence));
-                Assert.Equal(new[] { "P02768", "Q9XYZ1" }, db.Entries.Select(x => x.InferenceId));
-                Dictionary<string, string> albumin = ((FASTAFileProteinEntry)db.Entries[0]).Meta;
-                Assert.Equal("ALBU_HUMAN", albumin[KeywordMightyEnumMap.PROTEINNAME]);
-                Assert.Equal("Serum albumin", albumin[KeywordMightyEnumMap.PROTEINDESCRIPTION]);
-                Assert.Equal("Homo sapiens", albumin[KeywordMightyEnumMap.ORGANISM]);
-                Assert.Equal("ALB", albumin[KeywordMightyEnumMap.GENEID]);
-                // The second header has no gene: the organism runs to the end of the header.
-                Assert.Equal("Homo sapiens", ((FASTAFileProteinEntry)db.Entries[1]).Meta[KeywordMightyEnumMap.ORGANISM]);
-                Assert.False(((FASTAFileProteinEntry)db.Entries[1]).Meta.ContainsKey(KeywordMightyEnumMap.GENEID));
-
-                // The other rule takes the first word of the header as the protein id.
-                ManagedFASTAFile otherDb = new ManagedFASTAFile((string)databases.Items[1].Value, false);
-                Assert.Equal("PROT1", otherDb.Entries.Single().InferenceId);
-
-                databases.SelectedItem = databases.Items[1];
-                List<string> captions = new List<string>();
-                using (AnswerDialogs(form, captions, "Yes"))
+                RunInWindow(() => new SearchEngine_GUI.ProteinDataBasesPage(), (form, page) =>
                 {
-                    click(Find<LinkLabel>(panel).Single(x => x.Text == "Remove"));
+                    FASTADBManagementPanel panel = Find<FASTADBManagementPanel>(page).Single();
+                    RadDropDownList rules = Find<RadDropDownList>(panel).Single();
+                    RadListControl databases = Find<RadListControl>(panel).Single();
+                    Assert.Equal(new[] { "UniProt", "First word" }, rules.Items.Select(x => x.Text));
+                    Assert.True(File.Exists(SearchEngineEnvironmentUtil.Util.getFastaRuleDBPath()));
+                    int listed = databases.Items.Count;
+
+                    panel.importFASTA(human);
+                    rules.SelectedIndex = 1;
+                    panel.importFASTA(other);
+
+                    // The new databases are listed last (by their import time).
+                    Assert.Equal(listed + 2, databases.Items.Count);
+                    Assert.StartsWith("human (human.fasta, 2 entries", databases.Items[listed].Text);
+                    Assert.StartsWith("other (other.fasta, 1 entries", databases.Items[listed + 1].Text);
+
+                    ManagedFASTAFile db = new ManagedFASTAFile((string)databases.Items[listed].Value, false);
+                    Assert.Equal("human", db.Name);
+                    Assert.Equal(new[] { "MKWVTFISLLFLFSSAYSR", "PEPTIDEKR" }, db.Entries.Select(x => x.Sequence));
+                    Assert.Equal(new[] { "P02768", "Q9XYZ1" }, db.Entries.Select(x => x.InferenceId));
+                    Dictionary<string, string> albumin = ((FASTAFileProteinEntry)db.Entries[0]).Meta;
+                    Assert.Equal("ALBU_HUMAN", albumin[KeywordMightyEnumMap.PROTEINNAME]);
+                    Assert.Equal("Serum albumin", albumin[KeywordMightyEnumMap.PROTEINDESCRIPTION]);
+                    Assert.Equal("Homo sapiens", albumin[KeywordMightyEnumMap.ORGANISM]);
+                    Assert.Equal("ALB", albumin[KeywordMightyEnumMap.GENEID]);
+                    // The second header has no gene: the organism runs to the end of the header.
+                    Assert.Equal("Homo sapiens", ((FASTAFileProteinEntry)db.Entries[1]).Meta[KeywordMightyEnumMap.ORGANISM]);
+                    Assert.False(((FASTAFileProteinEntry)db.Entries[1]).Meta.ContainsKey(KeywordMightyEnumMap.GENEID));
+
+                    // The other rule takes the first word of the header as the protein id.
+                    ManagedFASTAFile otherDb = new ManagedFASTAFile((string)databases.Items[listed + 1].Value, false);
+                    Assert.Equal("PROT1", otherDb.Entries.Single().InferenceId);
+
+                    databases.SelectedItem = databases.Items[listed + 1];
+                    List<string> captions = new List<string>();
+                    using (AnswerDialogs(form, captions, "Yes"))
+                    {
+                        click(Find<LinkLabel>(panel).Single(x => x.Text == "Remove"));
+                    }
+                    Assert.Equal(new[] { "Remove protein database" }, captions);
+                    Assert.Equal(listed + 1, databases.Items.Count);
+                    Assert.StartsWith("human", databases.Items[listed].Text);
+                    Assert.Single(Directory.GetFiles(fastaDir, "*" + ManagedFASTAFile.FASTAFILEEXTENSION).Except(before));
+                });
+            }
+            finally
+            {
+                foreach (string file in Directory.GetFiles(fastaDir).Except(before))
+                {
+                    File.Delete(file);
                 }
-                Assert.Equal(new[] { "Remove protein database" }, captions);
-                Assert.StartsWith("human", databases.Items.Single().Text);
-                Assert.Single(Directory.GetFiles(fastaDir, "*" + ManagedFASTAFile.FASTAFILEEXTENSION));
-            });
+            }
         }
 
         [Fact]
         public void EnzymeSavedOnTheDigestRulesPageDigestsByItsRuleAndUnsavedEditsAreAskedAbout()
         {
-            string dataDir = Path.Combine(folder, "data");
-            RunInWindow(() => new DigestionRuleSplitContainer(dataDir), (form, container) =>
+            string dataDir = SearchEngineEnvironmentUtil.Util.getDataDirPath();
+            string rulesFile = Path.Combine(dataDir, "DigestRules.txt");
+            byte[] rulesBefore = File.Exists(rulesFile) ? File.ReadAllBytes(rulesFile) : null;
+            try
             {
-                RadTreeView enzymes = Find<RadTreeView>(container).Single();
-                RadTextBox name = Find<RadTextBox>(container).Single(x => x.NullText == "Name");
-                RadTextBox rule = Find<RadTextBox>(container).Single(x => x != name);
-                Assert.Equal(EnzymeManager.TRYPSINP_KEY, enzymes.SelectedNode.Text);
-                Assert.Equal("[KR]|", rule.Text);
-
-                click(Find<LinkLabel>(container).Single(x => x.Text == "New"));
-                Assert.Equal("", name.Text);
-                name.Text = "Glu-C";
-                rule.Text = "E|[^P]";
-                click(Find<LinkLabel>(container).Single(x => x.Text == "Save"));
-                Assert.Equal("Glu-C", enzymes.SelectedNode.Text);
-                Assert.True(container.loosingFocus());
-
-                // An unsaved edit keeps the page on Cancel and is saved on Yes.
-                rule.Text = "[DE]|[^P]";
-                List<string> captions = new List<string>();
-                using (AnswerDialogs(form, captions, "Cancel"))
+                RunInWindow(() => new SearchEngine_GUI.DigestRuleModificationPage(), (form, page) =>
                 {
-                    Assert.False(container.loosingFocus());
-                }
-                Assert.Equal("[DE]|[^P]", rule.Text);
-                using (AnswerDialogs(form, captions, "Yes"))
-                {
-                    Assert.True(container.loosingFocus());
-                }
-                Assert.Equal(new[] { "Unsaved changes", "Unsaved changes" }, captions);
-            });
+                    DigestionRuleSplitContainer container = Find<DigestionRuleSplitContainer>(page).Single();
+                    RadTreeView enzymes = Find<RadTreeView>(container).Single();
+                    RadTextBox name = Find<RadTextBox>(container).Single(x => x.NullText == "Name");
+                    RadTextBox rule = Find<RadTextBox>(container).Single(x => x != name);
+                    Assert.Equal(EnzymeManager.TRYPSINP_KEY, enzymes.SelectedNode.Text);
+                    Assert.Equal("[KR]|", rule.Text);
 
-            EnzymeManager.buildInstance(dataDir);
-            IEnzyme gluC = EnzymeManager.getInstance().getEnzyme("Glu-C");
-            Assert.Equal("[DE]|[^P]", gluC.getRule());
-            DigestProtein protein = new DigestProtein(0, "PEPTIDEKAAEPGGDLL", "", "");
-            BasicFasta fasta = new BasicFasta(new IProtein[] { protein });
-            DigestManager digester = new DigestManager(fasta, new DigestOptions(new List<IEnzyme>() { gluC }, DigestionMode.FULLY_SPECIFIC, 0, 2, 30, false), new DJB2());
-            Assert.Equal(new[] { "PEPTID", "KAAEPGGD", "LL" }, digester.processAll().Select(p => fasta.getPeptideSequence(p).ToString()));
-        }
+                    click(Find<LinkLabel>(container).Single(x => x.Text == "New"));
+                    Assert.Equal("", name.Text);
+                    name.Text = "Glu-C";
+                    rule.Text = "E|[^P]";
+                    click(Find<LinkLabel>(container).Single(x => x.Text == "Save"));
+                    Assert.Equal("Glu-C", enzymes.SelectedNode.Text);
+                    Assert.True(page.LoosingFocus());
 
-        [Fact]
-        public void CoveragePanelAsksForEachPeptideBoxAndPaintsItInTheColourChosen()
-        {
-            DigestProtein protein = new DigestProtein(0, "MPEPTIDEKAAGGSSRLLVVYY", "sp|PA|A_HUMAN", "");
-            List<DigestPeptide> peptides = new List<DigestPeptide>()
-            {
-                new DigestPeptide(0, 0, 9, 1), new DigestPeptide(0, 9, 7, 2), new DigestPeptide(0, 16, 6, 3)
-            };
-            List<string> asked = new List<string>();
-            RunInWindow(() => new RadScrollablePanel(), (form, scroll) =>
-            {
-                ProteinCoverageCollapsiblePanel panel = new ProteinCoverageCollapsiblePanel();
-                scroll.Controls.Add(panel);
-                panel.PaintingPeptideBox += (sender, e) =>
-                {
-                    asked.Add(e.Protein.Sequence.Substring(e.Peptide.Offset, e.Peptide.Length));
-                    e.FillColor = e.Peptide.Offset == 0 ? new RankedColor(1, Color.Red, "red") : Color.Lime;
-                    e.Visible = e.Peptide.Offset == 0;
-                };
-                panel.SetData(protein, peptides);
-                panel.Collapse();
-                int collapsed = panel.Height;
-                panel.Expand();
-                Assert.True(panel.IsExpanded);
-                Assert.True(panel.Height > collapsed);
-
-                asked.Clear();
-                Bitmap image = new Bitmap(panel.Width, panel.Height);
-                panel.DrawToBitmap(image, new Rectangle(0, 0, panel.Width, panel.Height));
-                Assert.Equal(new[] { "MPEPTIDEK", "AAGGSSR", "LLVVYY" }, asked);
-                HashSet<int> colours = new HashSet<int>();
-                for (int x = 0; x < image.Width; x++)
-                {
-                    for (int y = 0; y < image.Height; y++)
+                    // An unsaved edit keeps the page on Cancel and is saved on Yes.
+                    rule.Text = "[DE]|[^P]";
+                    List<string> captions = new List<string>();
+                    using (AnswerDialogs(form, captions, "Cancel"))
                     {
-                        colours.Add(image.GetPixel(x, y).ToArgb());
+                        Assert.False(page.LoosingFocus());
                     }
+                    Assert.Equal("[DE]|[^P]", rule.Text);
+                    using (AnswerDialogs(form, captions, "Yes"))
+                    {
+                        Assert.True(page.LoosingFocus());
+                    }
+                    Assert.Equal(new[] { "Unsaved changes", "Unsaved changes" }, captions);
+                });
+
+                EnzymeManager.buildInstance(dataDir);
+                IEnzyme gluC = EnzymeManager.getInstance().getEnzyme("Glu-C");
+                Assert.Equal("[DE]|[^P]", gluC.getRule());
+                DigestProtein protein = new DigestProtein(0, "PEPTIDEKAAEPGGDLL", "", "");
+                BasicFasta fasta = new BasicFasta(new IProtein[] { protein });
+                DigestManager digester = new DigestManager(fasta, new DigestOptions(new List<IEnzyme>() { gluC }, DigestionMode.FULLY_SPECIFIC, 0, 2, 30, false), new DJB2());
+                Assert.Equal(new[] { "PEPTID", "KAAEPGGD", "LL" }, digester.processAll().Select(p => fasta.getPeptideSequence(p).ToString()));
+            }
+            finally
+            {
+                // The program's digest rules are put back.
+                if (rulesBefore != null)
+                {
+                    File.WriteAllBytes(rulesFile, rulesBefore);
                 }
-                Assert.Contains(Color.Red.ToArgb(), colours);
-                Assert.DoesNotContain(Color.Lime.ToArgb(), colours);
-            });
+                else
+                {
+                    File.Delete(rulesFile);
+                }
+                EnzymeManager.buildInstance(dataDir);
+            }
         }
 
         /// <summary>
