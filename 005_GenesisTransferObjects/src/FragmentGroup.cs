@@ -238,6 +238,7 @@ namespace Genesis.TransferObjects
         /// </summary>
         /// <param name="moList"></param>
         /// <returns></returns>
+		[ReportableFilter("Remove Modifications", "ModFilterRemoveIfPresent", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT, filterType: FilterType.SelectionBasedFilter)]
 		public bool removeIfOneOfTheseModificationPresent(string[] moList = null)
 		{
 		    // The first filter result is cached on Meta and returned by every later call of any
@@ -294,6 +295,7 @@ namespace Genesis.TransferObjects
         /// </summary>
         /// <param name="moList"></param>
         /// <returns></returns>
+		[ReportableFilter("Remove If Exclusive", "ModFilterRemoveIfOnlyOneOfThesePresent", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT, filterType: FilterType.SelectionBasedFilter)]
 		public bool removeIfOnlyOneOfTheseModificationsPresent(string[] moList = null)
         {
             // A null list returns true without caching, unlike the other paths.
@@ -334,6 +336,7 @@ namespace Genesis.TransferObjects
 		/// </summary>
 		/// <param name="moList"></param>
 		/// <returns></returns>
+		[ReportableFilter("Keep Modifications", "ModFilterKeepIfPresent", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT, filterType: FilterType.SelectionBasedFilter)]
 		public bool keepIfOneOfTheseModificationPresent(string[] moList = null)
 		{
 			// This method caches and returns exactly the same results as
@@ -365,6 +368,7 @@ namespace Genesis.TransferObjects
 		/// </summary>
 		/// <param name="moList"></param>
 		/// <returns></returns>
+		[ReportableFilter("Keep If Exclusive", "ModFilterKeepIfOnlyOneOfThesePresent", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT, filterType: FilterType.SelectionBasedFilter)]
 		public bool keepIfOnlyOneOfTheseModificationsPresent(string[] moList = null)
 		{
 			if (moList == null)
@@ -400,6 +404,7 @@ namespace Genesis.TransferObjects
 		/// Metric - Remove if present
         /// </summary>
         /// <returns></returns>
+        [ReportableFilter("Remove If Any Modification", "ModFilterRemoveIfAnyPresent", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT)]
         public bool removeIfAnyModificationPresent()
 		{
 			if (Meta.ModificationsPresent.Count > 0)
@@ -413,6 +418,7 @@ namespace Genesis.TransferObjects
 		/// Metric - Keep if present
 		/// </summary>
 		/// <returns></returns>
+		[ReportableFilter("Keep If Any Modification", "ModFilterKeepIfAnyPresent", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT)]
 		public bool keepIfAnyPresent()
 		{
 			if (Meta.ModificationsPresent.Count > 0)

@@ -10,6 +10,7 @@ using FragLib.TransferObjects;
 using ProteomicsTools.Molecule;
 using PelbeRex.Stats.Normalization.RelativeWithinGroup;
 using GenesisEnvironmentUtil;
+using ProteomicsTools.Data.TransitionMeasurement;
 
 namespace Genesis.TransferObjects
 {
@@ -226,9 +227,11 @@ namespace Genesis.TransferObjects
 
         public override byte Charge
         {
+            [ReportableValue("Fragment Charge", "FragmentCharge", EnvironmentVariables.SoftwareVersionType.All, ReportFormat.Normal, false, ReportFormat.Normal, enumIndice: (int)EnumMTFKeys.Z)]
             get { return this.Meta.Charge; }
         }
 
+        [ReportableFilter("Fragment m/z", "FragmentIonMzFilter", EnvironmentVariables.SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.FragmentIonType)]
         public bool mzFilter(double Min = 300, double Max = 1800)
         {
             double tempMin = double.NaN;
@@ -246,6 +249,7 @@ namespace Genesis.TransferObjects
         /// The array lists types to reject: a match returns false, and a null array accepts every
         /// type.
         /// </summary>
+        [ReportableFilter("Ion Type", "ionTypeFilter", EnvironmentVariables.SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.FragmentIonType, filterType: FilterType.SelectionBasedFilter)]
         public bool ionTypeFilter(string[] types)
         {
             string t = this.Type.ToString();
@@ -271,11 +275,13 @@ namespace Genesis.TransferObjects
             return (this.EvidenceCount >= N || this.getParent().getParent().getParent().EvidenceCount < N);
         }
 
+        [ReportableFilter("Ion Number", "IonNumberFilter", EnvironmentVariables.SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.FragmentIonType)]
         public bool ionNumberFilter(int N = 3)
         {
             return this.Meta.Position >= N;
         }
 
+        [ReportableFilter("Relative Intensity", "MinimumRelativeIntensityFilter", EnvironmentVariables.SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.FragmentIonType)]
         public bool relativeIntensityFilter(double n = 5)
         {
             // A NaN intensity from a missing metric fails this check.
@@ -407,6 +413,7 @@ namespace Genesis.TransferObjects
 
         public override double TheoreticalMZ
         {
+            [ReportableValue("Fragment m/z", "FragmentMz", EnvironmentVariables.SoftwareVersionType.All, ReportFormat.Normal, false, ReportFormat.Normal, enumIndice: (int)EnumMTFKeys.PRODUCTMZ)]
             get
             {
                 FragmentMetric fm = this.getParent().getParent().getFragmentMetric(MetaKey);
@@ -464,6 +471,7 @@ namespace Genesis.TransferObjects
         /// </summary>
         public float NormalizedRelativeIntenisty
         {
+            [ReportableValue("Relative Intensity", "RelativeIntensity", EnvironmentVariables.SoftwareVersionType.All, ReportFormat.Normal, false, ReportFormat.Normal, enumIndice: (int)EnumMTFKeys.LIBRARYINTENSITY)]
             get
             {
                 var fm = this.getParent().getParent().getFragmentMetric(MetaKey);
@@ -614,6 +622,7 @@ namespace Genesis.TransferObjects
         /// <summary>
         /// Returns true when the ion is kept for the assay, the opposite of ExcludeFromAssay.
         /// </summary>
+        [ReportableFilter("Used For Assay", "ExcludedFromAssayFilter", EnvironmentVariables.SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT)]
         public bool ExcludedFromAssayFilter()
         {
             return !this.ExcludeFromAssay;

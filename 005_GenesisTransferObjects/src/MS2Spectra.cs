@@ -237,6 +237,7 @@ namespace Genesis.TransferObjects
         /// counted fragment and all after it are excluded. Returns true when at least Min fragments
         /// were counted.
         /// </summary>
+        [ReportableFilter("Best N Fragments per Peptide", "BestNFragments", EnvironmentVariables.SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT)]
         public bool bestNFilter(int Min = 3, int Max = 6)
         {
             int filteredFragCount = 0;

@@ -324,12 +324,14 @@ namespace Genesis.TransferObjects {
         /// Passes when the channel count is within [min, max], inclusive at both ends. With the
         /// defaults a precursor with 0 channels fails and one with 1 to 3 passes.
         /// </summary>
+        [ReportableFilter("Channel Count", "ChannelFilter", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT)]
         public bool channelfilter(int min = 1, int max = 3) {
 
             return Count >= min && Count <= max;
 
         }
 
+        [ReportableFilter("Proteotypicity", "ProteotypicityFilter", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT)]
         public bool proteotypicityFilter() {
 
             if (isProteoTypic != null && isProteoTypic.Value == false && MostAbundant) {
@@ -355,6 +357,7 @@ namespace Genesis.TransferObjects {
 
 
 
+        [ReportableFilter("Amino Acids", "AminoAcidFilter", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT, filterType: FilterType.SelectionBasedFilter)]
         public bool aminoAcidFilter(string[] aminoAcids) {
 
             // A null list means no amino acid restriction, so every precursor passes and nothing
@@ -483,6 +486,7 @@ namespace Genesis.TransferObjects {
 
 
 
+        [ReportableFilter("Missed Cleavage", "missedCleavageFilter", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT)]
         public bool missedCleavageFilter(int N = 0) {
 
             return MissedCleavages <= N;
@@ -515,6 +519,7 @@ namespace Genesis.TransferObjects {
 
 
 
+        [ReportableFilter("Best N Peptides per Protein Group", "AbundanceRankFilter", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT)]
         public bool AbundanceRankFilter(int N = 1) {
 
             // Rank 0 fails even when N is large. For example, with N = 3 only ranks 1, 2 and 3
@@ -525,6 +530,7 @@ namespace Genesis.TransferObjects {
 
 
 
+        [ReportableFilter("Peptide Charge", "PrecursorChargeFilter", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT)]
         public bool chargeFilter(int N = 4) {
 
             return Charge <= N;
@@ -909,6 +915,7 @@ namespace Genesis.TransferObjects {
 
         public String PrimaryIsotopeCanonicalMoleculeID {
 
+            [ReportableValue("Modified Sequence", "ModifiedSequence", SoftwareVersionType.All, ReportFormat.Normal, false, ReportFormat.Normal, enumIndice: (int)EnumMTFKeys.STK)]
             get {
 
                 return PrecursorMeta.PrimaryIsotopeCanonicalMoleculeID;
@@ -955,6 +962,7 @@ namespace Genesis.TransferObjects {
 
         public String PrimaryIsotopeCanonicalMoleculeIDWithCharge {
 
+            [ReportableValue("Precursor", "Precursor", SoftwareVersionType.All, ReportFormat.Normal, false, ReportFormat.Normal, enumIndice: (int)EnumMTFKeys.PRE_STR)]
             get {
 
                 return PrimaryIsotopeCanonicalMoleculeID + "." + Charge.ToString();
@@ -1059,6 +1067,7 @@ namespace Genesis.TransferObjects {
 
         public Byte Charge {
 
+            [ReportableValue("Precursor Charge", "PrecursorCharge", SoftwareVersionType.All, ReportFormat.Normal, false, ReportFormat.Normal, enumIndice: (int)EnumMTFKeys.PRC_ID)]
             get {
 
                 return PrecursorMeta.Charge;
@@ -1113,6 +1122,7 @@ namespace Genesis.TransferObjects {
 
         public string IdPickerInferenceId {
 
+            [ReportableValue("Protein Groups", "ProteinGroups", SoftwareVersionType.All, ReportFormat.Normal, false, ReportFormat.Normal, enumIndice: (int)EnumMTFKeys.FRG_STR)]
             get {
 
                 string pickedGroups = null;
@@ -1738,6 +1748,7 @@ namespace Genesis.TransferObjects {
 
         public String AllMatchingProteins {
 
+            [ReportableValue("Proteins", "Proteins", SoftwareVersionType.All, ReportFormat.Normal, false, ReportFormat.Normal, enumIndice: (int)EnumMTFKeys.PROT)]
             get {
 
                 return PrecursorMeta.AllMatchingProteins;
@@ -2004,6 +2015,7 @@ namespace Genesis.TransferObjects {
 
         public bool MatchedToFastaFilter {
 
+            [ReportableFilter("FASTA Matched", "MatchedToFastaFilter", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT)]
             get {
 
                 return Util.getBSP1Flag(BSP_MATCHEDTOFASTAFILTER, bitSet);
@@ -2429,6 +2441,7 @@ namespace Genesis.TransferObjects {
 
         public string StrippedSequence {
 
+            [ReportableValue("Stripped Sequence", "StrippedSequence", SoftwareVersionType.All, ReportFormat.Normal, false, ReportFormat.Normal, enumIndice: (int)EnumMTFKeys.GEN)]
             get {
 
                 // The sequence is interned so that many precursors sharing a sequence share one

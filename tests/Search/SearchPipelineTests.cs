@@ -2,8 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Resources;
 using Digestion.Enzyme;
+using KitFilePackageManagement;
+using ProcessLayer.AnalysisProperties;
+using PropertiesManagerNS;
+using ProteomicsTools.Data;
+using ProteomicsTools.Data.TransitionMeasurement;
+using ProcessLayer.Reporting;
 using EnvironmentVariables;
 using MessageLoggerNS;
 using ModificationDesigner;
@@ -70,6 +77,20 @@ namespace Tests.Search
             string profile = Path.Combine(Folder, "analysis.prop");
             SearchEngineAnalysisSettings.getNewInstance().saveAs(profile);
 
+            // The library settings, saved by the settings code. Their pipeline report, saved as the
+            // report page saves one, lists the library's precursors. The run's few reference
+            // peptides allow a linear iRT calibration only, so the segmented one is not required.
+            new ReportSchema("Library", "Library", false, ReportFormat.Normal).saveSchema("Library", new List<ReportColumn>
+            {
+                new ReportColumn("StrippedSequence", "StrippedSequence", "Peptide", true),
+                new ReportColumn("PrecursorCharge", "PrecursorCharge", "Charge", true)
+            }, new List<FilterNode>(), new List<InitializerNode>(), new List<ProcessNode>(), Path.Combine(Folder, "Library"), ReportFormat.Normal);
+            AnalysisPropertiesProfileExternal library = AnalysisPropertiesProfileExternal.getNewInstance();
+            LibrarySetting<ObjectMultiSelectProperty>(library, "reportExportSchemaNew").set(new object[] { new ReportSchemaProperty(ReportSchemaHandler.getSimpleSchema(Path.Combine(Folder, "Library.rs"), true)) });
+            LibrarySetting<BoolProperty>(library, "abortRunIfLocalRegressionFails").set(false);
+            string libraryProfile = Path.Combine(Folder, "library.prop");
+            library.saveAs(libraryProfile);
+
             // Peptides 2 to 7 of eleven proteins are in the raw file at charge 2 and 3, and the
             // first peptide of the first protein with the protein N-terminal acetyl of the default
             // settings.
@@ -97,7 +118,17 @@ namespace Tests.Search
             string raw = Path.Combine(Folder, "run1.raw");
             RawFileGenerator.write(raw, scans, 11);
 
-            Ran = SearchEngineBatchStarter.runPipeline(new[] { "-f", managedFasta, "-s", profile, "-r", raw });
+            // Ten of the peptides are the iRT reference peptides that calibrate the library's
+            // retention times.
+            List<Dictionary<EnumMTFKeys, object>> reference = Present.Take(10).Select((peptide, i) => new Dictionary<EnumMTFKeys, object>
+            {
+                { EnumMTFKeys.PEP_SEQUENCE, "_" + peptide + "_" },
+                { EnumMTFKeys.EXPECTED_IRT, 10.0 * i }
+            }).ToList();
+            KitFileManager.build(reference, new Dictionary<string, string> { { KitFileManager.NAME, "iRT reference" }, { KitFileManager.TYPE, AssayTypes.HRM.ToString() } },
+                Path.Combine(GenesisEnvironmentUtil.Util.getReferenceDir(), "reference.kit"));
+
+            Ran = SearchEngineBatchStarter.runPipeline(new[] { "-f", managedFasta, "-s", profile, "-r", raw, "-g", libraryProfile });
         }
 
         public void Dispose()
@@ -106,6 +137,7 @@ namespace Tests.Search
             Util.setTempDir(null);
             Util.setOutputDir(null);
             Util.setKitOutputDir(null);
+            GenesisEnvironmentUtil.Util.setGenesisUserPath(null);
             // The modification repository writes its file once more when it is finalized.
             ModificationManager.ClearInstance();
             GC.Collect();
@@ -142,6 +174,7 @@ namespace Tests.Search
             Util.setTempDir(Path.Combine(Folder, "temp"));
             Util.setOutputDir(Path.Combine(Folder, "output"));
             Util.setKitOutputDir(Path.Combine(Folder, "kits"));
+            GenesisEnvironmentUtil.Util.setGenesisUserPath(Path.Combine(Folder, "genesis"));
             FASTADBManager.buildInstance(Util.getManagedFastaPath(), Util.getFastaRuleDBPath());
             MessageLogger.getInstance().addObserver(consoleLogger);
             InstrumentRegistry.initializeRegistry(InstrumentsPath);
@@ -156,6 +189,16 @@ namespace Tests.Search
                     createdFiles.Add(Util.getModificationsRepositoryPath());
                 }
             }
+        }
+
+        /// <summary>
+        /// A setting of the library settings, as the settings page edits it: "Segmented Regression
+        /// Required" (abortRunIfLocalRegressionFails), "Pipeline Report Schema"
+        /// (reportExportSchemaNew).
+        /// </summary>
+        public static T LibrarySetting<T>(AnalysisPropertiesProfileExternal library, string field)
+        {
+            return (T)typeof(AnalysisPropertiesProfile).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(library);
         }
 
         /// <summary>
@@ -186,15 +229,16 @@ namespace Tests.Search
     }
 
     /// <summary>
-    /// The search works on the program's singletons and all cores, so it runs alone.
+    /// The search works on the program's singletons and all cores, so it runs alone, once for
+    /// the tests of the search and of its spectral library.
     /// </summary>
     [CollectionDefinition("Search pipeline", DisableParallelization = true)]
-    public class SearchPipelineCollection
+    public class SearchPipelineCollection : ICollectionFixture<SearchPipelineFixture>
     {
     }
 
     [Collection("Search pipeline")]
-    public class SearchPipelineTests : IClassFixture<SearchPipelineFixture>
+    public class SearchPipelineTests
     {
         private readonly SearchPipelineFixture search;
 

@@ -175,9 +175,10 @@ namespace ReportManager.Reporting {
     }
 
     /// <summary>
-    /// A row fails on the first active filter of the matching type, or of any type when All is
-    /// given, whose result is false. Filters with no result for the row are ignored, and an empty
-    /// filter list passes.
+    /// A row fails on the first active filter of the check whose result is false. The export's
+    /// row check (EXPORT) and All take filters of any type; another type takes only its own
+    /// filters (the fragment ions a spectrum counts, pivot metadata or values). Filters with no
+    /// result for the row are ignored, and an empty filter list passes.
     /// </summary>
     public bool validateFilter(Dictionary<string, bool> rowFilterInfo, Dictionary<string, UserSelectedFilter> filterList, ReportValueType filterType) {
       bool validRow = true;
@@ -187,7 +188,7 @@ namespace ReportManager.Reporting {
         bool filterStatus;
         if (rowFilterInfo.TryGetValue(reportKey, out filterStatus)) {
           if (selected) {
-            if (((ReportableFilter)filter.Value.Attribute).ReportValueType == filterType || filterType == ReportValueType.All) {
+            if (((ReportableFilter)filter.Value.Attribute).ReportValueType == filterType || filterType == ReportValueType.All || filterType == ReportValueType.EXPORT) {
               if (!filterStatus) {
                 validRow = false;
                 break;
