@@ -59,7 +59,6 @@ namespace Tests.Gui
         {
             globalSettings = SearchEngineGlobalSettings.getInstance().defaultDestination();
             globalSettingsBefore = File.Exists(globalSettings) ? File.ReadAllBytes(globalSettings) : null;
-            GenesisEnvironmentUtil.Util.setGenesisUserPath(Util.getGenesisPath());
             ManualResetEvent shown = new ManualResetEvent(false);
             uiThread = new Thread(() =>
             {
