@@ -217,7 +217,16 @@ namespace Tests.Gui
         }
     }
 
-    [Collection("Search pipeline")]
+    /// <summary>
+    /// The window works on the program's singletons and folders, as the search tests do, so it
+    /// runs alone (apart from their collection's search).
+    /// </summary>
+    [CollectionDefinition("Main window", DisableParallelization = true)]
+    public class MainWindowCollection
+    {
+    }
+
+    [Collection("Main window")]
     public class MainWindowTests : IClassFixture<MainWindowFixture>
     {
         private readonly MainWindowFixture main;
