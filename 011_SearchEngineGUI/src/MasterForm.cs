@@ -93,7 +93,7 @@ namespace SearchEngine_GUI
             settingsPanel.addCustomPages(modificationPage);
             settingsPanel.addCustomPages(proteinPage);
             settingsPanel.addCustomPages(digestRulePage);
-            // Only these three named groups of the default analysis profile are shown on the
+            // These three named groups of the default analysis profile are left out of the
             // profile page.
             settingsPanel.addProfilePage(ProcessLayer.AnalysisProperties.AnalysisPropertiesProfileExternal.getDefaultProfile(), new HashSet<String>() { "01_Id", "02_ProteinInference", "07_Rawfiles"});
 
