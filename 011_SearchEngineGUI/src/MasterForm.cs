@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using SearchEngineProcessLayer.Settings;
 using QualityControl.GUI;
 using AutoUpdater;
+using Util = SearchEngineEnvironmentUtil.Util;
 
 namespace SearchEngine_GUI
 {
@@ -92,7 +93,7 @@ namespace SearchEngine_GUI
             settingsPanel.addCustomPages(modificationPage);
             settingsPanel.addCustomPages(proteinPage);
             settingsPanel.addCustomPages(digestRulePage);
-            // Only these three named groups of the default analysis profile are shown on the
+            // These three named groups of the default analysis profile are left out of the
             // profile page.
             settingsPanel.addProfilePage(ProcessLayer.AnalysisProperties.AnalysisPropertiesProfileExternal.getDefaultProfile(), new HashSet<String>() { "01_Id", "02_ProteinInference", "07_Rawfiles"});
 

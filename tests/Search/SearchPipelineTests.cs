@@ -44,12 +44,21 @@ namespace Tests.Search
         public readonly List<string> Present;
         public readonly Dictionary<string, string> ProteinOf = new Dictionary<string, string>();
         public readonly string DecoyHit;
+        public readonly string FastaText, Raw;
         public readonly bool Ran;
         private readonly List<string> createdFiles = new List<string>();
         private readonly string registryBefore;
         private readonly ConsoleLogger consoleLogger = new ConsoleLogger(ErrorLevel.Debug, 1);
 
-        public SearchPipelineFixture()
+        public SearchPipelineFixture() : this(true)
+        {
+        }
+
+        /// <summary>
+        /// Makes the FASTA text file and the raw file, and runs the batch search on them when
+        /// asked.
+        /// </summary>
+        protected SearchPipelineFixture(bool runBatch)
         {
             Directory.CreateDirectory(Folder);
             string registry = Path.Combine(InstrumentsPath, InstrumentRegistry.REGISTRY_FILE_NAME);
@@ -60,7 +69,7 @@ namespace Tests.Search
             List<List<string>> proteins = makeProteins(12, random);
 
             // The FASTA is imported into a managed database, as the Protein Databases page does.
-            string fastaText = Path.Combine(Folder, "test.fasta");
+            string fastaText = FastaText = Path.Combine(Folder, "test.fasta");
             File.WriteAllText(fastaText, string.Concat(proteins.Select((peptides, i) =>
                 ">sp|P" + (i + 1).ToString("00000") + "|PROT" + (i + 1) + "_TEST Test protein " + (i + 1) + "\nM" + string.Concat(peptides) + "\n")));
             ManagedFASTAFile fasta = ManagedFASTAFile.fromTextFile(fastaText);
@@ -115,7 +124,7 @@ namespace Tests.Search
             scans.Add(new RawFileGenerator.Scan { Sequence = DecoyHit, Charge = 2, Share = 0.6 });
             scans.AddRange(proteins.SelectMany(peptides => peptides.Skip(1)).Except(Present).Concat(decoys.Where(peptide => peptide != DecoyHit))
                 .Select(peptide => new RawFileGenerator.Scan { Sequence = peptide, Charge = 2, Share = 1 / 3.0 }));
-            string raw = Path.Combine(Folder, "run1.raw");
+            string raw = Raw = Path.Combine(Folder, "run1.raw");
             RawFileGenerator.write(raw, scans, 11);
 
             // Ten of the peptides are the iRT reference peptides that calibrate the library's
@@ -128,10 +137,13 @@ namespace Tests.Search
             KitFileManager.build(reference, new Dictionary<string, string> { { KitFileManager.NAME, "iRT reference" }, { KitFileManager.TYPE, AssayTypes.HRM.ToString() } },
                 Path.Combine(GenesisEnvironmentUtil.Util.getReferenceDir(), "reference.kit"));
 
-            Ran = SearchEngineBatchStarter.runPipeline(new[] { "-f", managedFasta, "-s", profile, "-r", raw, "-g", libraryProfile });
+            if (runBatch)
+            {
+                Ran = SearchEngineBatchStarter.runPipeline(new[] { "-f", managedFasta, "-s", profile, "-r", raw, "-g", libraryProfile });
+            }
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             MessageLogger.getInstance().removeObserver(consoleLogger);
             Util.setTempDir(null);
