@@ -82,6 +82,7 @@ namespace Tests.Gui
             ManagedFasta = Directory.GetFiles(Util.getManagedFastaPath()).Except(before).Single();
 
             // Review: "Add Raw Files..." asks for the raw file, then the experiment's setup.
+            createDesktop();
             post(() => All<SplitButtonTemplate>(All<ReviewPanel>(Window).Single()).Single().Items["addFile"].PerformClick());
             Form dialog = waitForDialog(f => f.Text == "Open");
             ui(() =>
@@ -97,6 +98,15 @@ namespace Tests.Gui
 
             // The analysis runs on a worker thread; the experiment is unlocked at its end.
             waitFor(() => Directory.GetFiles(Util.getOutputDir(), "Basic experiment report.txt", SearchOption.AllDirectories).Length == 1 && !Experiment.isLocked(), 180);
+        }
+
+        /// <summary>
+        /// Mono's file dialogs open on the desktop when the folder they remember is gone, and
+        /// their Open and Save buttons stop at a message box when that folder is missing too.
+        /// </summary>
+        public static void createDesktop()
+        {
+            Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
         }
 
         /// <summary>

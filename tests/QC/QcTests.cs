@@ -17,6 +17,7 @@ using QualityControl.QCWriter;
 using QualityControl.Utils;
 using ReportableInterface;
 using Telerik.WinControls.UI;
+using Tests.Gui;
 using Xunit;
 
 namespace Tests.QC
@@ -221,6 +222,7 @@ namespace Tests.QC
             tree.SelectedNode = tree.Nodes[0];
 
             string output = Path.Combine(dir, "report.xls");
+            MainWindowFixture.createDesktop();
             answerNextDialog(dialog =>
             {
                 All(dialog).OfType<ComboBox>().Single(c => c.Text.StartsWith("QcData_")).Text = output;
