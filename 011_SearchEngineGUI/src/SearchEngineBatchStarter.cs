@@ -11,6 +11,7 @@ using SearchEngineProcessLayer.Reporting;
 using SearchEngineProcessLayer.Settings;
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 
@@ -236,7 +237,10 @@ namespace SearchEngine_GUI
             if (benchmark)
             {
                 experiment.IsBenchmark = true;
-                ReportManagerReportGenerator generator = new ReportManagerReportGenerator(new List<String>() { "V:\\07 Internal Projects\\231_DDASearchEngine\\02 Benchmark\\Resources\\BenchmarkReport.rs" }, outputDestination);
+                // The schema is the setting BenchmarkReportSchema of the program's .config, a path
+                // beside the program unless absolute.
+                String benchmarkSchema = ConfigurationManager.OpenExeConfiguration(typeof(SearchEngineBatchStarter).Assembly.Location).AppSettings.Settings["BenchmarkReportSchema"].Value;
+                ReportManagerReportGenerator generator = new ReportManagerReportGenerator(new List<String>() { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, benchmarkSchema) }, outputDestination);
                 
                 reportGenerators.Add(generator);
                 // Benchmark output goes to an "Output" subfolder of the benchmark folder, created

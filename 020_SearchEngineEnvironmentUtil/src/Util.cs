@@ -202,9 +202,12 @@ namespace SearchEngineEnvironmentUtil
             return withArchitecture ? version + (Environment.Is64BitProcess ? " (64 bit)" : " (32 bit)") : version;
         }
 
+        /// <summary>
+        /// COMET shares its value with other editions, so its name is given, not the enum's.
+        /// </summary>
         public static string getSoftwareID(SoftwareVersionType version)
         {
-            return "SearchEngine_" + version;
+            return "SearchEngine_" + (version == SoftwareVersionType.COMET ? nameof(SoftwareVersionType.COMET) : version.ToString());
         }
 
         private static Version getVersion()

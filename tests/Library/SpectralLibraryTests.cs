@@ -117,7 +117,7 @@ namespace Tests.Library
             ((SpecificAminoAcidFilter)precursors.aminoAcidFilter.GetTrueObject()).aminoAcidFilter.set("W");
 
             // The search's results through the library chain, as the library step runs it.
-            Genesis.TransferObjects.Experiment experiment = new SEResultProcessor(true).ConvertSEResults(SearchEngineBatchStarter.CurrentExperiment, settings, null);
+            Genesis.TransferObjects.Experiment experiment = new SEResultProcessor(true).ConvertSEResults(search.Experiment, settings, null);
             experiment.FromSNPreparePerspective = true;
             string folder = Path.Combine(search.Folder, "filtered");
             Directory.CreateDirectory(folder);

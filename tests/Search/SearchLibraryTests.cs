@@ -5,14 +5,20 @@ using System.Linq;
 using BGSRawAPI;
 using CustomDataStructures;
 using EnvironmentVariables;
+using FragLib.Fragments;
+using FragLib.TransferObjects;
 using IDPickerTry1;
 using MassRecalibrationLibrary;
 using PelbeRex.Stats;
 using ProteomicsTools.MSAlgorithms;
 using ProteomicsTools.MSAlgorithms.PeakDefinitions;
 using ProteomicsTools.MSAlgorithms.Resolution;
+using ProteomicsTools.Molecule;
 using ProteomicsTools.TransferObjects.Digest;
 using ProteomicsTools.TransferObjects.Interfaces;
+using SearchEngine_TransferObjects;
+using SearchEngineProcessLayer.RawFileAccess;
+using SearchEngineProcessLayer.Scoring;
 using Xunit;
 
 namespace Tests.Search
@@ -165,6 +171,37 @@ namespace Tests.Search
 
             reader.CloseAndDeleteBGMSFile();
             Assert.False(File.Exists(basePath + ".bgms"));
+        }
+
+        [Fact]
+        public void ScanMatchingNoIonOfThePeptideScoresZero()
+        {
+            // The peptide's c and z ions, as 009's InSilicoSpectrumBuilder makes them for the search.
+            SpeclibPeptide peptide = new SpeclibPeptide("_LGGNEQVTR_", 2, 487.7648, "P1", "_LGGNEQVTR_", "_LGGNEQVTR_", "LGGNEQVTR", 0);
+            FragmentationOptions options = new FragmentationOptions(new HashSet<IonTypes> { IonTypes.C_Ion, IonTypes.Z_dot_Ion },
+                new[] { CommonFragmentLossTypesFactory.getInstance().getNoLossLossType() }, 200, double.MaxValue);
+            peptide.IonList = new Fragmentation().getFragmentsNoParamCheck(peptide.CMID, 1, options);
+            AndromedaScore scoring = new AndromedaScore();
+
+            // The scan's peaks (each with its first isotope) are the ions themselves or the ions
+            // shifted by 3.3 m/z, which match none of them.
+            Func<double, double> scoreOfPeaksShiftedBy = shift =>
+            {
+                List<double> mzs = Search.RawFileGenerator.fragmentMZs("LGGNEQVTR").SelectMany(mz => new[] { mz + shift, mz + shift + ISOTOPE }).ToList();
+                double[,] peaks = new double[2, mzs.Count];
+                for (int i = 0; i < mzs.Count; i++)
+                {
+                    peaks[0, i] = mzs[i];
+                    peaks[1, i] = i % 2 == 0 ? 5e4 : 2e4;
+                }
+                ProcessedScanEvent scan = new ProcessedScanEvent(fragmentScan(10, 973.5151f, 2, peaks), 0, 0, 0, new List<PSMObject>());
+                ProcessedScanEvent.threatExecute(scan);
+                Assert.True(scan.featuresFound > 0);
+                return scoring.score(scan, new PSMObject(peptide, 0, 0, 0, double.NaN, new List<SlimFragmentIon>()));
+            };
+
+            Assert.Equal(0, scoreOfPeaksShiftedBy(3.3));
+            Assert.True(scoreOfPeaksShiftedBy(0) > 0);
         }
 
         private static MassRecalEntry[] calibrationPoints(Func<double, double> ppmShiftAtRT)

@@ -46,6 +46,7 @@ namespace Tests.Search
         public readonly string DecoyHit;
         public readonly string FastaText, Raw;
         public readonly bool Ran;
+        public readonly Experiment Experiment;
         private readonly List<string> createdFiles = new List<string>();
         private readonly string registryBefore;
         private readonly ConsoleLogger consoleLogger = new ConsoleLogger(ErrorLevel.Debug, 1);
@@ -140,6 +141,7 @@ namespace Tests.Search
             if (runBatch)
             {
                 Ran = SearchEngineBatchStarter.runPipeline(new[] { "-f", managedFasta, "-s", profile, "-r", raw, "-g", libraryProfile });
+                Experiment = SearchEngineBatchStarter.CurrentExperiment;
             }
         }
 
@@ -275,7 +277,7 @@ namespace Tests.Search
             Assert.All(cells, row => Assert.Equal(search.ProteinOf[row[sequence]], row[proteins]));
 
             // The run's summary of its search space: the proteins of the database and their decoys.
-            SuperRun run = SearchEngineBatchStarter.CurrentExperiment.runs.Single();
+            SuperRun run = search.Experiment.runs.Single();
             Assert.Equal(12, run.searchSpaceResults.numberOfTargetProteins);
             Assert.Equal(12, run.searchSpaceResults.numberOfDecoyProteins);
 
@@ -299,7 +301,7 @@ namespace Tests.Search
             // The search's report generator loads each run's results while the exporter walks it.
             string output = Path.Combine(search.Folder, "search report.tsv");
             new ReportManagerReportGenerator(new List<string> { Path.Combine(search.Folder, "Search.rs") }, output)
-                .generate(search.Folder, SearchEngineBatchStarter.CurrentExperiment);
+                .generate(search.Folder, search.Experiment);
 
             string[] rows = File.ReadAllLines(output);
             Assert.Equal("Run\tPeptide\tScore", rows[0]);
@@ -308,6 +310,35 @@ namespace Tests.Search
             // Every precursor within the PSM FDR is a row, the decoy among them.
             Assert.Equal(search.Present.Concat(new[] { search.DecoyHit }).OrderBy(x => x), cells.Select(row => row[1]).Distinct().OrderBy(x => x));
             Assert.All(cells, row => Assert.True(double.Parse(row[2], System.Globalization.CultureInfo.InvariantCulture) > 100));
+        }
+
+        [Fact]
+        public void BenchmarkRunWritesTheBenchmarkReport()
+        {
+            // The benchmark folder holds the run; its output folder stands in for the program's
+            // output folders until they are set back.
+            string bench = Path.Combine(search.Folder, "bench"), output = Path.Combine(bench, "bench.tsv");
+            Directory.CreateDirectory(bench);
+            File.Copy(search.Raw, Path.Combine(bench, "runA.raw"));
+            try
+            {
+                Assert.True(SearchEngineBatchStarter.runPipeline(new[] { "-f", Path.Combine(search.Folder, "test" + ManagedFASTAFile.FASTAFILEEXTENSION),
+                    "-s", Path.Combine(search.Folder, "analysis.prop"), "-b", bench, "-o", output, "-r", Path.Combine(bench, "runA.raw") }));
+            }
+            finally
+            {
+                Util.setOutputDir(Path.Combine(search.Folder, "output"));
+                Util.setKitOutputDir(Path.Combine(search.Folder, "kits"));
+            }
+
+            // The report of the shipped schema, on the experiment named after the folder; the
+            // search's report lies in the folder's Output.
+            string[] rows = File.ReadAllLines(output);
+            Assert.Equal("Experiment\tRun\tSequence\tPrecursor Charge\tScore", rows[0]);
+            List<string[]> cells = rows.Skip(1).Select(row => row.Split('\t')).ToList();
+            Assert.All(cells, row => Assert.Equal("bench\trunA.raw", row[0] + "\t" + row[1]));
+            Assert.Equal(search.Present.Concat(new[] { search.DecoyHit }).OrderBy(x => x), cells.Select(row => row[2]).Distinct().OrderBy(x => x));
+            Assert.Single(Directory.GetFiles(Path.Combine(bench, "Output"), "Basic experiment report.txt", SearchOption.AllDirectories));
         }
     }
 }

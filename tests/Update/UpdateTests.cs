@@ -22,6 +22,11 @@ namespace Tests.Update
     {
         private static readonly string ID = Util.getSoftwareID(Util.SOFTWAREVERSION);
 
+        /// <summary>
+        /// The packages are named as the README names them.
+        /// </summary>
+        private const string PACKAGE = "SearchEngine_COMET";
+
         private readonly string folder = Path.Combine(Path.GetTempPath(), "UpdateTests_" + Guid.NewGuid().ToString("N"));
         private readonly HttpListener server;
         private readonly Configuration config = ConfigurationManager.OpenExeConfiguration(typeof(UpdateChecker).Assembly.Location);
@@ -69,25 +74,25 @@ namespace Tests.Update
         [Fact]
         public void PingReportsTheNewestPackageOfTheSoftwareWithItsURLAndNotes()
         {
-            File.WriteAllText(Path.Combine(folder, ID + "_1.9.zip"), "old");
-            File.WriteAllText(Path.Combine(folder, ID + "_2.10.zip"), "new");
-            File.WriteAllText(Path.Combine(folder, ID + "_2.10.txt"), "Faster search\nFixed the report");
-            File.WriteAllText(Path.Combine(folder, ID + "_2.9.zip"), "between");
+            File.WriteAllText(Path.Combine(folder, PACKAGE + "_1.9.zip"), "old");
+            File.WriteAllText(Path.Combine(folder, PACKAGE + "_2.10.zip"), "new");
+            File.WriteAllText(Path.Combine(folder, PACKAGE + "_2.10.txt"), "Faster search\nFixed the report");
+            File.WriteAllText(Path.Combine(folder, PACKAGE + "_2.9.zip"), "between");
             File.WriteAllText(Path.Combine(folder, "OtherProgram_9.0.zip"), "other");
 
             UpdateEventArgs answer = ping();
 
             Assert.True(answer.UpdateAvailable);
-            Assert.EndsWith("/download/" + ID + "_2.10.zip", answer.UpdateURL);
+            Assert.EndsWith("/download/" + PACKAGE + "_2.10.zip", answer.UpdateURL);
             Assert.Equal("Faster search\nFixed the report", answer.UpdateMessage);
         }
 
         [Fact]
         public void PingReportsNoUpdateWhenNothingNewerOrNoServerAnswers()
         {
-            File.WriteAllText(Path.Combine(folder, ID + "_1.9.zip"), "old");
+            File.WriteAllText(Path.Combine(folder, PACKAGE + "_1.9.zip"), "old");
             // The same version as the running one, written out in four parts.
-            File.WriteAllText(Path.Combine(folder, ID + "_2.0.0.0.zip"), "same");
+            File.WriteAllText(Path.Combine(folder, PACKAGE + "_2.0.0.0.zip"), "same");
             Assert.False(ping().UpdateAvailable);
 
             server.Stop();
@@ -104,7 +109,7 @@ namespace Tests.Update
         {
             byte[] package = new byte[300000];
             new Random(18).NextBytes(package);
-            File.WriteAllBytes(Path.Combine(folder, ID + "_3.0.zip"), package);
+            File.WriteAllBytes(Path.Combine(folder, PACKAGE + "_3.0.zip"), package);
             string url = ping().UpdateURL;
             string path = Util.getSoftwareUpdatesPath() + url.Substring(url.LastIndexOf('/') + 1);
 

@@ -248,7 +248,7 @@ namespace SearchEngineProcessLayer.Scoring
 
         private double getMaxScore(int[] qMatches, int N, int totalNrOfIons)
         {
-            double bestScore = double.MinValue;
+            double bestScore = 0;
             double[] partialScores = new double[qMatches.Length];
             // This turns the per-rank counts into running totals in place, so a qMatches array
             // cannot be scored twice. Index 0 is never scored itself and only feeds the totals.
