@@ -351,7 +351,8 @@ namespace Telerik.WinControls.UI
         {
             strip.Dock = viewElement.StripAlignment == StripViewAlignment.Bottom ? DockStyle.Bottom : DockStyle.Top;
             strip.Visible = viewElement.ItemContainer.Visibility == ElementVisibility.Visible;
-            if (!viewElement.BackColor.IsEmpty)
+            // A see-through colour stays off the strip: Mono paints a transparent ToolStrip black.
+            if (viewElement.BackColor.A == 255)
             {
                 strip.BackColor = viewElement.BackColor;
             }

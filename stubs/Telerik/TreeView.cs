@@ -943,6 +943,7 @@ namespace Telerik.WinControls.UI
         private TreeNodeElement formattingElement;
         private object filter;
         private RadTreeNode approvedNode;
+        private bool raisingSelectedNodeChanging;
 
         public RadTreeView()
         {
@@ -1722,16 +1723,26 @@ namespace Telerik.WinControls.UI
             {
                 return false;
             }
-            Commit(node, action);
+            // A changing handler may have selected the node itself.
+            if (node != selectedNode)
+            {
+                Commit(node, action);
+            }
             return true;
         }
 
+        /// <summary>
+        /// Raises SelectedNodeChanging; a selection that a changing handler makes itself is not
+        /// asked about again.
+        /// </summary>
         private bool AllowSelectionChange(RadTreeNode node, RadTreeViewAction action)
         {
             RadTreeViewCancelEventArgs e = new RadTreeViewCancelEventArgs(node, action);
-            if (SelectedNodeChanging != null)
+            if (SelectedNodeChanging != null && !raisingSelectedNodeChanging)
             {
+                raisingSelectedNodeChanging = true;
                 SelectedNodeChanging(this, e);
+                raisingSelectedNodeChanging = false;
             }
             return !e.Cancel;
         }

@@ -3,19 +3,26 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using GuiTemplates;
 using ModificationDesigner;
 using ProteomeDiscovererResultsParser;
 using ProteomeDiscovererResultsParser.SqlLiteDAO;
 using ProteomicsTools.Parser.MaxQuantModificationFile;
 using ProteomicsTools.TransferObjects.SearchEngine.Modification;
+using Telerik.WinControls.UI;
+using Tests.Gui;
 using Xunit;
 
 namespace Tests.Modifications
 {
     /// <summary>
     /// The modification repository of Settings › Modifications (ModificationManager, a singleton
-    /// on a file) and its importers. Each test starts from an empty repository file.
+    /// on a file) and its importers. Each test starts from an empty repository file. The page test
+    /// shows a window, so the class runs with the other WinForms tests.
     /// </summary>
+    [Collection("WinForms")]
     public class ModificationTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "ModificationTests_" + Guid.NewGuid().ToString("N"));
@@ -124,6 +131,68 @@ namespace Tests.Modifications
             Assert.Equal(0, added);
             Assert.Equal(4, merged);
             Assert.Equal(4, manager.getAllModifications().Length);
+        }
+
+        [Fact]
+        public void ModificationsPageListsAnImportAndARemovalAndStaysOpen()
+        {
+            ModificationManager.getInstance().saveModification(newOxidation("My oxidation"));
+            string xml = Path.Combine(folder, "modifications.xml");
+            File.WriteAllText(xml, "<modifications>\n" +
+                "  <modification title=\"Dimethyl (K)\" description=\"Dimethylation\" composition=\"H(4) C(2)\">\n" +
+                "    <position>anywhere</position>\n    <modification_site site=\"K\" />\n    <type>Standard</type>\n  </modification>\n" +
+                "  <modification title=\"Nitro (Y)\" description=\"Nitration\" composition=\"H(-1) N O(2)\">\n" +
+                "    <position>anywhere</position>\n    <modification_site site=\"Y\" />\n    <type>Standard</type>\n  </modification>\n" +
+                "</modifications>\n");
+            MainWindowFixture.createDesktop();
+            Exception failure = null;
+            Thread thread = new Thread(() =>
+            {
+                try
+                {
+                    using (Form form = new Form())
+                    {
+                        // The container of Settings › Modifications, on the repository of this test.
+                        form.Controls.Add(new ModificationPanelContainer(repository, null) { Dock = DockStyle.Fill });
+                        form.Show();
+                        Application.DoEvents();
+                        RadTreeView list = MainWindowFixture.All<RadTreeView>(MainWindowFixture.All<ModificationListPanel>(form).Single()).Single();
+
+                        // "Import Modifications from" MaxQuant: the file dialog is answered with the file.
+                        System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 50 };
+                        answer.Tick += (s, e) =>
+                        {
+                            Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form && f.Visible);
+                            if (dialog != null)
+                            {
+                                answer.Stop();
+                                MainWindowFixture.All<ComboBox>(dialog).Single(c => c.Visible && c.DropDownStyle == ComboBoxStyle.DropDown).Text = xml;
+                                MainWindowFixture.All<Button>(dialog).Single(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                            }
+                        };
+                        answer.Start();
+                        MainWindowFixture.All<SplitButtonTemplate>(form).Single().Items.Single(i => i.Text == "MaxQuant").PerformClick();
+                        Assert.Equal(new[] { "Dimethyl (K)", "My oxidation", "Nitro (Y)" }, list.Nodes.Select(n => n.Text).OrderBy(x => x));
+                        Assert.NotNull(list.SelectedNode);
+
+                        // Remove (offered after "Save As...") takes the selected user modification away.
+                        list.SelectedNode = list.Nodes.Single(n => n.Text == "My oxidation");
+                        MainWindowFixture.click(MainWindowFixture.All<LinkLabel>(form).Single(l => l.Text == "Save As..."));
+                        MainWindowFixture.click(MainWindowFixture.All<LinkLabel>(form).Single(l => l.Text == "Remove"));
+                        Assert.Equal(new[] { "Dimethyl (K)", "Nitro (Y)" }, list.Nodes.Select(n => n.Text).OrderBy(x => x));
+                        Assert.NotNull(list.SelectedNode);
+                        Assert.Null(ModificationManager.getInstance().getModification("My oxidation"));
+                    }
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            Assert.Null(failure);
         }
 
         [Fact]
