@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -9,6 +10,9 @@ using SearchEngineEnvironmentUtil;
 using SearchEngineProcessLayer.Settings;
 using EnvironmentVariables;
 using GenesisEnvironmentUtil;
+using KitFilePackageManagement;
+using ProteomicsTools.Data;
+using ProteomicsTools.Data.TransitionMeasurement;
 using Util = SearchEngineEnvironmentUtil.Util;
 namespace SearchEngine_GUI
 {
@@ -56,6 +60,8 @@ namespace SearchEngine_GUI
 
             //set default genesis user path
             GenesisEnvironmentUtil.Util.setGenesisUserPath(Util.getGenesisPath());
+            //make sure the library step finds an iRT reference kit
+            initializeReferenceKit();
             
             //if we're running in batch/commandline mode, divert control away from the GUI
             if (!SearchEngineBatchStarter.runPipeline(args))
@@ -67,6 +73,21 @@ namespace SearchEngine_GUI
             }
 
             #endregion
+        }
+        /// <summary>
+        /// Writes the iRT reference peptides shipped beside the program (iRTReference.tsv) as an
+        /// HRM kit, which the library step always loads, when the reference folder holds no kit.
+        /// </summary>
+        private static void initializeReferenceKit()
+        {
+            String referenceDir = GenesisEnvironmentUtil.Util.getReferenceDir();
+            if (Directory.GetFiles(referenceDir, "*.kit").Length > 0)
+                return;
+            List<Dictionary<EnumMTFKeys, Object>> peptides = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iRTReference.tsv")).Skip(1)
+                .Select(line => line.Split('\t'))
+                .Select(cells => new Dictionary<EnumMTFKeys, Object>() { { EnumMTFKeys.PEP_SEQUENCE, cells[0] }, { EnumMTFKeys.EXPECTED_IRT, cells[1] } }).ToList();
+            KitFileManager.build(peptides, new Dictionary<String, String>() { { KitFileManager.NAME, "iRT reference" }, { KitFileManager.TYPE, AssayTypes.HRM.ToString() } },
+                Path.Combine(referenceDir, "iRT reference.kit"));
         }
         /// <summary>
         /// Initializes the instrument registry from the instruments folder of the default QC repository.

@@ -36,7 +36,6 @@ namespace Tests.Gui
     public class MainWindowFixture : SearchPipelineFixture
     {
         public MasterForm Window;
-        public Experiment Experiment;
         public string ManagedFasta;
         private Thread uiThread;
         private string globalSettings;

@@ -46,7 +46,7 @@ namespace Tests.Search
         public readonly string DecoyHit;
         public readonly string FastaText, Raw;
         public readonly bool Ran;
-        public readonly Experiment Experiment;
+        public Experiment Experiment;
         private readonly List<string> createdFiles = new List<string>();
         private readonly string registryBefore;
         private readonly ConsoleLogger consoleLogger = new ConsoleLogger(ErrorLevel.Debug, 1);
@@ -68,6 +68,9 @@ namespace Tests.Search
 
             Random random = new Random(7);
             List<List<string>> proteins = makeProteins(12, random);
+            // A thirteenth protein holds the iRT reference peptides of the program's reference kit.
+            string[] referencePeptides = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "iRTReference.tsv")).Skip(1).Select(line => line.Split('\t')[0].Trim('_')).ToArray();
+            proteins.Add(new[] { "K" }.Concat(referencePeptides).ToList());
 
             // The FASTA is imported into a managed database, as the Protein Databases page does.
             string fastaText = FastaText = Path.Combine(Folder, "test.fasta");
@@ -101,10 +104,10 @@ namespace Tests.Search
             string libraryProfile = Path.Combine(Folder, "library.prop");
             library.saveAs(libraryProfile);
 
-            // Peptides 2 to 7 of eleven proteins are in the raw file at charge 2 and 3, and the
-            // first peptide of the first protein with the protein N-terminal acetyl of the default
-            // settings.
-            Present = proteins.Take(11).SelectMany(peptides => peptides.Skip(1).Take(6)).ToList();
+            // Peptides 2 to 7 of eleven proteins and the reference peptides are in the raw file at
+            // charge 2 and 3, and the first peptide of the first protein with the protein
+            // N-terminal acetyl of the default settings.
+            Present = proteins.Take(11).SelectMany(peptides => peptides.Skip(1).Take(6)).Concat(referencePeptides).ToList();
             List<RawFileGenerator.Scan> scans = Present.Concat(new[] { "ac-M" + proteins[0][0] })
                 .SelectMany(peptide => new[] { 2, 3 }.Select(charge => new RawFileGenerator.Scan { Sequence = peptide, Charge = charge })).ToList();
             Present.Add("M" + proteins[0][0]);
@@ -127,16 +130,6 @@ namespace Tests.Search
                 .Select(peptide => new RawFileGenerator.Scan { Sequence = peptide, Charge = 2, Share = 1 / 3.0 }));
             string raw = Raw = Path.Combine(Folder, "run1.raw");
             RawFileGenerator.write(raw, scans, 11);
-
-            // Ten of the peptides are the iRT reference peptides that calibrate the library's
-            // retention times.
-            List<Dictionary<EnumMTFKeys, object>> reference = Present.Take(10).Select((peptide, i) => new Dictionary<EnumMTFKeys, object>
-            {
-                { EnumMTFKeys.PEP_SEQUENCE, "_" + peptide + "_" },
-                { EnumMTFKeys.EXPECTED_IRT, 10.0 * i }
-            }).ToList();
-            KitFileManager.build(reference, new Dictionary<string, string> { { KitFileManager.NAME, "iRT reference" }, { KitFileManager.TYPE, AssayTypes.HRM.ToString() } },
-                Path.Combine(GenesisEnvironmentUtil.Util.getReferenceDir(), "reference.kit"));
 
             if (runBatch)
             {
@@ -180,8 +173,8 @@ namespace Tests.Search
 
         /// <summary>
         /// What Program.Main does before handing the arguments on: the managed FASTA databases, the
-        /// console log, the instrument registry of the QC repository and the default
-        /// modifications file from the embedded resource.
+        /// console log, the instrument registry of the QC repository, the default
+        /// modifications file from the embedded resource and the iRT reference kit.
         /// </summary>
         private void startLikeProgram()
         {
@@ -189,6 +182,7 @@ namespace Tests.Search
             Util.setOutputDir(Path.Combine(Folder, "output"));
             Util.setKitOutputDir(Path.Combine(Folder, "kits"));
             GenesisEnvironmentUtil.Util.setGenesisUserPath(Path.Combine(Folder, "genesis"));
+            typeof(SearchEngineBatchStarter).Assembly.GetType("SearchEngine_GUI.Program").GetMethod("initializeReferenceKit", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             FASTADBManager.buildInstance(Util.getManagedFastaPath(), Util.getFastaRuleDBPath());
             MessageLogger.getInstance().addObserver(consoleLogger);
             InstrumentRegistry.initializeRegistry(InstrumentsPath);
@@ -278,8 +272,8 @@ namespace Tests.Search
 
             // The run's summary of its search space: the proteins of the database and their decoys.
             SuperRun run = search.Experiment.runs.Single();
-            Assert.Equal(12, run.searchSpaceResults.numberOfTargetProteins);
-            Assert.Equal(12, run.searchSpaceResults.numberOfDecoyProteins);
+            Assert.Equal(13, run.searchSpaceResults.numberOfTargetProteins);
+            Assert.Equal(13, run.searchSpaceResults.numberOfDecoyProteins);
 
             // The run's QC file lies in the QC repository, under its instrument.
             Assert.Single(Directory.GetFiles(Path.Combine(search.InstrumentsPath, "SN1001_Orbitrap_Exploris_480"), "*.qcc", SearchOption.AllDirectories));
