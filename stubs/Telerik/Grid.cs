@@ -709,7 +709,7 @@ namespace Telerik.WinControls.UI
                 {
                     GenerateColumns(value);
                 }
-                object bindable = value;
+                object bindable = value is IListSource ? ((IListSource)value).GetList() : value;
                 if (value != null && !(value is IList) && !(value is IListSource) && value is IEnumerable)
                 {
                     bindable = ((IEnumerable)value).Cast<object>().ToList();
@@ -810,9 +810,6 @@ namespace Telerik.WinControls.UI
         }
 
         /// <summary>
-        /// One text column (check box column for bool) per public property of the items' type.
-        /// </summary>
-        /// <summary>
         /// Rows that describe their own columns (ICustomTypeDescriptor), bound with the first
         /// row's properties as the grid does on Windows; Mono's binding would take the row type's.
         /// </summary>
@@ -833,6 +830,10 @@ namespace Telerik.WinControls.UI
             }
         }
 
+        /// <summary>
+        /// One text column (check box column for bool) per property of the first item (of the
+        /// items' type when there is none), so that rows that describe themselves give theirs.
+        /// </summary>
         private void GenerateColumns(object source)
         {
             IEnumerable items = source as IEnumerable;
@@ -857,7 +858,7 @@ namespace Telerik.WinControls.UI
                 Type itemType = first != null ? first.GetType() : ItemType(items.GetType());
                 if (itemType != null)
                 {
-                    properties = TypeDescriptor.GetProperties(itemType);
+                    properties = first != null ? TypeDescriptor.GetProperties(first) : TypeDescriptor.GetProperties(itemType);
                 }
             }
             if (properties == null)

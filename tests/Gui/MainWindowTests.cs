@@ -356,6 +356,29 @@ namespace Tests.Gui
         }
 
         [Fact]
+        public void ReviewPrecursorNodeGridShowsItsProteinsHeaderValues()
+        {
+            show<ReviewPanel>("Review");
+            main.ui(() =>
+            {
+                RadTreeView tree = All<RadTreeView>(All<RunlistPanel>(main.Window).Single()).Single();
+                RadTreeNode run = tree.Nodes.Single().Nodes.Single();
+                run.Expanded = true;
+                RadTreeNode precursor = run.Nodes[0];
+                tree.SelectedNode = precursor;
+                Application.DoEvents();
+
+                // One row: the FASTA header values of the precursor's protein.
+                DataGridView grid = All<DataGridView>(All<GuiPlottingPanel>(main.Window).Single()).Single(g => g.Visible);
+                Func<string, string> cell = header => (string)grid.Rows[0].Cells[grid.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == header).Index].FormattedValue;
+                string protein = main.ProteinOf[sequence(precursor)];
+                Assert.Equal(1, grid.RowCount);
+                Assert.Equal(protein, cell("ProteinId"));
+                Assert.Equal("PROT" + int.Parse(protein.Substring(1)) + "_TEST", cell("ProteinName"));
+            });
+        }
+
+        [Fact]
         public void ReportPagePreviewsTheExperimentAndExportsItToATsvFile()
         {
             SearchEngine_GUI.Report_Perspective.ReportView report = show<SearchEngine_GUI.Report_Perspective.ReportView>("Report");
