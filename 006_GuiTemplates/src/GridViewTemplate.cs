@@ -4,14 +4,15 @@ using Telerik.WinControls.UI;
 namespace GuiTemplates
 {
     /// <summary>
-    /// White grid that selects whole rows and offers no grouping and no new-row line; the callers
-    /// turn editing and sorting on or off themselves.
+    /// White grid that fills its parent, selects whole rows and offers no grouping and no new-row
+    /// line; the callers turn editing and sorting on or off themselves.
     /// </summary>
     public class GridViewTemplate : RadGridView
     {
         public GridViewTemplate()
         {
             this.BackColor = Color.White;
+            this.Dock = System.Windows.Forms.DockStyle.Fill;
             this.MasterTemplate.EnableGrouping = false;
             this.MasterTemplate.AllowAddNewRow = false;
             this.MasterTemplate.SelectionMode = GridViewSelectionMode.FullRowSelect;

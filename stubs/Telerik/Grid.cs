@@ -48,6 +48,7 @@ namespace Telerik.WinControls.UI
         private FilterDescriptor filterDescriptor;
         internal DataGridViewColumn viewColumn;
         internal RadGridView owner;
+        internal bool bestFitPending;
 
         public GridViewDataColumn()
         {
@@ -150,11 +151,17 @@ namespace Telerik.WinControls.UI
             get { return FilterDescriptor; }
         }
 
+        /// <summary>
+        /// Fits the column to its header and cells (Mono's GetPreferredWidth only gives the
+        /// minimum width); asked before the grid's rows are bound, it fits once they are.
+        /// </summary>
         public void BestFit()
         {
             if (viewColumn != null)
             {
-                viewColumn.Width = viewColumn.GetPreferredWidth(DataGridViewAutoSizeColumnMode.AllCells, true);
+                bestFitPending = viewColumn.DataGridView.RowCount == 0;
+                viewColumn.DataGridView.AutoResizeColumn(viewColumn.Index, DataGridViewAutoSizeColumnMode.AllCells);
+                width = viewColumn.Width;
             }
         }
 
@@ -640,6 +647,13 @@ namespace Telerik.WinControls.UI
                 }
             };
             grid.DataError += (s, e) => e.ThrowException = false;
+            grid.DataBindingComplete += (s, e) =>
+            {
+                foreach (GridViewDataColumn column in columns.Where(c => c.bestFitPending))
+                {
+                    column.BestFit();
+                }
+            };
             Host(grid);
         }
 

@@ -391,6 +391,10 @@ namespace Tests.Gui
                     grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => c.HeaderText));
                 int sequenceColumn = grid.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Sequence").Index;
                 Assert.Equal(main.Present.Concat(new[] { main.DecoyHit }).OrderBy(x => x), grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[sequenceColumn].FormattedValue).Distinct().OrderBy(x => x));
+                // The rows show: the grid fills the preview and its columns fit their cells.
+                Assert.True(grid.DisplayedRowCount(false) > 0);
+                Assert.All(grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible),
+                    c => Assert.True(c.Width >= TextRenderer.MeasureText((string)grid.Rows[0].Cells[c.Index].FormattedValue, grid.Font).Width));
             });
 
             string tsv = Path.Combine(main.Folder, "report.tsv");

@@ -328,6 +328,49 @@ namespace Tests.Report
                 .Where(c => c.IsVisible).Select(c => c.FieldName));
         }
 
+        [Fact]
+        public void ImportedSchemaIsListedChosenAndPreviewed()
+        {
+            File.WriteAllLines(Path.Combine(dir, "Peptides.rs"), new[] { "REPORTSCHEMA\tPeptides\tNormal\tFalse", "COLUMN\tSequence\tSequence\tPeptide\tTrue" });
+            ReportConsumerInfo info = new ReportConsumerInfo(SoftwareVersionType.COMET, null, dir, ReportFormat.Normal, 100);
+            info.DefaultSchema = "Peptides";
+            ReportPanel3 panel = new ReportPanel3(ReportSchemaTests.sampleExperiment(), info, null, ReportDisplayMode.Normal, "Test");
+            panel.Dock = DockStyle.Fill;
+            form.Controls.Add(panel);
+            form.Show();
+            DataGridView grid = null;
+            waitFor(() => (grid = All(panel).OfType<DataGridView>().FirstOrDefault(g => g.Visible)) != null && grid.RowCount == 3);
+
+            // "Import Schema..." of a schema saved elsewhere; the file dialog is answered from
+            // its own message loop.
+            string elsewhere = dir + "_elsewhere";
+            ReportSchemaTests.saveSchema(Directory.CreateDirectory(elsewhere).FullName, ReportFormat.Normal);
+            Tests.Gui.MainWindowFixture.createDesktop();
+            System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer() { Interval = 100 };
+            answer.Tick += (s, e) =>
+            {
+                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.Text == "Open");
+                if (dialog != null)
+                {
+                    answer.Stop();
+                    All(dialog).OfType<ComboBox>().Single(c => c.Visible && c.DropDownStyle == ComboBoxStyle.DropDown).Text = Path.Combine(elsewhere, "My Schema.rs");
+                    All(dialog).OfType<Button>().Single(b => b.Text.Replace("&", "") == "Open").PerformClick();
+                }
+            };
+            answer.Start();
+            click(All(panel).OfType<LinkLabel>().Single(l => l.Text == "Import Schema..."));
+            answer.Dispose();
+            Directory.Delete(elsewhere, true);
+
+            // The copy is listed and chosen, and the preview applies it: one row passes.
+            RadTreeView schemaTree = All(panel).OfType<RadTreeView>().First(t => t.Nodes.Count > 0 && t.Nodes[0].Text == "Normal Report");
+            waitFor(() => schemaTree.SelectedNode.Text == "My Schema" && (grid = All(panel).OfType<DataGridView>().FirstOrDefault(g => g.Visible)) != null && grid.RowCount == 1);
+            Assert.True(File.Exists(Path.Combine(dir, "My Schema.rs")));
+            Assert.Equal(new[] { "BGS Factory Report", "My Schema", "Peptides" }, schemaTree.Nodes[0].Nodes.Select(n => n.Text));
+            Assert.Equal(new object[] { "Exp \"1\", HeLa", "R1", "AAK" },
+                grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => grid.Rows[0].Cells[c.Index].FormattedValue));
+        }
+
         private static void click(Control control)
         {
             typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)

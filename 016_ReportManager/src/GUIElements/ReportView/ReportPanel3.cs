@@ -1712,7 +1712,7 @@ namespace ReportManager.GUIElements.ReportView
         /// The extension check is case-sensitive, so only ".rs" exactly is accepted. Importing over
         /// an existing key of the same format needs confirmation. The content is written into the
         /// schema folder under key, format addition and extension, and then that schema is
-        /// selected.
+        /// selected and loaded.
         /// </summary>
         private void importSchemaLink_Click(object sender, EventArgs e)
         {
@@ -1735,6 +1735,9 @@ namespace ReportManager.GUIElements.ReportView
                             string[] content = ReportSchemaHandler.readSchema(openFileDialog1.FileName).ToArray();
                             string[] nameAndExt = new string[] { schema.Key, ReportSchemaHandler.getSchemaFileNameAddition(schema.Format), ReportSchemaHandler.getSchemaFileExtension() };
                             SchemaSerializer.serializeSchema(content, Path.Combine(info.SchemaDirPath, string.Concat(nameAndExt)));
+                            // The selection loads the schema without waiting for the watcher's
+                            // thread to allow the change.
+                            this.legalSchemaIndexChange = true;
                             this.loadSchemaTree(schema.Key, schema.Format);
                         }
                     }
