@@ -48,6 +48,7 @@ namespace Telerik.WinControls.UI
         private FilterDescriptor filterDescriptor;
         internal DataGridViewColumn viewColumn;
         internal RadGridView owner;
+        internal bool bestFitPending;
 
         public GridViewDataColumn()
         {
@@ -150,11 +151,17 @@ namespace Telerik.WinControls.UI
             get { return FilterDescriptor; }
         }
 
+        /// <summary>
+        /// Fits the column to its header and cells (Mono's GetPreferredWidth only gives the
+        /// minimum width); asked before the grid's rows are bound, it fits once they are.
+        /// </summary>
         public void BestFit()
         {
             if (viewColumn != null)
             {
-                viewColumn.Width = viewColumn.GetPreferredWidth(DataGridViewAutoSizeColumnMode.AllCells, true);
+                bestFitPending = viewColumn.DataGridView.RowCount == 0;
+                viewColumn.DataGridView.AutoResizeColumn(viewColumn.Index, DataGridViewAutoSizeColumnMode.AllCells);
+                width = viewColumn.Width;
             }
         }
 
@@ -640,6 +647,13 @@ namespace Telerik.WinControls.UI
                 }
             };
             grid.DataError += (s, e) => e.ThrowException = false;
+            grid.DataBindingComplete += (s, e) =>
+            {
+                foreach (GridViewDataColumn column in columns.Where(c => c.bestFitPending))
+                {
+                    column.BestFit();
+                }
+            };
             Host(grid);
         }
 
@@ -709,7 +723,7 @@ namespace Telerik.WinControls.UI
                 {
                     GenerateColumns(value);
                 }
-                object bindable = value;
+                object bindable = value is IListSource ? ((IListSource)value).GetList() : value;
                 if (value != null && !(value is IList) && !(value is IListSource) && value is IEnumerable)
                 {
                     bindable = ((IEnumerable)value).Cast<object>().ToList();
@@ -810,9 +824,6 @@ namespace Telerik.WinControls.UI
         }
 
         /// <summary>
-        /// One text column (check box column for bool) per public property of the items' type.
-        /// </summary>
-        /// <summary>
         /// Rows that describe their own columns (ICustomTypeDescriptor), bound with the first
         /// row's properties as the grid does on Windows; Mono's binding would take the row type's.
         /// </summary>
@@ -833,6 +844,10 @@ namespace Telerik.WinControls.UI
             }
         }
 
+        /// <summary>
+        /// One text column (check box column for bool) per property of the first item (of the
+        /// items' type when there is none), so that rows that describe themselves give theirs.
+        /// </summary>
         private void GenerateColumns(object source)
         {
             IEnumerable items = source as IEnumerable;
@@ -857,7 +872,7 @@ namespace Telerik.WinControls.UI
                 Type itemType = first != null ? first.GetType() : ItemType(items.GetType());
                 if (itemType != null)
                 {
-                    properties = TypeDescriptor.GetProperties(itemType);
+                    properties = first != null ? TypeDescriptor.GetProperties(first) : TypeDescriptor.GetProperties(itemType);
                 }
             }
             if (properties == null)

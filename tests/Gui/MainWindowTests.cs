@@ -355,6 +355,29 @@ namespace Tests.Gui
         }
 
         [Fact]
+        public void ReviewPrecursorNodeGridShowsItsProteinsHeaderValues()
+        {
+            show<ReviewPanel>("Review");
+            main.ui(() =>
+            {
+                RadTreeView tree = All<RadTreeView>(All<RunlistPanel>(main.Window).Single()).Single();
+                RadTreeNode run = tree.Nodes.Single().Nodes.Single();
+                run.Expanded = true;
+                RadTreeNode precursor = run.Nodes[0];
+                tree.SelectedNode = precursor;
+                Application.DoEvents();
+
+                // One row: the FASTA header values of the precursor's protein.
+                DataGridView grid = All<DataGridView>(All<GuiPlottingPanel>(main.Window).Single()).Single(g => g.Visible);
+                Func<string, string> cell = header => (string)grid.Rows[0].Cells[grid.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == header).Index].FormattedValue;
+                string protein = main.ProteinOf[sequence(precursor)];
+                Assert.Equal(1, grid.RowCount);
+                Assert.Equal(protein, cell("ProteinId"));
+                Assert.Equal("PROT" + int.Parse(protein.Substring(1)) + "_TEST", cell("ProteinName"));
+            });
+        }
+
+        [Fact]
         public void ReportPagePreviewsTheExperimentAndExportsItToATsvFile()
         {
             SearchEngine_GUI.Report_Perspective.ReportView report = show<SearchEngine_GUI.Report_Perspective.ReportView>("Report");
@@ -367,6 +390,10 @@ namespace Tests.Gui
                     grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => c.HeaderText));
                 int sequenceColumn = grid.Columns.Cast<DataGridViewColumn>().Single(c => c.HeaderText == "Sequence").Index;
                 Assert.Equal(main.Present.Concat(new[] { main.DecoyHit }).OrderBy(x => x), grid.Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[sequenceColumn].FormattedValue).Distinct().OrderBy(x => x));
+                // The rows show: the grid fills the preview and its columns fit their cells.
+                Assert.True(grid.DisplayedRowCount(false) > 0);
+                Assert.All(grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible),
+                    c => Assert.True(c.Width >= TextRenderer.MeasureText((string)grid.Rows[0].Cells[c.Index].FormattedValue, grid.Font).Width));
             });
 
             string tsv = Path.Combine(main.Folder, "report.tsv");
