@@ -297,15 +297,8 @@ namespace Tests.Report
         public void ReportPageListsTheSchemasAndPreviewsTheRowsOfTheChosenOne()
         {
             ReportSchemaTests.saveSchema(dir, ReportFormat.Normal);
-            ReportConsumerInfo info = new ReportConsumerInfo(SoftwareVersionType.COMET, null, dir, ReportFormat.Normal, 100);
-            info.DefaultSchema = "My Schema";
-            ReportPanel3 panel = new ReportPanel3(ReportSchemaTests.sampleExperiment(), info, null, ReportDisplayMode.Normal, "Test");
-            panel.Dock = DockStyle.Fill;
-            form.Controls.Add(panel);
-            form.Show();
-
-            DataGridView grid = null;
-            waitFor(() => (grid = All(panel).OfType<DataGridView>().FirstOrDefault(g => g.Visible)) != null && grid.RowCount > 0);
+            DataGridView grid;
+            ReportPanel3 panel = showPanel("My Schema", 1, out grid);
 
             RadTreeView schemaTree = All(panel).OfType<RadTreeView>().First(t => t.Nodes.Count > 0 && t.Nodes[0].Text == "Normal Report");
             Assert.Equal(new[] { "BGS Factory Report", "My Schema" }, schemaTree.Nodes[0].Nodes.Select(n => n.Text));
@@ -313,7 +306,6 @@ namespace Tests.Report
 
             // The preview applies the schema's columns and filters: one row passes.
             Assert.Equal(new[] { "Experiment", "Run", "Peptide" }, grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => c.HeaderText));
-            Assert.Equal(1, grid.RowCount);
             Assert.Equal(new object[] { "Exp \"1\", HeLa", "R1", "AAK" },
                 grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => grid.Rows[0].Cells[c.Index].FormattedValue));
 
@@ -332,14 +324,8 @@ namespace Tests.Report
         public void ImportedSchemaIsListedChosenAndPreviewed()
         {
             File.WriteAllLines(Path.Combine(dir, "Peptides.rs"), new[] { "REPORTSCHEMA\tPeptides\tNormal\tFalse", "COLUMN\tSequence\tSequence\tPeptide\tTrue" });
-            ReportConsumerInfo info = new ReportConsumerInfo(SoftwareVersionType.COMET, null, dir, ReportFormat.Normal, 100);
-            info.DefaultSchema = "Peptides";
-            ReportPanel3 panel = new ReportPanel3(ReportSchemaTests.sampleExperiment(), info, null, ReportDisplayMode.Normal, "Test");
-            panel.Dock = DockStyle.Fill;
-            form.Controls.Add(panel);
-            form.Show();
-            DataGridView grid = null;
-            waitFor(() => (grid = All(panel).OfType<DataGridView>().FirstOrDefault(g => g.Visible)) != null && grid.RowCount == 3);
+            DataGridView grid;
+            ReportPanel3 panel = showPanel("Peptides", 3, out grid);
 
             // "Import Schema..." of a schema saved elsewhere; the file dialog is answered from
             // its own message loop.
@@ -369,6 +355,24 @@ namespace Tests.Report
             Assert.Equal(new[] { "BGS Factory Report", "My Schema", "Peptides" }, schemaTree.Nodes[0].Nodes.Select(n => n.Text));
             Assert.Equal(new object[] { "Exp \"1\", HeLa", "R1", "AAK" },
                 grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).Select(c => grid.Rows[0].Cells[c.Index].FormattedValue));
+        }
+
+        /// <summary>
+        /// The report page of the sample experiment on the test's schema folder, opened on a
+        /// schema, once its preview shows the given number of rows.
+        /// </summary>
+        private ReportPanel3 showPanel(string schema, int rows, out DataGridView grid)
+        {
+            ReportConsumerInfo info = new ReportConsumerInfo(SoftwareVersionType.COMET, null, dir, ReportFormat.Normal, 100);
+            info.DefaultSchema = schema;
+            ReportPanel3 panel = new ReportPanel3(ReportSchemaTests.sampleExperiment(), info, null, ReportDisplayMode.Normal, "Test");
+            panel.Dock = DockStyle.Fill;
+            form.Controls.Add(panel);
+            form.Show();
+            DataGridView shown = null;
+            waitFor(() => (shown = All(panel).OfType<DataGridView>().FirstOrDefault(g => g.Visible)) != null && shown.RowCount == rows);
+            grid = shown;
+            return panel;
         }
 
         private static void click(Control control)
