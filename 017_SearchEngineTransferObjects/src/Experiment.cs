@@ -129,7 +129,7 @@ namespace SearchEngine_TransferObjects {
 		}
 
 		public string ExperimentName {
-			[ReportableValue("Experiment", "ExperimentName", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.All, false, ReportableInterface.ReportFormat.Normal)]
+			[ReportableValue("Experiment", "ExperimentName", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.All, false, ReportableInterface.ReportFormat.Both, ReportableInterface.ReportValueType.Metadata)]
 			get {
 				return name;
 			}

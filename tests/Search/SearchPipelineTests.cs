@@ -21,11 +21,13 @@ using ProteomicsTools.TransferObjects.SearchEngine;
 using ReportableInterface;
 using ReportManager.GUIElements;
 using ReportManager.GUIElements.ReportView;
+using ReportManager.Reporting;
 using ReportManager.Schema;
 using SearchEngine_GUI;
 using SearchEngine_TransferObjects;
 using SearchEngineProcessLayer.Reporting;
 using SearchEngineProcessLayer.Settings;
+using Telerik.WinControls.UI;
 using Xunit;
 using Util = SearchEngineEnvironmentUtil.Util;
 
@@ -333,6 +335,60 @@ namespace Tests.Search
             Assert.All(cells, row => Assert.Equal("bench\trunA.raw", row[0] + "\t" + row[1]));
             Assert.Equal(search.Present.Concat(new[] { search.DecoyHit }).OrderBy(x => x), cells.Select(row => row[2]).Distinct().OrderBy(x => x));
             Assert.Single(Directory.GetFiles(Path.Combine(bench, "Output"), "Basic experiment report.txt", SearchOption.AllDirectories));
+        }
+
+        [Fact]
+        public void PivotReportOfTwoRunsGivesACellPerRunLeftEmptyWhereTheRunMissedThePrecursor()
+        {
+            // runB is the search's raw file; runA holds a third of its peptides. The two are
+            // searched as one benchmark experiment, which writes no QC file.
+            string folder = Path.Combine(search.Folder, "pivot");
+            Directory.CreateDirectory(folder);
+            File.Copy(search.Raw, Path.Combine(folder, "runB.raw"));
+            List<string> inA = search.Present.Where((peptide, i) => i % 3 == 0 && !peptide.StartsWith("M")).ToList();
+            RawFileGenerator.write(Path.Combine(folder, "runA.raw"), inA.SelectMany(peptide => new[] { 2, 3 }.Select(charge => new RawFileGenerator.Scan { Sequence = peptide, Charge = charge })), 5);
+            try
+            {
+                Assert.True(SearchEngineBatchStarter.runPipeline(new[] { "-f", Path.Combine(search.Folder, "test" + ManagedFASTAFile.FASTAFILEEXTENSION),
+                    "-s", Path.Combine(search.Folder, "analysis.prop"), "-b", folder, "-o", Path.Combine(search.Folder, "pivot bench.tsv"), "-t", folder }));
+            }
+            finally
+            {
+                Util.setOutputDir(Path.Combine(search.Folder, "output"));
+                Util.setKitOutputDir(Path.Combine(search.Folder, "kits"));
+            }
+            Experiment experiment = SearchEngineBatchStarter.CurrentExperiment;
+
+            // The report page's pivot columns: the precursor's labels as row labels, its PSM count
+            // as the cell value; the run, pivoted on, and the PSM's score are no pivot columns.
+            List<AbstractReportableContainerNode> tree = ReportAttributeCollector.getReportableColumns(experiment, (int)Util.SOFTWAREVERSION, ReportFormat.Pivot);
+            Func<RadTreeNode, IEnumerable<ReportableColumnNode>> columns = null;
+            columns = node => node.Nodes.SelectMany(child => child is ReportableColumnNode ? new[] { (ReportableColumnNode)child } : columns(child));
+            Assert.Equal(new[] { "ExperimentName", "StrippedSequence", "PrecursorCharge" }, columns(tree[0]).Select(c => c.ReportableName));
+            Assert.Equal(new[] { "NrOfPSMs" }, columns(tree[1]).Select(c => c.ReportableName));
+
+            // Saved as the report page saves the pivot schema, and exported as the search exports
+            // a schema's report.
+            new ReportSchema("Runs", "Runs", false, ReportFormat.PivotReport).saveSchema("Runs", tree.SelectMany(columns)
+                .Select(c => new ReportColumn(c.ReportableCollectionName, c.ReportableName, c.Text, c.Checked)).ToList(), new List<FilterNode>(),
+                new List<InitializerNode>(), new List<ProcessNode>(), Path.Combine(search.Folder, "Runs"), ReportFormat.PivotReport);
+            string output = Path.Combine(search.Folder, "pivot report.tsv");
+            new ReportManagerReportGenerator(new List<string> { Path.Combine(search.Folder, "Runs_Pivot.rs") }, output).generate(search.Folder, experiment);
+
+            string[] rows = File.ReadAllLines(output);
+            List<string> runs = experiment.runs.Select(run => run.RawFileName).ToList();
+            Assert.Equal(new[] { "Experiment", "Sequence", "Precursor charge" }.Concat(runs.Select(run => run + ".PSMs")), rows[0].Split('\t'));
+            List<string[]> cells = rows.Skip(1).Select(row => row.Split('\t')).ToList();
+            Assert.All(cells, row => Assert.Equal("pivot", row[0]));
+            // A row per precursor. A run's cell is the precursor's number of PSMs in the run, one
+            // scan each, and empty where the run did not identify it: runB holds every peptide,
+            // runA a third of them.
+            Assert.Equal(cells.Count, cells.Select(row => row[1] + "." + row[2]).Distinct().Count());
+            int a = 3 + runs.IndexOf("runA.raw"), b = 3 + runs.IndexOf("runB.raw");
+            Assert.Equal(search.Present.Concat(new[] { search.DecoyHit }).OrderBy(x => x), cells.Select(row => row[1]).Distinct().OrderBy(x => x));
+            Assert.All(cells, row => Assert.NotEqual("", row[b]));
+            Assert.Equal(inA.OrderBy(x => x), cells.Where(row => row[a] != "").Select(row => row[1]).Distinct().OrderBy(x => x));
+            Assert.All(cells, row => Assert.Contains(row[a], new[] { "", "1" }));
         }
     }
 }

@@ -127,8 +127,9 @@ namespace ReportManager.Reporting {
       var columnMap = new List<GUIElements.AbstractReportableContainerNode>();
       GUIElements.AbstractReportableContainerNode nextTopNode;
 
-      // In pivot format every class feeds these two shared containers: the row labels get the Data
-      // values and the cell values get the Meta values. No separate per-class nodes are built.
+      // In pivot format every class feeds these two shared containers: the row labels get the
+      // Metadata values and the cell values get the Concrete values, as the pivot export writes
+      // them. No separate per-class nodes are built.
       var parentTopNode = new GUIElements.PivotReportableContainer("Row Labels", ReportableInterface.ReportValueType.Data, softwareVersion);
       var dataTopNode = new GUIElements.PivotReportableContainer("Cell Values", ReportableInterface.ReportValueType.Data, softwareVersion);
       parentTopNode.Expand();
@@ -163,8 +164,8 @@ namespace ReportManager.Reporting {
               columnMap.Add(nextTopNode);
             }
             else {
-              parentTopNode.addReportableClass(sampleObject, reportableObj, ReportableInterface.ReportValueType.Data);
-              dataTopNode.addReportableClass(sampleObject, reportableObj, ReportableInterface.ReportValueType.Meta);
+              parentTopNode.addReportableClass(sampleObject, reportableObj, ReportableInterface.ReportValueType.Metadata);
+              dataTopNode.addReportableClass(sampleObject, reportableObj, ReportableInterface.ReportValueType.Concrete);
             }
 
           }

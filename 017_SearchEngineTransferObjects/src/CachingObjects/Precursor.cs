@@ -60,9 +60,9 @@ namespace SearchEngine_TransferObjects.CachingObjects
                 SearchEngineProcessLayer.Caching.StoreManager.LoadPSMsFromPrecursor(this);
             }
         }
-        public string StrippedSequence { [ReportableValue("Sequence", "StrippedSequence", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.All, false, ReportableInterface.ReportFormat.Normal)] get => precursorMeta.StrippedSequence;  }
+        public string StrippedSequence { [ReportableValue("Sequence", "StrippedSequence", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.All, false, ReportableInterface.ReportFormat.Both, ReportableInterface.ReportValueType.Metadata)] get => precursorMeta.StrippedSequence;  }
         public string PICMID { get => precursorMeta.PICMID; }
-        public ushort Charge { [ReportableValue("Precursor charge", "PrecursorCharge", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.All, false, ReportableInterface.ReportFormat.Normal)] get => precursorMeta.Charge;  }
+        public ushort Charge { [ReportableValue("Precursor charge", "PrecursorCharge", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.All, false, ReportableInterface.ReportFormat.Both, ReportableInterface.ReportValueType.Metadata)] get => precursorMeta.Charge;  }
         public bool IsDecoy {get => this.isDecoy; }
         public List<List<IProtein>> ProteinGrouping {
             get => Meta.ProteinsPerGroup;
@@ -252,7 +252,7 @@ namespace SearchEngine_TransferObjects.CachingObjects
         }
 
         public string PICMIDCharge { get => PICMID + "." + Charge; }
-        public int NrOfPSMs { get => nrOfPSMs; }
+        public int NrOfPSMs { [ReportableValue("PSMs", "NrOfPSMs", EnvironmentVariables.SoftwareVersionType.All, ReportableInterface.ReportFormat.PivotReport, false, ReportableInterface.ReportFormat.Both, ReportableInterface.ReportValueType.Concrete)] get => nrOfPSMs; }
 
         public override string ToString()
         {

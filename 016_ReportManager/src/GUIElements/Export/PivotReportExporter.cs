@@ -101,9 +101,9 @@ namespace ReportManager.GUIElements.Export
             currExportDepthRowStackArry = new Dictionary<object, object>[this.exportDepth];
             currFilterDepthRowStackArry = new Dictionary<object, object>[this.filterDepth];
 
-            // One validity flag per level below the root. With filterDepth 4, depths 1 to 3 map to
-            // indices 0 to 2.
-            validCellList = new bool[this.filterDepth - 1];
+            // One validity flag per level below the root that the walk reaches. With the deeper
+            // of the two depths 4, depths 1 to 3 map to indices 0 to 2.
+            validCellList = new bool[Math.Max(this.exportDepth, this.filterDepth) - 1];
 
             // Built last because both need the final filter, initializer and reportable
             // dictionaries.
@@ -200,10 +200,11 @@ namespace ReportManager.GUIElements.Export
                 IReportableAttributeHandler reportableSelect;
                 if (reportableDictionary.TryGetValue(rootObject.GetType(), out reportableSelect) && reportableSelect != null)
                 {
-                    List<DataSignature> metadataSignature;
-                    if (pivotMetaDataSignatures.TryGetValue(rootObject.GetType(), out metadataSignature))
+                    // The first pass caches the signatures of the root's descendants only.
+                    HashSet<string> columns;
+                    if (columnMapByValueType.TryGetValue(ReportValueType.Metadata, out columns))
                     {
-                        currentRowStack = reportableSelect.getCurrentObjectReportableValuesFromSignatures(rootObject, metadataSignature);
+                        currentRowStack = reportableSelect.getCurrentObjectReportableValuesFromSignatures(rootObject, reportableSelect.getCurrentObjectsReportableValueSignatures(columns));
                     }
                 }
 
@@ -346,9 +347,8 @@ namespace ReportManager.GUIElements.Export
                         List<DataSignature> metadataSignature;
                         Dictionary<object, object> rowObj = new Dictionary<object, object>();
                         Dictionary<object, object> currMetaRowObj = new Dictionary<object, object>();
-                        // The loop stops at the first null leaf, so pivot items after a gap are
-                        // not written.
-                        for (int j = 0; j < leaves.Length && leaves[j] != null; j++)
+                        // A null leaf is a pivot item that holds no object of this id.
+                        for (int j = 0; j < leaves.Length; j++)
                         {
                             if(row.LeadNonNullLeaf.Leaf.GetType() != pivotType)
                             {
@@ -448,9 +448,6 @@ namespace ReportManager.GUIElements.Export
                                         for (int ind = 0; ind < rowObj.Keys.Count; ind++)
                                         {
                                             object key = rowObj.Keys.ElementAt(ind);
-                                            // This branch is never reached, because the enclosing
-                                            // else only runs when leaf is null and the loop
-                                            // condition already stops at null leaves.
                                             currExportDepthRowStackArry[currExportDepthRowStackArry.Length - (1 + height)][key]
                                                     = double.NaN.ToString();
                                         }
@@ -459,14 +456,14 @@ namespace ReportManager.GUIElements.Export
                                     height++;
                                 }
 
-                                //need t also add the concrete rows.
+                                //need t also add the concrete rows: empty, as the pivot item has no object of this id.
                                 if (pivotConcreteDataSignatures.TryGetValue(row.LeadNonNullLeaf.Leaf.GetType(), out metadataSignature))
                                 {
                                     rowObj = reportableSelect.getCurrentObjectReportableValuesFromSignatures(row.LeadNonNullLeaf.Leaf, metadataSignature, pivotId);
                                     for (int ind = 0; ind < rowObj.Keys.Count; ind++)
                                     {
                                         object key = rowObj.Keys.ElementAt(ind);
-                                        metaRowObj.Add(key, double.NaN.ToString());
+                                        metaRowObj.Add(key, string.Empty);
                                     }
                                 }
                             }

@@ -2213,7 +2213,7 @@ namespace ReportManager.GUIElements.ReportView
         private List<ReportColumn> getChangedColumnStateInfo(List<RadTreeNode> nodeList, List<string> pivotIds= null, Type pivotType = null)
         {
             // Only ReportableColumnNode leaves produce columns, and inner nodes are descended
-            // into. With pivot ids, a PIVOT_INT column is repeated once per id. For example, ids
+            // into. With pivot ids, a Concrete column is repeated once per id. For example, ids
             // R1 and R2 and a column named Area give R1.Area and R2.Area, with headers prefixed
             // the same way.
             List<ReportColumn> columnStateInfo = new List<ReportColumn>();
@@ -2230,7 +2230,7 @@ namespace ReportManager.GUIElements.ReportView
                     if (column != null)
                     {
                         //only add pivot columns if qunatitation with pivots is expected
-                        if (pivotIds != null && pivotIds.Count > 0 && column.Meta.ValueType == ReportValueType.PIVOT_INT)
+                        if (pivotIds != null && pivotIds.Count > 0 && column.Meta.ValueType == ReportValueType.Concrete)
                         {
                             for (int r = 0; r < pivotIds.Count; r++)
                             {
