@@ -456,7 +456,8 @@ namespace ReportManager.GUIElements.Export
                                     height++;
                                 }
 
-                                //need t also add the concrete rows: empty, as the pivot item has no object of this id.
+                                //need t also add the concrete rows.
+                                // They stay empty: this pivot item holds no object of the row's id.
                                 if (pivotConcreteDataSignatures.TryGetValue(row.LeadNonNullLeaf.Leaf.GetType(), out metadataSignature))
                                 {
                                     rowObj = reportableSelect.getCurrentObjectReportableValuesFromSignatures(row.LeadNonNullLeaf.Leaf, metadataSignature, pivotId);
