@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Diagnostics;
 using ProteomicsTools.Parser.Fasta;
+using ProteomicsTools.Molecule;
 using MessageLoggerNS;
 using SearchEngineEnvironmentUtil;
 using SearchEngineProcessLayer.Settings;
@@ -27,6 +28,8 @@ namespace SearchEngine_GUI
             #region setup for both GUI and batch command launch
             //load the managed Fasta database and fasta rule database
             FASTADBManager.buildInstance(Util.getManagedFastaPath(), Util.getFastaRuleDBPath());
+            //build the fragment loss types on this one thread, before analyses run side by side
+            CommonFragmentLossTypesFactory.buildInstance();
 
             // Two observers are registered: one writes to the console at debug level and one
             // writes error logs to the log folder.

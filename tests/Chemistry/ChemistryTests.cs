@@ -192,6 +192,7 @@ namespace Tests.Chemistry
                 imported.Name = "Human";
                 imported.saveAs(Path.Combine(dir, "human"));
 
+                ProgramStart.unbuild(typeof(FASTADBManager));
                 FASTADBManager.buildInstance(dir, Path.Combine(dir, "fasta_rules.xml"));
                 ManagedFASTAFile db = FASTADBManager.getInstance().getFASTAByOriginalFileName("HUMAN.fasta").Single();
                 Assert.Equal("Human", db.Name);

@@ -61,14 +61,13 @@ namespace Tests.Gui
             ManualResetEvent shown = new ManualResetEvent(false);
             uiThread = new Thread(() =>
             {
-                // Mono's WinForms context posts to the first thread that used WinForms in the
-                // process (here another test's): the window's background workers report to the
-                // window's thread instead.
-                WindowsFormsSynchronizationContext.AutoInstall = false;
-                Window = new MasterForm();
-                SynchronizationContext.SetSynchronizationContext(new WindowContext(Window));
-                Window.Shown += (s, e) => shown.Set();
-                Application.Run(Window);
+                // The window's background workers report to the window's thread.
+                using (ControlContext.install())
+                {
+                    Window = new MasterForm();
+                    Window.Shown += (s, e) => shown.Set();
+                    Application.Run(Window);
+                }
             });
             uiThread.SetApartmentState(ApartmentState.STA);
             uiThread.IsBackground = true;
@@ -133,7 +132,6 @@ namespace Tests.Gui
                 ui(() => Application.OpenForms.Cast<Form>().Where(f => f.Modal).Reverse().ToList().ForEach(f => f.Close()));
                 ui(() => Application.Exit());
                 uiThread.Join(30000);
-                WindowsFormsSynchronizationContext.AutoInstall = true;
             }
             if (ManagedFasta != null)
             {
@@ -149,26 +147,6 @@ namespace Tests.Gui
                 File.Delete(globalSettings);
             }
             base.Dispose();
-        }
-
-        private class WindowContext : SynchronizationContext
-        {
-            private readonly Control window;
-
-            public WindowContext(Control window)
-            {
-                this.window = window;
-            }
-
-            public override void Post(SendOrPostCallback callback, object state)
-            {
-                window.BeginInvoke(callback, state);
-            }
-
-            public override void Send(SendOrPostCallback callback, object state)
-            {
-                window.Invoke(callback, state);
-            }
         }
 
         public void ui(Action action)
@@ -295,6 +273,7 @@ namespace Tests.Gui
         [Fact]
         public void ReviewAnalysisFillsTheResultTreeAndShowsThePlotsOfItsNodes()
         {
+            show<ReviewPanel>("Review");
             main.ui(() =>
             {
                 RadTreeView tree = All<RadTreeView>(All<RunlistPanel>(main.Window).Single()).Single();
@@ -416,14 +395,17 @@ namespace Tests.Gui
             QualityControl.GUI.QCPanel qc = show<QualityControl.GUI.QCPanel>("QC");
             RadTreeNode instrument = null;
             MainWindowFixture.waitFor(() => main.ui(() => (instrument = All<RadTreeView>(qc).SelectMany(t => t.Nodes).SingleOrDefault(n => n.Text == "Orbitrap Exploris 480")) != null), 30);
+            RadTreeNode analysis = null;
             main.ui(() =>
             {
                 // Instrument, method, month, the analysis (by its start) and the run.
-                RadTreeNode analysis = instrument.Nodes.Single(n => n.Text == "Shotgun").Nodes.Single(n => n.Text == "March 2024")
+                analysis = instrument.Nodes.Single(n => n.Text == "Shotgun").Nodes.Single(n => n.Text == "March 2024")
                     .Nodes.Single(n => n.Text == main.Experiment.ExperimentDateTime);
                 analysis.Expanded = true;
-                Assert.Contains("Raw File Name: run1.raw", analysis.Nodes.Single().Text);
             });
+            // The run's node is named after its file until its QC file is read.
+            MainWindowFixture.waitFor(() => main.ui(() => analysis.Nodes.Single().Text.Contains("Raw File Name: ")), 30);
+            Assert.Contains("Raw File Name: run1.raw", main.ui(() => analysis.Nodes.Single().Text));
         }
 
         [Fact]

@@ -29,6 +29,9 @@ namespace Tests.LibrarySettings
         {
             GenesisEnvironmentUtil.Util.setGenesisUserPath(folder);
             GenesisEnvironmentUtil.Util.setTempDir(Path.Combine(folder, "temp"));
+            // The default profile writes the factory schema into the folder it is built on: it is
+            // built anew on this one, not taken from an earlier test on another.
+            AnalysisPropertiesProfileExternal.defaultExternalProfile = null;
         }
 
         public void Dispose()

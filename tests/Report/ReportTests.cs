@@ -14,6 +14,7 @@ using ReportManager.ReportAttributes;
 using ReportManager.Reporting;
 using ReportManager.Schema;
 using Telerik.WinControls.UI;
+using Tests.Gui;
 using Xunit;
 
 namespace Tests.Report
@@ -261,11 +262,12 @@ namespace Tests.Report
 
     /// <summary>
     /// The report page (ReportPanel3) in a form under an X display; its controls are made on the
-    /// test thread, which also pumps their messages.
+    /// test thread, which also pumps their messages and gets its background workers' ends.
     /// </summary>
     [Collection("WinForms")]
     public class ReportPanelTests : IDisposable
     {
+        private readonly ControlContext context = ControlContext.install();
         private readonly Form form = new Form();
         private readonly string dir = Path.Combine(Path.GetTempPath(), "ReportPanelTests_" + Guid.NewGuid().ToString("N"));
 
@@ -278,6 +280,7 @@ namespace Tests.Report
         public void Dispose()
         {
             form.Dispose();
+            context.Dispose();
             Directory.Delete(dir, true);
         }
 

@@ -174,9 +174,10 @@ namespace Tests.Search
         }
 
         /// <summary>
-        /// What Program.Main does before handing the arguments on: the managed FASTA databases, the
-        /// console log, the instrument registry of the QC repository, the default
-        /// modifications file from the embedded resource and the iRT reference kit.
+        /// What Program.Main does before handing the arguments on: the managed FASTA databases (as
+        /// a new process builds them, whatever an earlier test built), the console log, the
+        /// instrument registry of the QC repository, the default modifications file from the
+        /// embedded resource and the iRT reference kit.
         /// </summary>
         private void startLikeProgram()
         {
@@ -185,6 +186,7 @@ namespace Tests.Search
             Util.setKitOutputDir(Path.Combine(Folder, "kits"));
             GenesisEnvironmentUtil.Util.setGenesisUserPath(Path.Combine(Folder, "genesis"));
             typeof(SearchEngineBatchStarter).Assembly.GetType("SearchEngine_GUI.Program").GetMethod("initializeReferenceKit", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            ProgramStart.unbuild(typeof(FASTADBManager));
             FASTADBManager.buildInstance(Util.getManagedFastaPath(), Util.getFastaRuleDBPath());
             MessageLogger.getInstance().addObserver(consoleLogger);
             InstrumentRegistry.initializeRegistry(InstrumentsPath);

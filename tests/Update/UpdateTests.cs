@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using AutoUpdater;
 using MessageLoggerNS;
+using Tests.Gui;
 using Xunit;
 using Util = SearchEngineEnvironmentUtil.Util;
 
@@ -113,9 +114,9 @@ namespace Tests.Update
             string url = ping().UpdateURL;
             string path = Util.getSoftwareUpdatesPath() + url.Substring(url.LastIndexOf('/') + 1);
 
-            // The main window's thread dispatches the download's events through its message loop.
-            SynchronizationContext old = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            // This thread dispatches the download's events through its message loop, as the main
+            // window's thread does.
+            ControlContext context = ControlContext.install();
             try
             {
                 UpdateDownloaderForm form = new UpdateDownloaderForm(url, path, null);
@@ -131,7 +132,7 @@ namespace Tests.Update
             }
             finally
             {
-                SynchronizationContext.SetSynchronizationContext(old);
+                context.Dispose();
                 File.Delete(path);
             }
         }
