@@ -27,6 +27,8 @@ namespace ChartLib.Coloring
             // For example, Min 10, Max 20 and value 15 give 0.5. Values outside the range are
             // clamped to 0 or 1 before doGetColor sees them.
             value = ((value - this.min) / (this.max - this.min));
+            if (double.IsNaN(value))
+                value = 0;
             value = Math.Min(1, value);
             value = Math.Max(0, value);
             return doGetColor(value);
