@@ -106,6 +106,7 @@ namespace ChartLib.Elements
 
         private void usePercentage_Click(object sender, EventArgs e)
         {
+            if (!usePercentage.Checked) { originalYAxis = graphPane.YAxis.Title.Text; }
             usePercentage.Checked = !usePercentage.Checked;
             setBarChartSettings();
             refreshChart();
