@@ -47,6 +47,8 @@ namespace ChartLib.Elements
                 // maxY starts at 0, so the default y range always reaches down to 0 and up to at
                 // least 0.
                 maxY = Math.Max(temp, maxY);
+                if (step.Value == 0)
+                    break;
             }
             // Source points are added before the curve so the curve is drawn on top of them.
             if (showRegressionData && reg.getXValues() != null && reg.getYValues() != null)
