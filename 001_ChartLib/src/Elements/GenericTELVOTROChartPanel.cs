@@ -121,6 +121,9 @@ namespace ChartLib.Elements
         private List<ToolStripItem> customToolStripItemsBase = new List<ToolStripItem>();
         private List<GraphObj> graphObjectsCache = new List<GraphObj>();
         private List<CurveItem> lineObjectsCache = new List<CurveItem>();
+        // Control level settings carried from a flushed control to its rebuilt replacement
+        private double cachedZoomStepFraction;
+        private Font cachedControlFont;
 
 
         /// <summary>
@@ -206,6 +209,8 @@ namespace ChartLib.Elements
                 _graphControl.PointValueEvent -= this.graphControl_PointValueEvent;
                 _graphControl.MouseMove -= this.graphControl_MouseMove;
                 _graphControl.MouseLeave -= this.graphControl_MouseLeave;
+                cachedZoomStepFraction = _graphControl.ZoomStepFraction;
+                cachedControlFont = _graphControl.Font;
                 // Clean up resources associated with ZedGraph.
                 // We dispose/destroy this object each time in order to fix Graphical issues that
                 // occur at larger graph sizes across ZedGraph 
@@ -310,7 +315,10 @@ namespace ChartLib.Elements
         /// </summary>
         protected virtual void init()
         {
-            this.Size = new System.Drawing.Size(1024, 768);
+            // A cached pane means the control is being rebuilt, so existing settings are kept.
+            bool rebuilding = graphPane != null;
+            if (!rebuilding)
+                this.Size = new System.Drawing.Size(1024, 768);
            
             // Caches the pane so it outlives the control; on a rebuild this is the same pane that
             // was just assigned.
@@ -336,7 +344,8 @@ namespace ChartLib.Elements
             graphPane.XAxis.Scale.MaxGrace = 0;
             graphPane.XAxis.Scale.MinGrace = 0;
             graphPane.XAxis.MajorTic.IsBetweenLabels = true;
-            graphPane.Legend.IsVisible = true;
+            if (!rebuilding)
+                graphPane.Legend.IsVisible = true;
             // Make the default fill color white since our charts are standard
             // black on white plot area.  Makes it easy to see chart boundaries
             graphPane.Fill.Color = System.Drawing.Color.White;
@@ -344,20 +353,26 @@ namespace ChartLib.Elements
             this.PanelElement.PanelBorder.Width = 0;
             // We don't allow scroll wheel zooming (or dragging) 
             // by default
-            setAllowScrollZooming(false);
+            if (rebuilding)
+                setMouseScrollZooming(cachedZoomStepFraction);
+            else
+                setAllowScrollZooming(false);
             // We set Monospaced font so that our plot handles lots of values well
-            graphControl.Font = ChartDefaultFont;
+            graphControl.Font = (rebuilding && cachedControlFont != null) ? cachedControlFont : ChartDefaultFont;
 
             // Reset the font size to a standard 12 pt font
             // Not graphically responsive
             float defSize = 12f;
             graphPane.IsFontsScaled = false;
 
-            graphPane.XAxis.Title.FontSpec.Size = defSize;
-            graphPane.YAxis.Title.FontSpec.Size = defSize;
-            graphPane.Title.FontSpec.Size = defSize;
-            graphPane.XAxis.Scale.FontSpec.Size = defSize;
-            graphPane.YAxis.Scale.FontSpec.Size = defSize;
+            if (!rebuilding)
+            {
+                graphPane.XAxis.Title.FontSpec.Size = defSize;
+                graphPane.YAxis.Title.FontSpec.Size = defSize;
+                graphPane.Title.FontSpec.Size = defSize;
+                graphPane.XAxis.Scale.FontSpec.Size = defSize;
+                graphPane.YAxis.Scale.FontSpec.Size = defSize;
+            }
 
             // A handler for when the user turns on Data Point values
             showPointValuesItem.Click -= this.showPointValuesItem_Click;
