@@ -46,9 +46,9 @@ namespace ChartLib.Elements.Histograms {
             double SG1 = bnd.getSkewness();
             double n = allData.Length;
             double sigmaG1 = getSG1(n);
-            // 3.322 approximates 1/log10(2). With n=100 and zero skewness this gives 3.322*6.644+1
-            // ≈ 23.07, which rounds to 23.
-            double classNumber = 3.322 * Math.Log(n, 2) + 1 + Math.Log(1 + Math.Abs(SG1) / sigmaG1, 2);
+            // 3.322 approximates 1/log10(2). With n=100 and zero skewness this gives 3.322*2+1
+            // ≈ 7.64, which rounds to 8.
+            double classNumber = 3.322 * Math.Log10(n) + 1 + Math.Log(1 + Math.Abs(SG1) / sigmaG1, 2);
             return (int)Math.Round(classNumber);
         }
         /// <summary>
@@ -80,9 +80,9 @@ namespace ChartLib.Elements.Histograms {
         /// <returns>number of recommended bins</returns>
         public override int getAppropriateBinNr(double[] allData) {
             double n = allData.Length;
-            // Rounds up, unlike Doane, which rounds to nearest. Example: n=100 gives ceil(23.07) =
-            // 24.
-            return (int) (Math.Ceiling(3.322 * Math.Log(n, 2) + 1));
+            // Rounds up, unlike Doane, which rounds to nearest. Example: n=100 gives ceil(7.64) =
+            // 8.
+            return (int) (Math.Ceiling(3.322 * Math.Log10(n) + 1));
         }
 
         /// <summary>
