@@ -182,10 +182,9 @@ namespace ChartLib.Elements
 
     public static void ToSticks(double[] x, double[] y, out double[] xOut, out double[] yOut)
     {
-      // The output has 3 entries per input point plus one extra. That last entry is never written,
-      // so it stays at (0, 0). For example, 2 points give 7 entries: (x0,0) (x0,y0) (x0,0) (x1,0)
-      // (x1,y1) (x1,0) (0,0).
-      int newSize = x.Length * 3 + 1;
+      // The output has 3 entries per input point. For example, 2 points give 6 entries: (x0,0)
+      // (x0,y0) (x0,0) (x1,0) (x1,y1) (x1,0).
+      int newSize = x.Length * 3;
       xOut = new double[newSize];
       yOut = new double[newSize];
       int indx = 0;
@@ -725,10 +724,10 @@ namespace ChartLib.Elements
         {
           for (int i = 0; i < d.dataPoints.GetLength(1); i++)
           {
-            // The error bars are built from y after any log transform, so with log scale on, the
-            // hi/low offsets are added in log10 units.
-            double v1 = y[i] + d.hiLowBaseValues[i];
-            double v2 = y[i] - d.hiLowBaseValues[i];
+            // With log scale on, the hi/low offsets are applied to the raw values and the bar ends
+            // are then converted to log10.
+            double v1 = UseLogScale ? Math.Log10(d.dataPoints[1, i] + d.hiLowBaseValues[i]) : y[i] + d.hiLowBaseValues[i];
+            double v2 = UseLogScale ? Math.Log10(d.dataPoints[1, i] - d.hiLowBaseValues[i]) : y[i] - d.hiLowBaseValues[i];
             errorPoints.Add(x[i], v1, v2);
           }
         }
