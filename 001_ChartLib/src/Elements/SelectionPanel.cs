@@ -286,9 +286,9 @@ namespace ChartLib.Elements {
         /// </summary>
         /// <returns>Rectangle.</returns>
         public Rectangle getSelection() {
-            // X is normalised with min and max but Y is not, so when y2 is above y1 the height
-            // comes out negative.
-            return new Rectangle( Math.Min( x1, x2 ), y1, Math.Max( x1, x2 ) - Math.Min( x1, x2 ), y2 - y1 );
+            // X and Y are both normalised with min and max, so the width and height are never
+            // negative.
+            return new Rectangle( Math.Min( x1, x2 ), Math.Min( y1, y2 ), Math.Max( x1, x2 ) - Math.Min( x1, x2 ), Math.Max( y1, y2 ) - Math.Min( y1, y2 ) );
         }
 
         /// <summary>
