@@ -60,8 +60,10 @@ namespace ChartLib.Elements {
                 }
 
                 // A closing point at Y 0 on the last X drops the line back to the axis, so a
-                // filled area is closed off. An empty data set makes this index -1.
-                points.Add( d.dataPoints[0, d.dataPoints.GetLength( 1 ) - 1], 0 );
+                // filled area is closed off. An empty data set has no last X, so it gets none.
+                if ( d.dataPoints.GetLength( 1 ) > 0 ) {
+                    points.Add( d.dataPoints[0, d.dataPoints.GetLength( 1 ) - 1], 0 );
+                }
 
                 // When the line is hidden the points are forced to diamonds so the data stays
                 // visible.
