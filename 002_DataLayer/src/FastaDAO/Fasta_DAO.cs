@@ -26,6 +26,7 @@ namespace DataLayer.FastaDAO
             string currHeader = null;
             string currCanonSeq = null;
             string line = null;
+            bool headerSeen = false;
             Dictionary<string, string> result = new Dictionary<string, string>();
             // The configured pattern is tried first. It must capture the id in group 1. Only if it
             // fails to match is the fallback pattern, which takes the first token after the '>',
@@ -46,6 +47,11 @@ namespace DataLayer.FastaDAO
                             currHeader = null;
                             currCanonSeq = null;
                         }
+                        if (headerSeen)
+                        {
+                            currCanonSeq = null;
+                        }
+                        headerSeen = true;
                         //process the header
                         Match m = pdFastaHeaderPattern.Match(line);
                         if (m.Success)
