@@ -241,10 +241,8 @@ namespace DataLayer.GenericSearchResultDAO
                                         int precurorCharge = 0;
                                         bool good = true;
                                         // The values from here on are parsed one after another.
-                                        // Once one parse fails, the later ones are skipped. This
-                                        // good flag is never checked, though, so a row that fails
-                                        // to parse still adds a PSM with a charge of 0, a scan
-                                        // number of -1, or a retention time of NaN.
+                                        // Once one parse fails, the later ones are skipped, and
+                                        // the row is skipped after the retention time parse.
                                         good = good && int.TryParse(list[precursorChargeIndex], out precurorCharge);
 
                                         int scanNum = -1;
@@ -262,6 +260,10 @@ namespace DataLayer.GenericSearchResultDAO
 
                                         float RT = float.NaN;
                                         good = good && EnvironmentVariables.Util.TrySafeParse(list[rtIndex], false, out RT);
+                                        if (!good)
+                                        {
+                                            continue;
+                                        }
 
                                         float ms1Int = float.NaN;
                                         if(ms1IntIndex >= 0)
