@@ -214,14 +214,14 @@ namespace DataLayer.KitDAO {
                             }
                             ushort ionNumber = 0;        
                             if (tIndexMap[EnumMTFKeys.KIT_FRAG_ION_NUMBER.ToString()] >= 0) {
-                                validFormat = ushort.TryParse(currPepInfo[tIndexMap[EnumMTFKeys.KIT_FRAG_ION_NUMBER.ToString()]], out ionNumber);
+                                validFormat &= ushort.TryParse(currPepInfo[tIndexMap[EnumMTFKeys.KIT_FRAG_ION_NUMBER.ToString()]], out ionNumber);
                             } 
                             // This default is replaced whenever the ion type column exists, and a
                             // row without that column is marked invalid.
                             IonTypes ionType = IonTypes.ion_b | IonTypes.ion_y;
 
                             if (tIndexMap[EnumMTFKeys.KIT_FRAG_ION_TYPE.ToString()] >= 0) {
-                                validFormat = Enum.TryParse<IonTypes>(currPepInfo[tIndexMap[EnumMTFKeys.KIT_FRAG_ION_TYPE.ToString()]], true, out ionType);
+                                validFormat &= Enum.TryParse<IonTypes>(currPepInfo[tIndexMap[EnumMTFKeys.KIT_FRAG_ION_TYPE.ToString()]], true, out ionType);
                             } else {
                                 validFormat = false;
                             }
@@ -244,7 +244,7 @@ namespace DataLayer.KitDAO {
 
                             double fragmentRelativeIntensity = double.NaN;
                             if (tIndexMap[EnumMTFKeys.KIT_FRAG_RELATIVE_INTENSITY.ToString()] >= 0) {
-                                validFormat = EnvironmentVariables.Util.TrySafeParse(
+                                validFormat &= EnvironmentVariables.Util.TrySafeParse(
                                     currPepInfo[tIndexMap[EnumMTFKeys.KIT_FRAG_RELATIVE_INTENSITY.ToString()]], false, out fragmentRelativeIntensity);
                             } else {
                                 validFormat = false;
@@ -252,7 +252,7 @@ namespace DataLayer.KitDAO {
 
                             float fragmentIntensity = 0;
                             if (tIndexMap[EnumMTFKeys.KIT_FRAG_ION_INTENSITY.ToString()] >= 0) {
-                                validFormat = float.TryParse(
+                                validFormat &= float.TryParse(
                                     currPepInfo[tIndexMap[EnumMTFKeys.KIT_FRAG_ION_INTENSITY.ToString()]], out fragmentIntensity);
                             } else {
                                 validFormat = false;
@@ -260,7 +260,7 @@ namespace DataLayer.KitDAO {
 
                             float kitRetentionTime = 0;
                             if (tIndexMap[EnumMTFKeys.EXPERIMENT_RETENTION_TIME.ToString()] >= 0) {
-                                validFormat = float.TryParse(
+                                validFormat &= float.TryParse(
                                     currPepInfo[tIndexMap[EnumMTFKeys.EXPERIMENT_RETENTION_TIME.ToString()]], out kitRetentionTime);
                             } else {
                                 validFormat = false;
@@ -268,7 +268,7 @@ namespace DataLayer.KitDAO {
 
                             float estimatedMS1Height = 0;
                             if (tIndexMap[EnumMTFKeys.ESTIMATED_MS1_HEIGHT.ToString()] >= 0) {
-                                validFormat =float.TryParse(
+                                validFormat &= float.TryParse(
                                     currPepInfo[tIndexMap[EnumMTFKeys.ESTIMATED_MS1_HEIGHT.ToString()]], out estimatedMS1Height);
                             } else {
                                 validFormat = false;
@@ -276,7 +276,7 @@ namespace DataLayer.KitDAO {
 
                             float relativeNormalizedQuantity = 0;
                             if (tIndexMap[EnumMTFKeys.RELATIVE_NORMALIZED_QUANTITY.ToString()] >= 0) {
-                                validFormat = float.TryParse(
+                                validFormat &= float.TryParse(
                                     currPepInfo[tIndexMap[EnumMTFKeys.RELATIVE_NORMALIZED_QUANTITY.ToString()]], out relativeNormalizedQuantity);
                             } else {
                                 validFormat = false;
@@ -284,13 +284,13 @@ namespace DataLayer.KitDAO {
 
                             ushort relativeNormalizedRank = 0;
                             if (tIndexMap[EnumMTFKeys.RELATIVE_NORMALIZED_RANK.ToString()] >= 0) {
-                                validFormat = ushort.TryParse(
+                                validFormat &= ushort.TryParse(
                                     currPepInfo[tIndexMap[EnumMTFKeys.RELATIVE_NORMALIZED_RANK.ToString()]], out relativeNormalizedRank);
                             }
 
                             byte precursorCharge = 0;
                             if (tIndexMap[EnumMTFKeys.PRECURSOR_CHARGE.ToString()] >= 0) {
-                                validFormat = byte.TryParse(
+                                validFormat &= byte.TryParse(
                                     currPepInfo[tIndexMap[EnumMTFKeys.PRECURSOR_CHARGE.ToString()]], out precursorCharge);
                             } else {
                                 validFormat = false;
@@ -298,7 +298,7 @@ namespace DataLayer.KitDAO {
 
                             double fragmentIsoMonoMz = double.NaN;
                             if (tIndexMap[EnumMTFKeys.KIT_FRAGMENT_ISO_MONO_MZ.ToString()] >= 0) {
-                                validFormat = EnvironmentVariables.Util.TrySafeParse(
+                                validFormat &= EnvironmentVariables.Util.TrySafeParse(
                                     currPepInfo[tIndexMap[EnumMTFKeys.KIT_FRAGMENT_ISO_MONO_MZ.ToString()]], false, out fragmentIsoMonoMz);
                             } else {
                                 validFormat = false;
@@ -306,7 +306,7 @@ namespace DataLayer.KitDAO {
 
                             float qValue = float.NaN;
                             if (tIndexMap[EnumMTFKeys.Q_VALUE.ToString()] >= 0) {
-                                validFormat = EnvironmentVariables.Util.TrySafeParse(
+                                validFormat &= EnvironmentVariables.Util.TrySafeParse(
                                     currPepInfo[tIndexMap[EnumMTFKeys.Q_VALUE.ToString()]], true, out qValue);
                             }
 
