@@ -158,7 +158,7 @@ namespace DataLayer.MaxQuantDAO
                 CommonLossTypes nlType = 0;
                 if (s.Length == 2)
                 {
-                    Enum.TryParse(s[1], out nlType);
+                    Enum.TryParse(s[1].Split('(')[0], out nlType);
                 }
                 // A '*' overrides any '-' suffix and takes the modification-specific loss from the
                 // precursor.
