@@ -508,7 +508,7 @@ namespace DataLayer.MaxQuantDAO
                             }
 
                             float resolution = float.NaN;
-                            if (!string.IsNullOrEmpty(msmsTokens[resolutionL]))
+                            if (resolutionL >= 0 && !string.IsNullOrEmpty(msmsTokens[resolutionL]))
                             {
                                 EnvironmentVariables.Util.TrySafeParse(msmsTokens[resolutionL], false, out resolution);
                             }
