@@ -103,7 +103,7 @@ namespace DataLayer.ProteinPilotDAO {
                                             // if the column is a string type ...
                                             if (curCell.DataType != null && curCell.DataType == DocumentFormat.OpenXml.Spreadsheet.CellValues.SharedString) {
                                                 var curItem = sharedStringItems.ElementAt(int.Parse(curCell.CellValue.InnerText));
-                                                curText = curItem.Text.Text;
+                                                curText = curItem.Text != null ? curItem.Text.Text : curItem.InnerText;
 
                                                 if (isHeader) {
                                                     // Header names are lowercased so that the lookups
