@@ -144,8 +144,8 @@ namespace DataLayer.ProteomeDiscovererDAO
                                 if (pepId != currPsmId)
                                 {
                                     // On the very first row there is no previous match to flush;
-                                    // currPsmId stays -1 until then. The last match read is never
-                                    // flushed after the loop ends, so its rows are dropped.
+                                    // currPsmId stays -1 until then. The last match read is
+                                    // flushed after the loop ends.
                                     if (currPsmId != -1)
                                     {
                                         string searchEngineSequence = string.Empty,
@@ -170,18 +170,25 @@ namespace DataLayer.ProteomeDiscovererDAO
                                         Precursor searchPrecursor = run.findPrecursor(primaryKey);
                                         FragmentGroup channelFragGroup = null;
                                         // When the precursor already exists, the match is only
-                                        // attached to the channel with the same molecule id; the
-                                        // modifications collected in modsSet are not added here
-                                        // and stay in the set until the next new precursor
-                                        // consumes them.
+                                        // attached to the channel with the same molecule id, which
+                                        // is created if missing; the modifications collected in
+                                        // modsSet are added only to a newly created channel, and
+                                        // the set is emptied for the next peptide.
                                         if (searchPrecursor != null)
                                         {
                                             channelFragGroup = searchPrecursor.findChannelFromCMID(moleculeId);
                                             if (channelFragGroup == null)
                                             {
                                                 channelFragGroup = new FragmentGroup(searchPrecursor.PrecursorMeta.getChannelMetaFromCMID(moleculeId, true));
+                                                searchPrecursor.addChannel(channelFragGroup);
+                                                foreach (ModificationObject mod in modsSet.Values)
+                                                {
+                                                    channelFragGroup.addModification(mod);
+                                                    exp.addModification(mod);
+                                                }
                                             }
                                             channelFragGroup.addPSM(psm);
+                                            modsSet.Clear();
                                         }
                                         else
                                         {
@@ -301,6 +308,75 @@ namespace DataLayer.ProteomeDiscovererDAO
                                         modList.Add(mod);
                                     }
                                     modsSet[mod.Title] = mod;
+                                }
+                            }
+
+                            // The last match read is flushed here the same way as above, unless
+                            // loading was aborted.
+                            if (currPsmId != -1 && !aborted)
+                            {
+                                string searchEngineSequence = string.Empty,
+                                    leadingNSPPId = string.Empty,
+                                    cmId = string.Empty,
+                                    moleculeId = string.Empty,
+                                    primaryMoleculeId = string.Empty,
+                                    primaryCmId = string.Empty;
+                                GenerateCanonicalMoleculeID.generate(precursor.StrippedSequenceWithTerminals, precursorMods, precursorChannelMods, ref searchEngineSequence, ref leadingNSPPId, ref cmId, ref moleculeId, ref primaryMoleculeId, ref primaryCmId);
+                                precursorMods.Clear();
+                                precursorChannelMods.Clear();
+
+                                string primaryKey = searchEngineSequence + "." + precursor.Charge;
+                                Precursor searchPrecursor = run.findPrecursor(primaryKey);
+                                FragmentGroup channelFragGroup = null;
+                                if (searchPrecursor != null)
+                                {
+                                    channelFragGroup = searchPrecursor.findChannelFromCMID(moleculeId);
+                                    if (channelFragGroup == null)
+                                    {
+                                        channelFragGroup = new FragmentGroup(searchPrecursor.PrecursorMeta.getChannelMetaFromCMID(moleculeId, true));
+                                        searchPrecursor.addChannel(channelFragGroup);
+                                        foreach (ModificationObject mod in modsSet.Values)
+                                        {
+                                            channelFragGroup.addModification(mod);
+                                            exp.addModification(mod);
+                                        }
+                                    }
+                                    channelFragGroup.addPSM(psm);
+                                    modsSet.Clear();
+                                }
+                                else
+                                {
+                                    PrecursorMetaContainer pmc = exp.getPrecursorMeta(searchEngineSequence, precursor.Charge, primaryKey);
+                                    searchPrecursor = new Precursor(pmc);
+                                    channelFragGroup = new FragmentGroup(searchPrecursor.PrecursorMeta.getChannelMetaFromCMID(moleculeId, true));
+                                    channelFragGroup.Meta.CanonicalMoleculeID = string.Intern(moleculeId);
+                                    channelFragGroup.Meta.MoleculeId = string.Intern(primaryMoleculeId);
+                                    channelFragGroup.Meta.IntMID = cmId;
+                                    channelFragGroup.addPSM(psm);
+                                    searchPrecursor.PrecursorMeta.PrimaryIsotopeCanonicalMoleculeID = string.Intern(searchEngineSequence);
+                                    searchPrecursor.PrecursorMeta.PrimaryMoleculeId = string.Intern(primaryCmId);
+                                    searchPrecursor.PrecursorMeta.MissedCleavages = precursor.MissedCleavages;
+                                    searchPrecursor.PrecursorMeta.SEAnnotatedLeadingProteinIds = precursor.SEAnnotatedLeadingProteinIds;
+                                    searchPrecursor.PrecursorMeta.StrippedSequence = precursor.StrippedSequence;
+                                    searchPrecursor.PrecursorMeta.SearchEngineModifiedSequence = searchEngineSequence;
+                                    searchPrecursor.PrecursorMeta.IntPMID = leadingNSPPId;
+
+                                    if (searchPrecursor.getProteinGroupList(ProteinGroupType.UNIQUE_GN_ID).Count == 0)
+                                    {
+                                        searchPrecursor.addProteinGroups(precursor.getProteinGroupList(ProteinGroupType.UNIQUE_GN_ID), ProteinGroupType.UNIQUE_GN_ID);
+                                    }
+
+                                    searchPrecursor.addChannel(channelFragGroup);
+                                    searchPrecursor.Invalid = precursor.Invalid;
+
+                                    run.addPrecursor(searchPrecursor);
+
+                                    foreach (ModificationObject mod in modsSet.Values)
+                                    {
+                                        channelFragGroup.addModification(mod);
+                                        exp.addModification(mod);
+                                    }
+                                    modsSet.Clear();
                                 }
                             }
                         }
