@@ -74,16 +74,17 @@ namespace DataLayer.ProteomeDiscovererDAO
         /// </summary>
         /// <param name="map"></param>
         /// <param name="exp"></param>
-        private void loadProteinData(PeptideProteinGroupMap map, Experiment exp)
+        /// <param name="resultFilePath"></param>
+        private void loadProteinData(PeptideProteinGroupMap map, Experiment exp, String resultFilePath)
         {
             //Get the protein query. For ProteomeDiscoverer 2.0 the query cannot be executed with the protein FDR confidence.
             Boolean useProteinFDR = false;
             String proteinQuery = String.Empty;
-            // Chooses the protein query from the database of the experiment's first run.
-            getVersionSpecificProteinQuery(daoDictionary[exp[0].ExpFilePath], exp, ref useProteinFDR, ref proteinQuery);
+            // Chooses the protein query from the database of the given result file.
+            getVersionSpecificProteinQuery(daoDictionary[resultFilePath], exp, ref useProteinFDR, ref proteinQuery);
 
             //Load all protein data for the given raw file / ptmrc pair
-            using (SQLiteDataReader proteinReader = daoDictionary[exp[0].ExpFilePath].getReader(proteinQuery))
+            using (SQLiteDataReader proteinReader = daoDictionary[resultFilePath].getReader(proteinQuery))
             {
                 try
                 {
@@ -205,7 +206,7 @@ namespace DataLayer.ProteomeDiscovererDAO
                     pgMap = new PeptideProteinGroupMap();
                     pepPGMap[run.ExpFilePath] = pgMap;
 
-                    loadProteinData(pgMap, exp);
+                    loadProteinData(pgMap, exp, run.ExpFilePath);
                 }
 
                 loadModifications(dao, run);
@@ -325,7 +326,10 @@ namespace DataLayer.ProteomeDiscovererDAO
                                         // An existing precursor without this isotope channel gets
                                         // a new FragmentGroup, which receives the PSM.
                                         if (sInfo == null)
+                                        {
                                             sInfo = new FragmentGroup(pInfo.PrecursorMeta.getChannelMetaFromCMID(secondaryIsotopeCMID, true));
+                                            pInfo.addChannel(sInfo);
+                                        }
 
                                         //Add PSM and PepID to file
 
@@ -446,6 +450,71 @@ namespace DataLayer.ProteomeDiscovererDAO
                             }
                             //End Get all Peptide PSMs
 
+                        }
+
+                        // The last gathered peptide has no following PeptideId to close it, so it
+                        // is added here in the same way, unless loading was aborted.
+                        if (lastPeptideID != -1 && !aborted)
+                        {
+                            String primaryIsotopeCMID = String.Empty, primaryMoleculeID = String.Empty, secondaryIsotopeCMID = String.Empty,
+                                isotopes = String.Empty, secondaryMoleculeID = String.Empty, intMID = String.Empty;
+                            GenerateCanonicalMoleculeID.generate(pep.StrippedSequenceWithTerminals, parsedModMap, parsedLabelModMap,
+                                ref primaryIsotopeCMID, ref primaryMoleculeID, ref isotopes, ref secondaryIsotopeCMID, ref secondaryMoleculeID, ref intMID);
+
+                            parsedModMap.Clear();
+                            parsedLabelModMap.Clear();
+
+                            String pSpecIndex = primaryIsotopeCMID + '.' + pep.Charge;
+                            Precursor pInfo = run.findPrecursor(pSpecIndex);
+                            FragmentGroup sInfo = null;
+
+                            if (pInfo != null)
+                            {
+                                sInfo = pInfo.findChannelFromCMID(secondaryIsotopeCMID);
+                                if (sInfo == null)
+                                {
+                                    sInfo = new FragmentGroup(pInfo.PrecursorMeta.getChannelMetaFromCMID(secondaryIsotopeCMID, true));
+                                    pInfo.addChannel(sInfo);
+                                }
+
+                                sInfo.addPSM(psm);
+                            }
+                            else
+                            {
+                                PrecursorMetaContainer ptmc = exp.getPrecursorMeta(primaryIsotopeCMID, pep.Charge, pSpecIndex);
+
+                                pInfo = new Precursor(ptmc);
+
+                                FragmentGroup qInfo = new FragmentGroup(pInfo.PrecursorMeta.getChannelMetaFromCMID(secondaryIsotopeCMID, true));
+                                sInfo = qInfo;
+
+                                qInfo.Meta.CanonicalMoleculeID = string.Intern(secondaryIsotopeCMID);
+                                qInfo.Meta.MoleculeId = string.Intern(secondaryMoleculeID);
+                                qInfo.Meta.IntMID = intMID;
+
+                                qInfo.addPSM(psm);
+
+                                pInfo.PrecursorMeta.MissedCleavages = pep.MissedCleavages;
+                                pInfo.PrecursorMeta.SEAnnotatedLeadingProteinIds = pep.SEAnnotatedLeadingProteinIds;
+                                pInfo.PrecursorMeta.SearchEngineModifiedSequence = primaryIsotopeCMID;
+                                pInfo.PrecursorMeta.IntPMID = isotopes;
+
+                                pInfo.PrecursorMeta.PrimaryIsotopeCanonicalMoleculeID = primaryIsotopeCMID;
+                                pInfo.PrecursorMeta.StrippedSequence = pep.StrippedSequence;
+                                pInfo.PrecursorMeta.PrimaryMoleculeId = primaryMoleculeID;
+
+                                pInfo.addProteinGroups(pgMap.map[lastPeptideID], Genesis.TransferObjects.ProteinGroupType.aggregate);
+                                pInfo.addChannel(qInfo);
+                                pInfo.Invalid = pep.Invalid;//peptide valid
+                                run.addPrecursor(pInfo);
+                            }
+
+                            foreach (ModificationObject m in addedMods.Values)
+                            {
+                                sInfo.addModification(m);
+                                exp.addModification(m);
+                            }
+                            addedMods.Clear();
                         }
                     }
                     catch (Exception e)
