@@ -68,7 +68,7 @@ namespace DataLayer.ProteomeDiscovererDAO {
                 labelDictionary.Clear();
                 noLabelModDictionary.Clear();
                 // Any exception, including one from a reader that was never assigned, is
-                // swallowed, leaving the dictionaries empty or only partly filled.
+                // logged, and the dictionaries may be left empty or only partly filled.
                 modificationReader.loadModifications(dao, ref modDictionary);
                 if (modDictionary.Count > 0) {
                     CMIDToPICMIDConverter cmid2picmidConverter = new CMIDToPICMIDConverter();
@@ -89,7 +89,9 @@ namespace DataLayer.ProteomeDiscovererDAO {
                         }
                     }
                 }
-            } catch (Exception) {
+            } catch (Exception e) {
+                MessageLoggerNS.MessageLogger.getInstance().logLine("Modifications could not be loaded from the search result database.",
+                    ErrorLevel.WARNING, MessageType.USER_MESSAGE, e);
             }
         }
 
