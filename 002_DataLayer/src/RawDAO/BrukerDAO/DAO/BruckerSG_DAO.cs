@@ -71,6 +71,7 @@ namespace DataLayer.RawDAO.BrukerDAO.DAO
 
         public bool isCentroidedScan(int scan)
         {
+            if (Util == null) return false;
             return Util.IsCentroidScan(scan);
         }
 
