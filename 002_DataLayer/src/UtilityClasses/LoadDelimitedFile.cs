@@ -72,9 +72,8 @@ namespace DataLayer.UtilityClasses
 
             foreach (var userCol in userColumnNames)
             {
-                // A column that is not found maps to index -1, because TryGetValue writes 0 on a
-                // miss and findKeyIndex returns that 0; so a missing column silently reads column
-                // 0. Duplicate user names throw in Add.
+                // A column that is not found maps to index -1 and its cells are left null.
+                // Duplicate user names throw in Add.
                 userColIdxDict.Add(userCol, Util.findKeyIndex(rawHeaderIndex, userCol));
                 userColIdxList.Add(Util.findKeyIndex(rawHeaderIndex, userCol));
             }
@@ -144,7 +143,7 @@ namespace DataLayer.UtilityClasses
                 var colcnt = 0;
                 foreach (var columnIndx in columnIndxList)
                 {
-                    dataRow[colcnt] = string.Intern(columnData[columnIndx]);
+                    dataRow[colcnt] = columnIndx < 0 ? null : string.Intern(columnData[columnIndx]);
                     colcnt++;
                 }
 
@@ -261,9 +260,9 @@ namespace DataLayer.UtilityClasses
         public static int findKeyIndex(Dictionary<string, int> dict, string key)
         {
             int xx = -1;
-            // TryGetValue sets xx to 0 on a miss, so a missing key returns 0, not -1; the -1
-            // initial value is lost.
-            dict.TryGetValue(key.ToLower().Replace(" ", ""), out xx);
+            // A missing key returns -1.
+            if (!dict.TryGetValue(key.ToLower().Replace(" ", ""), out xx))
+                xx = -1;
             return (xx);
         }
 
