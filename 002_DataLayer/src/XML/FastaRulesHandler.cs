@@ -73,11 +73,15 @@ namespace DataLayer.XML
         }
 
         /// <summary>
-        /// Matches a string only, never another FastaRules, so two equal rules are unequal;
+        /// Matches another FastaRules or a string by description;
         /// List.Contains with a description string does match.
         /// </summary>
         public override bool Equals(object other)
         {
+            if (other is FastaRules)
+            {
+                return description.Equals(((FastaRules)other).description);
+            }
             if (other != null && other is string)
             {
                 string otherStr = other.ToString();
