@@ -41,10 +41,10 @@ namespace FragLib.Digest
         private int _minPeptideLength = DEFAULT_MIN_PEP_LENGTH;
         private int _maxPeptideLength = DEFAULT_MAX_PEP_LENGTH;
         /// <summary>
-        /// Static, so registering modifications through any DigestOptions instance changes the
-        /// masses used by every other instance.
+        /// Per instance, so registering modifications through one DigestOptions instance does not
+        /// change the masses used by any other instance.
         /// </summary>
-        private static readonly PeptideMasses _masses = new PeptideMasses();
+        private readonly PeptideMasses _masses = new PeptideMasses();
         private bool _calculatePeptideMasses = true;
         private bool _keepUnmodifiedPeptides = true;
         private List<AminoAcidModification> _aminoAcidModifications = new List<AminoAcidModification>();
@@ -422,8 +422,8 @@ namespace FragLib.Digest
                 double[] qualifyingMasses = new double[_charges.Length];
                 for (int j = 0; j < arrLength; j++)
                 {
-                    // The mass is computed once per j with the low charge. The high charge in the
-                    // same pair reuses this mass, and only its m/z value is recomputed.
+                    // The mass is computed first with the low charge. The high charge in the
+                    // same pair gets its own mass computed below.
                     double pepMass = _masses.getPeptideMass(peptide, _charges[j], false);
                     double numeratorValue = pepMass;
                     // A charge of 0 is tested as its raw mass.
@@ -439,6 +439,8 @@ namespace FragLib.Digest
                     {
                         // Get the charge from the end of the array
                         // use j to determine the distance from the beginning of the array. the math is: arr.Length - (j + 1).
+                        pepMass = _masses.getPeptideMass(peptide, _charges[_charges.Length - j - 1], false);
+                        numeratorValue = pepMass;
                         if (_charges[_charges.Length - j - 1] > 0) numeratorValue = pepMass / _charges[_charges.Length - j - 1];
                         if (isInMzRange(numeratorValue))
                         {
