@@ -61,11 +61,14 @@ namespace FragLib.Digest
 
         /// <summary>
         /// A peptide starting with P cannot come from a LysC cut, because that cut would have
-        /// followed a K before P. Its end check is inherited from LysC_P.
+        /// followed a K before P; the protein's first peptide follows no cut. Its end check is
+        /// inherited from LysC_P.
         /// </summary>
         protected override bool isPeptideStartCleavageSpecific(string peptide, string proteinSeq)
         {
-            return !peptide.StartsWith("P", StringComparison.InvariantCultureIgnoreCase);
+            return base.isPeptideStartCleavageSpecific(peptide, proteinSeq)
+                && (!peptide.StartsWith("P", StringComparison.InvariantCultureIgnoreCase)
+                    || (proteinSeq != null && proteinSeq.StartsWith(peptide, StringComparison.InvariantCultureIgnoreCase)));
         }
     }
 }
