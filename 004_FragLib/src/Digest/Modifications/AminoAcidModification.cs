@@ -138,15 +138,16 @@ namespace FragLib.Digest.Modifications
                             for (j = 0; j < listLength; j++)
                             {
                                 // Each existing variant keeps the residue unmodified, and the
-                                // modification character is then appended to a copy of it.
-                                modifiedSequences[j] = (modifiedSequences[j] + curAa);
+                                // modification character is appended to a copy of the prefix instead.
+                                string prefix = modifiedSequences[j];
+                                modifiedSequences[j] = (prefix + curAa);
                                 // Now we got the basic one covered we have to check if we are below the maxVariableModification for this peptide...
                                 if (countModifications[j] < MaxVariableModificationsPerPeptide)
                                 {
                                     // If so, we can safely add a new (without inproper reference!) variant of the 'modifiedSequences-entry' that we are currently using
                                     // containing the 'current' modificationstring. lastly, we need to remember how many variant were already applied to that particular
                                     // peptide...
-                                    modifiedSequences.Add(modifiedSequences[j] + _modificationCharacter);
+                                    modifiedSequences.Add(prefix + _modificationCharacter);
                                     countModifications.Add(countModifications[j] + 1);
                                 }
                             }
