@@ -17,7 +17,7 @@ namespace FragLib.Digest
         private PeptideMasses _pMasses = new PeptideMasses();
         private HashSet<CleavedProtein> _proteins = new HashSet<CleavedProtein>();
         /// <summary>
-        /// Guards the merge in the multi-file overload; LOCK_RESULTS guards _proteins. They are
+        /// Guards the merge in the multi-file overload; LOCK_RESULTS guards the per-call result set. They are
         /// separate objects so that the per-file work and the merge do not block each other.
         /// </summary>
         private object LOCK_OUTER_RESULTS = new object();
@@ -47,8 +47,8 @@ namespace FragLib.Digest
         public HashSet<CleavedProtein> Digest(List<String> fastaFilePaths)
         {
             HashSet<CleavedProtein> proteins = new HashSet<CleavedProtein>();
-            // Each file is parsed and digested in parallel. All calls share this instance's
-            // _proteins, so curRes is the same set on every iteration.
+            // Each file is parsed and digested in parallel. Every call returns its own set,
+            // so curRes differs on every iteration.
             Parallel.ForEach(fastaFilePaths, (fastaFilePath) =>
             {
                 HashSet<CleavedProtein> curRes = Digest(new FastaParser(fastaFilePath).getProteins());
@@ -87,6 +87,7 @@ namespace FragLib.Digest
             // maxSequences counts proteins only, while sequenceCount goes up once per enzyme. With
             // two enzymes the count can therefore reach twice maxSequences.
             int sequenceCount = 0, maxSequences = proteins.Count;
+            HashSet<CleavedProtein> digested = new HashSet<CleavedProtein>();
             Parallel.ForEach(proteins, (protein) =>
             {
                 foreach (AbstractEnzyme curEnzyme in Options.Enzymes)
@@ -106,7 +107,7 @@ namespace FragLib.Digest
 
                         CleavedProtein prot = curEnzyme.digest(new Protein(protein.AccessionId, protein.GeneName, protein.ProteinSeq, mass, protein.Decoy), Options);
 
-                        addResult(prot);
+                        lock (LOCK_RESULTS) { digested.Add(prot); }
                     }
                     catch (Exception ex)
                     {
@@ -114,9 +115,9 @@ namespace FragLib.Digest
                     }
                 }
             });
-            // Returns the shared set that this instance accumulates, so results from earlier calls
-            // are included as well.
-            return _proteins;
+            // Returns the set built by this call only, so results from earlier calls
+            // are not included.
+            return digested;
         }
 
         private void addResult(CleavedProtein prot)
