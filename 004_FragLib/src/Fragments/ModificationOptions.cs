@@ -63,10 +63,10 @@ namespace FragLib.Fragments
             {
                 enumerateRightCombo(currentPositionLossTypeList);
             }
-            if (fragmentNumber == strippedSequenceLength - 2)
+            if (fragmentNumber == 1)
             {
                 //also check for C-term modification
-                if (modificationSpecificLossTypes.TryGetValue(strippedSequenceLength, out currentPositionLossTypeList))
+                if (modificationSpecificLossTypes.TryGetValue(strippedSequenceLength - 1, out currentPositionLossTypeList))
                 {
                     enumerateRightCombo(currentPositionLossTypeList);
                 }
