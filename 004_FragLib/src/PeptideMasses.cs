@@ -127,7 +127,7 @@ namespace FragLib
         {
             this.maxBuildingBlockSize = maxBuildingBlockSize;
 
-            if (clearBuildingBlocksBefore)
+            if (clearBuildingBlocksBefore && buildingBlockMasses != null)
             {
                 buildingBlockMasses.Clear();
             }
@@ -269,14 +269,14 @@ namespace FragLib
             return mz - MASS_PER_CHARGE * charge;
         }
 
-        private readonly Dictionary<string, double> _modificationMasses = new Dictionary<string, double>();
+        private readonly ConcurrentDictionary<string, double> _modificationMasses = new ConcurrentDictionary<string, double>();
         private readonly object MODMASS_LOCK = new object();
         private readonly object CHANGELOCK = new object();
 
         /// <summary>
         /// Double-checked cache: the lock-free read first avoids locking on hits, and the second
-        /// check inside the lock keeps the formula from being parsed twice. The first read of the
-        /// plain Dictionary is not synchronized with writes.
+        /// check inside the lock keeps the formula from being parsed twice. The dictionary is a
+        /// ConcurrentDictionary, so the lock-free read is safe during writes.
         /// </summary>
         public double getModificationMass(string modificationString)
         {
