@@ -155,8 +155,7 @@ namespace FragLib.Proteotypicity
         public const string COLUMN_PROTEIN_SEQUENCE = "ProteinSequence";
 
         /// <summary>
-        /// Only created in writeHeader, which nothing here calls, so AddPeptideInDigest would throw
-        /// on a counted row.
+        /// Created in writeHeader, which the constructor calls.
         /// </summary>
         private PtpTable<int> _ptpTable;
         private List<string> _ptpFilterAnnotations;
@@ -172,14 +171,15 @@ namespace FragLib.Proteotypicity
             _annotationsToKeep.AddRange(annotationsToKeep);
             _ptpFilterProteinSequence = ptpFilterProteinSequence;
             _keepProteinSequences = keepProteinSequences;
+            writeHeader();
         }
 
         public void AddPeptideInDigest(string qryPepSeq, Dictionary<string, List<string>> annotationSet, List<string> protSequences, string linePrefix)
         {
             List<int> singleValues = new List<int>();
-            // A row counts only if the protein-sequence filter is on and matches a single protein,
+            // A row counts only if, with the protein-sequence filter on, it matches a single protein,
             // and each filter annotation has exactly one value.
-            bool countRow = _ptpFilterProteinSequence ? protSequences.Count == 1 : false;
+            bool countRow = _ptpFilterProteinSequence ? protSequences.Count == 1 : true;
 
             if (!_ptpFilterProteinSequence || countRow)//only check further conditions, if previous conditions are met
             {
@@ -216,7 +216,6 @@ namespace FragLib.Proteotypicity
         private void writeHeader(string linePrefix = "")
         {
             List<string> header = new List<string>();
-            header.Add(COLUMN_PEP_SEQUENCE);
             header.AddRange(_annotationsToKeep);
             if (_keepProteinSequences)
             {
@@ -500,11 +499,11 @@ namespace FragLib.Proteotypicity
 
         /// <summary>
         /// Creates the parent directory if needed; a bare file name has an empty directory name,
-        /// which CreateDirectory rejects.
+        /// for which no directory is created.
         /// </summary>
         public void Open(string linePrefix = "")
         {
-            if (!Directory.Exists(Path.GetDirectoryName(_filePath)))
+            if (!string.IsNullOrEmpty(Path.GetDirectoryName(_filePath)) && !Directory.Exists(Path.GetDirectoryName(_filePath)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(_filePath));
             }
