@@ -82,8 +82,8 @@ namespace FragLib.Proteotypicity
             List<string> row = new List<string>();
 
             // Annotation lists are read by the same index as protein sequences, so each list must
-            // be at least as long as protSequences; a missing annotation key drops its column and
-            // shifts the rest of the row.
+            // be at least as long as protSequences; a missing annotation key leaves its column
+            // empty.
             for (int i = 0; i < proteinSequences.Count; i++)
             {
                 row.Clear();
@@ -95,6 +95,10 @@ namespace FragLib.Proteotypicity
                     if (annotationSet.TryGetValue(annotations[j], out tmpAnnotations))
                     {
                         row.Add(tmpAnnotations[i]);//with the assumption, that IDs and sequences are lineary dependend
+                    }
+                    else
+                    {
+                        row.Add(string.Empty);
                     }
                 }
                 if (_keepProteinSequences)
