@@ -71,15 +71,22 @@ namespace FragLib.Proteotypicity
             get { return  _header; }
             set
             {
-                // A null or empty header is ignored. initEmptyColumns appends one column per
-                // header name on top of any existing columns, so 3 columns and a 4-name header
-                // give 7.
+                // A null or empty header is ignored. Existing columns are kept, surplus ones are
+                // dropped and missing ones get a default value per peptide, so 3 columns and a
+                // 4-name header give 4.
                 if (value != null && value.Count > 0)
                 {
                     _header = value;
                     if (_header.Count != _columns.Count) // if initially constructed with a header, then this is redundant
                     {
-                        initEmptyColumns();
+                        while (_columns.Count > _header.Count)
+                        {
+                            _columns.RemoveAt(_columns.Count - 1);
+                        }
+                        while (_columns.Count < _header.Count)
+                        {
+                            _columns.Add(Enumerable.Repeat(default(T), _peptides.Count).ToList());
+                        }
                     }
                 }
             }
