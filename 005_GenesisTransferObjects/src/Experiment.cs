@@ -86,8 +86,8 @@ namespace Genesis.TransferObjects
             ExperimentDateTime = EnvironmentVariables.Util.getTimeStampString();
             PrecursorSaturationPlotData = new Dictionary<int, int>();
             ProteinSaturationPlotData = new Dictionary<int, int>();
-            // The handler is attached to a process-wide singleton and never detached, so the
-            // global parameter object keeps every constructed experiment reachable.
+            // The handler is attached to a process-wide singleton and detached in clearAll, so the
+            // global parameter object keeps the experiment reachable until it is cleared.
             GlobalParameter.getInstance().GlobalParameterChanged += Experiment_GlobalParameterChanged;
             // The stopwatch runs from construction, so ElapsedExecutionTime includes all time
             // since the experiment was created until StopWatch is called.
@@ -364,6 +364,7 @@ namespace Genesis.TransferObjects
             // of later changes; they must subscribe again if the object is reused.
             ExperimentChanged = null;
             ExperimentLockChanged = null;
+            GlobalParameter.getInstance().GlobalParameterChanged -= Experiment_GlobalParameterChanged;
             foreach (LcRun run in this)
 	        {
                 run.clearAll();
