@@ -339,7 +339,7 @@ namespace Genesis.TransferObjects
 		[ReportableFilter("Keep Modifications", "ModFilterKeepIfPresent", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.EXPORT, filterType: FilterType.SelectionBasedFilter)]
 		public bool keepIfOneOfTheseModificationPresent(string[] moList = null)
 		{
-			// This method caches and returns exactly the same results as
+			// This method caches its result on Meta in the same way as
 			// removeIfOneOfTheseModificationPresent.
 			if (Meta.passedReportFilter != null)
 				return Meta.passedReportFilter.Value;
@@ -354,10 +354,12 @@ namespace Genesis.TransferObjects
 
 					if (containsModification(modificationName))
 					{
-						Meta.passedReportFilter = false;
-						return false;
+						Meta.passedReportFilter = true;
+						return true;
 					}
 				}
+				Meta.passedReportFilter = false;
+				return false;
 			}
 			Meta.passedReportFilter = true;
 			return true;
