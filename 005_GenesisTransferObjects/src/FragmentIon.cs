@@ -242,7 +242,7 @@ namespace Genesis.TransferObjects
 
             // Passes only when the whole range across groups lies inside [Min, Max], inclusive at
             // both ends.
-            return (tempMin >= Min && tempMax <= Max);
+            return (tempMin <= tempMax && tempMin >= Min && tempMax <= Max);
         }
  
         /// <summary>
