@@ -1453,7 +1453,7 @@ namespace Genesis.TransferObjects
         /// </summary>
         public float AverageContaminantMS1Intensity
         {
-            [QcValue(48, QcValueType.Single, false, "CalibratedMassAccuracy")]
+            [QcValue(48, QcValueType.Single, false, null)]
             get
             {
                 return averageContaminantMS1Intensity;
