@@ -312,12 +312,18 @@ namespace Genesis.TransferObjects
 
         internal void sortByNormalizedQuantity()
         {           
-            getFragments().Sort(FragmentIon.NormalizedRankComparer);
+            List<FragmentIon> sorted = getFragments();
+            sorted.Sort(FragmentIon.NormalizedRankComparer);
+            clearAll();
+            addFragments(sorted);
         }
   
         internal void sortByEvidenceCountIntensity()
         {
-            getFragments().Sort(new FragmentIon.FragmentEvidenceSort());
+            List<FragmentIon> sorted = getFragments();
+            sorted.Sort(new FragmentIon.FragmentEvidenceSort());
+            clearAll();
+            addFragments(sorted);
         }
 
         public bool allowGrouping(ReportableConsumer consumer)
