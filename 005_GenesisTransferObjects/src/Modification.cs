@@ -49,9 +49,9 @@ namespace Genesis.TransferObjects
             PositionType = positionType;
             Type = type;
             //Required for the regex string splitton in Protein sequence.
-            Title.Replace("[", "\\[");
-            Title.Replace("]", "\\]");
-            Title.Replace(GenesisEnvironmentUtil.Util.MID_MOD_SEPARATOR.ToString(), @"\" + GenesisEnvironmentUtil.Util.MID_MOD_SEPARATOR);
+            Title = Title.Replace("[", "\\[");
+            Title = Title.Replace("]", "\\]");
+            Title = Title.Replace(GenesisEnvironmentUtil.Util.MID_MOD_SEPARATOR.ToString(), @"\" + GenesisEnvironmentUtil.Util.MID_MOD_SEPARATOR);
         }
 
         /// <summary>
