@@ -2787,19 +2787,21 @@ namespace Genesis.TransferObjects {
 
 
             double entityObservedQuantity = Double.NaN;
+            bool firstGroup = true;
 
             // Starting from NaN and assigning the first value, instead of starting from 0, makes a
             // precursor with no fragment groups return NaN rather than 0. Once the sum holds a
             // value, a NaN from any later fragment group makes the whole result NaN.
             foreach (var fragmentGroup in fragmentGroupList) {
 
-                if (!Double.IsNaN(entityObservedQuantity)) {
+                if (!firstGroup) {
 
                     entityObservedQuantity += fragmentGroup.NormalizedByRunMedianQuantity;
 
                 } else {
 
                     entityObservedQuantity = fragmentGroup.NormalizedByRunMedianQuantity;
+                    firstGroup = false;
 
                 }
 
