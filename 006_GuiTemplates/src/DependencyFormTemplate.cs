@@ -35,6 +35,7 @@ namespace GuiTemplates
             radPanel1.BackColor = Color.WhiteSmoke;
             // Opens offset up and left of the cursor so the pointer lands inside the popup. This
             // assignment comes after InitializeComponent.
+            StartPosition = FormStartPosition.Manual;
             Location = new Point(Cursor.Position.X - 100, Cursor.Position.Y - 100);
             if (isHTML)
             {
