@@ -436,8 +436,8 @@ namespace GuiTemplates.FileSystemTree {
 
         protected virtual void mnuDeleteSelectedNodes (object sender, EventArgs e) {
             if (SelectedNode != null && OnFileSystemNodeDeleting() && SelectedNode is FileSystemNode) {
-                // Only the focused node's IsEditable is checked; the whole selection is then
-                // deleted.
+                // The focused node's IsEditable gates the dialog; only editable nodes of the
+                // selection are then deleted.
                 if (((FileSystemNode) SelectedNode).IsEditable) {
                     // Copied before the dialog because deleting nodes changes SelectedNodes.
                     var toDelete = new List<RadTreeNode>(SelectedNodes);
@@ -446,7 +446,7 @@ namespace GuiTemplates.FileSystemTree {
 
                         try {
                             foreach (RadTreeNode node in toDelete) {
-                                if (node is FileSystemNode) {
+                                if (node is FileSystemNode && ((FileSystemNode) node).IsEditable) {
                                     ((FileSystemNode) node).Delete();
                                 }
                             }
