@@ -134,8 +134,9 @@ namespace GuiTemplates.FileSystemTree {
 			this.Sort(getNodeSortingStrategy());
 		}
 		public void setPath(string path) {
-			dir = path;
-			buildTree();
+			dir = path.Replace("\\", "/");
+			Nodes.Clear();
+			doBuildChildTreeNodes();
 		}
 
 		/// <summary>
@@ -280,7 +281,7 @@ namespace GuiTemplates.FileSystemTree {
 					String fsNodePath = fsNode.getPath();
 					// adapter records the child matching the path, which prevents adding a
 					// duplicate node for it below.
-					if(refreshPath.StartsWith(fsNodePath)) {
+					if(refreshPath.Equals(fsNodePath) || refreshPath.StartsWith(fsNodePath + "/")) {
 						adapter = fsNode;
 						bool exactMatch = refreshPath.Equals(fsNodePath);
 						if (fsNode is FolderNode && !exactMatch) {
@@ -380,14 +381,7 @@ namespace GuiTemplates.FileSystemTree {
 					}
 				}
 			} catch(Exception e) {
-				//file might be locked? let's at least try deleting to make sure it's not a bogus shortcut
-				try {
-					if (System.IO.File.Exists(path)) {
-						System.IO.File.Delete(path);
-					}
-				} catch(Exception ee) {
-
-				}
+				//file might be locked or unreadable; it is skipped and left on disk
 				Console.WriteLine(e.ToString());
 			}
 			return adapter;
