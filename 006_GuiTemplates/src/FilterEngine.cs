@@ -26,9 +26,8 @@ namespace GuiTemplates
             }
             else if(value.IsNumber() && filterValue != null)
             {
-                // The unboxing casts need both objects to be boxed doubles; a boxed int or decimal
-                // throws InvalidCastException here even when it counts as a number.
-                return ApplyNumericFilter(((double)value), filter, (double)filterValue);
+                // Both objects are converted to double, so boxed ints and decimals are compared too.
+                return ApplyNumericFilter(Convert.ToDouble(value), filter, Convert.ToDouble(filterValue));
             }
             else
             {
@@ -66,13 +65,27 @@ namespace GuiTemplates
                     case FilterOperator.IsLessThanOrEqualTo:
                         return value.CompareTo(filterValue) <=0;
                     case FilterOperator.IsLike:
-                        // The filter value is used as a regular expression pattern, so text such
-                        // as "a(b" throws ArgumentException.
-                        Regex regex = new Regex(filterValue);
-                        return regex.IsMatch(value);
+                        // The filter value is used as a regular expression pattern; text that is
+                        // not a valid pattern, such as "a(b", gives false.
+                        try
+                        {
+                            Regex regex = new Regex(filterValue);
+                            return regex.IsMatch(value);
+                        }
+                        catch (ArgumentException)
+                        {
+                            return false;
+                        }
                     case FilterOperator.IsNotLike:
-                        Regex regex2 = new Regex(filterValue);
-                        return !regex2.IsMatch(value);
+                        try
+                        {
+                            Regex regex2 = new Regex(filterValue);
+                            return !regex2.IsMatch(value);
+                        }
+                        catch (ArgumentException)
+                        {
+                            return false;
+                        }
                     case FilterOperator.NotContains:
                         return !value.Contains(filterValue);
                     case FilterOperator.IsContainedIn:
