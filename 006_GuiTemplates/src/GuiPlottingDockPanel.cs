@@ -143,22 +143,34 @@ namespace GuiTemplates {
                     // the split layout, not only the new ones.
                     if (newPanelsCreated || this.selectedContext.NeedsRefresh) {
                         List<SplitPanel> splitPanels = new List<SplitPanel>();
+                        List<Control> oldStrips = new List<Control>();
                         foreach (KeyValuePair<PlottingSelectionItem, RadPanel> panelPair in newPanels) {
 
                             DocumentTabStrip documentTabStrip = this.newDocumentTabStrip();
                             // Tags the strip's placeholder window with its menu item. This is null
                             // if the item was left out of the menu by version.
                             documentTabStrip.Controls[0].Tag = this.findContextMenuItem(panelPair.Key);
+                            if (this.selectedContext.PanelStock.ContainsKey(panelPair.Key)) {
+                                oldStrips.Add(this.selectedContext.PanelStock[panelPair.Key]);
+                            }
                             this.selectedContext.PanelStock[panelPair.Key] = documentTabStrip;
                             splitPanels.Add(documentTabStrip);
                         }
                         this.selectedContext.SplitPanel.setSplitPanels(splitPanels);
+                        foreach (Control oldStrip in oldStrips) {
+                            oldStrip.Controls.Clear();
+                            oldStrip.Dispose();
+                        }
+                        this.selectedContext.NeedsRefresh = false;
                     }
 
                     // Controls[0] is the placeholder DocumentWindow that newDocumentTabStrip adds
-                    // first.
+                    // first. The previous plot is only taken out: the plotting items own their
+                    // panels and may hand them out again.
                     foreach (KeyValuePair<PlottingSelectionItem, RadPanel> panelPair in newPanels) {
-                        this.selectedContext.PanelStock[panelPair.Key].Controls[0].Controls.Add(panelPair.Value);
+                        Control plotHost = this.selectedContext.PanelStock[panelPair.Key].Controls[0];
+                        plotHost.Controls.Clear();
+                        plotHost.Controls.Add(panelPair.Value);
                     }
                     
                 }
@@ -227,7 +239,8 @@ namespace GuiTemplates {
                     foreach (ContextSelectionMenuItem menuItem in this.selectedContext.ItemCollection.Items) {
                         // Relies on the ordering of SoftwareVersionType: items needing a later
                         // version than the current one stay out of the menu.
-                        if (this.currentSoftwareVersion >= menuItem.PlottingSelectionItem.MinimumSoftwareVersion) {
+                        if (this.currentSoftwareVersion >= menuItem.PlottingSelectionItem.MinimumSoftwareVersion &&
+                            !this.addPlotMenu.Items.Contains(menuItem)) {
                             this.addPlotMenu.Items.Add(menuItem);
                         }
                     }
