@@ -85,10 +85,10 @@ namespace GuiTemplates
             {
                 lbOptions.Items.Clear();
                 lbSelections.Items.Clear();
-            }
 
-            this.options = displayOptions;
-            this.lbOptions.Items.AddRange(this.options);
+                this.options = displayOptions;
+                this.lbOptions.Items.AddRange(this.options);
+            }
         }
 
         /// <summary>
@@ -280,12 +280,17 @@ namespace GuiTemplates
                 return;
             }
 
-            // Copies the selection first, because adding the items to the other list changes the
+            // Copies the selection first, because moving the items to the other list changes the
             // source's SelectedItems while it is being enumerated.
             List<RadListDataItem> selected = new List<RadListDataItem>();
             foreach(RadListDataItem item in from.SelectedItems)
             {
                 selected.Add(item);
+            }
+
+            foreach(RadListDataItem item in selected)
+            {
+                from.Items.Remove(item);
             }
 
             to.Items.AddRange(selected);
