@@ -78,10 +78,11 @@ namespace KitFilePackageManagement.FileFormatVersions
         internal static Dictionary<string, string> getDictionary(string destination)
         {
             Dictionary<string, string> meta = new Dictionary<string, string>();
+            FileStream fs = null;
             try
             {
                 MemoryStream stream = new MemoryStream();
-                FileStream fs = File.Open(destination, FileMode.Open);
+                fs = File.Open(destination, FileMode.Open);
                 long size = readLong(read(fs, 8));
                 fs.Seek(size, SeekOrigin.Current);
                 size = readLong(read(fs, 8));
@@ -105,6 +106,7 @@ namespace KitFilePackageManagement.FileFormatVersions
             }
             catch (Exception)
             {
+                if (fs != null) { fs.Close(); }
                 meta = new Dictionary<string, string>();
                 meta.Add(KitFileManager.STATUS, "DEPRECATED");
             }
