@@ -11,6 +11,7 @@ using System.Data;
 using System.Drawing;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using TableVersioningFramework;
@@ -315,7 +316,8 @@ namespace KitFilePackageManagement.FileFormatVersions
         {
             if (newIdColums != null)
                 this.idColumns = newIdColums;
-            newMeta[IDCOLUMNMETAKEY] = getIDColumnMeta();
+            if (newMeta != null)
+                newMeta[IDCOLUMNMETAKEY] = getIDColumnMeta();
 
             // We allways need to update to the latest version
             setThisToLatestVersion();
@@ -326,7 +328,8 @@ namespace KitFilePackageManagement.FileFormatVersions
             List<ATableCommand> dataChanges = newData != null ? tableData.update(newData, '\t', updateWithoutRemove, newIdColums) : new List<ATableCommand>();
 
             // As we have new commands, the total history of commands. For the data table, these are the commands included when "tab" is used as a separation character. 
-            _metaData = newMeta;
+            if (newMeta != null)
+                _metaData = newMeta;
             tableHistoryCommands.AddRange(dataChanges);
             metaHistoryCommands.AddRange(metaChanges);
 
@@ -367,10 +370,10 @@ namespace KitFilePackageManagement.FileFormatVersions
             {
                 VersionableKitFile vKit = this.getVersion(version);
                 this.activeVersion = vKit.activeVersion;
-                header = vKit.header;
+                header = vKit.header ?? header;
                 _metaData = vKit.metaData;
                 _metaHistoryCommands = vKit.metaHistoryCommands;
-                srcFilePath = vKit.srcFilePath;
+                srcFilePath = vKit.srcFilePath ?? srcFilePath;
                 _tableData = vKit.tableData;
                 _tableHistoryCommands = vKit.tableHistoryCommands;
                 versionInfoData = vKit.versionInfoData;
@@ -516,12 +519,15 @@ namespace KitFilePackageManagement.FileFormatVersions
                 currentPosition = versionInfoMeta[activeVersion];
 
                 List<ATableCommand> metaCommands = metaHistoryCommands.GetRange(Math.Min(currentPosition, pos), Math.Abs(currentPosition - pos));
-                if (activeVersion.CompareTo(version) == 1) // active version later in time than the requested one
+                int order = versionInfoData[activeVersion].CompareTo(versionInfoData[version]);
+                if (order == 0)
+                    order = currentPosition.CompareTo(pos);
+                if (order > 0) // active version later in time than the requested one
                 {
                     newTableUpdater.undo(commands);
                     metaTableUpdater.undo(metaCommands);
                 }
-                else if (activeVersion.CompareTo(version) == -1)
+                else if (order < 0)
                 {
                     newTableUpdater.execute(commands);
                     metaTableUpdater.execute(metaCommands);
@@ -913,7 +919,7 @@ namespace KitFilePackageManagement.FileFormatVersions
                 int[] pos = new int[fileCount];
                 for (int i = 0; i < fileCount; i++)
                 {
-                    pos[i] = BinaryConverter.readInt(fileStream);
+                    pos[i] = BinaryConverter.readInt(fileStream) + (i > 0 ? pos[i - 1] : 0);
                 }
 
                 long initPosition = fileStream.Position;
@@ -1068,7 +1074,7 @@ namespace KitFilePackageManagement.FileFormatVersions
             {
                 names.Add(s);
             }
-            return names.ToArray();
+            return names.OrderBy(s => versionInfoData[s]).ThenBy(s => versionInfoMeta[s]).ToArray();
         }
 
         #endregion privateMethods
