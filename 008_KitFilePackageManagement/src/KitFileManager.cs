@@ -564,10 +564,9 @@ namespace KitFilePackageManagement
                 Dictionary<String, ParsedHeader> parsedHeaderRepository = new Dictionary<string,ParsedHeader>();
 
                 reader = getKitReader(false);
-                // Split() with no arguments splits on any whitespace, not only on KITSEPARATOR.
-                // The data lines below use ContextSplit('\t'), so a header name with a space gives
-                // more header cells than data cells.
-                string[] header = reader.ReadLine().Split();
+                // The header is split on KITSEPARATOR only, the same as the data lines below use
+                // ContextSplit('\t'), so a header name with a space stays one cell.
+                string[] header = reader.ReadLine().Split(KITSEPARATOR);
 
                 int idPickerIDColumn = -1;
                 // prepare header: remove duplictaes, troublemakers e.g. gene, protein
@@ -593,7 +592,7 @@ namespace KitFilePackageManagement
                     // Protein metadata is looked up only when an ID column was found. That only
                     // happens when FASTA files are attached. Results are cached per ID in
                     // parsedHeaderRepository, so each ID is resolved once.
-                    ParsedHeader meta = idPickerIDColumn < 0 ? null : this.getParsedHeader(cells[idPickerIDColumn], usedFastas, parsedHeaderRepository);
+                    ParsedHeader meta = idPickerIDColumn < 0 || cells.Length != exportHeader.Length ? null : this.getParsedHeader(cells[idPickerIDColumn], usedFastas, parsedHeaderRepository);
 
 
                     // check clear header to see if there are the same columns in this transition line as in the header!
