@@ -353,7 +353,7 @@ namespace KitFilePackageManagement
             while ((line = reader.ReadLine()) != null)
             {
                 string idString = "";
-                string[] arr = line.Split(separator);
+                string[] arr = line.ContextSplit(separator);
 
                 line = "";
                 tab = "";
