@@ -141,15 +141,20 @@ namespace SearchEngineProcessLayer.Caching
 
         /// <summary>
         /// The m/z is computed from the CMID and charge, then recalibrated with the run's MS1
-        /// calibration at the retention time of the PSM's scan in the first MS2 file.
+        /// calibration at the retention time of the PSM's scan in the MS2 file of its search.
         /// </summary>
         private static FragmentGroup CreateFragmentGroup(SuperRun superrun, Precursor currPrecursor, CachedPSMObject psm, string cmid, ushort charge)
+        {
+            return CreateFragmentGroup(superrun, currPrecursor, psm, cmid, charge, 0);
+        }
+
+        private static FragmentGroup CreateFragmentGroup(SuperRun superrun, Precursor currPrecursor, CachedPSMObject psm, string cmid, ushort charge, byte search)
         {
             FragmentGroup fg = new FragmentGroup(currPrecursor.Meta.getChannelMeta((ushort)psm.Channel, true)) {
                 Meta = {
                     MonoisotopicMZ = superrun[psm.runID].m1MassCalibration.getRecalibratedMass(
                     peptmassCalculator.getPepMz(cmid, charge),
-                    DataManager.callOpenManager(superrun, SearchEngineProcessLayer.DataManagerLoadingType.FULL).sepRunData[psm.runID].ms2files[0].getRetentionTime(psm.ScanIndex)),
+                    DataManager.callOpenManager(superrun, SearchEngineProcessLayer.DataManagerLoadingType.FULL).sepRunData[psm.runID].ms2files[search].getRetentionTime(psm.ScanIndex)),
                     CMID = cmid,
                     MID = psm.MID
                 }
@@ -186,7 +191,7 @@ namespace SearchEngineProcessLayer.Caching
                 currChannel = currPrecursor.findChannel(psmObject.Channel);
                 if (currChannel == null)
                 {
-                    currChannel = CreateFragmentGroup(superrun,currPrecursor,psmObject, cmid, (ushort)charge);
+                    currChannel = CreateFragmentGroup(superrun,currPrecursor,psmObject, cmid, (ushort)charge, search);
                     currPrecursor.addChannel(currChannel);
                 }
 
@@ -201,7 +206,7 @@ namespace SearchEngineProcessLayer.Caching
                 currPrecursor.Meta.StrippedSequence = strippedSequence;
                 currPrecursor.Meta.PMID = pmid;
 
-                currChannel = CreateFragmentGroup(superrun, currPrecursor, psmObject, cmid, (ushort)charge);
+                currChannel = CreateFragmentGroup(superrun, currPrecursor, psmObject, cmid, (ushort)charge, search);
                 currChannel.addPSM(psm);
                 currPrecursor.addChannel(currChannel);
                 // The precursor is registered only after its first channel holds a PSM, so a new
