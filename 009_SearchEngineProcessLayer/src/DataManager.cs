@@ -106,10 +106,11 @@ namespace SearchEngineProcessLayer
                 } else if(loadingType == DataManagerLoadingType.GUI)
                 {
                     // GUI mode reuses or creates the cached FULL manager and shares its run data,
-                    // so the raw file is processed only once. rawFileResults stays unset here.
+                    // so the raw file is processed only once. rawFileResults is shared from it too.
                     var dm = callOpenManager(expName, rawFilePath, nrOfSearches,DataManagerLoadingType.FULL);
 
                     this.sepRunData = dm.sepRunData;
+                    this.rawFileResults = dm.rawFileResults;
                 }
 
 				sw.Stop();
