@@ -51,11 +51,11 @@ namespace SearchEngineProcessLayer
 
             if (modifiedSearchSpaceFactory.modificationSettings.VariableModifications.Length == 0)
             {
-                // With no variable modification types, every star count maps to a single empty
-                // count with total 0, so unmodified variants are still produced.
+                // With no variable modification types, star count 0 maps to a single empty count
+                // with total 0, so unmodified variants are still produced; higher counts are empty.
                 for (byte nrOfStars = 0; nrOfStars < starsAndBarsDictionary.Length; nrOfStars++)
                 {
-                    List<CountEntry> allCounts = new List<CountEntry>() {new CountEntry(new byte[0], 0)};
+                    List<CountEntry> allCounts = nrOfStars == 0 ? new List<CountEntry>() {new CountEntry(new byte[0], 0)} : new List<CountEntry>();
                     starsAndBarsDictionary[nrOfStars] = allCounts;
                 }
             }
