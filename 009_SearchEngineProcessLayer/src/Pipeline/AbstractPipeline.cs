@@ -311,7 +311,7 @@ namespace SearchEngineProcessLayer.Pipeline
                 // One run step per search beyond the first, e.g. 5 processes and 3 searches give
                 // 7.
                 this.nrOfRunProcesses = runProcesses.Count + superRun.nrOfSearches - 1;
-                for (int i = 0; i < superRun.runPerMZRange.Count; i++)
+                for (int i = 0; i < superRun.runPerMZRange.Count && !isAborted; i++)
                 {
                     // Reset for each run, so the run progress counts from zero every time.
                     nrOfFinishedRunProcesses = 0;
