@@ -92,8 +92,9 @@ namespace SearchEngineProcessLayer.Pipeline.PostProcesses.ExperimentPostProcesse
                         else if (protGpList.Count == 0)
                         {
                             // A precursor hitting several unmapped decoy proteins is added once
-                            // per protein, so it can appear here more than once.
-                            unassignedPrecursors.Add(pre);
+                            // only, so it appears here at most once.
+                            if (!unassignedPrecursors.Contains(pre))
+                                unassignedPrecursors.Add(pre);
                         }
                         else
                         {
