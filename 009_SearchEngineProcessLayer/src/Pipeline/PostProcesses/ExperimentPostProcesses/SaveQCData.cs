@@ -25,14 +25,17 @@ namespace SearchEngineProcessLayer.Pipeline.PostProcesses.ExperimentPostProcesse
     public class SaveQCData : AExperimentPostProcess
     {
         private AQCFilePathStrategy filePathStrategy = new SearchEngineFilePathStrategy();
+        private bool strategyInjected = false;
         /// <summary>
-        /// A null strategy keeps the default SearchEngineFilePathStrategy.
+        /// With a null strategy each non-aborted superrun gets a QCMonitorFilePathStrategy of its
+        /// method type.
         /// </summary>
         public SaveQCData(AQCFilePathStrategy qcLocationStrategy = null)
         {
             if (qcLocationStrategy != null)
             {
                 filePathStrategy = qcLocationStrategy;
+                strategyInjected = true;
             }
         }
 
@@ -52,9 +55,12 @@ namespace SearchEngineProcessLayer.Pipeline.PostProcesses.ExperimentPostProcesse
             {
                 if (superrun.Aborted == false)
                 {
-                    // This overwrites the strategy passed to the constructor for every non-aborted
-                    // superrun, so the path depends on the run's method type.
-                    filePathStrategy = new QCMonitorFilePathStrategy(superrun.rawFileResults.methodType);
+                    // Without a strategy passed to the constructor, the strategy is replaced for every
+                    // non-aborted superrun, so the path depends on the run's method type.
+                    if (!strategyInjected)
+                    {
+                        filePathStrategy = new QCMonitorFilePathStrategy(superrun.rawFileResults.methodType);
+                    }
               
 
                 // Only precursors within protein FDR contribute PSMs to the charge counts.
