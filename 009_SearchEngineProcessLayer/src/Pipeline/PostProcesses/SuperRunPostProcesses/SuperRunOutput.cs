@@ -20,8 +20,8 @@ namespace SearchEngineProcessLayer.Pipeline.PostProcesses.SuperRunPostProcesses
         internal override void executeSuperRun(ref SuperRun run, int runNr)
         {
             // With more than one SuperRun in the parent, each gets a subfolder named after its raw
-            // file path so the reports do not overwrite each other.
-            String dir = run.getParent().Count > 1 ? outputDestination + "/" + run.rawFilePath : outputDestination;
+            // file name so the reports do not overwrite each other.
+            String dir = run.getParent().Count > 1 ? outputDestination + "/" + Path.GetFileName(run.rawFilePath) : outputDestination;
             if (!Directory.Exists(dir)) { Directory.CreateDirectory(dir); }
 
             foreach (IReportGenerator report in reports)
