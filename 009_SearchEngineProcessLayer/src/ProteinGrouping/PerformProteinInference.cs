@@ -147,6 +147,7 @@ namespace SearchEngineProcessLayer.ProteinGrouping
             var i = 0;
             for (; i < digestedProteinList.Length; i++)
             {
+                digestedProteinList[i] = digestedProteinList[i] ?? new List<IProtein>();
                 digestedProteinList2[i] =
                     new List<IInferenceGroupingObject>(digestedProteinList[i]);
             }
