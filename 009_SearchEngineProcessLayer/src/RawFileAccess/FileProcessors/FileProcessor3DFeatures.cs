@@ -67,7 +67,15 @@ namespace SearchEngineProcessLayer.RawFileAccess.FileProcessors
         /// is written; the writer is closed at the end of processAllScans, so one instance can
         /// process only one file.
         /// </summary>
-        public StreamWriter writer = new StreamWriter(@"C:\Dropbox (Fensatix)\Documents\Search engine\Features.txt");
+        public StreamWriter writer = OpenFeatureWriter();
+
+        private static StreamWriter OpenFeatureWriter()
+        {
+            string dir = @"C:\Dropbox (Fensatix)\Documents\Search engine";
+            if (!Directory.Exists(dir))
+                dir = Path.GetTempPath();
+            return new StreamWriter(Path.Combine(dir, "Features.txt"));
+        }
 
         /// <summary>
         /// Processes scans in file order. Each MS1 scan refreshes the peak maps and is written to
