@@ -48,9 +48,9 @@ namespace SearchEngineProcessLayer.RawFileAccess
             ushort precursorCharge = precursorSelection.PrecursorCharge;
 
             // Isolation width is EndMZ minus PrecursorMZ; isotopes sit about 1/charge apart, so
-            // charge/width estimates how many fit. Example: charge 3, width 1.5 gives 2; the
+            // width times charge estimates how many fit. Example: charge 3, width 1.5 gives 4; the
             // result is never below 2.
-            int maxIsotopesFragmented = Math.Max(2, (int)Math.Round(precursorCharge / (precIsolationWindowMax - precIsolationWindowMin), 0));
+            int maxIsotopesFragmented = Math.Max(2, (int)Math.Round(precursorCharge * (precIsolationWindowMax - precIsolationWindowMin), 0));
             return maxIsotopesFragmented;
         }
 
