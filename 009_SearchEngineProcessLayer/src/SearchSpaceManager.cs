@@ -186,9 +186,9 @@ namespace SearchEngineProcessLayer
                     x = (ulong)firstModifiedPepts.Count * (ulong)sizeOneModPept + (ulong)nextModPepts.Count * (ulong)sizeOneModPept;
                 }
 
-                // The digest manager is rewound so that later processing starts at protein N, or
-                // at 0 when the first batch already covered every protein.
-                currentSearchSpaceFactory.digestManager.reset(N < totalNumberOfProteins ? N : 0);
+                // The digest manager is rewound so that later processing starts after the proteins
+                // already sampled, or at 0 when the sample already covered every protein.
+                currentSearchSpaceFactory.digestManager.reset(addNextNSucceeded < totalNumberOfProteins ? addNextNSucceeded : 0);
                 currentSearchSpaceFactory.digestManager.ClearDigestTasks();
                 // From here N is the number of proteins already processed. It is the divisor of
                 // the estimate below and the starting count in ModifyAllProteins.
@@ -311,7 +311,8 @@ namespace SearchEngineProcessLayer
                 List<ModifiedPeptide> nextModPepts = currentSearchSpaceFactory.processNextN(N);
                 nextModPepts = OrderPeptides(nextModPepts);
                 FillBuckets(nextModPepts);
-                ClearBuckets();
+                if (numberOfBuckets > 2)
+                    ClearBuckets();
                 currentSearchSpaceFactory.ClearModifiedPeptideList();
                 currentSearchSpaceFactory.digestManager.ClearDigestTasks();
                 addNextNSucceeded += N;
@@ -326,7 +327,10 @@ namespace SearchEngineProcessLayer
             //Sort bucket on modified peptide mass. Not sorted if only one run was made
             if (runs > 1)
                 for (int bckt = 0; bckt < numberOfBuckets; bckt++)
-                    SortModifiedPeptideFileOnMass(bckt);
+                    if (numberOfBuckets > 2)
+                        SortModifiedPeptideFileOnMass(bckt);
+                    else
+                        buckets[bckt] = OrderPeptides(buckets[bckt].Cast<ModifiedPeptide>().ToList()).Cast<IIMPG>().ToList();
 
             // This writes all in-memory buckets one after another into the file of bucket 0.
             if (numberOfBuckets == 1 | numberOfBuckets == 2)
