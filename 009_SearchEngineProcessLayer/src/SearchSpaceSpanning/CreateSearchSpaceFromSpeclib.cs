@@ -179,6 +179,7 @@ namespace SearchEngineProcessLayer.SearchSpaceSpanning
                         // the row has exactly as many fields as the header. Other rows are skipped
                         // without an error.
                         if (idxStar >= 0 
+                            && idxModSpecPeptide >= 0
                             && idxStripped >= 0
                             && idxChagredPeptide >= 0
                             && idxPrecMZ >= 0
@@ -249,9 +250,9 @@ namespace SearchEngineProcessLayer.SearchSpaceSpanning
                 var tmp = entry.Value.OrderBy(x => x.MZ).ToList();
                 for (byte i = 0; i < tmp.Count; i++)
                 {
-                    // Every peptide in the search space with a matching CMID gets the channel,
-                    // including peptides added from earlier files.
-                    var cmidsWithSpecificMZ = this.peptides[0].Cast<SpeclibPeptide>().Where(x => x.CMID == tmp[i].CMID).ToList();
+                    // Every peptide of this file and of the search space with a matching CMID gets
+                    // the channel, including peptides added from earlier files.
+                    var cmidsWithSpecificMZ = this.peptides[0].Cast<SpeclibPeptide>().Concat(peptides).Where(x => x.CMID == tmp[i].CMID).ToList();
                     foreach (var sp in cmidsWithSpecificMZ)
                     {
                         sp.channel = i;
