@@ -45,6 +45,7 @@ namespace SearchEngineProcessLayer.Searching
             this.dataManager = dataManager;
             this.recalibrationObject = recalibrationObject;
             numberOfMatchesPerBucket = new List<int>();
+            this.psmsGroupedPerOriginalScanIndex = new Dictionary<int, List<PSMObject>>();
             CheckIfAllPeptideBucketsFitInRam();
         }
 
@@ -83,8 +84,8 @@ namespace SearchEngineProcessLayer.Searching
             if (ssm.numberOfBuckets < 3)
             {
                 allBucketsInRAM = true;
-                // With no buckets loaded in ssm and none held here, only bucket 0 is read from
-                // file; otherwise every in-memory bucket is concatenated.
+                // With no buckets loaded in ssm and none held here, the file of bucket 0 is read,
+                // which holds every bucket; otherwise every in-memory bucket is concatenated.
                 if (ssm.buckets == null && bucketsInRAM.Count == 0)
                 {
                     //First time, fill with bucket 0
@@ -186,17 +187,18 @@ namespace SearchEngineProcessLayer.Searching
                 int bucket = 0;
 
                 //Left boundary
-                while (minMass > ssm.bucketBoundaries[bucket])
+                while (bucket < ssm.bucketBoundaries.Length && minMass > ssm.bucketBoundaries[bucket])
                 {
 
                     bucket++;
                 }
                 //Right boundary
-                while (ssm.bucketBoundaries[bucket] < maxMass)
+                while (bucket < ssm.bucketBoundaries.Length && ssm.bucketBoundaries[bucket] < maxMass)
                 {
                     currentNeededPeptWindows.Add(bucket);
                     bucket++;
                 }
+                currentNeededPeptWindows.Add(bucket);
                 for (int i = 0; i < currentNeededPeptWindows.Count; i++)
                 {
                     // Each bucket replaces bucketsInRAM in turn and the whole scan block is
@@ -214,8 +216,8 @@ namespace SearchEngineProcessLayer.Searching
             // Scoring runs in parallel over the matches; each match computes its own BestMatch.
             Parallel.ForEach(scanModifiedPeptideMatches, scanPeptMatch => scanPeptMatch.CalculateResults());
 
-            // One entry per scan-candidate match, not per scan; BestMatch may be null for a match.
-            return scanModifiedPeptideMatches.Select(spm => spm.BestMatch).ToList();
+            // One entry per scan, holding its highest-scoring match; null matches are dropped.
+            return CalculateHighestMatchPerScan(scanModifiedPeptideMatches);
         }
 
         private List<ScanModifiedPeptideMatch> doMatchingOnMass(ProcessedScanEvent[] processedScans)
