@@ -77,11 +77,12 @@ namespace SearchEngineProcessLayer.Searching
                 else
                 {
                     // Skip forward past every boundary at or below the block's lowest recalibrated
-                    // mass; the selection is then left empty and filled only by the loop below.
+                    // mass, then select the bucket reached; the loop below adds any later ones.
                     while (peptideBucketIndex < ssm.bucketBoundaries.Length && minMass > ssm.bucketBoundaries[peptideBucketIndex])
                     {
                         peptideBucketIndex++;
                     }
+                    peptideBucketIndexes.Add(peptideBucketIndex);
                 }
 
                 // Select one more bucket each time a boundary falls under the block's highest
