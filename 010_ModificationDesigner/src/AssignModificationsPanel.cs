@@ -340,14 +340,10 @@ namespace ModificationDesigner
         {
             if (this.synonymList.SelectedItem != null)
             {
-                SynonymInfo item = (SynonymInfo)this.synonymList.SelectedItem;
-                // Assumes the drag payload is a RadTreeNode whose Value is a ModificationObject.
-                // It assigns to the selected item, not to the item under the cursor.
-                ModificationObject modification = (ModificationObject)((RadTreeNode)e.Data).Value;
-                item.Text = item.Key + "\n" + modification.Title;                
-                item.AssignedModification = modification;
-                item.Image = Resources._checked.ToBitmap();
-                this.synonymList.Refresh();
+                // Only a RadTreeNode whose Value is a ModificationObject can be dropped. The
+                // assignment to the selected item happens on drop, not while hovering.
+                RadTreeNode dragNode = e.Data.GetData(typeof(RadTreeNode)) as RadTreeNode;
+                e.Effect = dragNode != null && dragNode.Value is ModificationObject ? e.AllowedEffect : DragDropEffects.None;
             }
         }
 
@@ -356,9 +352,9 @@ namespace ModificationDesigner
         private void RadTreeView1_NodeMouseDoubleClick(object sender, RadTreeViewEventArgs e)
         {
             // The placeholder node has no ModificationObject as its Value, so it is excluded here.
-            // Group nodes such as "Matching Synonyms" or "All modifications" are not excluded and
-            // have no ModificationObject Value either.
-            if (this.synonymList.SelectedItem != null && !ReferenceEquals(e.Node, this.noMatchingSynonymsFound))
+            // Group nodes such as "Matching Synonyms" or "All modifications" have no
+            // ModificationObject Value either and are excluded as well.
+            if (this.synonymList.SelectedItem != null && !ReferenceEquals(e.Node, this.noMatchingSynonymsFound) && e.Node.Value is ModificationObject)
             {
                 SynonymInfo item = (SynonymInfo)this.synonymList.SelectedItem;
                 ModificationObject modification = (ModificationObject)e.Node.Value;                
@@ -379,10 +375,11 @@ namespace ModificationDesigner
 
         private void SynonymList_DragDrop(object sender, DragEventArgs e)
         {
-            if (this.synonymList.SelectedItem != null)
+            RadTreeNode dropNode = e.Data.GetData(typeof(RadTreeNode)) as RadTreeNode;
+            if (this.synonymList.SelectedItem != null && dropNode != null && dropNode.Value is ModificationObject)
             {
                 SynonymInfo item = (SynonymInfo)this.synonymList.SelectedItem;
-                ModificationObject modification = (ModificationObject)((RadTreeNode)e.Data).Value;
+                ModificationObject modification = (ModificationObject)dropNode.Value;
                 item.Text = item.Key + "\n" + modification.Title;
                 item.AssignedModification = modification;
                 item.Image = Resources._checked.ToBitmap();
