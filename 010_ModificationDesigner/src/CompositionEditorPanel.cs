@@ -76,6 +76,7 @@ namespace ModificationDesigner
 
         private void ClearFormula_Click(object sender, EventArgs e)
         {
+            formular.Clear();
             formulaTextBox.DocumentText = "";
         }
 
@@ -210,7 +211,7 @@ namespace ModificationDesigner
                 }
                 // Each atom is added separately with the same sign, so "-2O" lowers the O count
                 // twice.
-                for (int i = 0; i < abundance; i++)
+                for (int i = 0; ce != null && i < abundance; i++)
                 {
                     addToFormula(ce, sign);
                 }
@@ -512,6 +513,7 @@ namespace ModificationDesigner
             this.Controls.Add(this.nameLabel);
             this.Controls.Add(this.nameTextBox);
             this.Controls.Add(this.signButton);
+            this.Controls.Add(this.clearFormulaLink);
 
             this.Controls.Add(this.formulaTextBox);
             this.Controls.Add(this.formulaLabel);
