@@ -38,8 +38,8 @@ namespace ModificationDesigner
 
         /// <summary>
         /// Rows that already carry a CMID get their missing PMID and modified-sequence columns
-        /// filled from it, which mutates the caller's assays. Only rows without a CMID contribute
-        /// raw sequences to parse.
+        /// filled from it, which mutates the caller's assays. Every row contributes the sequence
+        /// that is later looked up for it.
         /// </summary>
         private void getAllMIDsAndPMIDs(List<Dictionary<EnumMTFKeys, string>> allAssays,
                                         out HashSet<string> mids,
@@ -74,6 +74,10 @@ namespace ModificationDesigner
                     {
                         r[EnumMTFKeys.unlabeledModSeq] = genericMID;
                     }
+                    if (tryGetAnyModifiedSequence(r, out sequence))
+                    {
+                        pmids.Add(sequence);
+                    }
                 }
                 if (!r.ContainsKey(EnumMTFKeys.CMIDLight))
                 {
@@ -92,6 +96,10 @@ namespace ModificationDesigner
                     if (!r.ContainsKey(EnumMTFKeys.labeledModSeq))
                     {
                         r[EnumMTFKeys.labeledModSeq] = genericMIDLight;
+                    }
+                    if (tryGetAnyLabeledSequence(r, out sequence))
+                    {
+                        mids.Add(sequence);
                     }
                 }
             }
