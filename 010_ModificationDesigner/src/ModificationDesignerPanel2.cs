@@ -285,9 +285,14 @@ namespace ModificationDesigner
         {
             if (settingModification) return;
             // Turning a site on makes sure it has a SiteInfo, so that adding a loss or peak has
-            // somewhere to store it. Turning a site off disables both "Add" nodes.
-            SiteTreeNode node = (SiteTreeNode)siteTreeView.SelectedNode;
-            if (siteTreeView.SelectedNode.CheckState == ToggleState.Off)
+            // somewhere to store it. The "Add" nodes belong to the lists of the selected site, as
+            // in AddNeutralLosses, and are disabled when no checked site is selected.
+            SiteTreeNode node = (SiteTreeNode)e.Node;
+            if (node.CheckState != ToggleState.Off && node.MySiteInfo == null)
+            {
+                node.MySiteInfo = new SiteInfo();
+            }
+            if (siteTreeView.SelectedNode == null || siteTreeView.SelectedNode.CheckState == ToggleState.Off)
             {
                 addNLNode.Enabled = false;
                 addDPNode.Enabled = false;
@@ -296,10 +301,6 @@ namespace ModificationDesigner
             {
                 addNLNode.Enabled = true;
                 addDPNode.Enabled = true;
-                if (node.MySiteInfo == null)
-                {
-                    node.MySiteInfo = new SiteInfo();
-                }
             }
             modificationInfoChanged = true;
             control_Changed(this, null);
@@ -821,7 +822,13 @@ namespace ModificationDesigner
             var items = (categoryAutoCompleteBox.Items);
             foreach (RadTokenizedTextItem item in items)
             {
-                mod.addCategory(item.Text);
+                foreach (RadListDataItem dataItem in categoryAutoCompleteBox.AutoCompleteItems)
+                {
+                    if (dataItem.Text.Equals(item.Text))
+                    {
+                        mod.addCategory(dataItem.Value.ToString());
+                    }
+                }
             }
             //handling synonyms
 
@@ -878,7 +885,13 @@ namespace ModificationDesigner
             var items = (categoryAutoCompleteBox.Items);
             foreach (RadTokenizedTextItem item in items)
             {
-                newModification.addCategory(item.Text);
+                foreach (RadListDataItem dataItem in categoryAutoCompleteBox.AutoCompleteItems)
+                {
+                    if (dataItem.Text.Equals(item.Text))
+                    {
+                        newModification.addCategory(dataItem.Value.ToString());
+                    }
+                }
             }
             //handling synonyms
 
