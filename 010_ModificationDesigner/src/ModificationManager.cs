@@ -96,8 +96,8 @@ namespace ModificationDesigner
         }
 
         /// <summary>
-        /// pathToDB is never set on this path, so a later flush opens a FileStream with a null
-        /// path, which throws and is swallowed by flush.
+        /// pathToDB is never set on this path, so a later flush works on a null path, which
+        /// throws and is swallowed by flush.
         /// </summary>
         private ModificationManager(StreamReader reader)
         {
@@ -288,9 +288,11 @@ namespace ModificationDesigner
             Dictionary<string, ModificationObject> output = new Dictionary<string, ModificationObject>();
             foreach (ModificationObject mo in getAllModifications())
             {
-                // The key always comes from AGGREGATE_EXPORT, whatever the source argument is. If
-                // two modifications share that key, the later one overwrites the earlier.
-                output[mo.getSourceInfo(ModificationSource.AGGREGATE_EXPORT).Key] = mo;
+                // The key comes from the given source, and modifications without info for it are
+                // skipped. If two modifications share that key, the later one overwrites the earlier.
+                ModificationSourceInfo info = mo.getSourceInfo(source);
+                if (info != null)
+                    output[info.Key] = mo;
             }
 
             return output;
@@ -385,12 +387,13 @@ namespace ModificationDesigner
         }
 
         /// <summary>
-        /// The finalizer writes the database too, so that state set since the last flush is
-        /// persisted when the object is collected.
+        /// The finalizer writes the database too, while this object is still the current instance,
+        /// so that state set since the last flush is persisted when the object is collected.
         /// </summary>
         ~ModificationManager()
         {
-            flush();
+            if (instance == this)
+                flush();
         }
 
         public void flush()
@@ -398,13 +401,19 @@ namespace ModificationDesigner
             Stream s = null;
             try
             {
-                // FileMode.Create truncates the file before serialization, so a failure during
-                // serialization or writing leaves an empty or partial file. Every exception is
-                // swallowed.
-                s = new FileStream(this.pathToDB, FileMode.Create);
-
+                // The data is serialized and written to a temporary file first, which then
+                // replaces the database file, so a failure leaves the previous file intact.
+                // Every exception is swallowed.
                 byte[] data = BinaryConverter.objectToByte(modificationsByTitle);
+                string tempPath = Path.GetFullPath(this.pathToDB) + ".tmp";
+                s = new FileStream(tempPath, FileMode.Create);
                 BinaryConverter.write(s, data);
+                s.Close();
+                s = null;
+                if (File.Exists(this.pathToDB))
+                    File.Replace(tempPath, this.pathToDB, null);
+                else
+                    File.Move(tempPath, this.pathToDB);
 
             }
             catch

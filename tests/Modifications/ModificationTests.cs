@@ -42,8 +42,8 @@ namespace Tests.Modifications
         }
 
         /// <summary>
-        /// A cleared manager writes its state once more when it is finalized, so that happens
-        /// before the next one reads the file.
+        /// Clears the manager and lets its finalizer run; a manager that is no longer the
+        /// instance writes nothing then.
         /// </summary>
         private static void clearInstance()
         {
