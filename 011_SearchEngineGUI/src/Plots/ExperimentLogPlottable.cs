@@ -23,6 +23,7 @@ namespace SearchEngine_GUI.Plots
 		RadListControl logList;
 		ErrorLevel errorLevel = ErrorLevel.DEBUG;
 		private FormatedMessageObserver observer;
+		private Experiment currentExperiment;
 
 		LinkLabelTemplate saveAsLink = new LinkLabelTemplate("Save Log As...");
 
@@ -31,7 +32,7 @@ namespace SearchEngine_GUI.Plots
 			if (node is ExperimentNode)
 			{
 				// The log list, observer and lock handler are built only once; later experiment
-				// nodes reuse the same panel and channel.
+				// nodes reuse the same panel and get a new observer on their own channel.
 				if (logList == null)
 				{
 					logList = new RadListControl();
@@ -65,7 +66,7 @@ namespace SearchEngine_GUI.Plots
 					else
 						errorLevel = ErrorLevel.IMPORTANT;
 					// The observer listens on the experiment's channel; it is registered with the
-					// global logger and never removed here.
+					// global logger and removed only when another experiment is shown.
 					observer = new FormatedMessageObserver(errorLevel, channel, 500);
 					observer.addLogBox(logList);
 					MessageLoggerNS.MessageLogger.getInstance().addObserver(observer);
@@ -79,6 +80,20 @@ namespace SearchEngine_GUI.Plots
 					returnPanel.Controls.Add(logListPanel);
 					returnPanel.Controls.Add(exportLinkPanel);
 				}
+				else if (currentExperiment != ((ExperimentNode)node).Experiment)
+				{
+					Experiment experiment = ((ExperimentNode)node).Experiment;
+					MessageLoggerNS.MessageLogger.getInstance().removeObserver(observer);
+					if (currentExperiment != null)
+						currentExperiment.ExperimentLockChanged -= ExperimentLogPlotable_ExperimentLockChanged;
+					logList.Items.Clear();
+					observer = new FormatedMessageObserver(errorLevel, experiment.getChannel(), 500);
+					observer.addLogBox(logList);
+					MessageLoggerNS.MessageLogger.getInstance().addObserver(observer);
+					experiment.ExperimentLockChanged += ExperimentLogPlotable_ExperimentLockChanged;
+					saveAsLink.Enabled = !experiment.isLocked();
+				}
+				currentExperiment = ((ExperimentNode)node).Experiment;
 				return returnPanel;
 			}
 			return null;
