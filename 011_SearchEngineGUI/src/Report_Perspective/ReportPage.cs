@@ -111,10 +111,25 @@ namespace SearchEngine_GUI.Report_Perspective
 
         public void dispose()
         {
+            this.experiment.ExperimentChanged -= experiment_ExperimentChanged;
+            this.experiment.ExperimentLockChanged -= experiment_ExperimentLockChanged;
             foreach (AExperimentReport report in this.reports)
             {
                 report.dispose();
             }
+        }
+
+        /// <summary>
+        /// Disposing the page, as ReportView does when it replaces or removes it, also detaches it
+        /// from the experiment and disposes its reports.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                dispose();
+            }
+            base.Dispose(disposing);
         }
 
         public void tryReset()
