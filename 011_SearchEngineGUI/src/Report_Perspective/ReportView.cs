@@ -179,7 +179,9 @@ namespace SearchEngine_GUI.Report_Perspective
                             // the tab order and the indices shared with reportPageList stay
                             // unchanged.
                             experimentTabPanel.Pages.Insert(i, p);
+                            RadPageViewPage oldPage = experimentTabPanel.Pages[i + 1];
                             experimentTabPanel.Pages.RemoveAt(i + 1);
+                            oldPage.Dispose();
                         }
                         else if (anExperiment.reportColumnChanged)
                         {
@@ -191,7 +193,9 @@ namespace SearchEngine_GUI.Report_Perspective
                             p = new ReportPage(anExperiment, getReportTypes().ToArray());
                             updateReportPanelList(p, i);
                             experimentTabPanel.Pages.Insert(i, p);
+                            RadPageViewPage oldPage = experimentTabPanel.Pages[i + 1];
                             experimentTabPanel.Pages.RemoveAt(i + 1);
+                            oldPage.Dispose();
                         }
                         else
                         {
@@ -221,7 +225,9 @@ namespace SearchEngine_GUI.Report_Perspective
                             if (i < experimentTabPanel.Pages.Count)
                             {
                                 experimentTabPanel.Pages.Insert(i, p);
+                                RadPageViewPage oldPage = experimentTabPanel.Pages[i + 1];
                                 experimentTabPanel.Pages.RemoveAt(i + 1);
+                                oldPage.Dispose();
                             }
                             else
                             {
@@ -238,7 +244,9 @@ namespace SearchEngine_GUI.Report_Perspective
                             if (i < experimentTabPanel.Pages.Count)
                             {
                                 experimentTabPanel.Pages.Insert(i, p);
+                                RadPageViewPage oldPage = experimentTabPanel.Pages[i + 1];
                                 experimentTabPanel.Pages.RemoveAt(i + 1);
+                                oldPage.Dispose();
                             }
                             else
                             {
