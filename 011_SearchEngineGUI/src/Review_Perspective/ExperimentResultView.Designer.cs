@@ -294,7 +294,7 @@ namespace SearchEngine_GUI.Review_Perspective
             this.expResultsGroupBox.BackColor = System.Drawing.Color.White;
             this.expResultsGroupBox.BorderColor = System.Drawing.Color.FromArgb(((int) (((byte) (59)))), ((int) (((byte) (90)))), ((int) (((byte) (130)))));
             this.expResultsGroupBox.HeaderImage = null;
-            this.expResultsGroupBox.Location = new System.Drawing.Point(10, 699);
+            this.expResultsGroupBox.Location = new System.Drawing.Point(10, 239);
             this.expResultsGroupBox.Name = "expResultsGroupBox";
             this.expResultsGroupBox.Padding = new System.Windows.Forms.Padding(1, 26, 1, 1);
             this.expResultsGroupBox.Size = new System.Drawing.Size(1319, 124);
