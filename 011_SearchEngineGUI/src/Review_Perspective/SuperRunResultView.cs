@@ -1034,11 +1034,12 @@ namespace SearchEngine_GUI.Review_Perspective
                 maxIMPResultLabel.Text = Math.Max(superRun.searchSpaceResults.maxIMPG, superRun.searchSpaceResults.maxDecoyIMPG).ToString();
                 maxIMPGTargetResultLabel.Text = superRun.searchSpaceResults.maxIMPG.ToString();
                 maxIMPGDecoyResultLabel.Text = superRun.searchSpaceResults.maxDecoyIMPG.ToString();
-                // This is the plain mean of the two averages, not weighted by peptide count, so it
-                // differs from the true per-peptide average whenever target and decoy counts
-                // differ. Averages 4 and 2 show 3 even with 1000 targets and 250 decoys, where the
-                // weighted value would be 3.6. If the fields are integers, the division truncates.
-                avgIMPResultLabel.Text = ((superRun.searchSpaceResults.avgIMPG + superRun.searchSpaceResults.avgDecoyIMPG) / 2).ToString();
+                // This is the mean of the two averages weighted by peptide count, computed in
+                // floating point: averages 4 and 2 with 1000 targets and 250 decoys show 3.6.
+                double totalPeptides = (double)superRun.searchSpaceResults.numberOfDigestPeptides + superRun.searchSpaceResults.numberOfDecoyPeptides;
+                avgIMPResultLabel.Text = (totalPeptides > 0
+                    ? ((double)superRun.searchSpaceResults.avgIMPG * superRun.searchSpaceResults.numberOfDigestPeptides + (double)superRun.searchSpaceResults.avgDecoyIMPG * superRun.searchSpaceResults.numberOfDecoyPeptides) / totalPeptides
+                    : ((double)superRun.searchSpaceResults.avgIMPG + (double)superRun.searchSpaceResults.avgDecoyIMPG) / 2).ToString();
                 avgIMPGTargetResultLabel.Text = superRun.searchSpaceResults.avgIMPG.ToString();
                 avgIMPGDecoyResultLabel.Text = superRun.searchSpaceResults.avgDecoyIMPG.ToString();
                 sizeResultLabel.Text = superRun.searchSpaceResults.trueSizeInMB.ToString();
