@@ -79,7 +79,7 @@ namespace SearchEngine_GUI {
 
                 if (!processMessage.Done && processMessage.Value is Experiment) {
                     progressBar.Value1 = (int)processMessage.Percentage;
-                } else if (!processMessage.Done && processMessage.Value is Run && ((Run)processMessage.Value).ID == selectedRun.ID) {
+                } else if (!processMessage.Done && processMessage.Value is Run && selectedRun != null && ((Run)processMessage.Value).ID == selectedRun.ID) {
                     progressBar.Value1 = (int)processMessage.Percentage;
 
                     //Start of search
@@ -99,7 +99,7 @@ namespace SearchEngine_GUI {
 
                     // The message value is cast both to SuperRun and to Run, so it must be an
                     // object that satisfies both casts or this branch throws.
-                    if (selectedRun.getParent().Equals((SuperRun)processMessage.Value))
+                    if (selectedRun != null && selectedRun.getParent().Equals((SuperRun)processMessage.Value))
                         UpdateExecutionTime((Run)processMessage.Value);
 
                     // This call runs whether or not the parent matched, so the total time is
