@@ -191,8 +191,8 @@ namespace SearchEngine_GUI
 
             experimentNameTextBox.Text = "";
             experiment = new Experiment();
-            // The name from exp is overwritten later, because initExistingExperimentTree sets the
-            // name box from the first raw file whenever it runs.
+            // The name from exp is kept, because initExistingExperimentTree sets the name box from
+            // the first raw file only when the box is still empty.
             if (exp != null)
             {
                 experiment = exp;
@@ -546,10 +546,10 @@ namespace SearchEngine_GUI
         private void initExistingExperimentTree(string[] rawFiles)
         {
             // rawFiles must contain at least one entry, otherwise indexing [0] throws. The first
-            // file's name becomes the initial experiment and root name.
-            experimentNameTextBox.Text = Path.GetFileNameWithoutExtension(rawFiles[0]);
+            // file's name becomes the initial experiment and root name when no name is set yet.
+            if (string.IsNullOrEmpty(experimentNameTextBox.Text)) experimentNameTextBox.Text = Path.GetFileNameWithoutExtension(rawFiles[0]);
             runsTree.BeginUpdate();
-            rootNode.Text = Path.GetFileNameWithoutExtension(rawFiles[0]);
+            rootNode.Text = experimentNameTextBox.Text;
             runsTree.SelectedNode = rootNode;
 
             foreach (string file in rawFiles)
@@ -772,6 +772,9 @@ namespace SearchEngine_GUI
                 }
             }
             removeSelected.Enabled = true;
+            startButton.Enabled = rootNode.Nodes.Count > 0;
+            assignAnalysisSettingsLink.Enabled = rootNode.Nodes.Count > 0;
+            assignFastaLink.Enabled = rootNode.Nodes.Count > 0;
             runsTree.ExpandAll();
         }
 
