@@ -139,6 +139,8 @@ By using this option, you can be sure that your library is always created with t
             // To update the report schemas if they are changed, created, or deleted.
             reportSchemasWatch.Deleted += this.reportSchemasWatch_Created;
             reportSchemasWatch.Created += this.reportSchemasWatch_Created;
+            reportSchemasWatch.Changed += this.reportSchemasWatch_Created;
+            reportSchemasWatch.EnableRaisingEvents = true;
         }
 
         private void reportSchemasWatch_Created(object sender, FileSystemEventArgs e)
@@ -227,12 +229,11 @@ By using this option, you can be sure that your library is always created with t
 
         public void setConfidenceLevelThreshold(int value)
         {
-            // This stores a confidence strategy in the MaxQuant choice, not the Proteome
-            // Discoverer one.
-            maxQuantIdentificationStrategy.set(new ConfidenceFilterStrategy());
-            if (maxQuantIdentificationStrategy.get() is ConfidenceFilterStrategy)
+            // This stores a confidence strategy in the Proteome Discoverer choice.
+            pdIdentificationStrategy.set(new ConfidenceFilterStrategy());
+            if (pdIdentificationStrategy.get() is ConfidenceFilterStrategy)
             {
-                ((ConfidenceFilterStrategy)maxQuantIdentificationStrategy.get()).setThreshold(value);
+                ((ConfidenceFilterStrategy)pdIdentificationStrategy.get()).setThreshold(value);
             }
         }
 
@@ -293,12 +294,17 @@ By using this option, you can be sure that your library is always created with t
         public static AnalysisPropertiesProfile getNewInstance()
         {
             AnalysisPropertiesProfile newInstance = getDefaultProfile();
-            // A saved profile at the default destination replaces the default. Otherwise the
-            // shared default instance itself is returned, so callers then share and mutate it.
+            // A saved profile at the default destination replaces the default. Otherwise a
+            // fresh instance with default settings is returned.
             AnalysisPropertiesProfile loaded = (AnalysisPropertiesProfile)AnalysisPropertiesProfile.load(newInstance.defaultDestination());
             if (loaded != null)
             {
                 newInstance = loaded;
+            }
+            else
+            {
+                newInstance = new AnalysisPropertiesProfile();
+                newInstance.init();
             }
 
             return newInstance;
