@@ -53,7 +53,7 @@ namespace ProcessLayer.AnalysisProperties
 
         public void setFastaMatchedFilter(bool status)
         {
-            ((LibraryPrecursorSettings)this.precursorFilters.get()).setFastaFilters(false);
+            ((LibraryPrecursorSettings)this.precursorFilters.get()).setFastaFilters(status);
         }
 
         public AnalysisPropertiesProfileExternal() : base()
