@@ -109,7 +109,8 @@ namespace ProcessLayer.Pipeline
                 for (var i = 0; i < runs.Count; i++)
                 {
                     var run = runs[i];
-                    execute(ref run, i);
+                    if (currentExperiment.Abort || !execute(ref run, i))
+                        break;
                 }
 
                 runExperimentProcesses();
