@@ -115,18 +115,14 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
             uniqueCMIDwithCharges.Add(fragmentGroup.CanonicalMoleculeIDWithCharge);
             uniqueStrippedSequences.Add(precursor.StrippedSequence);
           
-            // Fragments are added once per new charged CMID and again once per new charged
-            // primary-isotope ID, so one group can add its apex fragment count twice.
+            // Fragments are added once per new charged CMID.
             if(!eachRuneUniqueCMIDwithCharges.Contains(fragmentGroup.CanonicalMoleculeIDWithCharge)) {
               eachRuneUniqueCMIDwithCharges.Add(fragmentGroup.CanonicalMoleculeIDWithCharge);
               fragmentCount += fragmentGroup.ApexMs2Spectra.Count();
             }
           
             eachRuneUniquePICMIDs.Add(precursor.PrimaryIsotopeCanonicalMoleculeID);
-            if(!eachRuneUniquePICMIDwithCharges.Contains(precursor.PrimaryIsotopeCanonicalMoleculeIDWithCharge)) {
-              eachRuneUniquePICMIDwithCharges.Add(precursor.PrimaryIsotopeCanonicalMoleculeIDWithCharge);
-              fragmentCount += fragmentGroup.ApexMs2Spectra.Count();
-            }
+            eachRuneUniquePICMIDwithCharges.Add(precursor.PrimaryIsotopeCanonicalMoleculeIDWithCharge);
             // early elution peptides, iRT < 5.25
             if(precursor.ObservediRT < 5.25) {
               eachRuneUniquePICMIDs_Early.Add(precursor.PrimaryIsotopeCanonicalMoleculeID);
