@@ -258,7 +258,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
                                         }
                                         else
                                         {
-                                            currIonIx++;
+                                            currIonIx = ionIx + 1;
                                         }
                                     }
                                 }
