@@ -83,9 +83,9 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
                                 //List containing the available fragment key ids.
                                 HashSet<int> psmsFragmentMetaKeys = new HashSet<int>();
 
-                                // An in-silico apex spectrum adds no keys, so every available
-                                // fragment is treated as missing for it.
-                                if (!apexPSM.isInSilico)
+                                // A missing or in-silico apex spectrum adds no keys, so every
+                                // available fragment is treated as missing for it.
+                                if (apexPSM != null && !apexPSM.isInSilico)
                                 {
                                     foreach (FragmentIon fi in apexPSM)
                                     {
@@ -139,9 +139,10 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
                                     else
                                     { 
                                         // Fallback: matches computed fragments to the apex
-                                        // spectrum's own ions by type, position, loss type and
-                                        // charge, and stores them with the flag set to false
-                                        // rather than true.
+                                        // spectrum's ions, which include the ions to add (cloned
+                                        // into it above), by type, position, loss type and
+                                        // charge. A first match adds the metric; the flag false
+                                        // leaves an existing metric's evidence count alone.
                                         foreach (FragmentIon temp in apexPSM)
                                         {
                                             foreach(var f in fragments)
