@@ -101,7 +101,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
                     var mssrcMax = double.NaN; 
                     if (ssrRt.Count > 1)
                     {
-                        ssrSD = Stats.StandardDeviation(ssrRt);
+                        ssrSD = Stats.quantile(ssrRt, 0.5);
                         mssrcMax = ssrRt.Max();
                     }
                     foreach (var p in precursor)
