@@ -67,10 +67,11 @@ namespace ProcessLayer.Pipeline.RunProcesses
                 {
                     MS2Spectra ms2 = ms2s.ElementAt(i);
 					Precursor precursor = ms2.getParent().getParent();
-					// The loop stops at the first decoy, not skipping it, so spectra with higher
-					// scan numbers are not processed.
-					if (abortProcess == true || precursor.IsDecoy)
+					// Decoy spectra are skipped; the loop stops only on abort.
+					if (abortProcess == true)
 						break;
+					if (precursor.IsDecoy)
+						continue;
 					double[,] spec = raw.getMS2Spectra(ms2.ScanEvent, ms2.Ms2ScanNumber);
 					
 					// Keys of charge trials already tried for this spectrum, so the same ion type,
