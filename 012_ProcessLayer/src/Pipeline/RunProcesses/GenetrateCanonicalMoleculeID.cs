@@ -380,6 +380,11 @@ namespace ProcessLayer.Pipeline.RunProcesses
                     Console.WriteLine(e);
                     string ex = e.StackTrace;
                     Console.WriteLine(ex);
+                    if (!precursor.Invalid)
+                    {
+                        precursor.Invalid = true;
+                        run.getParent().invalidPrecursorCount++;
+                    }
                 }
             }
 
@@ -425,8 +430,7 @@ namespace ProcessLayer.Pipeline.RunProcesses
                     midKeyList.Add(modification.Title);
 
                     List<ModificationNeutralLossType> neutralLossForSite = modification.getSiteSpecificLossType(site);
-                    // No null check here, unlike the variable-mod path, so a null loss list throws
-                    // for this precursor.
+                    // getSiteSpecificLossType gives an empty list for a site without losses.
                     foreach (ModificationNeutralLossType lTypes in neutralLossForSite)
                     {
                         p.addSiteSpecificNeutralLossType(lTypes);
