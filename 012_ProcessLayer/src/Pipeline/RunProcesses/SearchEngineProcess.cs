@@ -16,9 +16,10 @@ namespace ProcessLayer.Pipeline.RunProcesses
             // Runs only for Thermo RAW files that exist; other runs get no calibration precursors.
             if (run.RawFileExists && run.RawFileType == EnvironmentVariables.EnumMassSpecFileTypes.RAW_FILE)
             {
+                string appDataPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
                 string[] kitFiles = new string[] {
-                    @"C:\Users\labuser\AppData\Roaming\Spectronaut\developer_U\iRTKit\V02042014-114705_HRM_Kit_U.kit",
-                    @"C:\Users\labuser\AppData\Roaming\Spectronaut\spectral_libraries\HEK_SingleRun_20141203_105529.kit"
+                    System.IO.Path.Combine(appDataPath, @"Spectronaut\developer_U\iRTKit\V02042014-114705_HRM_Kit_U.kit"),
+                    System.IO.Path.Combine(appDataPath, @"Spectronaut\spectral_libraries\HEK_SingleRun_20141203_105529.kit")
                 };
 
                 SearchProcess search = new SearchProcess(true, null);
