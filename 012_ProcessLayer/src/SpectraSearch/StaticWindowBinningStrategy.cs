@@ -15,7 +15,7 @@ namespace ProcessLayer.SpectraSearch
         }
         public override double[,] createBins(double[,] spectra)
         {
-            double[,] bins = new double[2,spectra.GetLength(1)];
+            double[,] bins = new double[2,Math.Max(1, spectra.GetLength(1))];
             double prevMz = Double.MaxValue;
             double currMz = Double.MinValue;
             bool skipFirst = true;
