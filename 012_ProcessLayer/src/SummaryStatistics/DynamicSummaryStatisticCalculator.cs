@@ -75,10 +75,10 @@ namespace ProcessLayer.SummaryStatistics
 
                 if (runs.Count > 0)
                 {
-                    // rSquared holds a single run's value, yet it is divided by the run count.
-                    summaryStats.AverageRSquared = rSquared / (double)runs.Count;
-                    summaryStats.FensatixReferencePeakCapacity = telvotroReferencePeptidesPeakCapacity / runs.Count;
-                    summaryStats.EndogenousPeakCapacity = endogenousPeakCapacity / runs.Count;
+                    // rSquared holds a single run's value, so it is not divided by the run count.
+                    summaryStats.AverageRSquared = rSquared;
+                    summaryStats.FensatixReferencePeakCapacity = telvotroReferencePeptidesPeakCapacity;
+                    summaryStats.EndogenousPeakCapacity = endogenousPeakCapacity;
                 }
                 if (runs.Count > 0 && runs[0].getParent().TargetMatchingDone)
                 {
@@ -127,9 +127,8 @@ namespace ProcessLayer.SummaryStatistics
                     msMsCount += lrun.MsMsCount;
                     id += lrun.MsMsCount * lrun.MsMsPercentIdentified;
                     targetPeptideCount += lrun.TargetProteinCount;
-                    // This is overwritten on each pass, so only the last run's RMS reaches
-                    // AverageRSquared.
-                    rSquared = lrun.getRMS();
+                    // This is summed over every run and averaged into AverageRSquared.
+                    rSquared += lrun.getRMS();
 
                     referencePeptideDataCount += lrun.ReferencePeptideDataCount;
                     meanReferencePeptidePeakCap += lrun.FensatixReferencePeptidesPeakCapacity;
