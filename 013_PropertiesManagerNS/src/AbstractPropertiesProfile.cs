@@ -247,10 +247,11 @@ namespace PropertiesManagerNS {
         }
         public static void remove (string src) {
             if (File.Exists(src)) {
-                // load can return null for an unreadable file, and the remove call below then
-                // throws.
+                // load can return null for an unreadable file, and then nothing is removed.
                 AbstractPropertiesProfile r = load(src);
-                r.remove();
+                if (r != null) {
+                    r.remove();
+                }
             }
             
         }
