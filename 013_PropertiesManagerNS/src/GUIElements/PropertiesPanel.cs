@@ -165,10 +165,15 @@ namespace PropertiesManagerNS.GUIElements {
         public void ClearItems() {
             scrollPanel.Controls.Clear();
             tip.RemoveAll();
-            // Only left-hand controls are disposed; the right-hand controls come from the items
-            // and are only removed.
-            foreach (Control c in left.Controls) {
+            // Left-hand controls and panel-created right-hand labels are disposed; the other
+            // right-hand controls come from the items and are only removed.
+            foreach (Control c in left.Controls.Cast<Control>().ToList()) {
                 c.Dispose();
+            }
+            foreach (Control c in right.Controls.Cast<Control>().ToList()) {
+                if (ReferenceEquals(c.Tag, this)) {
+                    c.Dispose();
+                }
             }
             left.Controls.Clear();
             right.Controls.Clear();
@@ -208,6 +213,7 @@ namespace PropertiesManagerNS.GUIElements {
             if ( readonlyMode || !ea.Enabled) {
                 if ( ! (fe is RadListView) ) {
                     fe = new Label();
+                    fe.Tag = this;
                     fe.ForeColor = Color.Gray;
                     fe.Margin = new Padding(5);
                     fe.Text = string.IsNullOrEmpty(ea.NAString) 
@@ -237,6 +243,7 @@ namespace PropertiesManagerNS.GUIElements {
                 // label.
                 if ( !item.enabled(softwareVersion)) {//need to choose a different control item
                     fe = new RadLabel();
+                    fe.Tag = this;
                     fe.Margin = new Padding(5);
                     fe.Text = item.ToString();
                 }
