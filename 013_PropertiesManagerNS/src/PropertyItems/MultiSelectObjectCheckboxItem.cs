@@ -61,8 +61,11 @@ namespace PropertiesManagerNS.PropertyItems
 						PropertiesCollection n = new PropertiesCollection(SOFTWAREVERSION, "", "", editable);
 					}
 
-					// Handlers are added on every rebuild.
+					// Removing before adding keeps one subscription of each handler across repeated
+					// rebuilds.
+					selectionList.ItemCheckedChanging -= selectionList_ItemCheckedChanging;
 					selectionList.ItemCheckedChanging += selectionList_ItemCheckedChanging;
+					selectionList.ItemCheckedChanged -= selectionList_ItemCheckedChanged;
 					selectionList.ItemCheckedChanged += selectionList_ItemCheckedChanged;
 
 					// Removing before adding keeps one parent and one choicesChanged subscription
@@ -95,7 +98,7 @@ namespace PropertiesManagerNS.PropertyItems
             //check wheter the schemas is editable if not subversion
             if (!editable && this.SOFTWAREVERSION != SoftwareVersionType.Investor)
             {
-                Form owner = this.getControlElement().FindForm();
+                Form owner = this.selectionList.FindForm();
                 RadMessageBox.Show(owner, "Schema is not editable!\nCreate a new schema instead.", "Permission Denied", MessageBoxButtons.OK, RadMessageIcon.Info);
                 e.Cancel = true;
             }
