@@ -212,7 +212,8 @@ namespace PropertiesManagerNS.Serialization
 
                     reader = new CryptoReader(key, vector, src);
                     string text = reader.ReadToEnd();
-                    result = deserialize(text);
+                    if (isProfileType(text))
+                        result = deserialize(text);
                 }
                 catch (Exception) { }
                 finally
@@ -225,6 +226,17 @@ namespace PropertiesManagerNS.Serialization
             if (result != null)
                 ((AbstractPropertiesProfile)result).OnFinishedLoading();
             return (AbstractPropertiesProfile)result;
+        }
+
+        private static bool isProfileType(string code)
+        {
+            var delimPos1 = code.IndexOf('\u0012') + 1;
+            var delimPos2 = code.IndexOf('\u0011', delimPos1) - delimPos1;
+            var type = code.Substring(delimPos1, delimPos2);
+            var t = Type.GetType(type);
+            if (t == null)
+                t = CachingFramework.BindChanger.ResolveType(type);
+            return t != null && typeof(AbstractPropertiesProfile).IsAssignableFrom(t);
         }
 
         private static byte[] getKey(int seed)
