@@ -39,14 +39,19 @@ namespace ProteomicsTools.Molecule
             if (formula.StartsWith("+") || formula.StartsWith("-"))
             {
                 // Splitting "+H2+O1" on '+' gives "", "H2", "O1". The leading empty piece is
-                // skipped by starting at index 1.
+                // skipped by parsePosPart.
                 string[] split = formula.Split('+');
 
-                // The last piece is left out here because it may hold '-' terms and is split again
+                // Each piece may hold '-' terms and is split again. The last piece is handled
                 // below.
-                for (int i = 1; i < split.Length - 1; i++)
+                for (int i = 0; i < split.Length - 1; i++)
                 {
-                    parsePosPart(split[i]);
+                    string[] partNeg = split[i].Split('-');
+                    parsePosPart(partNeg[0]);
+                    for (int j = 1; j < partNeg.Length; j++)
+                    {
+                        parseNegPart(partNeg[j]);
+                    }
                 }
                 //lastpart must end with empty or '+'
                 string[] splitNeg = split[split.Length - 1].Split('-');
@@ -541,13 +546,14 @@ namespace ProteomicsTools.Molecule
         }
 
         /// <summary>
-        /// True when every count nets to zero, including when there are no entries at all.
+        /// True when every element's count nets to zero across its isotopes, including when there
+        /// are no entries at all.
         /// </summary>
         public bool isIsotopicLabel()
         {
             foreach (KeyValuePair<string, IsotopeCount> cnt in IsotopeCountDic)
             {
-                if (cnt.Value.Count != 0)
+                if (getElementCount(cnt.Value.PrimaryIsotopeAtomicSymbol) != 0)
                 {
                     return false;
                 }
