@@ -143,11 +143,17 @@ namespace ProteomicsTools.Molecule
             if (val >= 0)
             {
                 // C-terminal types keep the suffix from the split index on. Other types keep the
-                // text before it. Returns null when no split is found.
+                // text up to and including it, with the residue's bracketed modification. Returns
+                // null when no split is found.
                 if (ion.Type == IonTypes.CTermRadical || ion.Type == IonTypes.CTerm || ion.Type == IonTypes.CTermWater)
                     return cmid.Substring(val, cmid.Length - val);
                 else
-                    return cmid.Substring(0, val);
+                {
+                    int end = val + 1;
+                    if (end < cmid.Length && cmid[end] == '[')
+                        end = cmid.IndexOf(']', end) + 1;
+                    return cmid.Substring(0, end);
+                }
             }
             return null;
         }
