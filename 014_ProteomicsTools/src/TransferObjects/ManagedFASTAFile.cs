@@ -516,6 +516,9 @@ namespace ProteomicsTools.TransferObjects
             catch
             {
                 // keep original file if it is stored
+                if (tmpStream != null) { try { tmpStream.Close(); } catch { } tmpStream = null; }
+                try { if (File.Exists(tmpPath)) File.Delete(tmpPath); } catch { }
+                throw;
             }
             finally
             {
@@ -858,9 +861,11 @@ namespace ProteomicsTools.TransferObjects
                 var ParentUsed = new HashSet<string>();
                 var childEntries = new List<ParsedHeader>();
                 var nrOfIDs = 0;
+                var nrOfMatched = 0;
                 foreach (var allgroups in allProteinGroups)
                 {
                     var parent = new ParsedHeader();
+                    ParentUsed.Clear();
                     nrOfIDs += allgroups.Count;
                     foreach (var proteinId in allgroups)
                     {
@@ -883,6 +888,7 @@ namespace ProteomicsTools.TransferObjects
                         // headers, ";" joins proteins in one group, and "|" joins groups.
                         parent.Merge(child, ";");
                     }
+                    nrOfMatched += ParentUsed.Count;
                     if (parent.Count > 0)
                         childEntries.Add(parent);
                 }
@@ -891,10 +897,9 @@ namespace ProteomicsTools.TransferObjects
                 {
                     allMerged.Merge(e, "|");
                 }
-                // With onlyPerfectMatch, a single unknown ID makes the whole result null. nrOfIDs
-                // counts IDs per group, so an ID that appears in two groups can never be matched
-                // twice and also gives null.
-                if (ParentUsed.Count != nrOfIDs && onlyPerfectMatch)
+                // With onlyPerfectMatch, a single unknown ID makes the whole result null. Both
+                // nrOfIDs and nrOfMatched count IDs per group.
+                if (nrOfMatched != nrOfIDs && onlyPerfectMatch)
                 {
                     allMerged = null;
                 }
