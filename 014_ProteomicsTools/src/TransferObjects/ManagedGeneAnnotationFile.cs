@@ -311,9 +311,9 @@ namespace ProteomicsTools.TransferObjects {
                 saveToStream(stream);
                 stream.Close();
                 stream = null;
-                // File.Move throws when the destination already exists. The catch below swallows
-                // that, so a plain save over an existing file leaves the ".goannotation" content
-                // unchanged and the temporary file in place.
+                // File.Move does not overwrite, so an existing destination is deleted first.
+                if (File.Exists(destination))
+                    File.Delete(destination);
                 File.Move(tmpFile, destination);
 
             } catch {
@@ -396,7 +396,7 @@ namespace ProteomicsTools.TransferObjects {
         private void loadEntriesFromStream(Stream stream) {
             stream.Position = entriesOffset;
             loadingCanceled = false;
-            allEntries = new Dictionary<string, List<GeneAnnotationEntry>>(nrOfEntries);
+            var entries = new Dictionary<string, List<GeneAnnotationEntry>>(nrOfEntries);
 
             for (int i = 0; i < nrOfEntries && !loadingCanceled; i++) {
                 int lK = BinaryConverter.readInt(stream);
@@ -410,12 +410,14 @@ namespace ProteomicsTools.TransferObjects {
                 }
                 if (DataEntriesLoading != null)
                     DataEntriesLoading(this, new Tuple<int,int>(i,nrOfEntries));
-                allEntries[k] = lst;
+                entries[k] = lst;
             }
             // A cancelled load discards the partial dictionary, so readers never see a half-filled
             // set of entries.
             if (loadingCanceled) { 
                 allEntries = null; 
+            } else {
+                allEntries = entries;
             }
             if (FinishedLoading != null && !loadingCanceled)
                 FinishedLoading(this, null);
