@@ -315,9 +315,9 @@ namespace QualityControl.GUI.PlotElements
             try
             {
                 
-                // A shown label is never overwritten: a second message is ignored until show is
-                // false, so an error after a loading message keeps the loading text.
-                if (show && !errorLabel.Visible)
+                // A shown label is overwritten only by an error: another non-error message is
+                // ignored until show is false.
+                if (show && (isError || !errorLabel.Visible))
                 {
 
                     // Error messages are prefixed with the generic failure text; other messages
