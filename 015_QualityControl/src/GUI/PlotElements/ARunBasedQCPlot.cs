@@ -127,7 +127,7 @@ namespace QualityControl.GUI.PlotElements
                 toolTip = null;
             }
 
-
+            base.Dispose(disposing);
         }
 
         void ARunBasedQCPlot_MouseMove(object sender, MouseEventArgs e)
