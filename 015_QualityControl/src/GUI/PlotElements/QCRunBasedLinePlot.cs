@@ -278,7 +278,7 @@ namespace QualityControl.GUI.PlotElements
                     Dictionary<Enum, LineSeries> newSeriesData = new Dictionary<Enum, LineSeries>();
                     foreach (KeyValuePair<Enum, LineSeries> pair in lineSeriesData)
                     {
-                        BasicNormalDistribution nd = new BasicNormalDistribution(pair.Value.Y);
+                        BasicNormalDistribution nd = new BasicNormalDistribution(pair.Value.Y.Where(y => !double.IsNaN(y)).ToArray());
                         // The quartiles are computed but not used in the normalisation below.
                         double median = getQuantile(pair.Value.Y.ToList(), 0.5);
                         double q1 = getQuantile(pair.Value.Y.ToList(), 0.25);
