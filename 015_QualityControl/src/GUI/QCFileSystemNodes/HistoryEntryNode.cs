@@ -79,12 +79,12 @@ namespace QualityControl.GUI.QCFileSystemNodes {
                 HistoryEntryNode casted = (HistoryEntryNode)node;
 
                 // Runs with no acquisition date sort before dated runs. When both dates are
-                // missing the result is -1 both ways, so the order between such runs is not fixed.
+                // missing the runs compare as equal.
                 if (aquDate.HasValue && casted.aquDate.HasValue) {
                     return aquDate.Value.CompareTo(casted.aquDate.Value);
                 }
                 if (!aquDate.HasValue) {
-                    return -1;
+                    return casted.aquDate.HasValue ? -1 : 0;
                 }
                 if (!casted.aquDate.HasValue) {
                     return 1;
