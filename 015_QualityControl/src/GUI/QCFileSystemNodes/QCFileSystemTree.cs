@@ -190,6 +190,11 @@ namespace QualityControl.GUI.QCFileSystemNodes
 
         private void CrawlPanelId(object node)
         {
+            if (this.InvokeRequired)
+            {
+                Invoke(new Action<object>(CrawlPanelId), node);
+                return;
+            }
             this.CrawlPanelIdRec((RadTreeNode)node);
         }
 
