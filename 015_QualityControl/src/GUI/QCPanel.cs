@@ -560,7 +560,16 @@ namespace QualityControl.GUI
             if (lastPlots != null && lastPlots.Count > 0)
                 initializeQcPlotBuilder(lastPlots);
             else buildPlots();
+            List<AQCPlot> shownPlots = new List<AQCPlot>(lastPlots);
+            lastPlots.Clear();
             buildGUI(guiCompiler);
+            // When the tree's reselection built new plots, the replaced ones are disposed;
+            // otherwise the restarted plots stay shown.
+            if (lastPlots.Count == 0)
+                lastPlots.AddRange(shownPlots);
+            else
+                foreach (AQCPlot plot in shownPlots.Except(lastPlots).Except(guiCompiler.GuiDescription.Values.SelectMany(keys => keys.Values).SelectMany(plots => plots)))
+                    plot.Dispose();
         }
 
         private void panelsList_SelectedIndexChanged(object sender, EventArgs e) {
@@ -825,6 +834,8 @@ namespace QualityControl.GUI
                 exportProgressBar.Value1 = 100;
                 exportProgressBar.Visible = false;
                 exportProgressBar.Value1 = 0;
+                if (e.Error != null)
+                    RadMessageBox.Show(this, "The QC report could not be written:\n" + e.Error.Message, "Export QC Report", MessageBoxButtons.OK, RadMessageIcon.Error);
             }
             
             // Removes the report worker whether it was cancelled or not, so the list only holds
@@ -864,15 +875,15 @@ namespace QualityControl.GUI
                 header = header + separator + EnumPropertyDisplayName.GetDisplayName(var);
 
 
-            // Custom field names are added to the header once per plot, so a name used by two
-            // plots appears twice in the header but fills only one value per row.
+            // Custom field names are added to the header only once, so a name used by two
+            // plots gets a single column and a single value per row.
             HashSet<string> usedCustomReportFieldNames = new HashSet<string>();
             foreach (AQCPlot plot in worker.plots) {
                 List<string> customFields = plot.getCustomReportFields();
                 if (customFields != null) {
                     foreach (string field in customFields) {
-                        header = header + separator + field;
-                        usedCustomReportFieldNames.Add(field);
+                        if (usedCustomReportFieldNames.Add(field))
+                            header = header + separator + field;
                     }
                 }
             }
@@ -989,13 +1000,19 @@ namespace QualityControl.GUI
             worker.SelectedRuns = orderedRuns.Select(rd => rd.File).ToArray();
             var peptideSelection = worker.selectedPeptides;
 
-            plot.initializePlot(orderedRuns, peptideSelection);
+            lock (plot) {
+                if (!worker.CancellationPending)
+                    plot.initializePlot(orderedRuns, peptideSelection);
+            }
             int maxWorkerCount = orderedRuns.Length + 2;
 
             // Cancellation is checked after each run is loaded, so a cancelled worker still
             // finishes the run it is reading.
             for (int k = 0; k < orderedRuns.Length && !e.Cancel; k++) {
-                plot.loadData(orderedRuns[k], k, peptideSelection);
+                lock (plot) {
+                    if (!worker.CancellationPending)
+                        plot.loadData(orderedRuns[k], k, peptideSelection);
+                }
 
                 if (worker.CancellationPending) {
                     e.Cancel = true;
@@ -1014,7 +1031,11 @@ namespace QualityControl.GUI
                 // (10-2)/10*100 = 80 percent.
                 int percentage = (int)((((float)maxWorkerCount - 2) / maxWorkerCount) * 100);
                 worker.ReportProgress(percentage, "Processing data...");
-                plot.normalizePlotData();
+                lock (plot) {
+                    if (worker.CancellationPending)
+                        e.Cancel = true;
+                    else plot.normalizePlotData();
+                }
             }
             // A cancelled build leaves Result unset, and the completed handler then skips building
             // the plot.
@@ -1035,7 +1056,7 @@ namespace QualityControl.GUI
             QCBackgroundWorker worker = sender as QCBackgroundWorker;
 
             if (!e.Cancelled) {
-                if (e.Result is AQCPlot) {
+                if (e.Error == null && e.Result is AQCPlot) {
                     string[] resultedFiles =  worker.SelectedRuns;
                     // Shows the penultimate step while the plot is built on the UI thread. With 8
                     // files this is (9/10)*100 = 90 percent.
