@@ -302,7 +302,7 @@ namespace QualityControl
             {
                 if (allQCPanels == null)
                 {
-                    allQCPanels = new Dictionary<string, QCPanelFile>();
+                    var loadedPanels = new Dictionary<string, QCPanelFile>();
                     for (int i = 0; i < qcPanelStore.Length; i++)
                     {
                         string path = qcPanelStore[i];
@@ -310,12 +310,13 @@ namespace QualityControl
                         crawlQCPanels(path, qcPanels);
                         foreach (string file in qcPanels)
                         {
-                            if (file != null && !allQCPanels.ContainsKey(file))
+                            if (file != null && !loadedPanels.ContainsKey(file))
                             {
-                                allQCPanels[file] = new QCPanelFile(file);
+                                loadedPanels[file] = new QCPanelFile(file);
                             }
                         }
                     }
+                    allQCPanels = loadedPanels;
                 }
 
                 foreach (var value in allQCPanels.Values)
