@@ -56,9 +56,7 @@ namespace QualityControl.QCReaderNS
             catch(Exception e)
             {
                 if (reader != null) reader.Close();
-                // If opening fails, the file itself is deleted from disk before the exception is
-                // rethrown.
-                File.Delete(file);
+                // If opening fails, the file is left on disk and the exception is rethrown.
                 throw e;
             }
             return xmlReader;
@@ -411,6 +409,8 @@ namespace QualityControl.QCReaderNS
                                 }
                             }
 
+                            if (reader.NodeType == XmlNodeType.EndElement && reader.Name.Equals("QcAssay", StringComparison.OrdinalIgnoreCase))
+                                finished = true;
                             break;
                         case XmlNodeType.EndElement: //Display the end of the element.
                             if (reader.Name.Equals("QcAssay", StringComparison.OrdinalIgnoreCase))
