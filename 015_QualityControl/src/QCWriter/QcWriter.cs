@@ -56,9 +56,9 @@ namespace QualityControl.QCWriter
             {
                 string extension = USE_ENCRYPTION ? QCXMLTags.ENCRYPTED_QC_FILE_EXTENSION : QCXMLTags.COMPRESSED_QC_FILE_EXTENSION;
                 writer = new XmlWriterStrategy(directory, tmpFileName, USE_ENCRYPTION);
-                // Reflection results are cached from the first root seen, so later roots of
-                // another type use that first root's map.
-                if (qcInfo == null)
+                // Reflection results are cached and collected again when a root of another type
+                // is not found in the cached map.
+                if (qcInfo == null || !qcInfo.ContainsKey(root.GetType()))
                 {
                     qcInfo = getQcAttributes(root);
                 }
@@ -132,7 +132,7 @@ namespace QualityControl.QCWriter
         }
 
         /// <summary>
-        /// The QcClass lookup uses the first child's type for the whole list. Children without info
+        /// The QcClass lookup uses each child's own type. Children without info
         /// are not written, but their own children are still searched.
         /// </summary>
         private Object processChildren(IXmlWriteStrategy xmlWriter, object root)
@@ -141,11 +141,10 @@ namespace QualityControl.QCWriter
             var childList = childObjects as List<object>;
             if (childList != null && childList.Count > 0)
             {
-                QcClass info = null;
-                qcInfo.TryGetValue(childList[0].GetType(), out info);
-
                 foreach (object child in childList)
                 {
+                    QcClass info = null;
+                    qcInfo.TryGetValue(child.GetType(), out info);
                     if (info != null)
                     {
                         if (ReportableInterfaceHandler.showInReport(child, ReportableConsumer.FILE_QC) && ReportableInterfaceHandler.isVisibleInCurrentVersion(child, (int)this.myVersion, ReportableConsumer.FILE_QC))
