@@ -37,7 +37,7 @@ namespace QualityControl.QCWriter.Xml
             else
             {
       // Disposing the gzip stream also closes the FileStream, because leaveOpen is false.
-      var gzipStream = new GZipStream(new FileStream(fullPath, FileMode.OpenOrCreate,
+      var gzipStream = new GZipStream(new FileStream(fullPath, FileMode.Create,
           FileAccess.Write, FileShare.None), CompressionLevel.Fastest, leaveOpen: false);
                 baseStream = new StreamWriter(gzipStream);
             }
