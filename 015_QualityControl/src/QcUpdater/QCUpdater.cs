@@ -61,9 +61,9 @@ namespace QualityControl.QcUpdater
             }
             else if(file.EndsWith(QCXMLTags.COMPRESSED_QC_FILE_EXTENSION))
             {
-                // OpenOrCreate does not truncate, so any bytes past the new compressed length stay
+                // Create truncates, so no bytes past the new compressed length stay
                 // at the end of the file.
-                writer = new StreamWriter(new GZipStream(new FileStream(file, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None), CompressionLevel.Fastest));
+                writer = new StreamWriter(new GZipStream(new FileStream(file, FileMode.Create, FileAccess.Write, FileShare.None), CompressionLevel.Fastest));
             }
             else
             {
