@@ -105,8 +105,8 @@ namespace ReportManager.GUIElements.Export
                                 processNum++;
                                 summaryFileStream.WriteLine("\t" + processNum + ". " + procKeyPair.Key);
                                 argNum = 0;
-                                // Null saved parameters are skipped, but advanced-filter
-                                // parameters below are printed without a null check.
+                                // Null saved parameters are skipped, as are null
+                                // advanced-filter parameters below.
                                 foreach (object o in (List<object>)procKeyPair.Value.Parameters)
                                 {
                                     if (o != null)
@@ -131,6 +131,7 @@ namespace ReportManager.GUIElements.Export
                                 argNum = 0;
                                 foreach (object o in (List<object>)rP.getParameters())
                                 {
+                                    if (o == null) continue;
                                     argNum++;
                                     summaryFileStream.WriteLine("\t\tparameter " + argNum + ": " + o.ToString());
                                 }
