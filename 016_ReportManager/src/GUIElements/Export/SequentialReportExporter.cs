@@ -180,7 +180,7 @@ namespace ReportManager.GUIElements.Export {
         /// </summary>
         /// <param name="worker">Worker used to check for task abort</param>
         public override void doExport(BackgroundWorker worker = null) {
-            if(doPrintHeader) {
+            if(doPrintHeader && writer != null) {
                 writer.writeHeader(userSelectedColumns, enumDictionary);
             }
             exportReport(worker);
@@ -222,6 +222,7 @@ namespace ReportManager.GUIElements.Export {
 
                 bool allowGrouping = ReportableInterfaceHandler.allowGrouping(rootObject, ReportableConsumer.REPORT_MANAGER);
                 recursivelyExportReport(depth, rootObject, allowGrouping, worker);
+                tryExport(false);
              }
 
             if (!doAbort(worker) && writer != null) {
