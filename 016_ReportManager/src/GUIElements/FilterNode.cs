@@ -63,9 +63,16 @@ namespace ReportManager.GUIElements
         }
 
         public IEnumerator<FilterNode> GetEnumerator() {
-            // The cast throws if a child node is not a FilterNode, for example a category group or
-            // an InitializerNode.
-            return Nodes.Cast<FilterNode>().GetEnumerator();
+            // Filter nodes inside category groups are included; other node kinds are skipped.
+            foreach (RadTreeNode node in Nodes) {
+                if (node is FilterNode) {
+                    yield return (FilterNode)node;
+                } else if (node is FilterGroupNode) {
+                    foreach (FilterNode filter in (FilterGroupNode)node) {
+                        yield return filter;
+                    }
+                }
+            }
         }
 
         private void initializeNode(object parentObject) {
