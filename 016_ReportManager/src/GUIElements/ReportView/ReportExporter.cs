@@ -38,7 +38,8 @@ namespace ReportManager.GUIElements.ReportView
                 if (choices.Contains(item.Text))
                     values.Add(item.Text);
             }
-            ((ParameterNode)elem.Data).ParameterValue = values;
+            if (elem.Data is ParameterNode)
+                ((ParameterNode)elem.Data).ParameterValue = values;
         }
 
 
@@ -52,6 +53,7 @@ namespace ReportManager.GUIElements.ReportView
             // The base editor is prepared first so the editor elements below exist before they are
             // cleared and filled.
             base.BeginEdit();
+            EditorElement.AutoCompleteBox.Items.CollectionChanged -= Items_CollectionChanged;
             // Reset on every edit so choices from a previously edited node never leak into this
             // one.
             this.choices = new HashSet<string>();
