@@ -266,6 +266,7 @@ namespace ReportManager.GUIElements.ReportView
             schemaDirWatcher.Changed += new FileSystemEventHandler(schemaWatcher_Changed);
             schemaDirWatcher.Deleted += new FileSystemEventHandler(schemaWatcher_Deleted);
             schemaDirWatcher.Renamed += new RenamedEventHandler(schemaWatcher_Renamed);
+            this.Disposed += (s, args) => schemaDirWatcher.Dispose();
 
             if (mode == ReportDisplayMode.BlankPage)
             {
@@ -626,6 +627,10 @@ namespace ReportManager.GUIElements.ReportView
             {
                 string newValueStr = e.NewValue.ToString();
                 ReportSchema oldSchema = this.getSelectedSchema();
+                if (newValueStr.Equals(oldSchema.Key))
+                {
+                    return;
+                }
                 // A rename is done as save-under-new-name followed by delete-old. The renamed
                 // schema keeps the old lock flag and format, and the typed text becomes both its
                 // label and its key. Declining to overwrite an existing key of the same format
@@ -858,7 +863,8 @@ namespace ReportManager.GUIElements.ReportView
 
         /// <summary>
         /// After a deletion started here, the rename target is selected if there is one, otherwise
-        /// the schema just above the deleted one. legalReportLoading is set so that this selection
+        /// the schema just above the deleted one, or the first remaining schema of its format when
+        /// none is above. legalReportLoading is set so that this selection
         /// does load. A deletion from outside the panel only refreshes the list, with loading
         /// suppressed once. Nothing happens when no node is selected.
         /// </summary>
@@ -888,6 +894,11 @@ namespace ReportManager.GUIElements.ReportView
                         if (schemaBeforeSelected != null)
                         {
                             this.loadSchemaTree(schemaBeforeSelected.Key, schemaBeforeSelected.Format);
+                        }
+                        else
+                        {
+                            ReportSchema deletedSchema = this.getSelectedSchema();
+                            this.loadSchemaTree(deletedSchema.Key, deletedSchema.Format);
                         }
                     }
                 }
@@ -3517,6 +3528,7 @@ namespace ReportManager.GUIElements.ReportView
                 exportParams.TemporaryKitFileDestination = info.TemporaryKitFileDestination;
                 if (exportParams.isKitFormat())
                 {  
+                    this.writer = null;
                     KitForm getKitDetails = new KitForm(this.info.AppIcon);
                     getKitDetails.ShowDialog();
                     KitAttribute att = getKitDetails.getKitAttribute();
@@ -3611,7 +3623,7 @@ namespace ReportManager.GUIElements.ReportView
                     }
                     else
                     {
-                        this.reportExporter = new SequentialReportExporter((int)info.Version, this.rootObject, this.advancedFilterPipeline.ToList(), this.getChangedColumnStateInfo(this.columnSelectionTree.Nodes.ToList()), this.writer, this.getActiveFilters(this.rowFilterTree.Nodes.ToList()), this.getActiveInitializers(this.rowFilterTree.Nodes.ToList()), databaseExport, true, -1, -1, -1, false);
+                        this.reportExporter = new SequentialReportExporter((int)info.Version, this.rootObject, this.advancedFilterPipeline != null ? this.advancedFilterPipeline.ToList() : this.getAllProcesses(), this.getChangedColumnStateInfo(this.columnSelectionTree.Nodes.ToList()), this.writer, this.getActiveFilters(this.rowFilterTree.Nodes.ToList()), this.getActiveInitializers(this.rowFilterTree.Nodes.ToList()), databaseExport, true, -1, -1, -1, false);
                     }
                 }
                 else if (schema.Format == ReportFormat.PivotReport)
@@ -3648,7 +3660,7 @@ namespace ReportManager.GUIElements.ReportView
         /// </summary>
         private void ew_ReportExported(object sender, RunWorkerCompletedEventArgs e)
         {
-            if (exportParams.isKitFormat())
+            if (exportParams != null && exportParams.isKitFormat())
             {
                 this.updateExportStatus(99, this.writer.getRowsWritten(), true);
                 exportProgressBar.Text = "Generating Kit Meta...";
@@ -3777,6 +3789,7 @@ namespace ReportManager.GUIElements.ReportView
             exportWorker.DoWork += new DoWorkEventHandler(this.ew_StartReportExport);
             exportWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.ew_ReportExported);
             exportWorker.ProgressChanged += this.exportWorker_ProgressChanged;
+            this.exportParams = null;
             exportWorker.RunWorkerAsync(true);
         }
 
