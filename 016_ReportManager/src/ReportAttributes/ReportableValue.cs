@@ -79,7 +79,7 @@ namespace ReportManager.ReportAttributes
         /// The exact entity this applies to.
         /// </summary>
         /// <returns></returns>
-        public string getCategoryName() { if (!this.category.Equals("")) return this.category; return null; }
+        public string getCategoryName() { if (!string.IsNullOrEmpty(this.category)) return this.category; return null; }
 
         /// <summary>
         /// Get the Ramjet Software Version
@@ -151,7 +151,7 @@ namespace ReportManager.ReportAttributes
         /// Semicolon separated list of deprecated filter keys. Used for deserialization with backwards compatibility
         /// </summary>
         /// <returns></returns>
-        public string[] getDeprecatedKeys() { if (!this.obsoleteNames.Equals("")) return this.obsoleteNames.Split(';'); return null ; }
+        public string[] getDeprecatedKeys() { if (!string.IsNullOrEmpty(this.obsoleteNames)) return this.obsoleteNames.Split(';'); return null ; }
 
         /// <summary>
         /// must this data be loaded into the database when first visualized?
