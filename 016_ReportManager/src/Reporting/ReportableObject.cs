@@ -259,7 +259,7 @@ namespace ReportManager.Reporting {
           continue;
         }
         else if (methodInfo != null) {
-          if (methodInfo.DeclaringType.Equals(obj)) {
+          if (methodInfo.ReturnType.Equals(obj)) {
             return methodInfo;
           }
         }
