@@ -109,13 +109,14 @@ namespace ReportManager.Schema
                     initializerMap.Add(reportInitializer.InitializerMeta.getReportableId(), usi);
                 }
 
-                // The file-name addition uses the Format property, not the format argument, so it
-                // reflects the format set before this call.
+                // The file-name addition uses the format argument, and the Format property is
+                // updated to match it.
+                Format = format;
                 if (!dest.EndsWith(".rs"))
                 {
                     // Paths that already end in .rs are used as given, so calling save again does
                     // not append the suffix twice.
-                    dest = dest + ReportSchemaHandler.getSchemaFileNameAddition(Format) +
+                    dest = dest + ReportSchemaHandler.getSchemaFileNameAddition(format) +
                            ReportSchemaHandler.getSchemaFileExtension();
                 }
 
