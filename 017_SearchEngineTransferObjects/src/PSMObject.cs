@@ -43,6 +43,7 @@ namespace SearchEngine_TransferObjects
             scanIndex = psmObject.scanIndex;
             originalScanIndex = psmObject.originalScanIndex;
             score = psmObject.score;
+            fdr = psmObject.fdr;
             matchedIons = new List<SlimFragmentIon>(psmObject.matchedIons.Count);
             for (int i = 0; i < psmObject.matchedIons.Count; i++)
                 matchedIons.Add(psmObject.matchedIons[i]);
