@@ -63,9 +63,9 @@ namespace PelbeRex
                 this.skewness = 0;
                 for (int i = 0; i < values.GetLength(1); i++)
                 {
-                    // Each cubed deviation is divided by sigma only once, so this sum is not the
-                    // standardized third moment.
-                    this.skewness += (Math.Pow(values[0, i] - this.mu, 3) / this.sigma) * values[1, i];
+                    // Each cubed deviation is divided by sigma cubed, giving the standardized
+                    // third moment.
+                    this.skewness += (Math.Pow(values[0, i] - this.mu, 3) / Math.Pow(this.sigma, 3)) * values[1, i];
                 }
 
                 this.skewness /= this.n;
