@@ -85,7 +85,7 @@ namespace PelbeRex.Main {
                     }
                     // Any label containing "True" in any case counts as decoy; everything else,
                     // including a missing label, counts as real.
-                    Classification lbl = split[1].IndexOf("True", StringComparison.OrdinalIgnoreCase) >= 0 ? Classification.Decoy : Classification.NoDecoy;
+                    Classification lbl = split[2].IndexOf("True", StringComparison.OrdinalIgnoreCase) >= 0 ? Classification.Decoy : Classification.NoDecoy;
                     dataset.Add(new Observation(score, lbl));
                 }
             }
