@@ -32,10 +32,11 @@ namespace PelbeRex.Stats.Interpolation
         /// <param name="data"></param>
         private void initialize(float[,] data)
         {
+            points.Clear();
             for (int i = 0; i < data.GetLength(1); i++)
             {
-                // Points from earlier calls are never cleared, so repeated use mixes the data sets
-                // together.
+                // Points from earlier calls were cleared above, so each call uses only its own
+                // data set.
                 points[data[0, i]] = data[1, i];
             }
         }
