@@ -265,7 +265,7 @@ namespace PelbeRex.Stats.KernelEstimator
                 catch (Exception)
                 {
                     Console.Write("");
-                    up += steps;
+                    up = steps > 0 ? up + steps : double.PositiveInfinity;
                 }
             } while (!finished);
             this.dists = tmpN.ToArray();
