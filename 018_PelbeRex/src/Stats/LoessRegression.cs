@@ -70,6 +70,8 @@ namespace PelbeRex.Stats
                 index++;
             }
 
+            checkStrictlyIncreasing(sortedXValues);
+
             if (n == 1)
             {
                 // With a single point the fit is that point's own ordinate.
