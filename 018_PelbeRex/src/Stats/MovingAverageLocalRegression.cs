@@ -245,7 +245,7 @@ namespace  PelbeRex.Stats
             {
                 // Defaults to a tenth of the points: with 100 points, buckets of 10 and a step of
                 // 5.
-                int bktSize = this.bucketSize.HasValue ? this.bucketSize.Value : xValues.Length / 10;
+                int bktSize = this.bucketSize.HasValue ? this.bucketSize.Value : Math.Max(1, xValues.Length / 10);
                 // A supplied step larger than the bucket is ignored in favour of half the bucket.
                 int step = ((this.stepSize.HasValue) && (this.stepSize.Value <= bktSize)) ? (int)this.stepSize : bktSize / 2;
 
