@@ -78,8 +78,7 @@ namespace PelbeRex.Stats.Normalization.RelativeWithinGroup
         {
             if (entityList != null && entityList.Count > 0)
             {
-                // Resets the running sum here, but the nested-list overload does not, so sums keep
-                // growing across calls made through it.
+                // Resets the running sum here.
                 this.normalizedPeakSum = 0;
                 // The order matters: the groups must exist before a template is picked, and the
                 // template before the scaling factors.
@@ -99,6 +98,7 @@ namespace PelbeRex.Stats.Normalization.RelativeWithinGroup
         {
             if (entityGroupList != null && entityGroupList.Count > 0)
             {
+                this.normalizedPeakSum = 0;
                 this.initializeGroups(entityGroupList);
                 this.assignTemplateGroup();
                 this.calculateBaseQuantity();
@@ -207,7 +207,12 @@ namespace PelbeRex.Stats.Normalization.RelativeWithinGroup
                 && this.rankOrderedTransitionList.Count > 0)
             {
                 // Ranks start at one; an unknown key gives 0 because IndexOf returns -1.
-                return this.rankOrderedTransitionList.IndexOf(entity.getEntityGroupingKey(false)) + 1;
+                int index = this.rankOrderedTransitionList.IndexOf(entity.getEntityGroupingKey(false));
+                if (index < 0)
+                {
+                    index = this.rankOrderedTransitionList.IndexOf(entity.getEntityGroupingKey(true));
+                }
+                return index + 1;
             }
 
             return -1;
@@ -411,9 +416,15 @@ namespace PelbeRex.Stats.Normalization.RelativeWithinGroup
                         while(index < slaveEntries.Count && slaveEntries[index].CompareTo(templateEntry) == 0)
                         {
                             /// summing all of them up on a per entity basis
-                            slaveQuantitySum += slaveEntries[index].Group.getEntityObservedQuantity(this.valueType, this.recalculate);
-                            templateQuantitySum += templateEntry.Group.getEntityObservedQuantity(this.valueType, this.recalculate);
-                            commonSetSize++;
+                            double slaveQ = slaveEntries[index].Group.getEntityObservedQuantity(this.valueType, this.recalculate);
+                            double templateQ = templateEntry.Group.getEntityObservedQuantity(this.valueType, this.recalculate);
+                            if (!double.IsNaN(slaveQ) && !double.IsInfinity(slaveQ)
+                                && !double.IsNaN(templateQ) && !double.IsInfinity(templateQ))
+                            {
+                                slaveQuantitySum += slaveQ;
+                                templateQuantitySum += templateQ;
+                                commonSetSize++;
+                            }
 
                             index++;
                         }
