@@ -342,8 +342,7 @@ namespace PelbeRex.Stats {
 
 
     /// <summary>
-    /// Reuses two factors as y = factors[0] * e^(factors[1] * x). revert from the base class would
-    /// wrongly treat it as a line.
+    /// Reuses two factors as y = factors[0] * e^(factors[1] * x). revert inverts the exponential.
     /// </summary>
     public class ExponentialRegression : PolinomialRegression {
         public ExponentialRegression() {
@@ -357,6 +356,11 @@ namespace PelbeRex.Stats {
         public override double predict(double x) {
             double y = factors[0] * Math.Exp(factors[1] * x);
             return y;
+        }
+
+        public override double revert(double y) {
+            double x = Math.Log(y / factors[0]) / factors[1];
+            return x;
         }
 
         public override string ToString() {
