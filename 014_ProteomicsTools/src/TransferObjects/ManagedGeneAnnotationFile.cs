@@ -297,11 +297,11 @@ namespace ProteomicsTools.TransferObjects {
 
         public void saveAs(String destination) {
             FileStream stream = null;
+            // Writing to a temporary file and then moving it keeps a half-written file from
+            // replacing the destination.
+            String tmpFile = destination + "tmp";
             try {
 
-                // Writing to a temporary file and then moving it keeps a half-written file from
-                // replacing the destination.
-                String tmpFile = destination + "tmp";
                 stream = new FileStream(tmpFile,
                        FileMode.Create, FileAccess.Write, FileShare.None);
                 // filePath is set before the write succeeds, so a failed save still points this
@@ -317,7 +317,10 @@ namespace ProteomicsTools.TransferObjects {
                 File.Move(tmpFile, destination);
 
             } catch {
-                //well, save aborted due to exception.
+                // The temporary file is removed and the caller learns of the failure.
+                if (stream != null) { try { stream.Close(); } catch { } stream = null; }
+                try { if (File.Exists(tmpFile)) File.Delete(tmpFile); } catch { }
+                throw;
             } finally {
                 if (stream != null)
                     stream.Close();
