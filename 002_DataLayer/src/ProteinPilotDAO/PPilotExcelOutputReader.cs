@@ -183,7 +183,7 @@ namespace DataLayer.ProteinPilotDAO
                                             if (excelCell.DataType != null && excelCell.DataType == CellValues.SharedString)
                                             {
                                                 SharedStringItem sharedItem = sharedElements.ElementAt(int.Parse(excelCell.CellValue.InnerText));
-                                                cellValue = sharedItem.Text.Text;
+                                                cellValue = sharedItem.Text != null ? sharedItem.Text.Text : sharedItem.InnerText;
                                                 // The first Row element is taken as the header. Only
                                                 // shared-string cells become titles, and titles are
                                                 // stored in lower case for matching.
