@@ -155,10 +155,13 @@ namespace SearchEngine_GUI {
                 maxIMPResultLabel.Text = (Math.Max(superRun.searchSpaceResults.maxIMPG, superRun.searchSpaceResults.maxDecoyIMPG)).ToString();
                 maxIMPGTargetResultLabel.Text = superRun.searchSpaceResults.maxIMPG.ToString();
                 maxIMPGDecoyResultLabel.Text = superRun.searchSpaceResults.maxDecoyIMPG.ToString();
-                // The overall average is the plain mean of the target and decoy averages, not
-                // weighted by peptide counts: averages 4 and 2 show 3 even if targets far
-                // outnumber decoys.
-                avgIMPResultLabel.Text = ((superRun.searchSpaceResults.avgIMPG + superRun.searchSpaceResults.avgDecoyIMPG) / 2).ToString();
+                // The overall average is the mean of the two averages weighted by peptide count,
+                // computed in floating point: averages 4 and 2 with 1000 targets and 250 decoys
+                // show 3.6.
+                double totalPeptides = (double)superRun.searchSpaceResults.numberOfDigestPeptides + superRun.searchSpaceResults.numberOfDecoyPeptides;
+                avgIMPResultLabel.Text = (totalPeptides > 0
+                    ? ((double)superRun.searchSpaceResults.avgIMPG * superRun.searchSpaceResults.numberOfDigestPeptides + (double)superRun.searchSpaceResults.avgDecoyIMPG * superRun.searchSpaceResults.numberOfDecoyPeptides) / totalPeptides
+                    : ((double)superRun.searchSpaceResults.avgIMPG + (double)superRun.searchSpaceResults.avgDecoyIMPG) / 2).ToString();
                 avgIMPGTargetResultLabel.Text = superRun.searchSpaceResults.avgIMPG.ToString();
                 avgIMPGDecoyResultLabel.Text = superRun.searchSpaceResults.avgDecoyIMPG.ToString();
                 sizeResultLabel.Text = superRun.searchSpaceResults.trueSizeInMB.ToString();
