@@ -106,7 +106,10 @@ namespace ReportManager.GUIElements.Export
 
                     foreach (object o in (List<object>)rP.getParameters())
                     {
-                        s += SpectralLibraryExtension.GENESISOPTIONSMINORSEPARATOR + o.ToString();
+                        if (o != null)
+                        {
+                            s += SpectralLibraryExtension.GENESISOPTIONSMINORSEPARATOR + o.ToString();
+                        }
                     }
 
                     if (retStr.Equals(""))
