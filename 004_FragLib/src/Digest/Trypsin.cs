@@ -82,8 +82,9 @@ namespace FragLib.Digest
         protected override bool isPeptideStartCleavageSpecific(string peptide, string proteinSeq)
         {
             // A peptide starting with P cannot follow a cut, because K or R before P is never
-            // cleaved.
-            return !peptide.StartsWith("P", StringComparison.InvariantCultureIgnoreCase);
+            // cleaved, unless it opens the protein.
+            return !peptide.StartsWith("P", StringComparison.InvariantCultureIgnoreCase)
+                || (proteinSeq != null && proteinSeq.StartsWith(peptide, StringComparison.InvariantCultureIgnoreCase));
         }
     }
 }
