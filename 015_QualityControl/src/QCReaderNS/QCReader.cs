@@ -712,6 +712,11 @@ namespace QualityControl.QCReaderNS
                                         columns.Add(key);
                                         qcAssay.AddValue(key, reader.Value);
                                     }
+                                    if (reader.NodeType == XmlNodeType.EndElement && reader.Name.Equals("QcAssay", StringComparison.OrdinalIgnoreCase))
+                                    {
+                                        qcAssays.Add(qcAssay);
+                                        qcAssay = null;
+                                    }
                                 }
                             }
                             else if (reader.Name.Equals("QcAssay", StringComparison.OrdinalIgnoreCase))
@@ -795,6 +800,11 @@ namespace QualityControl.QCReaderNS
                                     if (qcAssay != null)
                                     {
                                         qcAssay.AddValue(key, reader.Value);
+                                    }
+                                    if (reader.NodeType == XmlNodeType.EndElement && reader.Name.Equals("QcAssay", StringComparison.OrdinalIgnoreCase))
+                                    {
+                                        qcAssays.Add(qcAssay);
+                                        qcAssay = null;
                                     }
                                 }
                             }
