@@ -211,7 +211,7 @@ namespace PelbeRex.Stats
 
         public static double[] standardNormalize(double[] v)
         {
-            var d = new BasicNormalDistribution(v);
+            var d = new BasicNormalDistribution(v.Where(x => !double.IsNaN(x)).ToArray());
             double[] normalizedIntensities = new double[v.Length];
             for (int i = 0; i < v.Length; i++)
             {
