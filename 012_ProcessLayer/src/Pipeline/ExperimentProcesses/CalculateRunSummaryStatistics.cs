@@ -118,7 +118,8 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
             // Fragments are added once per new charged CMID.
             if(!eachRuneUniqueCMIDwithCharges.Contains(fragmentGroup.CanonicalMoleculeIDWithCharge)) {
               eachRuneUniqueCMIDwithCharges.Add(fragmentGroup.CanonicalMoleculeIDWithCharge);
-              fragmentCount += fragmentGroup.ApexMs2Spectra.Count();
+              if(fragmentGroup.ApexMs2Spectra != null)
+                fragmentCount += fragmentGroup.ApexMs2Spectra.Count();
             }
           
             eachRuneUniquePICMIDs.Add(precursor.PrimaryIsotopeCanonicalMoleculeID);
