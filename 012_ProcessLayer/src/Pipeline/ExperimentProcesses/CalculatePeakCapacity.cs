@@ -54,8 +54,8 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
                 // below about 0.125 and the denominator becomes negative.
                 prec.PeakCapacity = (float)Math.Abs(1 + (run.GradientLength / ((0.5684 * prec.RetentionLength - 0.0709) * 1.6949)));
 
-                // Precursors that pass irtFilter feed the reference-peptide median, and all others
-                // feed the endogenous median.
+                // Precursors that pass irtFilter (those not from the HRM kit) feed the endogenous
+                // median, and the kit's reference peptides feed the reference-peptide median.
                 if (prec.irtFilter())
                 {
                     peakCapacitiesIrts.Add(prec.PeakCapacity);
