@@ -76,7 +76,7 @@ namespace ModificationDesigner
             // When the selected site is unchecked, both lists go back to holding only their
             // disabled add node. Losses or peaks cannot then be added to a site that is not part
             // of the modification.
-            if (this.siteTreeView.SelectedNode.CheckState == Telerik.WinControls.Enumerations.ToggleState.Off)
+            if (this.siteTreeView.SelectedNode == null || this.siteTreeView.SelectedNode.CheckState == Telerik.WinControls.Enumerations.ToggleState.Off)
             {
                 neutralLossesTreeView.Nodes.Clear();
                 neutralLossesTreeView.Nodes.Add(addNLNode);
