@@ -144,6 +144,7 @@ namespace PropertiesManagerNS.GUIElements {
                 addProperty(entry.Key, entry.Value);
             }
             Label invisiLabel = new Label();
+            invisiLabel.Tag = this;
             invisiLabel.BackColor = Color.Transparent;
             this.scrollPanel.Controls.Add(this.splitContainer);
             left.ResumeLayout();
@@ -163,6 +164,11 @@ namespace PropertiesManagerNS.GUIElements {
 
 
         public void ClearItems() {
+            foreach (Control c in scrollPanel.Controls.Cast<Control>().ToList()) {
+                if (ReferenceEquals(c.Tag, this)) {
+                    c.Dispose();
+                }
+            }
             scrollPanel.Controls.Clear();
             tip.RemoveAll();
             // Left-hand controls and panel-created right-hand labels are disposed; the other
