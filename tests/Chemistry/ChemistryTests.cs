@@ -134,6 +134,8 @@ namespace Tests.Chemistry
             Assert.Equal(6 * C13 + 2 * N15, new ChemicalFormula("(13)C6(15)N2").getMonoisotopicMass().Value, 9);
             Assert.Equal(label, CanonicalLinearPolyPeptide.parseDeltaChemicalFormula("+13C6+15N2-C6-N2").getMonoisotopicMass().Value, 9);
             Assert.Equal(label, masses.getPepMass("_GASK[+13C6+15N2-C6-N2]_") - masses.getPepMass("GASK"), 9);
+            // A signed formula that opens with a removed part.
+            Assert.Equal(O - H - N, new ChemicalFormula("-H1-N1+O1").getMonoisotopicMass().Value, 9);
 
             // A modification given as added and removed parts keeps the net, canonical delta.
             ModificationObject deamidation = new ModificationObject("Deamidated", "O", "HN", ModificationPositionType.Anywhere, ModificationType.Normal);

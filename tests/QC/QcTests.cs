@@ -239,6 +239,31 @@ namespace Tests.QC
         }
 
         [Fact]
+        public void AQcFileThatCannotBeReadIsLeftInTheRepository()
+        {
+            string file = Path.Combine(dir, "broken.qcc");
+            File.WriteAllText(file, "<Run id=\"plain text, not gzip\"/>");
+
+            Assert.Null(new QCReader("").getRunData(file));
+            Assert.True(File.Exists(file));
+        }
+
+        [Fact]
+        public void AnAssayEndingInAnEmptyValueKeepsTheNextAssayApart()
+        {
+            // Written without indentation, so the empty value is followed by the assay's end.
+            string file = Path.Combine(dir, "assays.xml");
+            File.WriteAllText(file, "<Run id=\"r\"><enum>MsCount|MsMsCount</enum><QcAssay id=\"A\"><v id=\"0\">1</v><v id=\"1\"/></QcAssay>"
+                + "<QcAssay id=\"B\"><v id=\"0\">5</v></QcAssay></Run>");
+            QCReader reader = new QCReader("");
+
+            Dictionary<string, QualityControl.QcPanels.QcKitPeptide> panel = new Dictionary<string, QualityControl.QcPanels.QcKitPeptide> { { "A", new QualityControl.QcPanels.QcKitPeptide("A") } };
+            Assert.Equal(new float[] { 1 }, reader.getSimpleValuesByID(new Enum[] { QcEnum.MsCount }, file, panel)[QcEnum.MsCount]);
+            QCAssay assay = reader.getQCAssayEntries(file, new HashSet<string> { "A" }).Single();
+            Assert.Equal("1", assay.Values[QcEnum.MsCount].ToString());
+        }
+
+        [Fact]
         public void UserTagEditRewritesTheTagOfTheRunFile()
         {
             writeRuns("a first tag that is longer than the new one");

@@ -340,6 +340,32 @@ namespace Tests.Search
         }
 
         [Fact]
+        public void SearchSpaceStatisticsOnAFixedNumberOfProteinsKeepTheWholeSearchSpace()
+        {
+            // The analysis settings with "Fix number of proteins" on, as the settings page sets it;
+            // the search is run as a benchmark run, which writes no QC file.
+            SearchEngineAnalysisSettings settings = SearchEngineAnalysisSettings.getNewInstance();
+            ((BoolProperty)typeof(SearchEngineAnalysisSettings).GetField("fixNumberOfProteins", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(settings)).set(true);
+            string profile = Path.Combine(search.Folder, "fixed.prop"), bench = Path.Combine(search.Folder, "fixed"), output = Path.Combine(bench, "fixed.tsv");
+            settings.saveAs(profile);
+            Directory.CreateDirectory(bench);
+            File.Copy(search.Raw, Path.Combine(bench, "runA.raw"));
+            try
+            {
+                Assert.True(SearchEngineBatchStarter.runPipeline(new[] { "-f", Path.Combine(search.Folder, "test" + ManagedFASTAFile.FASTAFILEEXTENSION),
+                    "-s", profile, "-b", bench, "-o", output, "-r", Path.Combine(bench, "runA.raw") }));
+            }
+            finally
+            {
+                Util.setOutputDir(Path.Combine(search.Folder, "output"));
+                Util.setKitOutputDir(Path.Combine(search.Folder, "kits"));
+            }
+
+            Assert.Equal(search.Present.Concat(new[] { search.DecoyHit }).OrderBy(x => x),
+                File.ReadAllLines(output).Skip(1).Select(row => row.Split('\t')[2]).Distinct().OrderBy(x => x));
+        }
+
+        [Fact]
         public void PivotReportOfTwoRunsGivesACellPerRunLeftEmptyWhereTheRunMissedThePrecursor()
         {
             // runB is the search's raw file; runA holds a third of its peptides. The two are
