@@ -79,7 +79,7 @@ namespace SearchEngine_GUI {
 
                 if (!processMessage.Done && processMessage.Value is Experiment) {
                     progressBar.Value1 = (int)processMessage.Percentage;
-                } else if (!processMessage.Done && processMessage.Value is Run && ((Run)processMessage.Value).ID == selectedRun.ID) {
+                } else if (!processMessage.Done && processMessage.Value is Run && selectedRun != null && ((Run)processMessage.Value).ID == selectedRun.ID) {
                     progressBar.Value1 = (int)processMessage.Percentage;
 
                     //Start of search
@@ -99,7 +99,7 @@ namespace SearchEngine_GUI {
 
                     // The message value is cast both to SuperRun and to Run, so it must be an
                     // object that satisfies both casts or this branch throws.
-                    if (selectedRun.getParent().Equals((SuperRun)processMessage.Value))
+                    if (selectedRun != null && selectedRun.getParent().Equals((SuperRun)processMessage.Value))
                         UpdateExecutionTime((Run)processMessage.Value);
 
                     // This call runs whether or not the parent matched, so the total time is
@@ -155,10 +155,13 @@ namespace SearchEngine_GUI {
                 maxIMPResultLabel.Text = (Math.Max(superRun.searchSpaceResults.maxIMPG, superRun.searchSpaceResults.maxDecoyIMPG)).ToString();
                 maxIMPGTargetResultLabel.Text = superRun.searchSpaceResults.maxIMPG.ToString();
                 maxIMPGDecoyResultLabel.Text = superRun.searchSpaceResults.maxDecoyIMPG.ToString();
-                // The overall average is the plain mean of the target and decoy averages, not
-                // weighted by peptide counts: averages 4 and 2 show 3 even if targets far
-                // outnumber decoys.
-                avgIMPResultLabel.Text = ((superRun.searchSpaceResults.avgIMPG + superRun.searchSpaceResults.avgDecoyIMPG) / 2).ToString();
+                // The overall average is the mean of the two averages weighted by peptide count,
+                // computed in floating point: averages 4 and 2 with 1000 targets and 250 decoys
+                // show 3.6.
+                double totalPeptides = (double)superRun.searchSpaceResults.numberOfDigestPeptides + superRun.searchSpaceResults.numberOfDecoyPeptides;
+                avgIMPResultLabel.Text = (totalPeptides > 0
+                    ? ((double)superRun.searchSpaceResults.avgIMPG * superRun.searchSpaceResults.numberOfDigestPeptides + (double)superRun.searchSpaceResults.avgDecoyIMPG * superRun.searchSpaceResults.numberOfDecoyPeptides) / totalPeptides
+                    : ((double)superRun.searchSpaceResults.avgIMPG + (double)superRun.searchSpaceResults.avgDecoyIMPG) / 2).ToString();
                 avgIMPGTargetResultLabel.Text = superRun.searchSpaceResults.avgIMPG.ToString();
                 avgIMPGDecoyResultLabel.Text = superRun.searchSpaceResults.avgDecoyIMPG.ToString();
                 sizeResultLabel.Text = superRun.searchSpaceResults.trueSizeInMB.ToString();
