@@ -97,16 +97,16 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
 
                     var iRTSD = Stats.StandardDeviation(iRts);
 
-                    var ssrSD = double.NaN;
+                    var medianRetentionLength = double.NaN;
                     var mssrcMax = double.NaN; 
                     if (ssrRt.Count > 1)
                     {
-                        ssrSD = Stats.quantile(ssrRt, 0.5);
+                        medianRetentionLength = Stats.quantile(ssrRt, 0.5);
                         mssrcMax = ssrRt.Max();
                     }
                     foreach (var p in precursor)
                     {
-                        p.MedianRetentionLength = (float) ssrSD;
+                        p.MedianRetentionLength = (float) medianRetentionLength;
                         p.MaxRetentionLength =(float) mssrcMax;
                         p.MedianiRTEmpirical = (float) medianIRT;
                         p.MedianRTEmpirical = (float)medianMs1Apex;
