@@ -162,8 +162,7 @@ namespace SearchEngineProcessLayer.Settings
 
         private static string getSchemaDir()
         {
-            // This is a different directory from doGetSchemasDir and is used by the static
-            // lookups.
+            // The settings folder, as doGetSchemasDir gives it, for the static lookups.
             string dir = SearchEngineEnvironmentUtil.Util.getAppDataMainPath() + "/settings";
             if (!Directory.Exists(dir))
             {
