@@ -105,6 +105,18 @@ namespace Tests.Chemistry
         }
 
         [Fact]
+        public void TheFullLengthFragmentOfAnOddPeptideWithAModifiedMiddleResidueIsThePrecursor()
+        {
+            FragmentationOptions options = new FragmentationOptions(new HashSet<IonTypes>() { IonTypes.B, IonTypes.Y }, null);
+            List<FragmentIon> ions = new Fragmentation().getFragments("_AM[+O]K_", 1, options);
+
+            // Three residues: positions 1 and 2; the full length, position 3, is the precursor.
+            Assert.Equal(new[] { 1, 2 }, ions.Select(x => (int)x.Position).Distinct().OrderBy(x => x));
+            Assert.Equal(ALA + MET + O + PROTON, single(ions, IonTypes.B, 2, 1, common(CommonLossTypes.NO_LOSS)).Mz, 6);
+            Assert.Equal(MET + O + LYS + WATER + PROTON, single(ions, IonTypes.Y, 2, 1, common(CommonLossTypes.NO_LOSS)).Mz, 6);
+        }
+
+        [Fact]
         public void ASemiSpecificDigestAddsThePiecesCutAtOnlyOneEnd()
         {
             List<AbstractEnzyme> trypsin = new List<AbstractEnzyme>() { new Trypsin() };

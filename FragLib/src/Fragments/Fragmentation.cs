@@ -149,6 +149,7 @@ namespace FragLib.Fragments
                     if (p < peptide.Length)
                     {
                         _massN += this.pMs.getAminoAcidMass(peptide[p]);
+                        q = p;
                         /* is n-direction modification? */
                         TryMovePnterNtoCdirection(peptide, ref p, ref _massN, 1, ref modBuf);
 
@@ -156,7 +157,6 @@ namespace FragLib.Fragments
                         TryMovePntrCtoNDirection(peptide, ref s, ref _massC, 0, ref modBuf);
                         _massC += this.pMs.getAminoAcidMass(peptide[s]);
 
-                        q = p;
                         n++;
                         if (!is_nEqual_cFragmentNum)
                         {
