@@ -105,6 +105,20 @@ namespace Tests.Chemistry
         }
 
         [Fact]
+        public void AModificationSpecificLossIsAllowedOnTheIonsThatEndOrStartAtTheModifiedResidue()
+        {
+            ModificationObject phospho = new ModificationObject("Phospho", "H1O3P1", "", ModificationPositionType.Anywhere, ModificationType.Normal);
+            phospho.addSite("S", new List<ModificationNeutralLossType>() { new ModificationNeutralLossType("H3PO4", "+H3+O4+P") });
+            LossType phosphoricAcid = common(CommonLossTypes.PHOSPHORIC_ACID);
+            CommonFragmentLossTypesFactory factory = CommonFragmentLossTypesFactory.getInstance();
+
+            // S is residue 3 (from 0) of PEPSIDEK: b4 ends at it and y5 (SIDEK) starts at it.
+            Assert.True(factory.allowLoss(phosphoricAcid, "PEPSIDEK", new FragmentIon(IonTypes.B, 4, 0, 1, phosphoricAcid), 3, phospho));
+            Assert.True(factory.allowLoss(phosphoricAcid, "PEPSIDEK", new FragmentIon(IonTypes.Y, 5, 0, 1, phosphoricAcid), 3, phospho));
+            Assert.False(factory.allowLoss(phosphoricAcid, "PEPSIDEK", new FragmentIon(IonTypes.Y, 6, 0, 1, phosphoricAcid), 3, phospho));
+        }
+
+        [Fact]
         public void TheFullLengthFragmentOfAnOddPeptideWithAModifiedMiddleResidueIsThePrecursor()
         {
             FragmentationOptions options = new FragmentationOptions(new HashSet<IonTypes>() { IonTypes.B, IonTypes.Y }, null);

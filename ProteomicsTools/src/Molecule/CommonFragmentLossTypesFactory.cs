@@ -278,7 +278,7 @@ namespace ProteomicsTools.Molecule
             if (mod.getSiteSpecificLossType(site).Count > 0)
             {
                 bool isLeft = IonTypeSide.getInstance().fromLeftSide(ion.Type);
-                if (ion.Position == (isLeft ? modPosInSeq + 1 : sequence.Length - modPosInSeq + 1))
+                if (ion.Position == (isLeft ? modPosInSeq + 1 : sequence.Length - modPosInSeq))
                 {
                     allow = true;
                 }
