@@ -17,10 +17,10 @@ namespace SearchEngineProcessLayer.Searching.IMPG_Enumeration
         { }
 
         /// <summary>
-        /// The argument names are in a different order from the base constructor's, but the values
-        /// are passed to it in the order they are given.
+        /// The argument names are in a different order from the base constructor's, so the values
+        /// are passed to it in its own order.
         /// </summary>
-        public PeptideEnumeration(int maxModifiablePos, int maxVarMod) : base(maxModifiablePos, maxVarMod)
+        public PeptideEnumeration(int maxModifiablePos, int maxVarMod) : base(maxVarMod, maxModifiablePos)
         { }
 
         /// <summary>
