@@ -1167,6 +1167,22 @@ namespace Genesis.TransferObjects
             }
         }
 
+        /// <summary>
+        /// Gets/sets the run's predicted retention times of the iRT reference peptides, as
+        /// "peptide:value|peptide:value" (empty when the run's regression is missing or too weak).
+        /// </summary>
+        public string TRString
+        {
+            get
+            {
+                return trString;
+            }
+            set
+            {
+                trString = value;
+            }
+        }
+
         #region RAW-dependent properties
 
         /// <summary>

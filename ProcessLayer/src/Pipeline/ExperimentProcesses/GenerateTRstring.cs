@@ -12,7 +12,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
         /// <summary>
         /// For each run whose regression meets the profile's minimum R-squared, builds a
         /// "peptide:value|peptide:value" string from its predictions for eleven fixed reference
-        /// peptides.
+        /// peptides and stores it on the run (TRString).
         /// </summary>
         internal override void execute(ref Experiment e)
         {
@@ -35,6 +35,12 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
                 double min_r2 = ((AnalysisPropertiesProfile)run.getParent().AnalysisProfile).getMinimumRsquare();
                 String trLine = String.Empty;
                 ARegression reg = run.Regression;
+                // The regression is read back from its file without its R-squared, so it is
+                // recomputed from the regression's own x and y values first, as getRMS does.
+                if (reg != null && reg.getXValues() != null)
+                {
+                    reg.calcRSquared(reg.getXValues(), reg.getYValues());
+                }
                 // Runs without a regression, or with an R-squared below the profile minimum,
                 // produce an empty string.
                 if (reg != null && reg.getRSquared() >= min_r2)
@@ -59,6 +65,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
                         }
                     }
                 }
+                run.TRString = trLine;
             }
         }
 
