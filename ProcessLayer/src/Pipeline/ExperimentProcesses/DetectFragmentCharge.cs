@@ -300,6 +300,7 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
             catch (Exception e1)
             {
                 Console.Write(e1);
+                throw;
             }
         }
 
