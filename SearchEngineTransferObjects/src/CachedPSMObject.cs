@@ -75,6 +75,8 @@ namespace SearchEngine_TransferObjects
             List<SlimFragmentIon> MATCHED_ION = new List<SlimFragmentIon>();
             for (int i = 0; i < ionsCount; i++)
                 MATCHED_ION.Add(new SlimFragmentIon(stream));
+            int NR_OF_VARIABLE_MODIFICATIONS = BinaryConverter.readInt(stream);
+            int PEPT_LENGTH = BinaryConverter.readInt(stream);
 
             // Every field is read in either mode so the stream stays at the next record; the light
             // mode keeps only ID, score and decoy state.
@@ -89,6 +91,8 @@ namespace SearchEngine_TransferObjects
                 channel = CHANNEL;
                 mid = MID;
                 matchedIons = MATCHED_ION;
+                nrOfVariableModifications = NR_OF_VARIABLE_MODIFICATIONS;
+                peptLength = PEPT_LENGTH;
             }
             else
             {
@@ -102,8 +106,7 @@ namespace SearchEngine_TransferObjects
 
         public byte[] toByteArray()
         {
-            // Write order must match the stream constructor field for field; the modification
-            // count and peptide length are not written, so they are lost after a round trip.
+            // Write order must match the stream constructor field for field.
             List<byte> result = new List<byte>();
 
             result.AddRange(BinaryConverter.toByte(id));
@@ -122,6 +125,8 @@ namespace SearchEngine_TransferObjects
             {
                 result.AddRange(ion.ToByteArray());
             }
+            result.AddRange(BinaryConverter.toByte(nrOfVariableModifications));
+            result.AddRange(BinaryConverter.toByte(peptLength));
             return result.ToArray();
         }
 

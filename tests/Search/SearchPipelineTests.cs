@@ -25,6 +25,8 @@ using ReportManager.Reporting;
 using ReportManager.Schema;
 using SearchEngine_GUI;
 using SearchEngine_TransferObjects;
+using SearchEngine_TransferObjects.CachingObjects;
+using SearchEngineProcessLayer.Caching;
 using SearchEngineProcessLayer.Reporting;
 using SearchEngineProcessLayer.Settings;
 using Telerik.WinControls.UI;
@@ -281,6 +283,25 @@ namespace Tests.Search
 
             // The run's QC file lies in the QC repository, under its instrument.
             Assert.Single(Directory.GetFiles(Path.Combine(search.InstrumentsPath, "SN1001_Orbitrap_Exploris_480"), "*.qcc", SearchOption.AllDirectories));
+        }
+
+        [Fact]
+        public void PSMsReadBackFromTheCacheBelongToTheBucketsOfTheirPeptideLengthAndModifications()
+        {
+            // The FDR step reads the run's PSMs back from the cache in full, bucket by bucket.
+            SuperRun run = search.Experiment.runs.Single();
+            StoreManager.LoadPSMObjects(run, 0, true);
+            try
+            {
+                List<StratificationObject> buckets = run.searches[0].getFDRStratificationBuckets();
+                Assert.NotEmpty(buckets.SelectMany(bucket => bucket.PSMs));
+                Assert.All(buckets, bucket => Assert.All(bucket.PSMs, psm =>
+                    Assert.Equal(bucket.StratificationStrategyObject.GetBucketID(), StratificationObject.getPSMStratificationID(psm))));
+            }
+            finally
+            {
+                StoreManager.ClearPSMObjectsFromRAM(run);
+            }
         }
 
         [Fact]
