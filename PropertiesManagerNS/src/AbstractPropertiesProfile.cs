@@ -271,9 +271,10 @@ namespace PropertiesManagerNS {
         /// </summary>
         /// <param name="dest"></param>
         public void saveAs (string dest) {
+            // Keeps the real editable value so it can be restored after the write, also after a
+            // failed one.
+            bool pwdl = this.editable.get();
             try {
-                // Keeps the real editable value so it can be restored after the write.
-                bool pwdl = this.editable.get();
                 dest = dest.Replace("\\","/");
                 // Save file, but then reset values.
                 // iff editable flag has not yet been set to true
@@ -282,14 +283,16 @@ namespace PropertiesManagerNS {
                     // in-memory value is reset afterwards.
                     editable.tmpSet(true);
                 }
-                // Any exception is only written to the console, so the caller cannot tell that
-                // saving failed and Changed stays true.
+                // A failed write is printed and rethrown, so the caller learns of it and Changed
+                // stays true.
                 ProfileSerializer.serializeProfile(this, dest);
                 this._changed = false;
                 editable.tmpSet(pwdl);
             } catch ( Exception e) {
                 Console.WriteLine(e);
                 Console.WriteLine(e.StackTrace);
+                editable.tmpSet(pwdl);
+                throw;
             }
         }
         /// <summary>
@@ -323,6 +326,7 @@ namespace PropertiesManagerNS {
             } catch ( Exception e) {
                 Console.WriteLine(e);
                 Console.WriteLine(e.StackTrace);
+                throw;
             }
         }
         #endregion

@@ -228,6 +228,25 @@ namespace Tests.Settings
             Assert.Equal(5, ((TestProfile)AbstractPropertiesProfile.load(path)).count.get());
             Assert.Equal(new[] { FACTORY }, AbstractPropertiesProfile.getValidSchemaNamesList(dir, typeof(TestProfile)));
         }
+
+        [Fact]
+        public void FailedSaveIsReportedAndKeepsASchemaLocked()
+        {
+            TestProfile profile = new TestProfile();
+            profile.saveAs(schemaPath("Mine"));
+            TestProfile mine = (TestProfile)AbstractPropertiesProfile.load(schemaPath("Mine"));
+            AbstractPropertiesProfile factory = AbstractPropertiesProfile.load(schemaPath(FACTORY));
+            string missing = dir + "/missing/Copy.prop";
+
+            // Saving a locked schema elsewhere fails without unlocking it.
+            Assert.ThrowsAny<IOException>(() => factory.saveAs(missing));
+            Assert.False(factory.isEditable());
+
+            // The schema's own file cannot be written once its folder is gone.
+            Directory.Delete(dir, true);
+            mine.count.set(9);
+            Assert.ThrowsAny<IOException>(() => mine.save());
+        }
     }
 
     /// <summary>

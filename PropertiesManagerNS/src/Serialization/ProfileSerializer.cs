@@ -190,6 +190,7 @@ namespace PropertiesManagerNS.Serialization
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                throw;
             }
         }
 
