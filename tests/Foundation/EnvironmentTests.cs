@@ -77,5 +77,15 @@ namespace Tests.Foundation
             Assert.True(SoftwareVersionType.None < SoftwareVersionType.All);
             Assert.True(SoftwareVersionType.All < SoftwareVersionType.DEMO);
         }
+
+        [Fact]
+        public void XmlFileThatIsMissingReadsAsNoRules()
+        {
+            string missing = Path.Combine(Path.GetTempPath(), "EnvironmentTests_" + Guid.NewGuid().ToString("N") + ".xml");
+
+            // The readers answer null for a file they cannot read.
+            Assert.Null(new DataLayer.XML.FastaRulesHandler(missing).readFastaRulesXML());
+            Assert.Null(new DataLayer.XML.ProfileRegistryHandler(missing).readProfileRegistry());
+        }
     }
 }

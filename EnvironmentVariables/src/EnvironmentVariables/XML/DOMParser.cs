@@ -19,8 +19,8 @@ namespace EnvironmentVariables.XML
 
             StreamReader xmlStream = null;
 
-            // Any error is only written to the console. doc stays null if the file can't be
-            // opened, or is an empty document if parsing fails.
+            // Any error is written to the console and rethrown, so a file that can't be opened
+            // or parsed fails here rather than leaving a null or empty document.
             try
             {
                 xmlStream = new StreamReader(xmlFile);
@@ -30,6 +30,7 @@ namespace EnvironmentVariables.XML
             catch (Exception e)
             {
                 System.Console.WriteLine(e);
+                throw;
             }
             finally
             {
