@@ -392,8 +392,17 @@ namespace ModificationDesigner
         /// </summary>
         ~ModificationManager()
         {
+            // A finalizer must not throw, so a failed last write is dropped here.
             if (instance == this)
-                flush();
+            {
+                try
+                {
+                    flush();
+                }
+                catch
+                {
+                }
+            }
         }
 
         public void flush()
@@ -403,7 +412,8 @@ namespace ModificationDesigner
             {
                 // The data is serialized and written to a temporary file first, which then
                 // replaces the database file, so a failure leaves the previous file intact.
-                // Every exception is swallowed.
+                // A failure is passed on to the caller, except for a manager without a database
+                // path, which has nothing to write to.
                 byte[] data = BinaryConverter.objectToByte(modificationsByTitle);
                 string tempPath = Path.GetFullPath(this.pathToDB) + ".tmp";
                 s = new FileStream(tempPath, FileMode.Create);
@@ -418,7 +428,8 @@ namespace ModificationDesigner
             }
             catch
             {
-
+                if (this.pathToDB != null)
+                    throw;
             }
             finally
             {

@@ -83,6 +83,17 @@ namespace Tests.Modifications
         }
 
         [Fact]
+        public void ModificationThatCannotBeWrittenIsReportedAndNotTakenForSaved()
+        {
+            // A folder in the way of the temporary file makes the write fail.
+            Directory.CreateDirectory(repository + ".tmp");
+            Assert.ThrowsAny<UnauthorizedAccessException>(() => ModificationManager.getInstance().saveModification(newOxidation("My oxidation")));
+
+            reopen();
+            Assert.Null(ModificationManager.getInstance().getModification("My oxidation"));
+        }
+
+        [Fact]
         public void MaxQuantModificationsImportOnceAndMergeWhenImportedAgain()
         {
             string xml = Path.Combine(folder, "modifications.xml");
