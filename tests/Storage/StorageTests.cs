@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Threading;
 using CachingFramework;
 using CryptoStream_NS;
+using Genesis.TransferObjects;
+using Genesis.TransferObjects.Storage;
 using ReaderInterface;
 using TableVersioningFramework;
 using TableVersioningFramework.TableCommands;
@@ -57,6 +60,36 @@ namespace Tests.Storage
 
             store.clearTemporaryDataOnHDD();
             Assert.False(File.Exists(file));
+        }
+
+        [Fact]
+        public void RunStoreIsHandedOutWhileAnotherThreadReleasesIt()
+        {
+            Experiment experiment = new Experiment("stores");
+            LcRun run = new LcRun();
+            experiment.addRun(run);
+            bool done = false;
+            Thread releaser = new Thread(() =>
+            {
+                while (!Volatile.Read(ref done))
+                {
+                    PrecursorGroupStore.releaseInstance(run);
+                }
+            });
+            releaser.Start();
+            try
+            {
+                for (int i = 0; i < 1000000; i++)
+                {
+                    Assert.NotNull(PrecursorGroupStore.getInstance(run));
+                }
+            }
+            finally
+            {
+                Volatile.Write(ref done, true);
+                releaser.Join();
+                PrecursorGroupStore.releaseInstance(run);
+            }
         }
 
         private static byte[] randomBytes(int seed, int length)

@@ -44,10 +44,8 @@ namespace Genesis.TransferObjects.Storage
                 {
                     stores[r.ID] = new PrecursorGroupStore(r);
                 }
+                return stores[r.ID];
             }
-            // The read is outside the lock, so a concurrent releaseInstance can remove the entry
-            // between the check and the read.
-            return stores[r.ID];
         }
 
         public static void releaseInstance(LcRun r)
@@ -67,7 +65,10 @@ namespace Genesis.TransferObjects.Storage
         {
             // Drops the stores without clearing them or deleting their temporary files, unlike
             // releaseInstance.
-            stores.Clear();
+            lock (INSTANCELOCK)
+            {
+                stores.Clear();
+            }
         }
 
         protected override string getStoragePath()
