@@ -86,27 +86,27 @@ namespace KitFilePackageManagement
                 KitFileManager kitManager = current.loadVersion(versions[i]);
                 List<Dictionary<EnumMTFKeys, object>> picks = new List<Dictionary<EnumMTFKeys, object>>();
                 
-                if (picks != null && picks.Count > 0) {
-                    IReader reader = kitManager.getKitReader(true);
-                    line = reader.ReadLine();
-                    string[] header = line.Split('\t');
-                    while ((line = reader.ReadLine()) != null) { //iterate each pick
-                        string[] row = line.Split('\t');
-                        Dictionary<EnumMTFKeys, object> dict = new Dictionary<EnumMTFKeys, object>();
-                        for (int j = 0; j < row.Length; j++) {
-                            // Every header cell must be an EnumMTFKeys name, otherwise Enum.Parse
-                            // throws.
-                            EnumMTFKeys k = (EnumMTFKeys)Enum.Parse(typeof(EnumMTFKeys), header[j]);
-                            dict[k] = row[j];
-                        }
-                        if (substitition.ContainsKey(dict[EnumMTFKeys.PROTEIN_ID].ToString())) { //substitute when match is found
-                            dict[EnumMTFKeys.PROTEIN_ID] = substitition[dict[EnumMTFKeys.PROTEIN_ID].ToString()];                            
-                        }
-                        else {
-                            Console.WriteLine("Replacement not Found for: " + dict[EnumMTFKeys.PROTEIN_ID].ToString());
-                        }                            
-                        picks.Add(dict);
+                IReader reader = kitManager.getKitReader(true);
+                line = reader.ReadLine();
+                string[] header = line.Split('\t');
+                while ((line = reader.ReadLine()) != null) { //iterate each pick
+                    string[] row = line.Split('\t');
+                    Dictionary<EnumMTFKeys, object> dict = new Dictionary<EnumMTFKeys, object>();
+                    for (int j = 0; j < row.Length; j++) {
+                        // Every header cell must be an EnumMTFKeys name, otherwise Enum.Parse
+                        // throws.
+                        EnumMTFKeys k = (EnumMTFKeys)Enum.Parse(typeof(EnumMTFKeys), header[j]);
+                        dict[k] = row[j];
                     }
+                    if (substitition.ContainsKey(dict[EnumMTFKeys.PROTEIN_ID].ToString())) { //substitute when match is found
+                        dict[EnumMTFKeys.PROTEIN_ID] = substitition[dict[EnumMTFKeys.PROTEIN_ID].ToString()];                            
+                    }
+                    else {
+                        Console.WriteLine("Replacement not Found for: " + dict[EnumMTFKeys.PROTEIN_ID].ToString());
+                    }                            
+                    picks.Add(dict);
+                }
+                if (picks.Count > 0) {
                     Thread.Sleep(5000);
                     FileInfo panel2 = new FileInfo(panel);
                     FileInfo substituionFile2 = new FileInfo(substituionFile);
