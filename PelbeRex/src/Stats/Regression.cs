@@ -17,6 +17,7 @@ namespace PelbeRex.Stats {
         private static String THEILSENREGRESSIONID = "TheilReg";
         private static String LINEARREGRESSIONID = "LinReg";
         private static String POLINOMREGRESSIONID = "PolyReg"; //note, linear is just another poly!
+        private static String EXPONENTIALREGRESSIONID = "ExpReg";
         public ARegression()
         {
         }
@@ -124,8 +125,7 @@ namespace PelbeRex.Stats {
         }
 
         private static String RegIdentifier(ARegression reg) {
-            // Subclasses must be checked before their base types; ExponentialRegression is not
-            // listed, so it is written as PolyReg.
+            // Subclasses must be checked before their base types.
             if (reg is MovingAverageLocalRegression) {
                 return LOCALREGRESSIONID;
             }
@@ -134,6 +134,9 @@ namespace PelbeRex.Stats {
             }
             if (reg is LinearRegression) {
                 return LINEARREGRESSIONID;
+            }
+            if (reg is ExponentialRegression) {
+                return EXPONENTIALREGRESSIONID;
             }
             if (reg is PolinomialRegression) {
                 return POLINOMREGRESSIONID;
@@ -179,6 +182,9 @@ namespace PelbeRex.Stats {
                 String subSerialization = serializedString.Substring(beginIdxBracket+1, endIdxBracket-beginIdxBracket-1);
                 if (typeIdentifier.Equals(LOCALREGRESSIONID)) {
                     reg = MovingAverageLocalRegression.Parse(subSerialization);
+                } else if (typeIdentifier.Equals(EXPONENTIALREGRESSIONID)) {
+                    double[] factors = PolinomialRegression.ParseRegression(subSerialization).getFactors();
+                    reg = new ExponentialRegression(factors[0], factors[1]);
                 } else {
                     reg = PolinomialRegression.ParseRegression(subSerialization);
                 }
