@@ -30,8 +30,6 @@ namespace PelbeRex
         /// <param name="values"></param>
         protected override void initialize(float[,] values)
         {
-            // Weights are truncated to whole numbers when counted, so fractional weights change n
-            // but not the weighted sums.
             if (values != null)
             {
                 this.mu = 0;
@@ -40,7 +38,7 @@ namespace PelbeRex
                 for (int i = 0; i < values.GetLength(1); i++)
                 {
                     this.mu += values[1, i] * values[0, i];
-                    this.n += (int)values[1, i];
+                    this.n += values[1, i];
                 }
 
                 this.mu = this.mu / this.n;

@@ -1,3 +1,4 @@
+using PelbeRex;
 using PelbeRex.Stats;
 using Xunit;
 
@@ -13,6 +14,18 @@ namespace Tests.PelbeRex
 
             Assert.Equal(2 * System.Math.Exp(1.5), parsed.predict(3), 9);
             Assert.Equal(3, parsed.revert(2 * System.Math.Exp(1.5)), 9);
+        }
+
+        [Fact]
+        public void WeightedDistributionCountsFractionalWeightsAsTheirSum()
+        {
+            // Values 1 and 3 with weights 0.5 each: a total weight of one, mean 2, population
+            // sigma 1.
+            ExtendedNormalDistribution d = new ExtendedNormalDistribution(new float[,] { { 1, 3 }, { 0.5f, 0.5f } });
+
+            Assert.Equal(1, d.getN(), 9);
+            Assert.Equal(2, d.getMu(), 9);
+            Assert.Equal(1, d.getSigma(), 9);
         }
     }
 }
