@@ -134,8 +134,8 @@ namespace DataLayer.GenericSearchResultDAO
         /// <summary>
         /// Turns each data row into a PSM and attaches it to a precursor and channel of its run.
         /// Rows are skipped when their run is aborted or unknown, or when their sequence fails any
-        /// of the conversions. Any exception ends loading and is only written to the console, so
-        /// the data loaded before it stays in place.
+        /// of the conversions. Any exception ends loading, is written to the console and marks the
+        /// experiment invalid; the data loaded before it stays in place.
         /// </summary>
         public override void loadRunData(Experiment exp, bool loadAdditionalQcData)
         {
@@ -373,6 +373,7 @@ namespace DataLayer.GenericSearchResultDAO
             }
             catch(Exception ex)
             {
+                exp.Valid = false;
                 Console.WriteLine(ex);
             }
            
