@@ -8,6 +8,7 @@ using GuiTemplates;
 using KitFileManagerFileSystemTree;
 using KitFilePackageManagement;
 using ProteomicsTools.Data.TransitionMeasurement;
+using ProteomicsTools.TransferObjects;
 using ReaderInterface;
 using Telerik.WinControls.UI;
 using Xunit;
@@ -107,6 +108,20 @@ namespace Tests.Kits
             Assert.Equal(new[] { "PEPTIDEK", "SAMPLER" }, readRows(kit).Select(r => r["PEPTIDES"]).ToArray());
             Assert.Equal(3, kit.getKitVersions().Length);
             Assert.Equal(3, readRows(kit.loadVersion(latestVersion)).Count);
+        }
+
+        [Fact]
+        public void GeneAnnotationWhoseFileIsGoneFailsToAttachWithTheMissingFile()
+        {
+            string table = Path.Combine(folder, "annotation.txt");
+            File.WriteAllLines(table, new[] { "protein\tterm\tnamespace", "P0\tnucleus\tC", "P1\tkinase activity\tF" });
+            string annotationPath = Path.Combine(folder, "annotation" + ManagedGeneAnnotationFile.GENEANNOTATIONFILEEXTENSION);
+            ManagedGeneAnnotationFile.CreateFromGeneric(table, '\t', 0, 1, 2).saveAs(annotationPath);
+            ManagedGeneAnnotationFile annotation = ManagedGeneAnnotationFile.load(annotationPath, true);
+            File.Delete(annotationPath);
+            KitFileManager kit = KitFileManager.build(rows("PEPTIDEK"), new Dictionary<string, string> { { KitFileManager.NAME, "Panel" } }, Path.Combine(folder, "panel.kit"));
+
+            Assert.Throws<FileNotFoundException>(() => kit.setGeneAnnotationData(new[] { annotation }));
         }
     }
 }

@@ -71,7 +71,7 @@ namespace ProteomicsTools.TransferObjects {
                 var o = (ManagedGeneAnnotationFile)obj;
                 //for the purpose of Recognizing a GO annotation file when loading multiple files we just need to have the same original file name and the same proteins.
                 if (originalFileName.Equals(o.originalFileName)) {
-                    // GetAllEntries returns null when entries cannot be loaded, and this line then
+                    // GetAllEntries returns null when loading was cancelled, and this line then
                     // throws.
                     var proteinIDsOfThis = new HashSet<string>(GetAllEntries().Keys);
                     var proteinIDsOfO = new HashSet<string>(o.GetAllEntries().Keys);
@@ -137,13 +137,14 @@ namespace ProteomicsTools.TransferObjects {
                             FileMode.Open, FileAccess.Read, FileShare.Read);
                         loadEntriesFromStream(stream);
                     } catch (Exception) { 
-                        //Cannot Load, retVal will remain null;
+                        //Cannot Load, the caller learns why
+                        throw;
                     } finally {
                         if (stream != null) stream.Close();
                     }
                 }
-                // This stays null when loading failed or was cancelled, so callers must handle a
-                // null dictionary.
+                // This stays null when loading was cancelled, so callers must handle a null
+                // dictionary.
                 retVal = allEntries;
             }
             return retVal;
