@@ -15,6 +15,7 @@ using ReportManager.Reporting;
 using ReportManager.Schema;
 using Telerik.WinControls.UI;
 using Tests.Gui;
+using Tests.PivotReport;
 using Xunit;
 
 namespace Tests.Report
@@ -224,6 +225,44 @@ namespace Tests.Report
                 .Select(s => s.Key + " " + s.Format));
         }
 
+        /// <summary>
+        /// The pivot export by run of runs R1 (AAK 7, CCK 3) and R2 (AAK 9) as the report page's
+        /// preview builds it: without a writer, so the rows are queued for the page, and with the
+        /// minimum score filter on the peptides.
+        /// </summary>
+        private static List<string> pivotRows(int exportDepth, int filterDepth, int minimum, params string[] columns)
+        {
+            PivotExperiment experiment = new PivotExperiment(
+                new PivotRun("R1", new PivotPeptide("AAK", 7), new PivotPeptide("CCK", 3)),
+                new PivotRun("R2", new PivotPeptide("AAK", 9)));
+            ReportableFilter minScore = (ReportableFilter)typeof(PivotPeptide).GetMethod("minimumScore").GetCustomAttributes(typeof(ReportableFilter), false).Single();
+            UserSelectedFilter filter = new UserSelectedFilter(minScore, true, FilterType.WHERE_MISC);
+            filter.Parameters.Add(minimum);
+            Dictionary<string, UserSelectedFilter> filters = new Dictionary<string, UserSelectedFilter>() { { "PivotMinScore", filter } };
+
+            PivotReportExporter exporter = new PivotReportExporter(VERSION, experiment, typeof(PivotRun), columns.Select(c => new ReportColumn(c, c, c, true)).ToList(),
+                null, filters, null, exportDepth: exportDepth, filterDepth: filterDepth);
+            exporter.initExport();
+            exporter.doExport();
+            return exporter.getExport(exportDepth).Select(row => string.Join(" ", row.Keys.OrderBy(k => k).Select(k => k + "=" + row[k]))).ToList();
+        }
+
+        [Fact]
+        public void PivotExportWithoutAWriterQueuesOneRowPerPassingPeptideWithEachRunsScore()
+        {
+            // The header is left unprinted when there is no writer to print it.
+            Assert.Equal(new[] { "PivotSequence=AAK R1.PivotScore=7 R2.PivotScore=9" }, pivotRows(-1, -1, 5, "PivotSequence", "PivotScore"));
+        }
+
+        [Fact]
+        public void PivotExportOfRunsWithTheGivenFilterDepthKeepsTheRunsHoldingAPassingPeptide()
+        {
+            // The filter depth of the peptides, given or derived from the active filter, lets the
+            // filter reach below the exported runs: R1 holds no peptide scoring 8.
+            Assert.Equal(new[] { "PivotRunName=R2" }, pivotRows(2, 3, 8, "PivotRunName"));
+            Assert.Equal(new[] { "PivotRunName=R2" }, pivotRows(2, -1, 8, "PivotRunName"));
+        }
+
         [Fact]
         public void BatchExportWritesTheSchemasColumnsForTheRowsItsFiltersPass()
         {
@@ -394,6 +433,66 @@ namespace Tests.Report
                 Thread.Sleep(20);
             }
             Assert.True(condition());
+        }
+    }
+}
+
+namespace Tests.PivotReport
+{
+    /// <summary>
+    /// A tree for the pivot export: the run name and sequence are row values, the score a value
+    /// per run, and the minimum score a filter on each peptide's cell. Its namespace is not under
+    /// Tests.Report, since the reportable classes are collected by namespace into one tree with
+    /// one root.
+    /// </summary>
+    [ReportableClass("Pivot Experiment Report", "PivotExperiment", typeof(PivotExperiment), typeof(PivotRun), 0)]
+    public class PivotExperiment : Tests.Report.TestNode
+    {
+        public PivotExperiment(params PivotRun[] runs) : base("Exp", runs)
+        {
+        }
+    }
+
+    [ReportableClass("Pivot Run Report", "PivotRun", typeof(PivotRun), typeof(PivotPeptide), 0)]
+    public class PivotRun : Tests.Report.TestNode
+    {
+        public PivotRun(string name, params PivotPeptide[] peptides) : base(name, peptides)
+        {
+        }
+
+        [ReportableValue("Run", "PivotRunName", SoftwareVersionType.All, ReportFormat.Normal, false, ReportFormat.Both, ReportValueType.Metadata)]
+        public string runName()
+        {
+            return Name;
+        }
+    }
+
+    [ReportableClass("Pivot Peptide Report", "PivotPeptide", typeof(PivotPeptide), null, 0)]
+    public class PivotPeptide : Tests.Report.TestNode
+    {
+        private readonly int score;
+
+        public PivotPeptide(string sequence, int score) : base(sequence)
+        {
+            this.score = score;
+        }
+
+        [ReportableValue("Sequence", "PivotSequence", SoftwareVersionType.All, ReportFormat.Normal, false, ReportFormat.Both, ReportValueType.Metadata)]
+        public string sequence()
+        {
+            return Name;
+        }
+
+        [ReportableValue("Score", "PivotScore", SoftwareVersionType.All, ReportFormat.Normal, false, ReportFormat.Both, ReportValueType.Concrete)]
+        public int getScore()
+        {
+            return score;
+        }
+
+        [ReportableFilter("Minimum score", "PivotMinScore", SoftwareVersionType.All, false, ReportFormat.Normal, ReportValueType.Metadata, filterType: FilterType.WHERE_MISC)]
+        public bool minimumScore(int minimum = 0)
+        {
+            return score >= minimum;
         }
     }
 }

@@ -48,6 +48,7 @@ namespace ReportManager.GUIElements.Export
             this.writer = writer;
             this.rowLimit = rowLimit;
             this.exportDepth = exportDepth;
+            this.filterDepth = filterDepth;
             this.pivotType = pivotType;
             this.isGuiBased = isGuiBased;
             initReportableDictionary();
@@ -131,7 +132,7 @@ namespace ReportManager.GUIElements.Export
             if (!doAbort(worker))
             {
                 initializePivotedColumns();
-                if (doPrintHeader)
+                if (doPrintHeader && writer != null)
                 {
                     writer.writeHeader(pivotedUserSelectedColumns, enumDictionary);
                 }
