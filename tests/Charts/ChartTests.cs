@@ -186,6 +186,26 @@ namespace Tests.Charts
         }
 
         [Fact]
+        public void HistogramSelectionBoxSpansTheSelectedRangeOverTheWholePlotHeight()
+        {
+            HistogramPanel chart = new HistogramPanel(false, false);
+            chart.InitSelectionPanel();
+            Show(chart);
+            chart.addData(new DataSet1D(new double[] { 0, 0.1, 0.2, 0.2, 0.3, 0.4, 0.4, 0.5, 0.6, 0.9, 0.9 }, "scores", false, false));
+            chart.refreshChart();
+            chart.setSelection(0.2f, 0.3f);
+            chart.ShowSelection = true;
+            chart.refreshChart();
+
+            GraphPane pane = chart.GraphPane;
+            RectangleF box = pane.GraphObjList.OfType<BoxObj>().Single().Location.TransformRect(pane);
+            Assert.InRange(box.Left, chart.getX(0.2) - 1, chart.getX(0.2) + 1);
+            Assert.InRange(box.Right, chart.getX(0.5) - 1, chart.getX(0.5) + 1);
+            Assert.Equal(pane.Chart.Rect.Top, box.Top, 3);
+            Assert.Equal(pane.Chart.Rect.Bottom, box.Bottom, 3);
+        }
+
+        [Fact]
         public void SelectionEdgeDraggedInsideThePlotIsReportedInAxisUnits()
         {
             LineChartPanel chart = new LineChartPanel();

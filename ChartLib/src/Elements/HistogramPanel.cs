@@ -420,7 +420,7 @@ namespace ChartLib.Elements
                 // the axis.
                 BoxObj box = new BoxObj(this.selection.dataPoints[0, 0], 0, this.selection.dataPoints[0, 2] - this.selection.dataPoints[0, 0], 1, TemplateColors.TELVOTRO_GREEN, Color.FromArgb(13, TemplateColors.TELVOTRO_GREEN));
                 box.Border.Style = DashStyle.Dash;
-                box.Location.CoordinateFrame = CoordType.XChartFractionY2Scale;
+                box.Location.CoordinateFrame = CoordType.XScaleYChartFraction;
                 box.IsClippedToChartRect = true;
                 box.ZOrder = ZOrder.D_BehindAxis;
                 this.graphPane.GraphObjList.Add(box);
