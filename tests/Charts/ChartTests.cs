@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using ChartLib;
 using ChartLib.Elements;
+using ChartLib.Elements.Histograms;
 using Xunit;
 using ZedGraph;
 
@@ -183,6 +184,22 @@ namespace Tests.Charts
             CurveItem f = frequencies.GraphPane.CurveList.Single();
             double area = Enumerable.Range(0, f.NPts / 4).Sum(k => f[4 * k + 1].Y * (f[4 * k + 2].X - f[4 * k].X));
             Assert.Equal(1, area, 9);
+        }
+
+        [Fact]
+        public void HistogramOfValuesMostlyEqualCountsThemAllInOneBin()
+        {
+            // More than half the values are 2, so the interquartile range is 0.
+            double[] values = { 1, 2, 2, 2, 2, 2, 2, 2, 3 };
+            Assert.Equal(1, new FreedmanDiaconisBinStrategy().getAppropriateBinNr(values));
+
+            HistogramPanel chart = new HistogramPanel(false, false);
+            Show(chart);
+            chart.addData(new DataSet1D(values, "scores", false, false));
+            chart.refreshChart();
+            CurveItem curve = chart.GraphPane.CurveList.Single();
+            Assert.Equal(new[] { 1.0, 1.0, 3.0, 3.0 }, Enumerable.Range(0, curve.NPts).Select(i => curve[i].X));
+            Assert.Equal(values.Length, curve[1].Y);
         }
 
         [Fact]

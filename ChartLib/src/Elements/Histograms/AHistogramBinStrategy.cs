@@ -113,8 +113,12 @@ namespace ChartLib.Elements.Histograms {
             double quantil3 = Stats.quantile(variables, 0.75);
             double IQR = quantil3 - quantil1;
             // Bin width is 2·IQR·n^(-1/3). Example: IQR=10 and n=1000 gives a width of 2. When IQR
-            // is 0 the width is 0, and the division yields Infinity or NaN before the int cast.
+            // is 0, as when more than half the values are equal, the width is 0 and the data get
+            // one bin.
             double binWidth = 2 * IQR * Math.Pow(variables.Count, -1d / 3);
+            if (binWidth == 0) {
+                return 1;
+            }
             return (int) Math.Ceiling(range / binWidth);
         }
 
@@ -156,8 +160,12 @@ namespace ChartLib.Elements.Histograms {
                 }
             }
             double range = upperWhiskers - lowerWhiskers;
-            // Uses half the Freedman-Diaconis width, that is IQR·n^(-1/3) without the factor 2.
+            // Uses half the Freedman-Diaconis width, that is IQR·n^(-1/3) without the factor 2. As
+            // there, a width of 0 gives one bin.
             double binWidth = IQR * Math.Pow(variables.Count, -1d / 3);
+            if (binWidth == 0) {
+                return 1;
+            }
             return (int) Math.Ceiling(range / binWidth);
         }
 
