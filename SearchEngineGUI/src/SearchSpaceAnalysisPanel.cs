@@ -97,14 +97,10 @@ namespace SearchEngine_GUI {
 
                 } else if (!processMessage.Done && processMessage.Text == "Run done") {
 
-                    // The message value is cast both to SuperRun and to Run, so it must be an
-                    // object that satisfies both casts or this branch throws.
-                    if (selectedRun != null && selectedRun.getParent().Equals((SuperRun)processMessage.Value))
+                    // The message value is the finished run; only a run of the selected run's
+                    // super-run refreshes the total time.
+                    if (selectedRun != null && selectedRun.getParent().Equals(((Run)processMessage.Value).getParent()))
                         UpdateExecutionTime((Run)processMessage.Value);
-
-                    // This call runs whether or not the parent matched, so the total time is
-                    // refreshed for any run that reports completion.
-                    UpdateExecutionTime((Run)processMessage.Value);
 
                 } else if (processMessage.Done) {
                     // Once the pipeline reports completion the bar is filled and then hidden;
