@@ -94,7 +94,9 @@ namespace Tests.Library
                 addPrecursor(experiment, uncalibrated, sequence(i), 10f + i / 2f);
             }
 
-            new BGSSearchEnginePipeline(experiment, false, null, null).run(false);
+            BGSSearchEnginePipeline pipeline = new BGSSearchEnginePipeline(experiment, false, null, null);
+            pipeline.addPostProcess(new GenerateTRstring());
+            pipeline.run(false);
 
             Assert.False(calibrated.Abort);
             Assert.Equal(referenceCount, calibrated.ExternalSearchEngineReferencePeptideCount);
@@ -102,37 +104,9 @@ namespace Tests.Library
             // 40 minutes lie at iRT 60 on the run's calibration.
             Assert.InRange(sample.ObservediRT, 58f, 62f);
             Assert.True(uncalibrated.Abort);
-        }
-
-        [Fact]
-        public void CalibratedRunKeepsThePredictedRetentionTimesOfTheReferencePeptides()
-        {
-            const int referenceCount = 120;
-            List<Dictionary<EnumMTFKeys, object>> rows = Enumerable.Range(0, referenceCount).Select(i => new Dictionary<EnumMTFKeys, object>
-            {
-                { EnumMTFKeys.PEP_SEQUENCE, "_" + sequence(i) + "_" },
-                { EnumMTFKeys.EXPECTED_IRT, (double)i }
-            }).ToList();
-            Dictionary<string, string> meta = new Dictionary<string, string> { { KitFileManager.NAME, "iRT reference" }, { KitFileManager.TYPE, AssayTypes.HRM.ToString() } };
-            KitFileManager.build(rows, meta, Path.Combine(GenesisEnvironmentUtil.Util.getReferenceDir(), "reference.kit"));
-
-            Experiment experiment = new Experiment("library");
-            experiment.AnalysisProfile = AnalysisPropertiesProfileExternal.getNewInstance();
-            LcRun run = new LcRun() { RawFileName = "calibrated.raw" };
-            experiment.addRun(run);
-            // The run elutes the reference peptides at 10 + iRT / 2 minutes.
-            for (int i = 0; i < referenceCount; i++)
-            {
-                addPrecursor(experiment, run, sequence(i), 10f + i / 2f);
-            }
-
-            BGSSearchEnginePipeline pipeline = new BGSSearchEnginePipeline(experiment, false, null, null);
-            pipeline.addPostProcess(new GenerateTRstring());
-            pipeline.run(false);
-
-            // The eleven iRT peptides with their retention times on the run's calibration: iRT 0
-            // (GAGSSEPVTGLDAK) lies at 10 minutes.
-            Dictionary<string, double> times = run.TRString.Split('|').Select(entry => entry.Split(':')).ToDictionary(pair => pair[0], pair => double.Parse(pair[1]));
+            // The calibrated run keeps the eleven iRT peptides with their retention times on its
+            // calibration: iRT 0 (GAGSSEPVTGLDAK) lies at 10 minutes.
+            Dictionary<string, double> times = calibrated.TRString.Split('|').Select(entry => entry.Split(':')).ToDictionary(pair => pair[0], pair => double.Parse(pair[1]));
             Assert.Equal(11, times.Count);
             Assert.InRange(times["GAGSSEPVTGLDAK"], 9, 11);
             Assert.InRange(times["LFLQFGAQGSPFLK"], 59, 61);

@@ -35,15 +35,10 @@ namespace ProcessLayer.Pipeline.ExperimentProcesses
                 double min_r2 = ((AnalysisPropertiesProfile)run.getParent().AnalysisProfile).getMinimumRsquare();
                 String trLine = String.Empty;
                 ARegression reg = run.Regression;
-                // The regression is read back from its file without its R-squared, so it is
-                // recomputed from the regression's own x and y values first, as getRMS does.
-                if (reg != null && reg.getXValues() != null)
-                {
-                    reg.calcRSquared(reg.getXValues(), reg.getYValues());
-                }
                 // Runs without a regression, or with an R-squared below the profile minimum,
-                // produce an empty string.
-                if (reg != null && reg.getRSquared() >= min_r2)
+                // produce an empty string. The regression is read back from its file without its
+                // R-squared, so getRMS recomputes it from the regression's own x and y values.
+                if (reg != null && run.getRMS() >= min_r2)
                 {
                     // Entries are appended in enumeration order; a Dictionary does not guarantee
                     // that this matches the order of insertion.
