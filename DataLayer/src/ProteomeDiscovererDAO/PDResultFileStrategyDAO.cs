@@ -121,6 +121,7 @@ namespace DataLayer.ProteomeDiscovererDAO
                 }
                 catch (Exception e)
                 {
+                    exp.Valid = false;
                     Console.Write(e.StackTrace);
                 }
             }
@@ -519,6 +520,7 @@ namespace DataLayer.ProteomeDiscovererDAO
                     }
                     catch (Exception e)
                     {
+                        exp.Valid = false;
                         Console.Write(e.StackTrace);
                     }
 
