@@ -145,7 +145,7 @@ namespace Genesis.TransferObjects
         }
         /// <summary>
         /// Layout: a fragment count, then per fragment float m/z, float intensity, int meta key and
-        /// one flag byte. If an exception occurs, the bytes gathered so far are returned.
+        /// one flag byte. An exception, e.g. for fragments that are not loaded, reaches the caller.
         /// </summary>
         public byte[] toByteArray()
         {
@@ -163,7 +163,7 @@ namespace Genesis.TransferObjects
             }
             catch (Exception)
             {
-                Console.Write(""); 
+                throw;
             }
 
             return bytes.ToArray();

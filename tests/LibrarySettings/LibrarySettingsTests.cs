@@ -153,6 +153,12 @@ namespace Tests.LibrarySettings
             Assert.Equal(new[] { 175.119f, 276.155f }, first.getFragments().Select(x => x.MeasuredMZ));
             Assert.Equal(new[] { 2000f, 1500f }, first.getFragments().Select(x => x.Intensity));
             Assert.Equal(new[] { 3 }, second.getFragments().Select(x => x.MetaKey));
+
+            // Spectra whose fragments are not loaded cannot be stored again, and the stored ones stay.
+            run.clearStorageItems();
+            Assert.ThrowsAny<Exception>(() => run.toCache(true));
+            run.loadCache();
+            Assert.Equal(new[] { 175.119f, 276.155f }, first.getFragments().Select(x => x.MeasuredMZ));
         }
 
         private static IEnumerable<T> Find<T>(Control parent) where T : Control
