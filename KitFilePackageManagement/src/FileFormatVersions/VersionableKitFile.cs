@@ -1101,6 +1101,7 @@ namespace KitFilePackageManagement.FileFormatVersions
             metaData[IDCOLUMNMETAKEY] = getIDColumnMeta();
             VersionableKitFileWriter writer = new VersionableKitFileWriter(fileStream, dest, tableHistoryCommands, metaHistoryCommands, versionInfoData, versionInfoMeta, getAttachedFASTABytes(), getAttachedGOBytes(), iconImage, this.activeVersion, SEED1, SEED2);
             writer.SetMeta(metaData);
+            writer.SetExtensiveMetaBlock(getExtensiveMetaBytes());
             writer.CloseChildStream = true;
             return writer;
         }
